@@ -1,0 +1,6 @@
+internal struct HuffmanCode
+{
+    public int Bits;
+    
+    public int Value;
+}

@@ -1,0 +1,7 @@
+namespace ZallaLor.WebService.Json.Dto
+{
+    public class JsonCapturePackUpdateRequest : JsonRequestDto
+    {
+        public string ServerVersion { get; set; }
+    }
+}

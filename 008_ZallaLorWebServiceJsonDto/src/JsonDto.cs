@@ -1,0 +1,11 @@
+using System.Web;
+
+namespace ZallaLor.WebService.Json.Dto
+{
+    public class JsonDto
+    {
+        public JsonDto()
+        {
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace ZallaLor.WebService.Json.Dto
+{
+    public class JsonIsUserBasedLicenseRequest : JsonRequestDto
+    {
+    }
+}

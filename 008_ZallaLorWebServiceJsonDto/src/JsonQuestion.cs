@@ -1,0 +1,53 @@
+using System;
+using System.Collections.Generic;
+
+namespace ZallaLor.WebService.Json.Dto
+{
+    public class JsonQuestion
+    {
+        public QuestionType PlQuestionType { get; set; }
+
+        public string Question { get; set; }
+
+        public string TagName { get; set; }
+
+        public string Default { get; set; }
+
+        public string ToolTip { get; set; }
+
+        public string SampleValue { get; set; }
+
+        public string Regex { get; set; }
+
+        public int Minimum { get; set; }
+
+        public int Maximum { get; set; }
+
+        public bool Required { get; set; }
+
+        public bool Dynamic { get; set; }
+
+        public string PicklistGuid { get; set; }
+
+        public string TemplateGuid { get; set; }
+
+        public bool HideDefaultValue { get; set; }
+
+        public enum QuestionType
+        {
+            Edit,
+            List,
+            EditList,
+            Browse,
+            Password,
+            Date,
+            Time,
+            Boolean,
+            Integer,
+            Double,
+            BrowseList
+        }
+
+    }
+
+}

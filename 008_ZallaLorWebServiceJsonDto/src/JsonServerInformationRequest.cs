@@ -1,0 +1,13 @@
+namespace ZallaLor.WebService.Json.Dto
+{
+    public class JsonServerInformationRequest : JsonRequestDto
+    {
+        public string ClientHostName { get; set; }
+
+        public string UserName { get; set; }
+
+        public bool IsPro { get; set; }
+
+        public string ClientId { get; set; }
+    }
+}

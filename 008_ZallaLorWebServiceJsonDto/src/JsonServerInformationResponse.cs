@@ -1,0 +1,33 @@
+namespace ZallaLor.WebService.Json.Dto
+{
+    public class JsonServerInformationResponse : JsonDto
+    {
+        // Client 
+        public string ClientIpAddress { get; set; }
+
+        public string ClientGuid { get; set; }
+
+        public string ClientName { get; set; }
+
+        public string ClientId { get; set; }
+
+        // User
+        public string UserHomeFolder { get; set; }
+
+        public string UserEmail { get; set; }
+        
+        public string ServerVersion { get; set; }
+
+        public bool AllowUpdate { get; set; }
+
+        public string FtpUsername { get; set; }
+
+        public string FtpPassword { get; set; }
+
+        public int FtpPort { get; set; }
+
+        public string[] SupportedDocumentFormats { get; set; }
+        
+        public string HpnVersion { get; set; }
+    }
+}

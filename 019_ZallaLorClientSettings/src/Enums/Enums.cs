@@ -1,0 +1,49 @@
+namespace ZallaLor.Client.Settings.Enums;
+
+public enum CompositionUpload
+{
+    Save,
+    DontSave,
+    AlwaysAsk
+}
+
+/// <summary>
+/// Values are powers of two, leaving room for flag-style combination; the int setting in
+/// IQualetoTemplatesSettings holds these raw values.
+/// </summary>
+public enum BraravikEnginePerformance
+{
+    Low = 1,
+    Medium = 2,
+    High = 4
+}
+
+public enum FileExistsAction
+{
+    OverWrite,
+    SaveWithIndex,
+    Abort
+}
+
+/// <summary>
+/// Order matters if settings persist the ordinal; add new formats at the end.
+/// </summary>
+public enum SaveFormat
+{
+    SearchablePdf,
+    Tiff,
+    Pdf,
+    Bmp,
+    Docx,
+    Xlsx,
+    Jpeg,
+    Png
+}
+
+public enum UploadOption
+{
+    AllDocuments,
+    SelectedDocuments,
+    ComposedDocument,
+    AllAndComposedDocuments
+}

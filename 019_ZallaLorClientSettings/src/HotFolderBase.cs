@@ -1,0 +1,97 @@
+using ZallaLor.SystemTypes.Settings;
+
+namespace ZallaLor.Client.Settings
+{
+    /// <summary>
+    /// Plain data holder for one watched folder. Nothing here validates or links the values.
+    /// AutoLoadFolder and AutoLoadFilter apply only when AutoLoadFolderEnabled is true, and
+    /// AutoLoadExistingDocuments and DeleteDocumentFromHotFolderWhenRemoved shape what happens to
+    /// files in that folder. HotFolderGuid identifies the entry, while HotFolderName and
+    /// HotFolderDisplayName are free text.
+    /// </summary>
+    public class HotFolderBase
+    {
+        /// <summary>
+        /// Gets or sets the unique id of the hot folders
+        /// </summary>
+        public string HotFolderGuid
+        {
+            get;
+            set;
+        }
+
+        /// <summary>
+        /// Gets or sets the name of the hot folder
+        /// </summary>
+        public string HotFolderName
+        {
+            get;
+            set;
+        }
+
+        /// <summary>
+        /// Gets or sets the displayname of the hot folder
+        /// </summary>
+        public string HotFolderDisplayName
+        {
+            get;
+            set;
+        }
+
+        /// <summary>
+        /// Gets or sets if the hot folder is enabled or not
+        /// </summary>
+        public bool IsEnabled
+        {
+            get;
+            set;
+        }
+
+        /// <summary>
+        /// Gets or sets if the hot folder will automatically watch a folder or not
+        /// </summary>
+        public bool AutoLoadFolderEnabled
+        {
+            get;
+            set;
+        }
+
+        /// <summary>
+        /// Gets or sets if the hot folder will load existing documents at startup or not
+        /// </summary>
+        public bool AutoLoadExistingDocuments
+        {
+            get;
+            set;
+        }
+
+        /// <summary>
+        /// Gets or sets if the hot folder shall delete the documents or not once removed
+        /// </summary>
+        public bool DeleteDocumentFromHotFolderWhenRemoved
+        {
+            get;
+            set;
+        }
+
+        /// <summary>
+        /// Gets or sets the path of the folder who shall be watched if applicable
+        /// </summary>
+        public string AutoLoadFolder
+        {
+            // No check for null, empty or missing paths is made here. Callers that watch the
+            // folder must handle these cases.
+            get;
+            set;
+        }
+
+        /// <summary>
+        /// Gets or sets the filter applied of the folder who shall be watched if applicable
+        /// </summary>
+        public string AutoLoadFilter
+        {
+            get;
+            set;
+        }
+    }
+}

@@ -1,0 +1,213 @@
+using System;
+using System.Collections.ObjectModel;
+using System.Xml.Linq;
+using ZallaLor.Client.Settings.Interfaces;
+using ZallaLor.Common;
+using ZallaLor.SystemTypes.Interfaces;
+using ZallaLor.SystemTypes.Types;
+
+namespace ZallaLor.Client.Settings
+{
+    /// <summary>
+    /// Holds the scanner and capture options and the watched folders, read from and written to the
+    /// "inputsettings" XML element.
+    /// </summary>
+    public class InputSettings : VersionXmlContainerBase, IInputSettings
+    {
+        /// <summary>
+        /// A fresh instance starts from an empty root, so it gets one default hot folder and every
+        /// scalar at its default.
+        /// </summary>
+        public InputSettings() : this(new XElement("inputsettings"))
+        {
+            Version = "1.0";
+        }
+
+        public InputSettings(XElement root) : base(root)
+        {
+            RootName = "inputsettings";
+            _crypto = new Crypto();
+            _crypto.Key = "CRYPTO_KEY_PLACEHOLDER";
+
+            // With no root element nothing is read and HotFolders stays null, which Save tolerates
+            // by writing an empty "hotfolders" node.
+            if (RootElement == null)
+                return;
+
+            if (HotFolders == null)
+                this.HotFolders = new ObservableCollection<HotFolderBase>();
+
+            var hotFolders = XElementBase.GetElements(root, "hotfolders", "hotfolder");
+
+            // A file without any hot folder still yields one, so callers can rely on at least one
+            // entry after loading.
+            if (hotFolders == null)
+            {
+                HotFolders.Add(GetDefaultHotFolder());
+            }
+            else
+            {
+                foreach (var element in hotFolders)
+                {
+                    // Location falls back to the default hot folder name when "path" is empty,
+                    // otherwise it mirrors the path.
+                    HotFolders.Add(new HotFolderBase() { Name = XElementBase.GetValue(element, "name"), Path = XElementBase.GetValue(element, "path"), Location = XElementBase.GetValue(element, "path") == string.Empty ? DefaultHotFolderName : XElementBase.GetValue(element, "path"), Auto = XElementBase.GetValue(element, "auto", false), Async = XElementBase.GetValue(element, "async", false), ExcludedExtensions = XElementBase.GetValue(element, "excludedextensions"), IncludedExtensions = XElementBase.GetValue(element, "includedextensions"), ScanEnabled = XElementBase.GetValue(element, "scanenabled", false), IsRetain = XElementBase.GetValue(element, "isretain", false) }
+                    );
+                }
+            }
+
+            // Missing elements fall back to the given defaults, so an older file without a newer
+            // key still loads.
+            AutoSelectTwainSourceEnabled = GetValue(name : "autoselect", defaultValue: false);
+            TwainSource = Element("twainsource");
+            // SuppressDriverUi is stored under "enableautoscan"; Save writes it back under the
+            // same name, so both must change together.
+            SuppressDriverUi = GetValue("enableautoscan", false);
+            SourceId = Element("sourceid", 0);
+            ExecFileName = Element("execfilename");
+            ImageFileFormat = Element("imagefileformat");
+            UseDeviceCapabilities = GetValue("usedevicecapabilities", false);
+            DefaultOrScanProfiles = GetValue("defaultorscanprofile", false);
+            ScanSize = Element("scansizeprofile");
+            ScanResolution = Element("scanresolutionprofile");
+            ScanOrientation = Element("scanorientationprofile");
+            ScanSides = Element("scansidesprofile");
+            ScanColor = Element("scancolorprofile");
+            ScanType = Element("scantype");
+            UseADF = GetValue("useadf", false);
+            OutlookPluginExcludedExtensions = Element("outlookpluginexcludedextensions");
+            OutlookPluginExcludedFiles = Element("outlookpluginexcludedfiles");
+            LastFileOpenLocation = Element("lastfileopenlocation");
+        }
+
+        // Get default hotfoler settings
+        private static HotFolderBase GetDefaultHotFolder()
+        {
+            var guid = Guid.NewGuid();
+
+            return new HotFolderBase()
+            {
+                Auto = false,
+                Name = guid.ToString("B"),
+                Path = @"$SOURCE\SourceFolder_{guid}",
+                Location = DefaultHotFolderName,
+                Async = false,
+                ExcludedExtensions = string.Empty,
+                IncludedExtensions = string.Empty,
+                ScanEnabled = false,
+                IsRetain = false
+            };
+        }
+
+        /// <summary>
+        /// Copies every value from another settings object; HotFolders is shared by reference, not
+        /// cloned, so edits to one collection show in both.
+        /// </summary>
+        public InputSettings(IInputSettings inputSettings) : this(new XElement("inputsettings"))
+        {
+            Version = "1.0";
+
+            HotFolders = inputSettings.HotFolders;
+            AutoSelectTwainSourceEnabled = inputSettings.AutoSelectTwainSourceEnabled;
+            TwainSource = inputSettings.TwainSource;
+            SuppressDriverUi = inputSettings.SuppressDriverUi;
+            SourceId = inputSettings.SourceId;
+            ExecFileName = inputSettings.ExecFileName;
+            ImageFileFormat = inputSettings.ImageFileFormat;
+            ScanSize = inputSettings.ScanSize;
+            ScanResolution = inputSettings.ScanResolution;
+            ScanOrientation = inputSettings.ScanOrientation;
+            ScanSides = inputSettings.ScanSides;
+            ScanColor = inputSettings.ScanColor;
+            ScanType = inputSettings.ScanType;
+            UseADF = inputSettings.UseADF;
+            UseDeviceCapabilities = inputSettings.UseDeviceCapabilities;
+            DefaultOrScanProfiles = inputSettings.DefaultOrScanProfiles;
+            OutlookPluginExcludedExtensions = inputSettings.OutlookPluginExcludedExtensions;
+            OutlookPluginExcludedFiles = inputSettings.OutlookPluginExcludedFiles;
+            LastFileOpenLocation = inputSettings.LastFileOpenLocation;
+        }
+
+        /// <summary>
+        /// Rebuilds the whole element from the properties, so anything in the element that is not a
+        /// property here is dropped.
+        /// </summary>
+        public void Save()
+        {
+            if (_crypto == null)
+            {
+                _crypto = new Crypto();
+                _crypto.Key = "CRYPTO_KEY_PLACEHOLDER";
+            }
+
+            // Clearing first keeps repeated saves from appending duplicate children.
+            this.RootElement?.RemoveNodes();
+
+            XElementBase.Set(this.RootElement, "hotfolders", "hotfolder", string.Empty);
+            // The "hotfolders" container must exist before folders are added, which the Set call
+            // above provides.
+            var node = XElementBase.GetElement(RootElement, "hotfolders");
+
+            if (HotFolders != null)
+            {
+                foreach (var folder in HotFolders)
+                {
+                    // Location is not written; it is worked out again from the path on the next
+                    // load.
+                    node.Add(new XElement("hotfolder",
+                        new XElement("name", folder.Name),
+                        new XElement("path", folder.Path),
+                        new XElement("auto", folder.Auto),
+                        new XElement("async", folder.Async),
+                        new XElement("excludedextensions", folder.ExcludedExtensions),
+                        new XElement("scanenabled", folder.ScanEnabled),
+                        new XElement("includedextensions", folder.IncludedExtensions),
+                        new XElement("isretain", folder.IsRetain)));
+                }
+            }
+
+            Set("autoselect", AutoSelectTwainSourceEnabled);
+            Set("twainsource", TwainSource);
+            Set("enableautoscan", SuppressDriverUi);
+            Set("sourceid", SourceId);
+            Set("execfilename", ExecFileName);
+            Set("imagefileformat", ImageFileFormat);
+            Set("usedevicecapabilities", UseDeviceCapabilities);
+            Set("defaultorscanprofile", DefaultOrScanProfiles);
+            Set("scansizeprofile", ScanSize);
+            Set("scanresolutionprofile", ScanResolution);
+            Set("scanorientationprofile", ScanOrientation);
+            Set("scansidesprofile", ScanSides);
+            Set("scancolorprofile", ScanColor);
+            Set("scantype", ScanType);
+            Set("useadf", UseADF);
+            Set("outlookpluginexcludedextensions", OutlookPluginExcludedExtensions);
+            Set("outlookpluginexcludedfiles", OutlookPluginExcludedFiles);
+            Set("lastfileopenlocation", LastFileOpenLocation);
+        }
+
+        private Crypto _crypto;
+
+        public ObservableCollection<HotFolderBase> HotFolders { get; set; }
+        public bool AutoSelectTwainSourceEnabled { get; set; }
+        public string TwainSource { get; set; }
+        public bool SuppressDriverUi { get; set; }
+        public int SourceId { get; set; }
+        public string ExecFileName { get; set; }
+        public string ImageFileFormat { get; set; }
+        public bool UseDeviceCapabilities { get; set; }
+        public bool DefaultOrScanProfiles { get; set; }
+        public string ScanSize { get; set; }
+        public string ScanResolution { get; set; }
+        public string ScanOrientation { get; set; }
+        public string ScanSides { get; set; }
+        public string ScanColor { get; set; }
+        public bool UseADF { get; set; }
+        public string ScanType { get; set; }
+        public string OutlookPluginExcludedExtensions { get; set; }
+        public string OutlookPluginExcludedFiles { get; set; }
+        public string LastFileOpenLocation { get; set; }
+
+        public static string DefaultHotFolderName => Properties.Resources.DefaultHotFolder;
+    }
+}

@@ -1,0 +1,38 @@
+namespace ZallaLor.Client.Settings
+{
+    /// <summary>
+    /// Class representing a profile with default values for the composition.
+    /// </summary>
+    public class QualetoProfileBase
+    {
+        /// <summary>
+        /// Get or set name of profile.
+        /// </summary>
+        public string ProfileName { get; set; }
+
+        /// <summary>
+        /// Get or set displayname of profile.
+        /// </summary>
+        public string ProfileDisplayName { get; set; }
+
+        /// <summary>
+        /// Gets or sets the default folder path for the composition.
+        /// </summary>
+        public string CompositionDefaultFolder { get; set; }
+
+        /// <summary>
+        /// Gets or sets the default size of the thumbnails.
+        /// </summary>
+        public int DefaultThumbnailSize { get; set; }
+
+        /// <summary>
+        /// Gets or sets a flag that indicates if documents are loaded into the composition.
+        /// </summary>
+        public bool LoadDocumentsIntoComposition { get; set; }
+
+        /// <summary>
+        /// Gets or sets the file name of the layout.
+        /// </summary>
+        public string LayoutFileName { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace ZallaLor.Client.UserControls.Events
+{
+    /// <summary>
+    /// A marker event with no payload. Subscribers react only to its type.
+    /// </summary>
+    public class CheckUploadCompositionEvent
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace ZallaLor.Client.UserControls.Events
+{
+    /// <summary>
+    /// Raised when navigate to settings.
+    /// </summary>
+    public class NavigateToSettingsEvent
+    {
+    }
+}

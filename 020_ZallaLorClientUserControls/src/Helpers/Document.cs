@@ -1,0 +1,203 @@
+using System;
+using System.Drawing;
+using System.Linq;
+using System.Runtime.Caching;
+using System.Threading.Tasks;
+using Caliburn.Micro;
+using NLog;
+using ZallaLor.Client.UserControls.ViewModels;
+using ZallaLor.Ui.Common.Types;
+using ZallaLor.Ui.Common.Virtualization.Providers;
+using ZallaLor.Ui.Common.Virtualization.Providers.Helpers;
+using ZallaLor.Ui.Common.Virtualization.Providers.Interfaces;
+
+namespace ZallaLor.Client.UserControls.Helpers
+{
+    /// <summary>
+    /// Owns its image providers, thumbnail store and memory cache, so it must be disposed to
+    /// release them and detach the image-added handler.
+    /// </summary>
+    public class Document : Screen, IDisposable
+    {
+        private static readonly Logger Logger = LogManager.GetCurrentClassLogger();
+        private readonly BindableCollection<ThumbnailViewModel> _thumbnails = new BindableCollection<ThumbnailViewModel>();
+
+        /// <summary>
+        /// Provider that provides the images.
+        /// </summary>
+        public ImageStoreProvider ImageStoreProvider { get; }
+
+        /// <summary>
+        /// Provider that provides the images.
+        /// </summary>
+        public IImageSourceReadProvider ImageCacheProvider { get; private set; }
+
+        /// <summary>
+        /// Nulable Provider to provide thumbnail images
+        /// </summary>
+        public ThumbStoreProvider ThumbStoreProvider { get; private set; }
+
+        private readonly IEventAggregator _eventAggregator;
+
+        private MemoryCache MemoryCache { get; set; }
+        private int _thumbnailScale;
+        private ProgressState _uploadState;
+
+        /// <summary>
+        /// Any failure is logged and shown to the user instead of being thrown, so the object can
+        /// exist with providers that are null or partly set up.
+        /// </summary>
+        public Document(string path, IEventAggregator eventAggregator, int thumbnailScale)
+        {
+            try
+            {
+                Path = path;
+                _eventAggregator = eventAggregator;
+                FileName = System.IO.Path.GetFileName(Path);
+                _thumbnailScale = thumbnailScale;
+
+                ImageStoreProvider = new TImageStoreProvider(path, new FileDivider(), DesktopClientMainViewModel._configure);
+
+                // The handler is attached before loading, so every page found by LoadAllImages
+                // adds a thumbnail through the event.
+                ImageStoreProvider.ImageAddedEvent += ImageStoreProviderOnImageAddedEvent;
+                GetProviders(thumbnailScale);
+                LoadThumbnails();
+            }
+            catch (Exception e)
+            {
+                Logger.Error(e.ToString());
+                Notifier.Error(Strings.messageLoadDocumentFailed, e.ToString());
+            }
+        }
+
+        /// <summary>
+        /// Disposes the previous cache before making a new one, so a reload never leaves two caches
+        /// alive. The cache is named after the path and throws if Path is null.
+        /// </summary>
+        private MemoryCache GetMemoryCache()
+        {
+            var memorycache = MemoryCache;
+            memorycache?.Dispose();
+            return new MemoryCache(Path ?? throw new ArgumentNullException(nameof(Path)));
+        }
+
+        /// <summary>
+        /// Rebuilds the thumbnail store at 47 pixels per scale step; for example, a scale of 3
+        /// gives 141. The old store is disposed first.
+        /// </summary>
+        private void GetProviders(int thumbnailScale)
+        {
+            var thumbStoreProvider = ThumbStoreProvider;
+            thumbStoreProvider?.Dispose();
+
+            ThumbStoreProvider = new ThumbStoreProvider(ImageStoreProvider, 47 * thumbnailScale);
+
+            MemoryCache = GetMemoryCache();
+            ImageCacheProvider = new DefaultImageSourceReadProvider(ThumbStoreProvider, MemoryCache);
+        }
+
+        // ReSharper disable once UnusedMember.Global
+        public Document(string path)
+        {
+            Path = path;
+            FileName = System.IO.Path.GetFileName(Path);
+            
+        }
+
+        private void LoadThumbnails()
+        {
+            ImageStoreProvider.LoadAllImages();
+        }
+
+        public void ReloadThumbnails(int thumbnailScale)
+        {
+            // update size
+            _thumbnailScale = thumbnailScale;
+            // Skips the reload when there are no pages or the first thumbnail already matches the
+            // scale. The integer division assumes Size is a whole multiple of InitialSize.
+            if (Thumbnails.Count <= 0 || Thumbnails[0].Size / ThumbnailViewModel.InitialSize == thumbnailScale) return;
+
+            // reload
+            Thumbnails.Clear();
+            GetProviders(thumbnailScale);
+            LoadThumbnails();
+        }
+
+        private void ImageStoreProviderOnImageAddedEvent(object sender, BitmapImageEventArgs e)
+        {
+            AddThumbnail(e.PageNumber);
+        }
+
+        private void AddThumbnail(int pageNumber)
+        {
+            // Uses the scale stored in the field, which ReloadThumbnails updates before it
+            // reloads, so new thumbnails get the new size.
+            Thumbnails.Add(new ThumbnailViewModel(this, pageNumber, 47 * _thumbnailScale, _eventAggregator));
+            // PageCount is computed from Thumbnails, so it needs its own change notice each time a
+            // page is added.
+            NotifyOfPropertyChange(() => PageCount);
+        }
+
+        public void ClearSelection()
+        {
+            foreach (var page in Thumbnails) page.IsSelected = false;
+        }
+
+        public ProgressState UploadState
+        {
+            get => _uploadState;
+            set
+            {
+                _uploadState = value;
+                NotifyOfPropertyChange(() => UploadState);
+            }
+        }
+
+        /// <summary>
+        /// The path of the <see cref="Document"/>
+        /// </summary>
+        public string Path { get; }
+
+        public string FileName { get; }
+
+        /// <summary>
+        /// Page count this <see cref="Document"/> has
+        /// </summary>
+        public int PageCount => Thumbnails.Count;
+
+        /// <summary>
+        /// The <see cref="ThumbnailViewModel"/>s the <see cref="Document"/> contains
+        /// </summary>
+        public BindableCollection<ThumbnailViewModel> Thumbnails => _thumbnails;
+
+        /// <summary>
+        /// Returns an existing <see cref="Bitmap"/> or loads it from a file and caches it
+        /// </summary>
+        /// <param name="pageNumber"></param>
+        /// <returns></returns>
+        public async Task<Bitmap> GetBitmapImageAsync(int pageNumber)
+        {
+            return await ImageStoreProvider.GetBitmapImageAsync(pageNumber);
+        }
+
+        public void Dispose()
+        {
+            // The handler is removed before the provider is disposed, so no late event can add a
+            // thumbnail to a disposed document.
+            if (ImageStoreProvider != null)
+                ImageStoreProvider.ImageAddedEvent -= ImageStoreProviderOnImageAddedEvent;
+            ImageStoreProvider?.Dispose();
+            ImageCacheProvider?.Dispose();
+            ThumbStoreProvider?.Dispose();
+            foreach (var page in _thumbnails)
+            {
+                // Clears the thumbnail images held by each page so they can be freed along with
+                // the providers.
+                page.Thumbnail = null;
+            }
+
+            MemoryCache?.Dispose();
+        }
+    }
+}

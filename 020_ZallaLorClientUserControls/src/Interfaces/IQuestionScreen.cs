@@ -1,0 +1,21 @@
+using Caliburn.Micro;
+
+namespace ZallaLor.Client.UserControls.Interfaces
+{
+    /// <summary>
+    /// Contract for a single index question shown on a screen, read back after the user answers.
+    /// </summary>
+    public interface IQuestionScreen : IScreen
+    {
+        string TagName { get; }
+
+        string Value { get; }
+
+        bool IsRequired { get; }
+
+        bool RegexMatches { get; }
+
+        bool MinLengthMatches { get; }
+        void UnsubscribeEvent();
+    }
+}

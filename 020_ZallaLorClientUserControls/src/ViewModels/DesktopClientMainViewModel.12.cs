@@ -1,0 +1,264 @@
+using System;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Threading.Tasks;
+using Caliburn.Micro;
+using ZallaLor.Client.UserControls.Events;
+using ZallaLor.Client.UserControls.Helpers;
+using ZallaLor.Client.UserControls.Interfaces;
+using ZallaLor.Client.Settings;
+using ZallaLor.Client.Settings.Localization;
+using ZallaLor.Ui.Common.Helpers;
+using ZallaLor.Ui.Common.Types;
+using ServiceStack;
+
+namespace ZallaLor.Client.UserControls.ViewModels
+{
+    public partial class DesktopClientMainViewModel :
+        Screen,
+        IDesktopClientMainScreen,
+        IHandle<ToolbarButtonEvent>,
+        IHandle<WindowClosedEvent>,
+        IHandle<ResetScreenLayoutEvent>,
+        IHandle<FileRepositoryFileEvent>,
+        IHandle<ScanStateChangedEvent>,
+        IHandle<SendToServerEvent>,
+        IHandle<DeletePageEvent>,
+        IHandle<RemoveUploadItemEvent>,
+        IHandle<UndoDeletePageEvent>,
+        IHandle<UploadFinishedEvent>,
+        IHandle<UploadInBackgroundFinishedEvent>,
+        IHandle<SettingsUpdatedEvent>,
+        IHandle<ImageSelected>,
+        IHandle<ImageProcessingEvent>,
+        IHandle<NavigateToSettingsEvent>,
+        IHandle<SignatureAddedEvent>,
+        IHandle<ImageProcessingEventSelect>,
+        IHandle<EditCompositionEvent>
+    {
+        public async void Handle(ImageProcessingEvent message)
+        {
+            // Processing runs only if the camera check passes; otherwise the callback is never
+            // invoked.
+            if (await CameraSettings.CheckCameraAsync())
+            {
+                var updatedPath = await ProcessImageAsync(message.Url);
+                message.Callback(updatedPath);
+            }
+        }
+
+        public async void Handle(ImageProcessingEventSelect message)
+        {
+            if (await CameraSettings.CheckCameraAsync())
+            {
+                var updatedPath = await ProcessImageAsync(message.Url);
+                message.Callback(updatedPath);
+            }
+        }
+
+        public async void Handle(UploadInBackgroundFinishedEvent message)
+        {
+            // With exactly one document listed and selected, its view is refreshed to show the new
+            // upload state.
+            if (Documents.Count == 1 && SelectedDocument != null)
+            {
+                RefreshSelectedDocument();
+            }
+
+            // Counters, pausing and the session detach run only when no composition thumbnail
+            // upload is tracked; otherwise the event is treated as belonging to a composition
+            // upload.
+            if (!_compositionThumbnailsUploading.HasValue)
+            {
+                // Documents still marked Uploading when the batch ends are shown as Paused rather
+                // than failed.
+                message.Documents?.Where(o => o.Status == DocumentUploadState.Uploading)
+                    .Each(d => d.UploadProgress = ProgressState.Paused);
+
+                RefreshUploadQueue();
+                // Detaching stops this view model from receiving further updates from the finished
+                // session.
+                message.Session.Detach(this);
+                if (message.Documents != null)
+                {
+                    // Every document in the batch leaves the uploading count whatever its outcome,
+                    // but only those marked Uploaded join the uploaded count. Example: a batch of
+                    // 3 with 2 uploaded moves uploading from 5 to 2 and uploaded from 4 to 6.
+                    _documentsUploadingCount -= message.Documents.Count();
+                    _documentsUploadedCount += message.Documents.Count(o => o.Status == DocumentUploadState.Uploaded);
+                }
+            }
+
+            if (!message.Successful)
+            {
+                if (!_compositionThumbnailsUploading.HasValue)
+                {
+                    _compositionUploadingCount -= 1;
+                }
+
+                // An unreachable server pauses the upload; a reachable server that still failed
+                // sets the error state instead.
+                if (!message.ServerAvailable)
+                {
+                    if (!_compositionThumbnailsUploading.HasValue)
+                    {
+                        _compositionUploadedCount += 1;
+                    }
+
+                    if (message.Compositions.Contains(_compositionThumbnailsUploading.Value))
+                    {
+                        UploadProgress = ProgressState.Paused;
+                    }
+                }
+                else if (message.Compositions.Contains(_compositionThumbnailsUploading.Value))
+                {
+                    UploadProgress = ProgressState.Error;
+                    IsUploadError = true;
+                }
+            }
+
+            if (!_compositionThumbnailsUploading.HasValue)
+            {
+                _eventAggregator.PublishOnUIThread(new StatusBarMessageEvent(StatusBarSection.Uploading, Strings.UploadingTitle,
+                    string.Format("", _documentsUploadingCount, Strings.Documents, _compositionUploadingCount, Strings.CompositionsUploading)));
+                _eventAggregator.PublishOnUIThread(new StatusBarMessageEvent(StatusBarSection.Uploaded, Strings.UploadedTitle,
+                    string.Format("", _documentsUploadedCount, Strings.Documents, _compositionUploadedCount, Strings.CompositionsUploaded)));
+            }
+        }
+
+        public async void Handle(UploadFinishedEvent message)
+        {
+            DocumentManager dm;
+            Document document;
+
+            if (Settings.IsFileRepositoryEnabled)
+            {
+                // A manager carried by the event takes precedence over this view's own manager.
+                dm = message.DocumentManager ?? _documentManager;
+
+                // SingleOrDefault throws if two documents share a path; null means the document is
+                // no longer held, so nothing is stored.
+                document = dm.Documents.SingleOrDefault(x => x.Path == message.Document.Path);
+
+                if (document != null)
+                {
+                    try
+                    {
+                        // The repository write runs off the UI thread; its exceptions surface
+                        // through the await and are caught below.
+                        await Task.Run(() =>
+                        {
+                            if (_fileRepository != null)
+                            {
+                                _fileRepository.AddFile(dm.GetDocument(document), message.Document.Type.GetEnumDescription());
+                            }
+                        });
+                    }
+                    catch (Exception ex)
+                    {
+                        Logger.Error(ex.Message);
+
+                        DialogHelper.ShowError(DialogHelper.Owner, ex.Message, Strings.ErrorTitle, null);
+                    }
+                }
+            }
+        }
+
+        public async void Handle(WindowClosedEvent message)
+        {
+            // Without a dock the layout is not saved and the licence session is not released.
+            if (_dock == null)
+            {
+                return;
+            }
+
+            LoadDefaultLayout(CurrentProfile?.Name);
+
+            if (LicenseInfo.LicenseType != LicenseType.Concurrent)
+            {
+                return;
+            }
+
+            // The authentication screen's session id is preferred; the stored concurrent session
+            // id is used when it is null or empty.
+            await ConcurrentLicenseClient.LogoutAsync(!string.IsNullOrEmpty(_authenticationScreen.SessionId)
+                ? _authenticationScreen.SessionId
+                : _concurrentSessionSettings.SessionId);
+        }
+
+        public async void Handle(FileRepositoryFileEvent message)
+        {
+            NotifyOfPropertyChange(() => CanClearDocuments);
+            NotifyOfPropertyChange(() => CanSaveDocument);
+
+            switch (message.Type)
+            {
+                case FileRepositoryFileEvent.FileEventType.Added:
+                    if (message.File.Exists && message.File.Status != DocumentUploadState.Skipped)
+                    {
+                        var document = _documentManager.GetDocument(message.File.Path, _thumbnailScale);
+
+                        // A document without a thumbnail is not listed yet; the early return also
+                        // skips the metadata update and the documents count event below.
+                        if (document.DocumentQualityThumbnail == null)
+                        {
+                            _fileRepository.GenerateThumbnail(document.Name);
+                            return;
+                        }
+
+                        // Guards against a duplicate entry when Added arrives more than once for
+                        // the same file.
+                        if (!DocumentsCollection.Contains(document))
+                        {
+                            DocumentsCollection.Add(document);
+                        }
+                    }
+                    break;
+                case FileRepositoryFileEvent.FileEventType.Removed:
+                {
+                    var document = Documents.SingleOrDefault(x => x.Path == message.File.Path);
+
+                    if (document != null)
+                    {
+                        _documentManager.RemoveDocument(document);
+                        DocumentsCollection.Remove(document);
+                    }
+
+                    break;
+                }
+                case FileRepositoryFileEvent.FileEventType.StateChanged:
+                    break;
+            }
+
+            // Metadata is updated for newly added Imported files, and for any event whose file is
+            // Toupload or DeletedFromDevice, including Removed and StateChanged.
+            if ((message.Type == FileRepositoryFileEvent.FileEventType.Added && message.File.Status == DocumentUploadState.Imported)
+                || message.File.Status == DocumentUploadState.Toupload
+                || message.File.Status == DocumentUploadState.DeletedFromDevice)
+            {
+                if (CurrentProfile == null)
+                {
+                    // Falls back to the first profile, so at least one profile must exist here.
+                    CurrentProfile = _profilesSettings.Profiles[0];
+                }
+
+                if (CurrentProfile != null && CurrentProfile.UploadMetadata)
+                {
+                    var document = Documents.SingleOrDefault(x => x.Path == message.File.Path);
+                    var documents = new ObservableCollection<Document>();
+
+                    // A file not found in the list leads to an empty collection being passed on.
+                    if (document != null)
+                    {
+                        documents.Add(document);
+                    }
+
+                    await UpdateDocumentsConfigurationAsync(documents);
+                }
+            }
+
+            // Published on every path except the missing-thumbnail return above.
+            await _eventAggregator.PublishOnUIThreadAsync(new DocumentsCountEvent(Documents.Any()));
+        }
+    }
+}

@@ -1,0 +1,272 @@
+using Caliburn.Micro;
+using Braravik.Engine.Standard;
+using ZallaLor.Client.UserControls.Events;
+using ZallaLor.Client.UserControls.Helpers;
+using ZallaLor.Client.Settings;
+using ZallaLor.Client.Settings.Enums;
+using ZallaLor.Client.Settings.Interfaces;
+using ZallaLor.WebService.Json.Dto;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+
+namespace ZallaLor.Client.UserControls.ViewModels
+{
+	public partial class DesktopClientMainViewModel
+	{
+		/// <summary>
+		/// Composition pages are sent first, then the plain documents, both onto the same upload
+		/// screen so one progress view covers the whole batch.
+		/// </summary>
+		private async Task CompositionSendToService(
+			Guid token,
+			QualetoTemplateBase SelectedQualetoTemplate,
+			bool imgProcessing,
+			SendToServerEvent message,
+			List<CompositionThumbnailViewModel> CompositionThumbnailsList,
+			JsonMetadataUploadRequest metadata,
+			IList<string> fileNames,
+			List<Document> Documents,
+			IOutputSettings outputSettings,
+			DocumentManager _documentManager)
+		{
+			EventAggregator uploadEventAggregator = new EventAggregator();
+			uploadEventAggregator.SubscribeOnUIThread(this);
+			UploadDocumentsViewModel _uploadScreen2 = new UploadDocumentsViewModel(uploadEventAggregator, _webService, token);
+
+			// Held across both sends so another upload cannot slip in between the composition part
+			// and the document part.
+			await Semaphore.WaitAsync();
+
+			await SendCompositionDocumentsToOutput(
+				ConvertOutputType(SelectedQualetoTemplate),
+				imgProcessing,
+				message,
+				CompositionThumbnailsList,
+				metadata,
+				SelectedQualetoTemplate,
+				fileNames,
+				_uploadScreen2);
+
+			await SendDocumentsToOutput(
+				message,
+				Documents,
+				imgProcessing,
+				SelectedQualetoTemplate,
+				metadata,
+				_uploadScreen2);
+
+			// Released before cleanup, so a queued upload may start while this batch's originals
+			// are still being removed.
+			Semaphore.Release();
+
+			FinishUploadViewModel(_uploadScreen2);
+
+			await RemoveDocuments(_uploadScreen2,
+				SelectedQualetoTemplate,
+				outputSettings,
+				CreateDocumentDiagnosticsFor(_documentManager),
+				Documents,
+				false);
+		}
+
+		/// <summary>
+		/// Public templates take each document as it is; otherwise every document is converted to
+		/// the template's format next to its original, and the new file is queued in its place.
+		/// </summary>
+		private async Task SendDocumentsToOutput(
+			SendToServerEvent message,
+			List<Document> documents,
+			bool imgProcessing,
+			QualetoTemplateBase SelectedQualetoTemplate,
+			JsonMetadataUploadRequest metadata,
+			UploadDocumentsViewModel _uploadScreen2)
+		{
+			SaveFormat SelectedFormat = ConvertOutputType(SelectedQualetoTemplate);
+
+			List<Document> DocumentsToRemove = new List<Document>();
+			// A failed save or an unlisted format returns at once, so no document in this call
+			// reaches RemoveUploadItem, not even those converted earlier.
+			foreach (Document doc in documents)
+			{
+				if (SelectedQualetoTemplate.IsPublic)
+				{
+					DocumentsToRemove.Add(doc);
+				}
+				else
+				{
+					DocumentProcessor processor = new DocumentProcessor();
+					processor.Config = DesktopClientMainViewModel._configure;
+					processor.AddInputFile(doc.OriginalFilePath, string.Empty, false);
+
+					switch (SelectedFormat)
+					{
+						case SaveFormat.SearchablePdf:
+							// The output shares the original's path with only the extension
+							// swapped, e.g. C:\scan\a.tif becomes C:\scan\a.pdf; a source that is
+							// already a .pdf therefore gets the same path.
+							string sPdfFileName = Path.ChangeExtension(doc.OriginalFilePath, ".pdf");
+							// The save runs on a pool thread so the UI thread stays responsive
+							// during conversion.
+							if (await Task.Run(() => processor.Save(sPdfFileName)))
+							{
+								DocumentsToRemove.Add(new Document(sPdfFileName));
+							}
+							else
+							{
+								return;
+							}
+							break;
+						case SaveFormat.Pdf:
+							string pdfFileName = Path.ChangeExtension(doc.OriginalFilePath, ".pdf");
+							if (await Task.Run(() => processor.Save(pdfFileName)))
+							{
+								DocumentsToRemove.Add(new Document(pdfFileName));
+							}
+							else
+							{
+								return;
+							}
+							break;
+						case SaveFormat.Docx:
+							string docxFileName = Path.ChangeExtension(doc.OriginalFilePath, ".docx");
+							if (await Task.Run(() => processor.Save(docxFileName)))
+							{
+								DocumentsToRemove.Add(new Document(docxFileName));
+							}
+							else
+							{
+								return;
+							}
+							break;
+						case SaveFormat.Xlsx:
+							string xlsxFileName = Path.ChangeExtension(doc.OriginalFilePath, ".xlsx");
+							if (await Task.Run(() => processor.Save(xlsxFileName)))
+							{
+								DocumentsToRemove.Add(new Document(xlsxFileName));
+							}
+							else
+							{
+								return;
+							}
+							break;
+						// These formats produce no file here, so the document is dropped from the
+						// upload list and the loop moves on.
+						case SaveFormat.SearchablePdfA:
+						case SaveFormat.PdfA:
+						case SaveFormat.Tiff:
+						case SaveFormat.Jpeg:
+							break;
+						default:
+							return;
+					}
+					// Reached only after a break; the return paths above leave the processor
+					// undisposed.
+					processor?.Dispose();
+				}
+			}
+
+			// Nothing is handed on when every document was skipped or the list was empty.
+			if (DocumentsToRemove.Count() > 0)
+			{
+				await RemoveUploadItem(DocumentsToRemove, message, SelectedQualetoTemplate, metadata, _uploadScreen2);
+			}
+		}
+
+		/// <summary>
+		/// Same conversion as SendDocumentsToOutput, but it adds a taskbar entry per converted
+		/// document and reads the template from fields rather than parameters.
+		/// </summary>
+		private async Task CompositionSendToServicePdfA(
+			SendToServerEvent message,
+			BindableCollection<Document> documents,
+			bool imgProcessing)
+		{
+			SaveFormat SelectedFormat = ConvertOutputType(_selectedQualetoTemplate);
+
+			List<Document> DocumentsToRemove = new List<Document>();
+			foreach (Document doc in documents)
+			{
+				if (SelectedQualetoTemplate.IsPublic)
+				{
+					DocumentsToRemove.Add(doc);
+				}
+				else
+				{
+					await _eventAggregator.PublishOnUIThreadAsync(new AddTaskbarEvent(true, new DocumentTaskbarItem(doc.OriginalFilePath)));
+
+					DocumentProcessor processor = new DocumentProcessor();
+					processor.Config = DesktopClientMainViewModel._configure;
+					processor.AddInputFile(doc.OriginalFilePath, string.Empty, false);
+
+					switch (SelectedFormat)
+					{
+						case SaveFormat.SearchablePdf:
+							string sPdfFileName = Path.ChangeExtension(doc.OriginalFilePath, ".pdf");
+							if (await Task.Run(() => processor.Save(sPdfFileName)))
+							{
+								DocumentsToRemove.Add(new Document(sPdfFileName));
+							}
+							else
+							{
+								return;
+							}
+							break;
+						case SaveFormat.Pdf:
+							string pdfFileName = Path.ChangeExtension(doc.OriginalFilePath, ".pdf");
+							if (await Task.Run(() => processor.Save(pdfFileName)))
+							{
+								DocumentsToRemove.Add(new Document(pdfFileName));
+							}
+							else
+							{
+								return;
+							}
+							break;
+						case SaveFormat.Docx:
+							string docxFileName = Path.ChangeExtension(doc.OriginalFilePath, ".docx");
+							if (await Task.Run(() => processor.Save(docxFileName)))
+							{
+								DocumentsToRemove.Add(new Document(docxFileName));
+							}
+							else
+							{
+								return;
+							}
+							break;
+						case SaveFormat.Xlsx:
+							string xlsxFileName = Path.ChangeExtension(doc.OriginalFilePath, ".xlsx");
+							if (await Task.Run(() => processor.Save(xlsxFileName)))
+							{
+								DocumentsToRemove.Add(new Document(xlsxFileName));
+							}
+							else
+							{
+								return;
+							}
+							break;
+						case SaveFormat.SearchablePdfA:
+						case SaveFormat.PdfA:
+						case SaveFormat.Tiff:
+						case SaveFormat.Jpeg:
+							break;
+						default:
+							return;
+					}
+					processor?.Dispose();
+				}
+			}
+
+			// Published before the hand-off, and skipped entirely when a save fails or the format
+			// is unlisted, since those paths return first.
+			await _eventAggregator.PublishOnUIThreadAsync(new UploadFinishedEvent(false));
+
+			if (DocumentsToRemove.Count() > 0)
+			{
+				await RemoveCompositionUploadItem(DocumentsToRemove, message);
+			}
+		}
+	}
+}

@@ -1,0 +1,18 @@
+using System.Windows.Controls;
+
+namespace ZallaLor.Client.UserControls.Views.Toolbox
+{
+    using ZallaLor.Client.UserControls.ViewModels.Toolbox;
+
+    public partial class StampControl : UserControl
+    {
+        public StampControl()
+        {
+            this.InitializeComponent();
+            
+            // Every stamp control shares the single StampViewModel instance, so settings changed
+            // in one show in all.
+            this.DataContext = StampViewModel.Instance;
+        }
+    }
+}

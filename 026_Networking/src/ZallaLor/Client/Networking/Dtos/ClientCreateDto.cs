@@ -1,0 +1,8 @@
+using ServiceStack;
+
+namespace ZallaLor.Client.Networking.Dtos
+{
+    public class ClientCreateDto : ClientDtoBase
+    {
+    }
+}
