@@ -1,0 +1,16 @@
+namespace Braravik.Engine.Excel
+{
+    /// <summary>
+    /// One piece of OCR text on a page: its text, font size and width in image pixels, where it
+    /// starts and ends on the x axis (colAxis, colAxisEnd) and its top on the y axis (rowAxis).
+    /// </summary>
+    public class DataRow
+    {
+        public string text;
+        public double fsize;
+        public double width;
+        public double colAxis;
+        public double colAxisEnd;
+        public double rowAxis;
+    }
+}
