@@ -25,10 +25,10 @@ namespace ZallaLor.Common
 
         public static bool? GetNodeStatus(XElement node)
         {
-            // Case-insensitive, so "accept" counts. Any parsed value other than ACCEPT gives
+            // Case-insensitive, so "enabled" counts. Any parsed value other than Enabled gives
             // false.
             if (Enum.TryParse(node.GetAttributeValue(StatusAttribute), true, out XmlNodeStatus status))
-                return status == XmlNodeStatus.ACCEPT;
+                return status == XmlNodeStatus.Enabled;
             return null;
         }
 
@@ -45,7 +45,7 @@ namespace ZallaLor.Common
                 if (!value.HasValue)
                     XElementBase.SetAttribute<string>(Root, StatusAttribute, null);
                 else
-                    XElementBase.SetAttribute(Root, StatusAttribute, value.Value ? XmlNodeStatus.ACCEPT : XmlNodeStatus.REJECT);
+                    XElementBase.SetAttribute(Root, StatusAttribute, value.Value ? XmlNodeStatus.Enabled : XmlNodeStatus.Disabled);
             }
         }
     }

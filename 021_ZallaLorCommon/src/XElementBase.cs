@@ -377,7 +377,7 @@ namespace ZallaLor.Common
             }
             else
             {
-                valStr = (string)(object)value;
+                valStr = Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture);
             }
 
             return valStr;

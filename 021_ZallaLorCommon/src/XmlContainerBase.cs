@@ -88,7 +88,7 @@ namespace ZallaLor.Common
 
             try
             {
-                using (Stream fstream = File.Open(fileName, FileMode.Open, FileAccess.Read, FileShare.Read))
+                using (Stream fstream = System.IO.File.Open(fileName, FileMode.Open, FileAccess.Read, FileShare.Read))
                 {
                     return XDocument.Load(fstream).Root;
                 }
@@ -134,7 +134,7 @@ namespace ZallaLor.Common
 
             try
             {
-                using (Stream fstream = File.Open(fileName, FileMode.OpenOrCreate, FileAccess.Write, FileShare.None))
+                using (Stream fstream = System.IO.File.Open(fileName, FileMode.OpenOrCreate, FileAccess.Write, FileShare.None))
                 {
                     fstream.SetLength(0);
 
