@@ -24,6 +24,16 @@ public sealed class ReadOnlyThreadSafeObservableCollection<T> : IList<T>, IList,
     [NonSerialized]
     private object? _syncRoot;
 
+    /// <summary>
+    /// Wraps the collection; its changes are passed on to the subscribers of this view.
+    /// </summary>
+    /// <param name="threadSafeCollection">The collection to expose read-only.</param>
+    public ReadOnlyThreadSafeObservableCollection(ThreadSafeObservableCollection<T> threadSafeCollection)
+    {
+        _threadSafeCollection = threadSafeCollection;
+        _threadSafeCollection.CollectionChanged += CollectionOnCollectionChanged;
+    }
+
     #endregion
 
     #region Private members

@@ -11,6 +11,7 @@ namespace Qualeto.Types.Connections
         None = 1,
         AuthorizationCode = 2,
         ClientCredentials = 4,
-        Default = None | AuthorizationCode | ClientCredentials
+        Default = None | AuthorizationCode | ClientCredentials,
+        Any = Default
     }
 }

@@ -7,6 +7,7 @@ namespace Qualeto.Types.Connections
     {
         None,
         AuthorizationCode,
-        ClientCredentials
+        ClientCredentials,
+        Password
     }
 }

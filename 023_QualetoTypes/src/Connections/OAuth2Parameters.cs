@@ -49,6 +49,26 @@ public class OAuth2Parameters
     /// </summary>
     public string? TokenEndpoint { get; set; }
 
+    /// <summary>
+    /// Gets or sets the user name of the password grant.
+    /// </summary>
+    public string? UserName { get; set; }
+
+    /// <summary>
+    /// Gets or sets the password of the password grant.
+    /// </summary>
+    public string? Password { get; set; }
+
+    /// <summary>
+    /// Gets or sets the access token.
+    /// </summary>
+    public string? AccessToken { get; set; }
+
+    /// <summary>
+    /// Gets or sets the access token secret.
+    /// </summary>
+    public string? AccessTokenSecret { get; set; }
+
     #endregion
 
     #region Methods

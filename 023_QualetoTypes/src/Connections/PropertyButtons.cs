@@ -9,6 +9,7 @@ namespace Qualeto.Types.Connections
     public enum PropertyButtons
     {
         Default = 0,
+        None = Default,
         ExpressionEditor = 1,
         FolderBrowser = 2
     }

@@ -8,6 +8,8 @@ namespace Qualeto.Types.Connections
         ConnectionPrivate = 0,
         ConnectionPublic = 1,
         UserPrivate = 2,
-        UserPublic = 3
+        UserPublic = 3,
+        Global = 4,
+        Secret = 5
     }
 }

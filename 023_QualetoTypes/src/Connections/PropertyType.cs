@@ -12,6 +12,7 @@ namespace Qualeto.Types.Connections
         Integer,
         Picklist,
         String,
-        OAuth2
+        OAuth2,
+        OAuth2TokenInfo
     }
 }
