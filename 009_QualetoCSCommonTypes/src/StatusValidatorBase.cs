@@ -39,7 +39,7 @@ namespace Qualeto.CSCommon.Types
             {
                 // The status is read once, so the null check and the error below see the same
                 // value.
-                bool? value = _status.Value;
+                bool? value = _status.Status;
 
                 if (!value.HasValue)
                 {
@@ -55,6 +55,18 @@ namespace Qualeto.CSCommon.Types
 
         #endregion
 
+        #region Protected methods
+
+        /// <summary>
+        ///  Checks the status without clearing the errors collected so far.
+        /// </summary>
+        protected bool Info()
+        {
+            return IsStatusValid && IsRequiredTypeValid(_status.Status, "STATUS");
+        }
+
+        #endregion
+
         #region Public methods
 
         protected override bool GetIsValid()
@@ -62,7 +74,7 @@ namespace Qualeto.CSCommon.Types
             // Errors are cleared first; when the status is null, short-circuiting skips the second
             // check, so only one error is recorded.
             return DoValidation(() =>
-                   IsStatusValid && IsRequiredTypeValid(_status.Value, "STATUS"));
+                   IsStatusValid && IsRequiredTypeValid(_status.Status, "STATUS"));
         }
 
         #endregion

@@ -48,10 +48,26 @@ namespace Qualeto.CSCommon.Types
         {
             // A null argument makes the foreach throw, because the null-conditional call yields
             // null to iterate.
-            foreach (IValidationError validationError in validationErrors?.GetAll())
+            foreach (IValidationError validationError in validationErrors?.Errors)
             {
-                _validationErrors?.Set(validationError);
+                _validationErrors?.Add(validationError);
             }
+        }
+
+        /// <summary>
+        ///  Runs the validation and returns whether it passed.
+        /// </summary>
+        public bool Validate()
+        {
+            return IsValid;
+        }
+
+        /// <summary>
+        ///  Gets the collected validation errors as text, one "property:=&gt;message" line each.
+        /// </summary>
+        public string GetValidationError()
+        {
+            return ToString;
         }
       
         #endregion
@@ -62,13 +78,13 @@ namespace Qualeto.CSCommon.Types
         {
             if (String.IsNullOrEmpty(_owner)) 
             {
-                _validationErrors?.Set(property, errorMessage);
+                _validationErrors?.Add(property, errorMessage);
             }
             else
             {
                 // With an owner the key becomes "owner/property", for example "Order/STATUS", so
                 // errors copied in from nested validators keep their path.
-                _validationErrors?.Set(_owner + "/" + property, errorMessage);
+                _validationErrors?.Add(_owner + "/" + property, errorMessage);
             }
         }
 
@@ -83,11 +99,11 @@ namespace Qualeto.CSCommon.Types
             
             if (String.IsNullOrEmpty(_owner))
             {
-                _validationErrors?.Set(property, errorMessage);
+                _validationErrors?.Add(property, errorMessage);
             }
             else
             {
-                _validationErrors?.Set(_owner + "/" + property, errorMessage);
+                _validationErrors?.Add(_owner + "/" + property, errorMessage);
             }
         }
 
@@ -186,7 +202,7 @@ namespace Qualeto.CSCommon.Types
             // Only statuses whose value is true get validated; null and false ones are skipped and
             // count as valid.
             return (collection
-                .Where(element => element.Value.HasValue && element.Value.Value)
+                .Where(element => element.Status.HasValue && element.Status.Value)
                     .Aggregate(true, (current, element) =>
                         current && Validate(getValidator(element))));
         }
@@ -211,6 +227,52 @@ namespace Qualeto.CSCommon.Types
             // never accumulate.
             _validationErrors?.Clear();
             return validate();
+        }
+
+        /// <summary>
+        ///  Like DoValidation, but an exception thrown by the validation is recorded as an error.
+        /// </summary>
+        protected bool SafeValidate(Func<bool> validate)
+        {
+            try
+            {
+                return DoValidation(validate);
+            }
+            catch (Exception exception)
+            {
+                GlobalValidationError(exception.Message, false);
+                return false;
+            }
+        }
+
+        /// <summary>
+        ///  Records the message when the value is missing.
+        /// </summary>
+        protected bool Assert(object value, string errorMessage)
+        {
+            if (value == null)
+            {
+                GlobalValidationError(errorMessage, false);
+                return false;
+            }
+
+            return true;
+        }
+
+        /// <summary>
+        ///  Returns true while no validation error has been recorded.
+        /// </summary>
+        protected bool Assert()
+        {
+            return _validationErrors == null || _validationErrors.Errors.Count == 0;
+        }
+
+        /// <summary>
+        ///  Records an error that concerns the validated object as a whole, under the owner's name.
+        /// </summary>
+        protected void GlobalValidationError(string errorMessage, bool doTranslation)
+        {
+            _validationErrors?.Add(_owner ?? String.Empty, errorMessage);
         }
 
         #endregion
@@ -268,7 +330,7 @@ namespace Qualeto.CSCommon.Types
 
                 StringBuilder buffer = new StringBuilder();
 
-                foreach (IValidationError validationError in _validationErrors.GetAll())
+                foreach (IValidationError validationError in _validationErrors.Errors)
                 {
                     buffer.AppendLine(validationError.Property + ":=>" +
                         validationError.ErrorMessage);

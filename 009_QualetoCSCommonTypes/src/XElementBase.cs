@@ -306,7 +306,7 @@ namespace Qualeto.CSCommon.Types
                 tmpValue = tmpValue.ToUniversalTime();
                 return (tmpValue.ToString(DateTimeFormatString));
             }
-            return (string)(object)value;
+            return Convert.ToString(value);
         }
 
         #endregion

@@ -11,5 +11,13 @@ namespace Qualeto.CSCommon.Types.Exceptions
         public XmlBaseException() : base()
         {
         }
+
+        /// <summary>
+        /// Constructor
+        /// </summary>
+        /// <param name="message">Message to show to user</param>
+        public XmlBaseException(string message) : base(message)
+        {
+        }
     }
 }
