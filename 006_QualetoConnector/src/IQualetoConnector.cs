@@ -25,6 +25,13 @@ namespace Qualeto.Connector
 
         void SetLocale(string locale);
 
+        /// <summary>
+        /// The language and country of the locale set last; the host loads the connector's resources for them.
+        /// </summary>
+        string Language { get; }
+
+        string Country { get; }
+
         void Setup();
 
         /// <summary>

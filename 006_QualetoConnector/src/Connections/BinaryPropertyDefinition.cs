@@ -78,11 +78,11 @@ namespace Qualeto.Connector.Connections
         /// <returns>The validation results.</returns>
         public IValidationErrors Validate(byte[] value)
         {
-            this.ValidationErrors.Reset();
+            this.ValidationErrors.Clear();
 
             if (this.IsRequired && (value == null))
             {
-                this.ValidationErrors.Add(this.Id, Resources.RequiredValue);
+                this.ValidationErrors.Add(this.Id.ToString(), Resources.RequiredValue);
             }
 
             this.AddValidationErrors(this.customValidator?.Invoke(value));

@@ -115,16 +115,16 @@ namespace Qualeto.Connector.Connections
         /// <returns>The validation results.</returns>
         public IValidationErrors Validate(ConnectionString value)
         {
-            this.ValidationErrors.Reset();
+            this.ValidationErrors.Clear();
 
             if (this.IsRequired)
             {
-                if (((value != null ? value.Value : null) ?? string.Empty).Trim().Length == 0) this.ValidationErrors.Add(this.Id, Resources.RequiredValue);
+                if (((value != null ? value.Value : null) ?? string.Empty).Trim().Length == 0) this.ValidationErrors.Add(this.Id.ToString(), Resources.RequiredValue);
             }
 
-            if (((value != null) ? value.Value.Length : 0) > this.MaxLength) this.ValidationErrors.Add(this.Id, Resources.ValueExceedsMaximumLength + this.MaxLength);
+            if (((value != null) ? value.Value?.Length ?? 0 : 0) > this.MaxLength) this.ValidationErrors.Add(this.Id.ToString(), Resources.ValueExceedsMaximumLength + this.MaxLength);
 
-            if ((this.Validator != null) && !this.Validator.IsMatch((value != null ? value.Value : null) ?? String.Empty)) this.ValidationErrors.Add(this.Id, Resources.ValueDoesNotMatchExpectedFormat + this.Validator.ToString());
+            if ((this.Validator != null) && !this.Validator.IsMatch((value != null ? value.Value : null) ?? String.Empty)) this.ValidationErrors.Add(this.Id.ToString(), Resources.ValueDoesNotMatchExpectedFormat + this.Validator.ToString());
 
             this.AddValidationErrors(this.customValidator?.Invoke(value));
 

@@ -79,7 +79,7 @@ namespace Qualeto.Connector.Connections
         /// <returns>The validation results.</returns>
         public IValidationErrors Validate(NetworkCredential value)
         {
-            this.ValidationErrors.Reset();
+            this.ValidationErrors.Clear();
 
             if (this.IsRequired)
             {

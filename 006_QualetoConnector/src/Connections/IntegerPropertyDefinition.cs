@@ -114,16 +114,16 @@ namespace Qualeto.Connector.Connections
         /// <returns>The validation results.</returns>
         public IValidationErrors Validate(int? value)
         {
-            this.ValidationErrors.Reset();
+            this.ValidationErrors.Clear();
 
             if (this.IsRequired && !value.HasValue)
             {
-                this.ValidationErrors.Add(this.Id, Resources.RequiredValue);
+                this.ValidationErrors.Add(this.Id.ToString(), Resources.RequiredValue);
             }
 
             if ((value < this.MinValue) || (value > this.MaxValue))
             {
-                this.ValidationErrors.Add(this.Id, Resources.ValueOutOfRange + this.MinValue + "..." + this.MaxValue);
+                this.ValidationErrors.Add(this.Id.ToString(), Resources.ValueOutOfRange + this.MinValue + "..." + this.MaxValue);
             }
 
             this.AddValidationErrors(this.customValidator?.Invoke(value));

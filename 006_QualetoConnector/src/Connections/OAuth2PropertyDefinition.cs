@@ -157,7 +157,7 @@ namespace Qualeto.Connector.Connections
         /// <returns>The validation results.</returns>
         public IValidationErrors Validate(OAuth2Parameters value)
         {
-            this.ValidationErrors.Reset();
+            this.ValidationErrors.Clear();
 
             switch (value?.GrantType)
             {

@@ -164,9 +164,9 @@ namespace Qualeto.Connector.Connections
         protected void AddValidationErrors(IValidationErrors validationErrors)
         {
             if (validationErrors == null) return;
-            foreach (var error in validationErrors.AllValidationErrors)
+            foreach (var error in validationErrors.Errors)
             {
-                this.ValidationErrors.AddValidationError(error);
+                this.ValidationErrors.Add(error);
             }
         }
 
