@@ -25,5 +25,19 @@ namespace ZallaLor.Client.Common
         /// Allows scanning to cloud and local server
         /// </summary>
         Concurrent,
+
+        // The members RegistryHelpers maps the "Capture Pack" registry value to (0 DesktopClient, 1 Undefined,
+        // 2 MobileClient, 3 Standalone). Added after the others so their numbers stay as they were.
+
+        /// <summary>
+        /// No or unknown capture pack recorded
+        /// </summary>
+        Undefined,
+
+        DesktopClient,
+
+        MobileClient,
+
+        Standalone,
     }
 }

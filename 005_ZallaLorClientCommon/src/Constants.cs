@@ -87,6 +87,35 @@ namespace ZallaLor.Client.Common
 
         public static readonly String DefaultTemplateName = "All Pages";
 
+        /// <summary>
+        /// Key the settings use to encrypt stored expressions and credentials (a placeholder; the real key is not
+        /// in the code).
+        /// </summary>
+        public const string SecretKey = "SECRET_KEY_PLACEHOLDER";
+
+        /// <summary>
+        /// Format versions ("ver" attribute) of the settings files that do not carry their own.
+        /// </summary>
+        public static class InfoSettings
+        {
+            public const string CurrentVersion = "1.0";
+        }
+
+        public static class ConcurrentSessionSettings
+        {
+            public const string CurrentVersion = "1.0";
+        }
+
+        public static class ExpressionStore
+        {
+            public const string CurrentVersion = "1.0";
+        }
+
+        public static class QualetoTemplatesSettings
+        {
+            public const string CurrentVersion = "1.0";
+        }
+
 
 
 
