@@ -4,7 +4,9 @@ using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using Braravik.Engine.Word;
+using DocumentFormat.OpenXml;
 using DocumentFormat.OpenXml.Packaging;
+using DocumentFormat.OpenXml.Validation;
 using DocumentFormat.OpenXml.Wordprocessing;
 using Xunit;
 
@@ -35,6 +37,8 @@ namespace Braravik.Engine.Word.Tests
 
             using (var doc = WordprocessingDocument.Open(outFile, false))
             {
+                // The anchor carries Word 2010 attributes.
+                Assert.Empty(new OpenXmlValidator(FileFormatVersions.Office2010).Validate(doc));
                 var main = doc.MainDocumentPart;
                 // One section per page, each in its page's orientation.
                 Assert.Equal(new[] {PageOrientationValues.Portrait, PageOrientationValues.Landscape},
