@@ -1,0 +1,98 @@
+// Stand-in for Telerik UI for WPF's docking: RadDocking lays its split containers out on a DockPanel
+// (left/right/top/bottom by InitialPosition) with the DocumentHost filling the rest; pane groups are
+// tab controls and panes their tabs.
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace Telerik.Windows.Controls
+{
+    public enum DockState
+    {
+        DockedLeft,
+        DockedBottom,
+        DockedRight,
+        DockedTop,
+        FloatingDockable,
+        FloatingOnly
+    }
+
+    public class RadDocking : DockPanel
+    {
+        public static readonly DependencyProperty DocumentHostProperty = DependencyProperty.Register(
+            nameof(DocumentHost), typeof(object), typeof(RadDocking), new PropertyMetadata(null, OnDocumentHostChanged));
+
+        private ContentPresenter _documentHostPresenter;
+
+        public object DocumentHost
+        {
+            get => GetValue(DocumentHostProperty);
+            set => SetValue(DocumentHostProperty, value);
+        }
+
+        public System.Collections.Generic.IEnumerable<RadPane> Panes =>
+            Children.OfType<RadSplitContainer>().SelectMany(container => container.Items.OfType<RadPaneGroup>())
+                .SelectMany(group => group.Items.OfType<RadPane>());
+
+        private static void OnDocumentHostChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var docking = (RadDocking)d;
+            if (docking._documentHostPresenter == null)
+            {
+                docking._documentHostPresenter = new ContentPresenter();
+                docking.Children.Add(docking._documentHostPresenter);
+            }
+
+            docking._documentHostPresenter.Content = e.NewValue;
+        }
+
+        // The document host is kept as the last child, which fills the space the containers leave.
+        protected override void OnVisualChildrenChanged(DependencyObject visualAdded, DependencyObject visualRemoved)
+        {
+            base.OnVisualChildrenChanged(visualAdded, visualRemoved);
+            if (_documentHostPresenter != null && visualAdded != null && visualAdded != _documentHostPresenter
+                && Children.IndexOf(_documentHostPresenter) != Children.Count - 1)
+            {
+                Dispatcher.BeginInvoke(new System.Action(() =>
+                {
+                    Children.Remove(_documentHostPresenter);
+                    Children.Add(_documentHostPresenter);
+                }));
+            }
+        }
+    }
+
+    public class RadSplitContainer : ItemsControl
+    {
+        public static readonly DependencyProperty InitialPositionProperty = DependencyProperty.Register(
+            nameof(InitialPosition), typeof(DockState), typeof(RadSplitContainer),
+            new PropertyMetadata(DockState.DockedLeft, (d, e) => SetDock((UIElement)d, (DockState)e.NewValue)));
+
+        public RadSplitContainer()
+        {
+            SetDock(this, DockState.DockedLeft);
+        }
+
+        public DockState InitialPosition
+        {
+            get => (DockState)GetValue(InitialPositionProperty);
+            set => SetValue(InitialPositionProperty, value);
+        }
+
+        private static void SetDock(UIElement element, DockState state)
+        {
+            DockPanel.SetDock(element, state == DockState.DockedRight ? Dock.Right
+                : state == DockState.DockedTop ? Dock.Top
+                : state == DockState.DockedBottom ? Dock.Bottom
+                : Dock.Left);
+        }
+    }
+
+    public class RadPaneGroup : TabControl
+    {
+    }
+
+    public class RadPane : TabItem
+    {
+    }
+}
