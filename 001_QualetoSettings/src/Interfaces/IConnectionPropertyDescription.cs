@@ -13,6 +13,11 @@ namespace Qualeto.Settings.Interfaces
         /// The unique identifier of this property
         /// </summary>
         Guid PropertyId { get; }
+
+        /// <summary>
+        /// The identifier of the property definition this description belongs to
+        /// </summary>
+        Guid DefinitionId { get; }
                 
         /// <summary>
         /// The description of the property

@@ -15,6 +15,26 @@ namespace Qualeto.Settings.Interfaces
         string Id { get; set; }
 
         /// <summary>
+        /// The unique identifier of the connection; an empty Guid makes the connection invalid
+        /// </summary>
+        Guid ConnectionId { get; set; }
+
+        /// <summary>
+        /// The state of the connection as last reported
+        /// </summary>
+        string ConnectionState { get; set; }
+
+        /// <summary>
+        /// The error message of the last failed use of the connection
+        /// </summary>
+        string ErrorMessage { get; set; }
+
+        /// <summary>
+        /// True if the connection is to be removed on the next save
+        /// </summary>
+        bool? WillRemove { get; set; }
+
+        /// <summary>
         /// The associated connector ID
         /// </summary>
         Guid ConnectorId { get; set; }

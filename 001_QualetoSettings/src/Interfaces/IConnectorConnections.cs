@@ -7,7 +7,7 @@ namespace Qualeto.Settings.Interfaces
     /// <summary>
     /// Represents a collection of the connections of some components.
     /// </summary>
-    public interface IConnectorConnections
+    public interface IConnectorConnections : IEnumerable<IConnectorConnection>
     {
         /// <summary>
         /// The collection of connections.

@@ -11,5 +11,48 @@ namespace Qualeto.Settings.Properties {
         
         internal Resources() {
         }
+        
+        private static global::System.Resources.ResourceManager resourceMan;
+        
+        private static global::System.Globalization.CultureInfo resourceCulture;
+        
+        internal static global::System.Resources.ResourceManager ResourceManager {
+            get {
+                if (object.ReferenceEquals(resourceMan, null)) {
+                    resourceMan = new global::System.Resources.ResourceManager("Qualeto.Settings.Properties.Resources", typeof(Resources).Assembly);
+                }
+                return resourceMan;
+            }
+        }
+        
+        internal static string ConnectorConnectionIdIsEmptyValidationErrorMessage {
+            get {
+                return ResourceManager.GetString("ConnectorConnectionIdIsEmptyValidationErrorMessage", resourceCulture);
+            }
+        }
+        
+        internal static string ConnectorConnectionIsNullValidationErrorMessage {
+            get {
+                return ResourceManager.GetString("ConnectorConnectionIsNullValidationErrorMessage", resourceCulture);
+            }
+        }
+        
+        internal static string ConnectorConnectionsIsNullValidationErrorMessage {
+            get {
+                return ResourceManager.GetString("ConnectorConnectionsIsNullValidationErrorMessage", resourceCulture);
+            }
+        }
+        
+        internal static string PropertyDescriptionDefinitionIdIsEmptyValidationMessage {
+            get {
+                return ResourceManager.GetString("PropertyDescriptionDefinitionIdIsEmptyValidationMessage", resourceCulture);
+            }
+        }
+        
+        internal static string PropertyDescriptionHandleIsNullValidationErrorMessage {
+            get {
+                return ResourceManager.GetString("PropertyDescriptionHandleIsNullValidationErrorMessage", resourceCulture);
+            }
+        }
     }
 }

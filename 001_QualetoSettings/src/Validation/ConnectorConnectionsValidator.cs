@@ -18,8 +18,7 @@ namespace Qualeto.Settings.Validation
         {
             get
             {
-                return _connections.Any() && _connections.Count(connection => connection.WillRemove == true) == 0 ||
-                       !_connections.Any(connection => connection.WillRemove != true)
+                return !_connections.Any(connection => connection.WillRemove != true)
                        || _connections.Where(connection => connection.WillRemove != true)
                            .Select(element => element as IConnectorConnection).IsValid(this);
             }
