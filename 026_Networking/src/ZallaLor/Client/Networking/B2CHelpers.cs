@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using Microsoft.IdentityModel;
 using Microsoft.IdentityModel.Protocols;
 using Microsoft.IdentityModel.Protocols.OpenIdConnect;
 using Microsoft.Identity.Client;
@@ -49,10 +48,29 @@ namespace ZallaLor.Client.Networking
         /// Created with the shared cache from TokenCacheHelper, so silent sign-in can reuse tokens
         /// from earlier runs.
         /// </summary>
-        private static readonly PublicClientApplication? PublicClientApp = new PublicClientApplication(ValidAudiences[0], Authority, TokenCacheHelper.GetUserCache());
+        private static IPublicClientApplication? _publicClientApp;
+        private static IPublicClientApplication PublicClientApp => _publicClientApp ??= CreatePublicClientApp();
+        private static string? _redirectUrl;
 
         public static string? Token { get; private set; }
         public static string? UserName { get; private set; }
+
+        /// <summary>
+        /// Sets the redirect URL of the sign-in; the application is built again with it on next use.
+        /// </summary>
+        public static void SetRedirectUrl(string redirectUrl)
+        {
+            _redirectUrl = redirectUrl;
+            _publicClientApp = null;
+        }
+
+        private static IPublicClientApplication CreatePublicClientApp()
+        {
+            PublicClientApplicationBuilder builder = PublicClientApplicationBuilder.Create(ValidAudiences[0]).WithB2CAuthority(Authority);
+            IPublicClientApplication app = (_redirectUrl == null ? builder : builder.WithRedirectUri(_redirectUrl)).Build();
+            TokenCacheHelper.GetUserCache(app.UserTokenCache);
+            return app;
+        }
 
         /// <summary>
         /// Signs a user into the web api

@@ -28,12 +28,10 @@ namespace ZallaLor.Client.Networking
                 ClientCreateDto client = new ClientCreateDto();
                 client.Description = description;
                 client.Name = name;
-                // The request body is the DTO's ToString output, sent as UTF-8 bytes without an
-                // explicit content type.
-                string xml = client.ToString();
+                string json = JsonConvert.SerializeObject(client);
                 using HttpClient httpClient = new HttpClient();
-                using HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Post, SettingsProvider.CloudUrl + "api/Clients");
-                request.Content = new StreamContent(new MemoryStream(Encoding.UTF8.GetBytes(xml)));
+                using HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Post, SettingsProvider.SettingsProvider.CloudUrl + "api/Clients");
+                request.Content = new StringContent(json, Encoding.UTF8, "application/json");
                 // The token goes in a custom WebAppToken header rather than the Authorization
                 // header.
                 request.Headers.Add("WebAppToken", token);
@@ -42,11 +40,9 @@ namespace ZallaLor.Client.Networking
 
                 string result = await response.Content.ReadAsStringAsync();
 
-                // The response is parsed as JSON even though the request body is built from
-                // ToString.
                 ClientGetDto? responseModel = (ClientGetDto?)JsonConvert.DeserializeObject(result, typeof(ClientGetDto));
 
-                return responseModel.Key;
+                return responseModel.ClientRegistrationCode;
             }
             catch (Exception e)
             {

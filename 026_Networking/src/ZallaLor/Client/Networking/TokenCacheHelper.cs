@@ -17,18 +17,18 @@ namespace ZallaLor.Client.Networking
 		/// Serialises file reads and writes between the before and after access callbacks.
 		/// </summary>
 		private static readonly object FileLock = new object();
-		private static TokenCache? _userTokenCache = null;
+		private static ITokenCache? _userTokenCache = null;
 
 		/// <summary>
 		/// Not synchronised, so concurrent first calls could each create and register a separate
 		/// cache.
 		/// </summary>
-		public static TokenCache? GetUserCache()
+		public static ITokenCache? GetUserCache(ITokenCache tokenCache)
 		{
-			if (_userTokenCache != null)
+			if (_userTokenCache == tokenCache)
 				return _userTokenCache;
 
-			_userTokenCache = new TokenCache();
+			_userTokenCache = tokenCache;
 			_userTokenCache.SetBeforeAccess(BeforeAccessNotification);
 			_userTokenCache.SetAfterAccess(AfterAccessNotification);
 			return _userTokenCache;
@@ -61,8 +61,6 @@ namespace ZallaLor.Client.Networking
 							null,
 							DataProtectionScope.CurrentUser)
 					);
-					// Cleared after writing so unchanged later accesses skip rewriting the file.
-					args.TokenCache.HasStateChanged = false;
 				}
 			}
 		}

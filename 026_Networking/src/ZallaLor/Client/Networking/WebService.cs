@@ -14,6 +14,7 @@ using SBCertValidator;
 using SBX509;
 using ServiceStack;
 using ServiceStack.Text;
+using Resources = ZallaLor.Client.Networking.Properties;
 namespace ZallaLor.Client.Networking
 {
     public class WebService : IWebService
@@ -45,15 +46,15 @@ namespace ZallaLor.Client.Networking
         public event StatusUpdateEventHandler StatusUpdate;
         #endregion
 
-        public string Uri => (_outputSettings.ConnectUsingHttps
+        public string Uri => (_outputSettings.SvUseSsl
             ? "https://"
-            : "http://") + _outputSettings.ServerName + ":" + _outputSettings.ServerPort;
+            : "http://") + _outputSettings.SvServerAddress + ":" + _outputSettings.SvServerPort;
 
         public ServiceStack.JsonHttpClient Client
         {
             get
             {
-                if (string.IsNullOrWhiteSpace(_outputSettings.ServerName))
+                if (string.IsNullOrWhiteSpace(_outputSettings.SvServerAddress))
                 {
                     throw new WebServiceException(Resources.Resources.ServerNameNotSet);
                 }
@@ -66,7 +67,7 @@ namespace ZallaLor.Client.Networking
                         httpReq.Headers.Add("client-id", "UserConfiguration");
                     };
 
-                    _client.GetHttpClient().Timeout = TimeSpan.FromSeconds(_outputSettings.Timeout);
+                    _client.GetHttpClient().Timeout = TimeSpan.FromSeconds(_outputSettings.SvTimeout);
                 }
 
                 return _client;
@@ -290,7 +291,7 @@ namespace ZallaLor.Client.Networking
                 catch (Exception e)
                 {
                     // Retry asking for credentials
-                    if (Exceptions.ExtractExceptionMessages(e) == Resources.Resources.UsernameIsEmpty)
+                    if (e.Message == Resources.Resources.UsernameIsEmpty)
                     {
                         await CheckWebServiceIsRunning(true);
                     }
@@ -337,7 +338,7 @@ namespace ZallaLor.Client.Networking
             var request = new GetJsonPicklistItems
             {
                 TemplateGuid = templateGuid,
-                PicklistGuid = picklistGuid,
+                Guid = picklistGuid,
                 Answers = answers
             };
             var response = await Client.GetAsync<JsonPicklistItemsResponse>(request);

@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using ZallaLor.Client.Networking.Interfaces;
+using ZallaLor.Client.Common;
 using ZallaLor.SystemTypes;
 using ZallaLor.SystemTypes.Interfaces;
 using ZallaLor.WebService.Json.Dto;
@@ -24,7 +25,7 @@ namespace ZallaLor.Client.Networking.Cache
 
         public TemplatesCache(IWebService webService, IDirectory directory,
             IFile file, IFileStreamFactory fileStreamFactory)
-            : this(Constants.SubDir, webService, directory, file, fileStreamFactory, new Mutex(false, "ZallaLor.Client.S3.Caching.TemplatesCache.Mutex"))
+            : this(Constants.TemplateCacheFolder, webService, directory, file, fileStreamFactory, new ZallaLor.Common.SvMutex(false, "ZallaLor.Client.S3.Caching.TemplatesCache.Mutex"))
         {
         }
 
@@ -58,7 +59,7 @@ namespace ZallaLor.Client.Networking.Cache
                 var files = _directory.GetFiles(_cacheDirectory, "*.json", SearchOption.TopDirectoryOnly);
                 foreach (var file in files)
                 {
-                    using (var stream = _fileStreamFactory.CreateStream(GetCacheFileName(file), FileMode.Open, FileAccess.Read, FileShare.None))
+                    using (var stream = _fileStreamFactory.GetFileStream(GetCacheFileName(file), FileMode.Open))
                     {
                         var template = JsonSerializer.DeserializeFromStream<JsonTemplate>(stream);
                         Items.Add(template);
@@ -78,7 +79,7 @@ namespace ZallaLor.Client.Networking.Cache
             {
                 Items.Clear();
 
-                var files = _directory.GetFiles(_cacheDirectory, "*.bmp", SearchOption.TopDirectoryOnly);
+                var files = _directory.GetFiles(_cacheDirectory, "*.json", SearchOption.TopDirectoryOnly);
 
                 foreach (var file in files)
                 {
@@ -96,7 +97,7 @@ namespace ZallaLor.Client.Networking.Cache
             _mutex.WaitOne();
             try
             {
-                using (var stream = _fileStreamFactory.CreateStream(GetCacheFileName($"{template.Id}.json"), FileMode.Create, FileAccess.ReadWrite, FileShare.None))
+                using (var stream = _fileStreamFactory.GetFileStream(GetCacheFileName($"{template.Guid}.json"), FileMode.Create))
                 {
                     stream.SetLength(0);
                     JsonSerializer.SerializeToStream(template, stream);
@@ -110,15 +111,15 @@ namespace ZallaLor.Client.Networking.Cache
 
         private async Task UpdateTemplate(JsonTemplateInfo templateInfo)
         {
-            var existing = Items.SingleOrDefault(t => t.Id.Equals(templateInfo.Id, StringComparison.OrdinalIgnoreCase));
+            var existing = Items.SingleOrDefault(t => t.Guid.Equals(templateInfo.Guid, StringComparison.OrdinalIgnoreCase));
 
             if (existing != null)
             {
-                if (existing.UpdatedOn == templateInfo.UpdatedOn && existing.UpdatedBy == templateInfo.UpdatedBy)
+                if (existing.TemplateModificationDate == templateInfo.TemplateModificationDate && existing.IconModificationDate == templateInfo.IconModificationDate)
                     return;
             }
 
-            var newTemplateResponse = await _webService.GetTemplate(templateInfo.Id);
+            var newTemplateResponse = await _webService.GetTemplateAsync(templateInfo.Guid);
 
             if (existing != null)
                 Items.Remove(existing);
@@ -129,15 +130,15 @@ namespace ZallaLor.Client.Networking.Cache
 
         public async Task UpdateAsync()
         {
-            var infos = await _webService.GetTemplates();
+            var infos = await _webService.GetTemplateInfosAsync();
 
             if (infos.TemplateInfos != null && infos.TemplateInfos.Any())
             {
-                foreach (var template in Items.Where(v => infos.TemplateInfos.All(t => !t.Id.Equals(v.Id, StringComparison.OrdinalIgnoreCase))).ToList())
+                foreach (var template in Items.Where(v => infos.TemplateInfos.All(t => !t.Guid.Equals(v.Guid, StringComparison.OrdinalIgnoreCase))).ToList())
                 {
-                    _file.Delete(GetCacheFileName($"{template.Id}.json"));
+                    _file.Delete(GetCacheFileName($"{template.Guid}.json"));
 
-                    var oldTemplate = Items.SingleOrDefault(t => t.Id.Equals(template.Id, StringComparison.OrdinalIgnoreCase));
+                    var oldTemplate = Items.SingleOrDefault(t => t.Guid.Equals(template.Guid, StringComparison.OrdinalIgnoreCase));
                     if (oldTemplate != null)
                         Items.Remove(oldTemplate);
                 }

@@ -171,5 +171,104 @@ namespace ZallaLor.Client.Networking.Properties
                 return ResourceManager.GetString("ServerOffline", resourceCulture);
             }
         }
+
+        /// <summary>
+        /// Looks up a localized string.
+        /// </summary>
+        public static string AcquiringToken
+        {
+            get
+            {
+                return ResourceManager.GetString("AcquiringToken", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        /// Looks up a localized string.
+        /// </summary>
+        public static string AuthenticationFailed
+        {
+            get
+            {
+                return ResourceManager.GetString("AuthenticationFailed", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        /// Looks up a localized string.
+        /// </summary>
+        public static string ConnectErrorMessage
+        {
+            get
+            {
+                return ResourceManager.GetString("ConnectErrorMessage", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        /// Looks up a localized string.
+        /// </summary>
+        public static string RetrievingAccounts
+        {
+            get
+            {
+                return ResourceManager.GetString("RetrievingAccounts", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        /// Looks up a localized string.
+        /// </summary>
+        public static string ServerNameNotSet
+        {
+            get
+            {
+                return ResourceManager.GetString("ServerNameNotSet", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        /// Looks up a localized string.
+        /// </summary>
+        public static string SignInSuccessful
+        {
+            get
+            {
+                return ResourceManager.GetString("SignInSuccessful", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        /// Looks up a localized string.
+        /// </summary>
+        public static string UsernameIsEmpty
+        {
+            get
+            {
+                return ResourceManager.GetString("UsernameIsEmpty", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        /// Looks up a localized string.
+        /// </summary>
+        public static string ValidatingToken
+        {
+            get
+            {
+                return ResourceManager.GetString("ValidatingToken", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        /// Looks up a localized string.
+        /// </summary>
+        public static string WebServiceTooOld
+        {
+            get
+            {
+                return ResourceManager.GetString("WebServiceTooOld", resourceCulture);
+            }
+        }
     }
 }

@@ -1,0 +1,33 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using ZallaLor.WebService.Json.Dto;
+
+namespace ZallaLor.Client.Networking.Interfaces
+{
+    /// <summary>
+    /// Client of the product server's JSON web service
+    /// </summary>
+    public interface IWebService
+    {
+        event UserLoggedInEventHandler UserLoggedIn;
+        event UserLoggedOutEventHandler UserLoggedOut;
+        event GetLoginDetailsEventHandler GetLoginDetails;
+        event ClientConnectedEventHandler ClientConnected;
+        event WebServiceErrorEventHandler WebServiceError;
+        event StatusUpdateEventHandler StatusUpdate;
+
+        string Uri { get; }
+        string Username { get; }
+        bool IsPro { get; }
+        JsonServerInformationResponse ServerInformation { get; }
+
+        Task CheckWebServiceIsRunning(bool isFailedLogin = false);
+        void LogOut();
+        Task<GetJsonTemplateInfosResponse> GetTemplateInfosAsync();
+        Task<GetJsonTemplateResponse> GetTemplateAsync(string guid);
+        Task<JsonPicklistItemsResponse> GetPicklistItemsAsync(string templateGuid, string picklistGuid, IDictionary<string, string> answers);
+        Task<JsonBrowseResponse> BrowseAsync(string path, IDictionary<string, string> answers);
+        Task<JsonBrowseResponse> BrowsePicklistAsync(string templateGuid, string picklistGuid, string path, IDictionary<string, string> answers);
+        Task<JsonMetadataUploadResponse> UploadAsync(string fileName, JsonMetadataUploadRequest metadata, UploadProgressDelegate progressCallback);
+    }
+}
