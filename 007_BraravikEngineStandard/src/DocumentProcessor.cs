@@ -952,7 +952,7 @@ namespace Braravik.Engine.Standard
          var pdfCreator = new PdfCreatorManaged();
          OnRaiseProgressEvent(new ProgressEvent(outFile, MethodBase.GetCurrentMethod()?.Name, 1));
          var isCreated = pdfCreator.GenerateNonSearchablePdf(outFile, imagePaths.Values.ToArray(), rotates, widthArr,
-            heightArr, PageCount, pdfPassword);
+            heightArr, PageCount, pdfPassword, false);
          Logger.Debug(isCreated ? "Successfully generated {0}" : "Failed to generate {0}", outFile);
          
          pdfCreator.DeletePdfCreator();

@@ -120,7 +120,7 @@ namespace Braravik.Engine.Standard
                 out outImage, timestamp);
             // The header copy is freed before the result check, so a failure does not leak it.
             Marshal.FreeHGlobal(inMgp);
-            if (result != ImageProResult.SUCCESS)
+            if (result != ImageProResult.NormalReturn)
             {
                 image = null;
                 Logger.Warn("Failed to do image processing error code: {0}", result);
@@ -178,7 +178,7 @@ namespace Braravik.Engine.Standard
             // The output is assigned before the result check, so callers see whatever the native
             // side returned even when an exception follows.
             imgRes = outImage;
-            if (result != ImageProResult.SUCCESS)
+            if (result != ImageProResult.NormalReturn)
             {
                 Logger.Warn("Failed to do image processing error code: {0}", result);
                 throw new BraravikException("Failed to do image processing error code: {0}", result.ToString());

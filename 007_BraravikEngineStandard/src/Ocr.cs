@@ -111,7 +111,7 @@ namespace Braravik.Engine.Standard
                                                                 0, timeStamp, isXmlByWord, out IntPtr po_otext_only);
 
                 //If ocr worked the result is 0 and gives successfull
-                if (result != ImageProResult.SUCCESS)
+                if (result != ImageProResult.NormalReturn)
                 {
                     Logger.Warn("Failed to do image processing error code: {0}", result);
                     isTable = false;
@@ -385,7 +385,7 @@ namespace Braravik.Engine.Standard
             // The caller owns imgDst. Release it through ReleaseImage.
             var result = (ImageProResult)ImageProcessorManaged.ProcessImage(inMgp, iFeatures,
                 out imgDst, timestamp);
-            if (result != ImageProResult.SUCCESS)
+            if (result != ImageProResult.NormalReturn)
             {
                 Logger.Warn("Failed to do image processing error code: {0}", result);
                 throw new BraravikException("Failed to do image processing error code: {0}", result.ToString());

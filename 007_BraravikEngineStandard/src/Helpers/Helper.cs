@@ -22,7 +22,7 @@ using Rectangle = System.Drawing.Rectangle;
 
 namespace Braravik.Engine.Standard.Helpers
 {
-    public class Helper
+    public static class Helper
     {
         const int BITMAPFILEHEADER = 14;
         const int BITMAPINFOHEADER = 40;
@@ -314,7 +314,7 @@ namespace Braravik.Engine.Standard.Helpers
         /// Converts to the requested depth only when the bitmap's format differs, then copies the
         /// pixels into unmanaged memory.
         /// </summary>
-        public static BraravikImage ConvertBitmapToBraravikImage(Bitmap bitmap, ImageDepth bitCount = ImageDepth.Bits24)
+        public static BraravikImage ConvertBitmapToBraravikImage(this Bitmap bitmap, ImageDepth bitCount = ImageDepth.Bits24)
         {
             Bitmap tmpBitmap;
             if ((bitmap.PixelFormat != PixelFormat.Format24bppRgb && bitCount == ImageDepth.Bits24) ||
@@ -515,8 +515,8 @@ namespace Braravik.Engine.Standard.Helpers
             int lHeight = image.LHeight;
             var rotateFlip = RotateFlipType.RotateNoneFlipNone;
 
-            // For 90, 180 and 270, the y flip below uses LWidth as the height of the turned image.
-            // Any other angle keeps LHeight.
+            // For 90 and 270, the y flip below uses LWidth as the height of the turned image. A half
+            // turn and any other angle keep LHeight.
             switch (rotation)
             {
                 case 90:
@@ -526,7 +526,6 @@ namespace Braravik.Engine.Standard.Helpers
 
                 case 180:
                     rotateFlip = RotateFlipType.Rotate180FlipNone;
-                    lHeight = image.LWidth;
                     break;
 
                 case 270:

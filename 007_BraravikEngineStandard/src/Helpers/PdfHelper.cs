@@ -20,7 +20,6 @@ using PdfSharp.Pdf.Filters;
 using PdfSharp.Pdf.IO;
 using Docnet.Core;
 using Docnet.Core.Models;
-using Braravik.Engine.Exceptions;
 using Braravik.Engine.Wrapper;
 using Braravik.Engine.Excel;
 using Braravik.Engine.Word;
@@ -317,7 +316,7 @@ namespace Braravik.Engine.Standard.Helpers
         /// length and every cross-reference offset stay the same. The trailing '%' starts a PDF
         /// comment, so whatever remains of the old value on that line is ignored.
         /// </summary>
-        private static void OverwriteProducer(string fileName, int metadataPosition)
+        private static void OverwriteProducer(string fileName, long metadataPosition)
         {
             Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
 
@@ -648,7 +647,7 @@ namespace Braravik.Engine.Standard.Helpers
                                 }
                             }
 
-                            var fontToDraw = new XFont("Calibri", textFsize + 5, XFontStyle.Regular);
+                            var fontToDraw = new XFont("Calibri", textFsize + 5, XFontStyleEx.Regular);
                             // A word counts as marked only when it was changed and now consists of
                             // one repeated character. That character is 'x' for a mask and 'y' for
                             // a highlight. Masked text is drawn as a row of x's, so the underlying
@@ -773,7 +772,7 @@ namespace Braravik.Engine.Standard.Helpers
         public string Action { get; set; }
         public int Number { get; set; }
 
-        public ProgressEvent(string docPath, string action, int num)
+        public ProgressEvent(string docPath, string action, int num = 0)
         {
             DocumentPath = docPath;
             Action = action;

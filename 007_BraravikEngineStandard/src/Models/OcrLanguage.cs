@@ -47,7 +47,7 @@ namespace Braravik.Engine.Standard.Models
         Croatian = 17,
         [Description("Danish")]
         Danish = 18,
-        [Description("Deutch")]
+        [Description("Dutch")]
         Dutch = 19,
         [Description("Finnish")]
         Finnish = 20,
