@@ -24,6 +24,57 @@ namespace ZallaLor.Common
             _salt = Encoding.ASCII.GetBytes(salt);
         }
 
+        /// <summary>
+        /// The shared secret of EncryptString, ToSecureString and ToUnsecureString.
+        /// </summary>
+        public string Key { get; set; }
+
+        /// <summary>
+        /// Sets Key; with saltFromKey the salt is taken from the same string.
+        /// </summary>
+        public void SetKeyFromString(string key, bool saltFromKey)
+        {
+            Key = key;
+            if (saltFromKey)
+                SetSalt(key);
+        }
+
+        /// <summary>
+        /// EncryptStringAes with Key as the shared secret. Without a salt set, Key serves as the salt.
+        /// </summary>
+        public string EncryptString(string plainText)
+        {
+            if (_salt == null)
+                SetSalt(Key);
+            return EncryptStringAes(plainText, Key);
+        }
+
+        /// <summary>
+        /// Encrypts plainText with Key by the named algorithm; only "aes" is known.
+        /// </summary>
+        public string ToSecureString(string plainText, string algorithm)
+        {
+            CheckAlgorithm(algorithm);
+            return EncryptString(plainText);
+        }
+
+        /// <summary>
+        /// Decrypts what ToSecureString wrote with the same Key and algorithm.
+        /// </summary>
+        public string ToUnsecureString(string cipherText, string algorithm)
+        {
+            CheckAlgorithm(algorithm);
+            if (_salt == null)
+                SetSalt(Key);
+            return DecryptStringAes(cipherText, Key);
+        }
+
+        private static void CheckAlgorithm(string algorithm)
+        {
+            if (!string.Equals(algorithm, "aes", StringComparison.OrdinalIgnoreCase))
+                throw new NotSupportedException("Unknown encryption algorithm: " + algorithm);
+        }
+
         // takes a clear text string and a shared secret to a supplied algorithm
         public string EncryptStringAes(string plainText, string sharedSecret)
         {

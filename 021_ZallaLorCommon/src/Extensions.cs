@@ -5,8 +5,9 @@ namespace ZallaLor.Common
 {
     /// <summary>
     /// Extension forms of the Converters parsers and of the XML reads that XElementBase and its subclasses use.
+    /// Internal, so they do not meet other libraries' string extensions (ServiceStack.Text's ToInt, ...) in callers.
     /// </summary>
-    public static class Extensions
+    internal static class Extensions
     {
         public static XName AsXName(this string name)
         {

@@ -1,0 +1,26 @@
+using System;
+using System.Xml.Linq;
+
+namespace ZallaLor.Common
+{
+    /// <summary>
+    /// XElement helpers for the settings containers.
+    /// </summary>
+    public static class XElementExtensions
+    {
+        /// <summary>
+        /// The attribute that stamps a settings element with the time it was last saved.
+        /// </summary>
+        public const string DateTimeAttribute = "datetime";
+
+        /// <summary>
+        /// Before a save: when the element carries a "datetime" attribute, sets it to the current time (UTC, "o"
+        /// format, as XElementBase writes dates). An element without one is left as it is.
+        /// </summary>
+        public static void ModifyDateTimeIfEquiped(this XElement element)
+        {
+            if (element.Attribute(DateTimeAttribute) != null)
+                XElementBase.SetAttribute(element, DateTimeAttribute, DateTime.UtcNow);
+        }
+    }
+}
