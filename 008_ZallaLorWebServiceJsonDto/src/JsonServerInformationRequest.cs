@@ -9,5 +9,8 @@ namespace ZallaLor.WebService.Json.Dto
         public bool IsPro { get; set; }
 
         public string ClientId { get; set; }
+
+        // The client's own version, sent with the request
+        public string Version { get; set; }
     }
 }

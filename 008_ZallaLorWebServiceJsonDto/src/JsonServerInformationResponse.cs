@@ -29,5 +29,8 @@ namespace ZallaLor.WebService.Json.Dto
         public string[] SupportedDocumentFormats { get; set; }
         
         public string HpnVersion { get; set; }
+
+        // The server's licensed edition name (the client compares it with "Free Edition")
+        public string Edition { get; set; }
     }
 }
