@@ -60,6 +60,16 @@ namespace Qualeto.Settings.Sql
 
         /// <inheritdoc />
         [IgnoreDataMember]
+        public Guid DefinitionId => PropertyId;
+
+        /// <summary>
+        /// The type the property's definition declares.
+        /// </summary>
+        [IgnoreDataMember]
+        public PropertyType DataType { get; set; }
+
+        /// <inheritdoc />
+        [IgnoreDataMember]
         public PropertyType PropertyType
         {
             get { return _propertyType; }

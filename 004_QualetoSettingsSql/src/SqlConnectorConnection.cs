@@ -20,6 +20,11 @@ namespace Qualeto.Settings.Sql
 
         internal event EventHandler<SqlPropertyChangedEventArgs<string>> PropertyChanged;
 
+        /// <summary>
+        /// Raised for changes made through <see cref="IConnectorConnection"/> by other editors of the connection.
+        /// </summary>
+        internal event EventHandler<SqlPropertyChangedEventArgs<string>> Updated;
+
         #endregion
         #region Fields
         
@@ -163,6 +168,28 @@ namespace Qualeto.Settings.Sql
             get { return Get<bool?>("Status"); }
             set { Set<bool?>(value, false, "Status"); }
         }
+
+        /// <summary>
+        /// The connection identifier as a Guid: the string key <see cref="Id"/>.
+        /// </summary>
+        [Ignore]
+        public Guid ConnectionId
+        {
+            get { return Guid.TryParse(Id, out var id) ? id : Guid.Empty; }
+            set { Id = value.ToString("D"); }
+        }
+
+        /// <inheritdoc />
+        [Ignore]
+        public string ConnectionState { get; set; }
+
+        /// <inheritdoc />
+        [Ignore]
+        public string ErrorMessage { get; set; }
+
+        /// <inheritdoc />
+        [Ignore]
+        public bool? WillRemove { get; set; }
         #endregion
         #region Methods (Discrete connections)
 
@@ -172,23 +199,24 @@ namespace Qualeto.Settings.Sql
                 return null;
             }
 
-            // An existing entry is matched by byte-for-byte equal Value; SingleOrDefault throws if
+            // An existing entry is matched by its key (connection and property); SingleOrDefault throws if
             // more than one entry matches.
             SqlConnectionProperty cp = (SqlConnectionProperty)Properties
-                .SingleOrDefault(x => x.Value.SequenceEqual(property.Value));
+                .SingleOrDefault(x => x.Id.SequenceEqual(property.Id));
             
             // On a match the stored instance is updated and returned, not the argument, so callers
             // should use the returned object.
             if (cp != null) {
                 cp.ConnectorId = property.ConnectorId;
                 cp.PropertyId = property.PropertyId;
+                cp.SetValue(property.GetValue());
                 return cp;
             }
             
             Properties.Add((SqlConnectionProperty)property);
             // All property and description changes mark the same "Properties" flag, so they cannot
             // be told apart by it.
-            this.Set(true, "Properties");
+            this.Set(true, true, "Properties");
             return property;
         }
         
@@ -215,7 +243,7 @@ namespace Qualeto.Settings.Sql
 
             // A description that is not a SqlConnectionPropertyDescription fails on this cast.
             PropertyDescriptions.Add((SqlConnectionPropertyDescription)propertyDescription);
-            this.Set(true, "Properties");
+            this.Set(true, true, "Properties");
             return propertyDescription;
         }
 
@@ -223,13 +251,21 @@ namespace Qualeto.Settings.Sql
         public static IConnectorConnection Create(
             IConnectorConnection source)
         {
-            return SqlConnectorConnection.Create<SqlConnectorConnection>(source);
+            return Classes.ConnectorConnection.Create(typeof(SqlConnectorConnection), source);
+        }
+
+        /// <summary>
+        /// Drops the properties kept in memory once they are saved.
+        /// </summary>
+        internal void ResetConnectionProperties()
+        {
+            Properties.Clear();
         }
 
         internal void RemoveAllProperties()
         {
             Properties.Clear();
-            this.Set(true, "Properties");
+            this.Set(true, true, "Properties");
         }
         
         /// <summary>
@@ -238,7 +274,7 @@ namespace Qualeto.Settings.Sql
         public void RemoveAllPropertyDescriptions()
         {
             PropertyDescriptions.Clear();
-            this.Set(true, "Properties");
+            this.Set(true, true, "Properties");
         }
 
         /// <summary>
@@ -252,7 +288,7 @@ namespace Qualeto.Settings.Sql
             // Removal uses reference equality, so only the instance held in the list is removed;
             // an equal copy is not.
             if (PropertyDescriptions.Remove(pd)) {
-                this.Set(true, "Properties");
+                this.Set(true, true, "Properties");
                 return true;
             }
             return false;

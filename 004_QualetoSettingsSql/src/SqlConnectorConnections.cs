@@ -7,6 +7,7 @@ using System.Linq;
 using System.Linq.Expressions;
 using Qualeto.Settings.Interfaces;
 using Qualeto.Settings.Properties;
+using Qualeto.Settings.Sql.Exceptions;
 using Qualeto.Settings.Validation;
 using Qualeto.Types;
 using Qualeto.Types.Connections;
@@ -49,7 +50,7 @@ namespace Qualeto.Settings.Sql
         private Dictionary<Guid, HashSet<string>> _connectionNames;
         
         /// <summary>
-        /// Connectors keyed by the Guid read from their ConnectorId export metadata; only
+        /// Connectors keyed by the Guid read from their Guid export metadata; only
         /// connections of these connectors are reported as user connections.
         /// </summary>
         private Dictionary<Guid, IQualetoConnections> _connectors;
@@ -237,7 +238,7 @@ namespace Qualeto.Settings.Sql
             // Returns null for an unknown connector; otherwise a lazy filter over the connector's
             // definitions.
             return _connectors.TryGetValue(connection.ConnectorId, out var connectors)
-                ? connectors.Connection.Where(cpd => cpd.Target == PropertyDefinitionTarget.Connection)
+                ? connectors.ConnectionPropertyDefinitions.Where(cpd => cpd.GetTarget() == PropertyDefinitionTarget.Connection)
                 : null;
         }
 
@@ -263,9 +264,9 @@ namespace Qualeto.Settings.Sql
         /// <returns>A unique identifier.</returns>
         public static Guid GetConnectorId(IQualetoConnections component)
         {
-            const string attributeName = "ConnectorId";
+            const string attributeName = "Guid";
             
-            // The Id comes from an ExportMetadata attribute named "ConnectorId" whose value must
+            // The Id comes from an ExportMetadata attribute named "Guid" whose value must
             // parse as a Guid; a null component, missing attribute or unparsable value all throw.
             if (!Guid.TryParse(component?.GetType().CustomAttributes.FirstOrDefault(
                     ca => ca.AttributeType == typeof(ExportMetadataAttribute) &&
@@ -354,19 +355,19 @@ namespace Qualeto.Settings.Sql
             var result = new List<IConnectionProperty>();
             
             // Initialize connection properties
-            foreach (var propertyDefinition in component.Connection.Where(
-                cpd => cpd.Target == PropertyDefinitionTarget.Description || cpd.Type == PropertyType.OAuth2))
+            foreach (var propertyDefinition in component.ConnectionPropertyDefinitions.Where(
+                cpd => cpd.GetTarget() == PropertyDefinitionTarget.Description || cpd.Type == PropertyType.OAuth2))
             {
                 // A missing stored property is created from its definition, so every matching
                 // definition yields one property.
                 var property = GetConnectionProperty(connection.Id, propertyDefinition.Id) ??
                                PropertyHelper.FromDefinition(connection, propertyDefinition.Id, propertyDefinition.Type,
-                                   propertyDefinition.Required);
+                                   propertyDefinition.IsRequired);
                 if (property is IConnectionProperty<OAuth2Parameters> oath2Property)
                 {
                     var oAuth2Parameters = oath2Property.GetValue(connection.ConnectorId, propertyDefinition.Id);
                     // Properties using the authorization grant are skipped and not returned.
-                    if (oAuth2Parameters.GrantType == GrantType.OAuth2Authorization)
+                    if (oAuth2Parameters.GrantType == GrantType.AuthorizationCode)
                     {
                         continue;
                     }
@@ -376,19 +377,19 @@ namespace Qualeto.Settings.Sql
                     if (oAuth2Parameters.GrantType == default(GrantType))
                     {
                         var oAuth2PropertyDefinition = (IOAuth2PropertyDefinition) propertyDefinition;
-                        property = GetConnectionProperty(connection.Id, oAuth2PropertyDefinition.TokenInfoId) ??
-                                   PropertyHelper.FromDefinition(connection, oAuth2PropertyDefinition.TokenInfoId,
-                                       PropertyType.OAuth2TokenInfo, propertyDefinition.Required);
+                        property = GetConnectionProperty(connection.Id, oAuth2PropertyDefinition.RefreshTokenPropertyId) ??
+                                   PropertyHelper.FromDefinition(connection, oAuth2PropertyDefinition.RefreshTokenPropertyId,
+                                       PropertyType.OAuth2TokenInfo, propertyDefinition.IsRequired);
                     }
                 }
 
                 // SingleOrDefault throws if the connection has more than one description with the
                 // same definition Id.
-                var pd = connection.Properties.SingleOrDefault(d => d.DefinitionId == propertyDefinition.Id);
+                var pd = connection.PropertyDescriptions.SingleOrDefault(d => d.DefinitionId == propertyDefinition.Id);
                 property.ConnectionPropertyId = connection as SqlConnectorConnection;
                 // A description name stored on the connection overrides the definition name.
                 property.Name = pd?.Name ?? propertyDefinition.Name;
-                property.Ordinal = propertyDefinition.Ordinal;
+                property.Ordinal = PropertyHelper.GetOrdinal(component, propertyDefinition);
                 property.Type = PropertyHelper.GetPropertyType(propertyDefinition);
                 result.Add(property);
             }
@@ -423,14 +424,14 @@ namespace Qualeto.Settings.Sql
             var result = new List<IConnectionPropertyDescription>();
             
             // Initialize descriptions
-            foreach (var propertyDefinition in component.Connection.Where(
-                cpd => cpd.Target == PropertyDefinitionTarget.Description))
+            foreach (var propertyDefinition in component.ConnectionPropertyDefinitions.Where(
+                cpd => cpd.GetTarget() == PropertyDefinitionTarget.Description))
             {
                 // Missing descriptions are added to the connection as a side effect of this read.
-                IConnectionPropertyDescription pd =
-                    connector.Properties.SingleOrDefault(c => c.DefinitionId == propertyDefinition.Id) ??
-                    connector.AddDescription(PropertyHelper.FromDefinition(propertyDefinition.Id, propertyDefinition.Name));
-                pd.ValueType = PropertyHelper.GetPropertyType(propertyDefinition);
+                SqlConnectionPropertyDescription pd =
+                    connector.PropertyDescriptions.SingleOrDefault(c => c.DefinitionId == propertyDefinition.Id) ??
+                    (SqlConnectionPropertyDescription) connector.AddPropertyDescription(PropertyHelper.FromDefinition(propertyDefinition.Id, propertyDefinition.Name));
+                pd.PropertyType = PropertyHelper.GetPropertyType(propertyDefinition);
                 pd.DataType = propertyDefinition.Type;
                 result.Add(pd);
             }
@@ -560,7 +561,7 @@ namespace Qualeto.Settings.Sql
             // false.
             if (!ignoreValidationErrors && !Validator.Validate())
             {
-                throw new QualetoException(Validator.GetValidationError());
+                throw new SqlConnectionsValidationFailedException(Validator.ValidationErrors);
             }
 
             using (var db = ConnectorsHelper.GetSettingsDb())
@@ -574,7 +575,7 @@ namespace Qualeto.Settings.Sql
                     db.Connection.SaveAll(connections);
                     // Properties of every connection are written, not only those of the changed
                     // connections.
-                    var properties = _connections.Values.SelectMany(c => c.ConnectionProperties).ToList();
+                    var properties = _connections.Values.SelectMany(c => c.Properties).ToList();
                     db.Connection.SaveAll(properties);
                     // Stored connection rows whose ids are not held in memory are deleted, which
                     // is how removals reach the database.
@@ -597,6 +598,19 @@ namespace Qualeto.Settings.Sql
             return true;
         }
 
+        /// <summary>
+        /// Enumerates the connections held in memory.
+        /// </summary>
+        public IEnumerator<IConnectorConnection> GetEnumerator()
+        {
+            return Connections.GetEnumerator();
+        }
+
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
+        {
+            return GetEnumerator();
+        }
+
         private void AddEventHandlers(SqlConnectorConnection connection)
         {
             // The same handler watches both events, so renames through either path keep the name
@@ -607,7 +621,7 @@ namespace Qualeto.Settings.Sql
 
         private static IConnectionProperty ConvertProperty(IConnectionProperty property)
         {
-            // Types not listed, such as OAuth2, throw NotSupportedException.
+            // Types not listed throw NotSupportedException.
             switch (property.Type)
             {
                 case PropertyType.Binary:
@@ -620,6 +634,7 @@ namespace Qualeto.Settings.Sql
                     return property.ConvertTo<SqlCredentialConnectionProperty>();
                 case PropertyType.Integer:
                     return property.ConvertTo<SqlIntegerConnectionProperty>();
+                case PropertyType.OAuth2:
                 case PropertyType.OAuth2TokenInfo:
                     return property.ConvertTo<SqlOAuth2ConnectionProperty>();
                 case PropertyType.String:

@@ -2,7 +2,6 @@ using System;
 using System.Net;
 using Qualeto.Settings.Interfaces;
 using Qualeto.Types.Connections;
-using SecureBlackbox;
 
 namespace Qualeto.Settings.Sql
 {
@@ -48,7 +47,7 @@ namespace Qualeto.Settings.Sql
             var secrets = GetSecrets(connectorId, propertyId);
             var offsets = Value.Split();
             return new NetworkCredential(secrets.UnProtectData(ConnectionId, offsets[0]).ToUnsecureString(),
-                secrets.UnProtectData(ConnectionId, offsets[1]),
+                secrets.UnProtectData(ConnectionId, offsets[1]).ToUnsecureString(),
                 secrets.UnProtectData(ConnectionId, offsets[2]).ToUnsecureString());
         }
     }

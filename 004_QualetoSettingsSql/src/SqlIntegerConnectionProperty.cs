@@ -1,7 +1,6 @@
 using System;
 using Qualeto.Settings.Interfaces;
 using Qualeto.Types.Connections;
-using SecureBlackbox;
 
 namespace Qualeto.Settings.Sql
 {

@@ -2,7 +2,6 @@ using System;
 using Qualeto.Settings.Interfaces;
 using Qualeto.Types.Connections;
 using ServiceStack.Text;
-using SecureBlackbox;
 
 namespace Qualeto.Settings.Sql
 {

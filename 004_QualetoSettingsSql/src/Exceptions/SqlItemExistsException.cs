@@ -9,7 +9,7 @@ namespace Qualeto.Settings.Sql.Exceptions
     {
         public SqlItemExistsException(string message) : base(message)
         {
-            ErrorMessage = message;
+            SetMessage(message);
         }
     }
 }

@@ -34,6 +34,24 @@ namespace Qualeto.Settings.Sql.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to A connection with the name &apos;{0}&apos; already exists..
+        /// </summary>
+        internal static string ConnectionAlreadyExists {
+            get {
+                return ResourceManager.GetString("ConnectionAlreadyExists", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Connection property cannot be empty..
+        /// </summary>
+        internal static string ConnectionPropertyCannotBeEmpty {
+            get {
+                return ResourceManager.GetString("ConnectionPropertyCannotBeEmpty", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to A connection with the name is missing..
         /// </summary>
         internal static string ConnectionWithTheName {
