@@ -1,7 +1,7 @@
 using System;
 using System.Windows.Input;
 
-namespace ZallaLor.Client.UserControls.Helpers
+namespace ZallaLor.Client.Ui.Common.ViewModels
 {
     public class RelayCommand : ICommand
     {

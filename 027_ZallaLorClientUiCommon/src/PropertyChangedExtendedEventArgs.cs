@@ -1,6 +1,6 @@
 using System.ComponentModel;
 
-namespace ZallaLor.Client.UserControls.Helpers
+namespace ZallaLor.Client.Ui.Common
 {   
     /// <summary>
     /// Provides data for a property change, including the old and new values.

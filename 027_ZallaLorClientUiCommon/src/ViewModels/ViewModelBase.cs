@@ -5,7 +5,7 @@ using System.Linq.Expressions;
 using System.Windows;
 using ZallaLor.Client.Ui.Common;
 
-namespace ZallaLor.Client.UserControls.ViewModels
+namespace ZallaLor.Client.Ui.Common.ViewModels
 {
     /// <summary>
     /// Base for view models that raise PropertyChanged themselves and run extra clean-up through
