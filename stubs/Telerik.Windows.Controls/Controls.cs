@@ -47,7 +47,7 @@ namespace Telerik.Windows.Controls
     {
     }
 
-    public class RadGridView : DataGrid
+    public partial class RadGridView : DataGrid
     {
     }
 
