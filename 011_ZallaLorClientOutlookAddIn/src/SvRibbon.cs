@@ -25,6 +25,9 @@ namespace ZallaLor.Client.OutlookAddIn
         private const string AlertCaption = "Qualeto";
 
         private static readonly Logger Logger = LogManager.GetCurrentClassLogger();
+
+        // Shows the add-in's messages; in Outlook that is the WPF Alert window. A host without WPF (Mono) sets its own.
+        internal static Action<string, string> ShowAlert = (caption, message) => Alert.Show(caption, message);
         
         public static string GetShellPath()
         {
@@ -48,7 +51,7 @@ namespace ZallaLor.Client.OutlookAddIn
                 var eventLog = new EventLog();
                 eventLog.WriteEntry(e.Message, EventLogEntryType.Error);
 
-                Alert.Show(AlertCaption, e.Message);
+                ShowAlert(AlertCaption, e.Message);
                 throw;
             }
             return null;
@@ -75,7 +78,7 @@ namespace ZallaLor.Client.OutlookAddIn
             catch (Exception e)
             {
                 Logger.Error(e.Message);
-                Alert.Show(AlertCaption, e.Message);
+                ShowAlert(AlertCaption, e.Message);
             }
         }
 
@@ -90,7 +93,7 @@ namespace ZallaLor.Client.OutlookAddIn
         private bool ShellOk()
         {
             if (!string.IsNullOrWhiteSpace(_desktopClient)) return true;
-            Alert.Show(AlertCaption, NativeResources.CapturePackNotInstalled);
+            ShowAlert(AlertCaption, NativeResources.CapturePackNotInstalled);
             return false;
         }
 
@@ -139,13 +142,13 @@ namespace ZallaLor.Client.OutlookAddIn
 
                 if (selection.Count == 0)
                 {
-                    Alert.Show(AlertCaption, NativeResources.NoAttachments);
+                    ShowAlert(AlertCaption, NativeResources.SelectOne);
                     return;
                 }
 
                 if (selection.Count > 1)
                 {
-                    Alert.Show(AlertCaption, NativeResources.SelectOne);
+                    ShowAlert(AlertCaption, NativeResources.SelectOne);
                     return;
                 }
 
@@ -177,7 +180,7 @@ namespace ZallaLor.Client.OutlookAddIn
             catch (Exception e)
             {
                 Logger.Error(e.Message);
-                Alert.Show(AlertCaption, e.Message);
+                ShowAlert(AlertCaption, e.Message);
                 CleanUp(directory);
             }
         }
