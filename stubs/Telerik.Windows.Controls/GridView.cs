@@ -79,6 +79,13 @@ namespace Telerik.Windows.Controls
     {
         private RadGridView _parent;
 
+        public GridViewColumn()
+        {
+            ColumnFilterDescriptor = new ColumnFilterDescriptor(this);
+        }
+
+        public IColumnFilterDescriptor ColumnFilterDescriptor { get; }
+
         public RadGridView Parent
         {
             get => _parent;
