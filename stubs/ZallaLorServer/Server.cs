@@ -2,7 +2,8 @@
 // ZallaLor.Client.Networking.WebService calls, on ServiceStack's routes /json/reply/<Type>.
 // Here it does the work on files in its data folder: templates/*.json (JsonTemplate), picklists/<guid>.json
 // (JsonPicklistItem[]), browse/ (folders listed by path); uploads are stored in uploads/ with their metadata
-// and listed back by GET /uploads. Users given to it sign in through Authenticate (a session cookie);
+// and listed back by GET /uploads; POST /api/Clients stands in for the cloud client registration (clients/).
+// Users given to it sign in through Authenticate (a session cookie);
 // a wrong password and a call without a session get 401.
 using System;
 using System.Collections.Concurrent;
@@ -32,7 +33,7 @@ namespace ZallaLorServer
             _root = Path.GetFullPath(dataFolder);
             _users = users;
             _listener.Prefixes.Add($"http://127.0.0.1:{port}/");
-            foreach (var dir in new[] { "templates", "picklists", "browse", "uploads" })
+            foreach (var dir in new[] { "templates", "picklists", "browse", "uploads", "clients" })
                 Directory.CreateDirectory(Path.Combine(_root, dir));
         }
 
@@ -114,6 +115,8 @@ namespace ZallaLorServer
             string path = request.Url.AbsolutePath.TrimEnd('/');
             if (path.Equals("/version", StringComparison.OrdinalIgnoreCase))
                 return new Dictionary<string, string> { { "Version", Version } };
+            if (path.Equals("/api/Clients", StringComparison.OrdinalIgnoreCase) && request.HttpMethod == "POST")
+                return RegisterClient(request);
             if (path.Equals("/uploads", StringComparison.OrdinalIgnoreCase))
             {
                 RequireSession(request);
@@ -173,6 +176,25 @@ namespace ZallaLorServer
             }
         }
 
+        // The cloud service's client registration: a signed-in web app (WebAppToken) registers a scanner by name.
+        private Dictionary<string, string> RegisterClient(HttpListenerRequest request)
+        {
+            if (string.IsNullOrEmpty(request.Headers["WebAppToken"]))
+                throw new HttpException(401, "No WebAppToken");
+            var client = JsonObject.Parse(ReadText(request));
+            if (string.IsNullOrWhiteSpace(client["Name"]))
+                throw new HttpException(400, "Name is required");
+            var registered = new Dictionary<string, string>
+            {
+                { "Id", Guid.NewGuid().ToString("N") },
+                { "Name", client["Name"] },
+                { "Description", client["Description"] },
+                { "ClientRegistrationCode", Guid.NewGuid().ToString("N").Substring(0, 16).ToUpperInvariant() }
+            };
+            File.WriteAllText(InFolder("clients", registered["Id"] + ".json"), JsonSerializer.SerializeToString(registered));
+            return registered;
+        }
+
         private void RequireSession(HttpListenerRequest request)
         {
             string sessionId = request.Cookies[SessionCookie]?.Value;
@@ -186,6 +208,7 @@ namespace ZallaLorServer
             {
                 ServerVersion = Version,
                 HpnVersion = Version,
+                Edition = Edition,
                 ClientId = request.ClientId,
                 ClientName = request.ClientHostName,
                 SupportedDocumentFormats = new[] { ".pdf", ".tif", ".tiff", ".jpg", ".png" }
@@ -247,7 +270,7 @@ namespace ZallaLorServer
 
         private JsonFileUploadResponse StoreFile(HttpListenerRequest request)
         {
-            string id = request.QueryString["Id"];
+            string id = request.QueryString["FileName"];
             using (var file = File.Create(InFolder("uploads", id)))
                 request.InputStream.CopyTo(file);
             return new JsonFileUploadResponse();
@@ -257,7 +280,7 @@ namespace ZallaLorServer
         {
             string body = ReadText(request);
             var metadata = JsonObject.Parse(body);
-            string id = metadata["Id"];
+            string id = metadata["UploadFileName"];
             bool stored = id != null && File.Exists(InFolder("uploads", id));
             if (stored)
                 File.WriteAllText(InFolder("uploads", id + ".metadata.json"), body);

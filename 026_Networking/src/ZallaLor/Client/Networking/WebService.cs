@@ -165,7 +165,7 @@ namespace ZallaLor.Client.Networking
             };
 
             var response = await Client.GetAsync<JsonServerInformationResponse>(jsonServerInformationRequest);
-            var version = new Version(response.Version);
+            var version = new Version(response.ServerVersion);
             var sdkVersion = new Version("3.0.0.0");
 
             if (version < sdkVersion)
@@ -351,7 +351,7 @@ namespace ZallaLor.Client.Networking
 
         public async Task<JsonBrowseResponse> BrowseAsync(string path, IDictionary<string, string> answers)
         {
-            Version version = new Version(ServerInformation.Version);
+            Version version = new Version(ServerInformation.ServerVersion);
             Version requiredVersionJsonBrowseRequest2 = new Version(RequiredHpnVersionJsonBrowseRequest2);
             if (version >= requiredVersionJsonBrowseRequest2)
             {
@@ -395,10 +395,10 @@ namespace ZallaLor.Client.Networking
         public async Task<JsonMetadataUploadResponse> UploadAsync(string fileName, JsonMetadataUploadRequest metadata, UploadProgressDelegate progressCallback)
         {
             // Generate new UploadId
-            var guid = Guid.NewGuid();
+            var guid = System.Guid.NewGuid();
             var uploadId = guid.ToString("N").ToUpperInvariant();
-            metadata.Id = uploadId + System.IO.Path.GetExtension(fileName);
-            metadata.Filename = System.IO.Path.GetFileName(fileName);
+            metadata.UploadFileName = uploadId + System.IO.Path.GetExtension(fileName);
+            metadata.OriginalFileName = System.IO.Path.GetFileName(fileName);
 
             await DoHttpUpload(fileName, metadata, progressCallback);
             var response = await Client.PostAsync<JsonMetadataUploadResponse>(metadata);
@@ -408,7 +408,7 @@ namespace ZallaLor.Client.Networking
 
         private async Task DoHttpUpload(string fileName, JsonMetadataUploadRequest metadata, UploadProgressDelegate progressCallback)
         {
-            using (var fileStream = File.OpenRead(fileName))
+            using (var fileStream = System.IO.File.OpenRead(fileName))
             {
                 BufferedStreamContent content = null;
 
@@ -421,8 +421,7 @@ namespace ZallaLor.Client.Networking
                     content = new BufferedStreamContent(fileStream, progress, 16 * (int)Sizes.Kilobyte);
 
                     var request = new JsonFileUploadRequest();
-                    request.Id = metadata.Id;
-                    request.Filename = metadata.Filename;
+                    request.FileName = metadata.UploadFileName;
 
                     var uploadResult = await UploadClient.PostAsync(request.ToPostUrl(), content);
 
