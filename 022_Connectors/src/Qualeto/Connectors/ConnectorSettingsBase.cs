@@ -20,6 +20,43 @@ namespace Qualeto.Connectors
         /// </summary>
         private readonly string _salt;
 
+        /// <summary>
+        /// Reads the settings XML (a new root when empty) and keeps the salt used as the AES IV.
+        /// </summary>
+        /// <param name="settings">The settings XML.</param>
+        /// <param name="salt">The salt.</param>
+        public ConnectorSettingsBase(string settings, string salt)
+        {
+            Root = string.IsNullOrWhiteSpace(settings) ? new XElement("settings") : XElement.Parse(settings);
+            _salt = salt;
+        }
+
+        /// <summary>
+        /// Encrypts the string aes, the counterpart of <see cref="DecryptStringAes"/>.
+        /// </summary>
+        /// <param name="plainText">The plain text.</param>
+        /// <param name="sharedSecret">The shared secret.</param>
+        /// <returns>The base-64 cipher text.</returns>
+        public string EncryptStringAes(string plainText, string sharedSecret)
+        {
+            if (string.IsNullOrEmpty(plainText))
+                return "";
+
+            if (string.IsNullOrEmpty(sharedSecret))
+                throw new ArgumentNullException(nameof(sharedSecret));
+
+            using (var myAlg = new RijndaelManaged { Padding = PaddingMode.ISO10126, Mode = CipherMode.CBC, FeedbackSize = 128, BlockSize = 128, KeySize = 128 })
+            {
+                myAlg.Key = Encoding.ASCII.GetBytes(sharedSecret);
+                myAlg.IV = Encoding.ASCII.GetBytes(_salt);
+                using (var encryptor = myAlg.CreateEncryptor(myAlg.Key, myAlg.IV))
+                {
+                    var bytes = Encoding.Unicode.GetBytes(plainText);
+                    return Convert.ToBase64String(encryptor.TransformFinalBlock(bytes, 0, bytes.Length));
+                }
+            }
+        }
+
 
         private void SetSalt()
         {
@@ -86,7 +123,7 @@ namespace Qualeto.Connectors
             string nodeName,
             string secret)
         {
-            return GetEncodedString(Element, nodeName, secret);
+            return GetEncodedString(Root, nodeName, secret);
         }
 
         /// <summary>
@@ -102,7 +139,7 @@ namespace Qualeto.Connectors
             string secret)
         {
             SetSalt();
-            var data = XElementHelper.Get<string>(node, nodeName);
+            var data = GetString(node, nodeName);
             return !string.IsNullOrEmpty(data) ? DecryptStringAes(data, secret) : "";
         }
 
@@ -163,7 +200,7 @@ namespace Qualeto.Connectors
         public string GetSettingsXml()
         {
             AddSettingsToRoot();
-            return Element.ToString();
+            return Root.ToString();
         }
 
         /// <summary>
@@ -173,12 +210,12 @@ namespace Qualeto.Connectors
         /// <returns>XElement.</returns>
         public XElement GetNode(string nodeName)
         {
-            var node = Element.Element(XElementHelper.GetNameProperty(nodeName));
+            var node = Root.Element(nodeName);
 
             if (node != null) 
                 return node;
-            node = new XElement(XElementHelper.GetNameProperty(nodeName));
-            Element.Add(node);
+            node = new XElement(nodeName);
+            Root.Add(node);
 
             return node;
         }

@@ -141,7 +141,7 @@ namespace Qualeto.Connectors
             if (!double.TryParse(connectorSdkVersion, NumberStyles.Float, CultureInfo.InvariantCulture, out version))
                 return false;
 
-            return version == 1.0;
+            return version == 2.0;
         }
 
         /// <summary>
@@ -197,7 +197,7 @@ namespace Qualeto.Connectors
 
                 _connectors.Clear();
 
-                foreach (var connector in _mefConnectors.Where(connector => CheckConnectorSdkVersion(connector.Metadata.ConnectorSdkVersion)))
+                foreach (var connector in _mefConnectors.Where(connector => CheckConnectorSdkVersion(connector.Metadata.ApiVersion)))
                 {
                     connector.Value.SetLocale(locale);
                     var lic = new QualetoResource(connector.Value.GetType().Assembly,
@@ -301,7 +301,7 @@ namespace Qualeto.Connectors
         /// <inheritdoc />
         public static bool AnyConnectors(IConnectors connectors)
         {
-            return connectors.Connector != null && connectors.Connector.Any();
+            return connectors.Connectors != null && connectors.Connectors.Any();
         }
 
         /// <summary>
@@ -377,7 +377,7 @@ namespace Qualeto.Connectors
             {
                 var connector = GetConnector(connectorGuid);
                 if (!string.IsNullOrEmpty(settings))
-                    connector.SetSettings(settings);
+                    connector.Settings = settings;
                 return connector.SettingsDescription;
             }
             catch (Exception ex)
@@ -420,10 +420,10 @@ namespace Qualeto.Connectors
             try
             {
                 ConnectionServices.SyncTimeWithDatabase(true);
-                var qualetoConnector = GetConnector(connector.ConnectionStringId);
-                qualetoConnector.SetSettings(connector.LinkSettings);
-                qualetoConnector.SetupConnector();
-                connector.LinkSettings = qualetoConnector.Settings;
+                var qualetoConnector = GetConnector(connector.Guid);
+                qualetoConnector.Settings = connector.Settings;
+                qualetoConnector.Setup();
+                connector.Settings = qualetoConnector.Settings;
             }
             catch (Exception ex)
             {
@@ -449,7 +449,7 @@ namespace Qualeto.Connectors
             try
             {
                 var wrapper = GetWrapper(connectorGuid);
-                BitmapSource icon = disabled? wrapper.Resource.DisabledIcon: wrapper.Resource.Icon;
+                BitmapSource icon = disabled? wrapper.Resource.DisabledIcon: wrapper.Resource.ActiveIcon;
                 if (icon == null)
                     icon = GetDefaultIcon(disabled);
                 return icon;
@@ -471,12 +471,12 @@ namespace Qualeto.Connectors
         /// <exception cref="System.Exception"></exception>
         private void ExecuteConnectors(IConnectors connectors, string fileName, string metadataFileName)
         {
-            for (var i = 0; i < connectors.Connector.Count(); i++)
+            for (var i = 0; i < connectors.Connectors.Count(); i++)
             {
-                var connector = connectors.Connector[i];
+                var connector = connectors.Connectors[i];
                 try
                 {
-                    if (connector.Disabled != null && !(bool)connector.Disabled)
+                    if (connector.Status == true)
                     {
                         Upload(connector, i, fileName, metadataFileName);
                     }
@@ -503,7 +503,7 @@ namespace Qualeto.Connectors
 
             try
             {
-                if (connector.Disabled != null && !(bool)connector.Disabled)
+                if (connector.Status == true)
                     Upload(connector, 1, fileName, metadataFileName);
             }
             catch (Exception ex)
@@ -535,7 +535,7 @@ namespace Qualeto.Connectors
 
             try
             {
-                if (connector.Disabled != null && !(bool)connector.Disabled)
+                if (connector.Status == true)
                     UploadExternal(connector, 1, file, metadataFileName, dvMetadataValues, name, folder);
             }
             catch (Exception ex)
@@ -561,7 +561,7 @@ namespace Qualeto.Connectors
             string metadataFileName = null;
             try
             {
-                if (connectors.MetaFile != null && (bool)connectors.MetaFile)
+                if (connectors.StoreMetadata == true)
                     metadataFileName = Path.ChangeExtension(fileName, "xml");
                 ExecuteConnectors(connectors, fileName, metadataFileName);
             }
@@ -633,8 +633,8 @@ namespace Qualeto.Connectors
 
             try
             {
-                var qualetoConnector = GetConnector(connector.ConnectionStringId);
-                qualetoConnector.SetSettings(connector.LinkSettings);
+                var qualetoConnector = GetConnector(connector.Guid);
+                qualetoConnector.Settings = connector.Settings;
                 return qualetoConnector.GetTypes();
             }
             catch (Exception)
@@ -660,9 +660,9 @@ namespace Qualeto.Connectors
 
             try
             {
-                var qualetoConnector = GetConnector(connector.ConnectionStringId);
-                qualetoConnector.SetSettings(connector.LinkSettings);
-                return qualetoConnector.GetFoldersAsync(folder, folderSource);
+                var qualetoConnector = GetConnector(connector.Guid);
+                qualetoConnector.Settings = connector.Settings;
+                return qualetoConnector.GetFolders(folder, folderSource);
             }
             catch (Exception ex)
             {
@@ -686,8 +686,8 @@ namespace Qualeto.Connectors
 
             try
             {
-                var qualetoConnector = GetConnector(connector.ConnectionStringId);
-                qualetoConnector.SetSettings(connector.LinkSettings);
+                var qualetoConnector = GetConnector(connector.Guid);
+                qualetoConnector.Settings = connector.Settings;
                 return qualetoConnector.GetSubFoldersExAsync(parentFolder, token);
             }
             catch (Exception ex)
@@ -722,11 +722,11 @@ namespace Qualeto.Connectors
 
                 try
                 {
-                    var qualetoConnector = GetConnector(connector.ConnectionStringId);
-                    qualetoConnector.SetSettings(connector.LinkSettings);
-                    qualetoConnector.SetupConnector(instance);
-                    qualetoConnector.UploadData(fileName);
-                    qualetoConnector.SetupCompleted();
+                    var qualetoConnector = GetConnector(connector.Guid);
+                    qualetoConnector.Settings = connector.Settings;
+                    qualetoConnector.StartUpload(instance);
+                    qualetoConnector.Upload(fileName);
+                    qualetoConnector.EndUpload();
 
 
                 }
@@ -769,11 +769,11 @@ namespace Qualeto.Connectors
 
                 try
                 {
-                    var qualetoConnector = GetConnector(connector.ConnectionStringId);
-                    qualetoConnector.SetSettings(connector.LinkSettings);
-                    qualetoConnector.SetupConnector(instance);
-                    qualetoConnector.UploadData(file, dvMetadataValues, name, folder);
-                    qualetoConnector.SetupCompleted();
+                    var qualetoConnector = GetConnector(connector.Guid);
+                    qualetoConnector.Settings = connector.Settings;
+                    qualetoConnector.StartUpload(instance);
+                    qualetoConnector.UploadExternal(file, dvMetadataValues, name, folder);
+                    qualetoConnector.EndUpload();
 
 
                 }
@@ -810,8 +810,8 @@ namespace Qualeto.Connectors
             if (connector == null)
                 return null;
 
-            connector.SetSettings(settings);
-            var filesToExport = connector.GetExportModules();
+            connector.Settings = settings;
+            var filesToExport = connector.Export();
             if (string.IsNullOrEmpty(filesToExport))
                 return null;
 
@@ -856,7 +856,7 @@ namespace Qualeto.Connectors
             var files = filesToImport.Aggregate("",
                 (current, pair) => current + (pair.Key + "" + pair.Value + "")).TrimEnd(new[] { '\n' });
 
-            connector.SetSettings(settings);
+            connector.Settings = settings;
             connector.Import(order, files, importTo);
             return connector.Settings;
         }
