@@ -1240,5 +1240,101 @@ namespace ZallaLor.Common
         }
         #endregion
 
+        #region Settings forms
+
+        // The forms the client settings (ZallaLor.Client.Settings) call; each reads through the members above.
+
+        /// <summary>
+        /// Gets or sets the root (the same element as Root).
+        /// </summary>
+        public XElement RootElement
+        {
+            get { return this.Root; }
+            set { this.Root = value; }
+        }
+
+        /// <summary>
+        /// The text of a child node, or null.
+        /// </summary>
+        public string Element(string node)
+        {
+            return this.GetString(node);
+        }
+
+        /// <summary>
+        /// A child node as int, or defaultValue when it is missing.
+        /// </summary>
+        public int Element(string node, int defaultValue)
+        {
+            return this.GetInt(node, defaultValue);
+        }
+
+        /// <summary>
+        /// A child node as T, or defaultValue when it is missing.
+        /// </summary>
+        public T GetValue<T>(string name, T defaultValue) where T : struct
+        {
+            return GetValue<T>(this.Root, name) ?? defaultValue;
+        }
+
+        /// <summary>
+        /// The text of a child node of parent, or null.
+        /// </summary>
+        public static string GetValue(XElement parent, string node)
+        {
+            return GetString(parent, node);
+        }
+
+        /// <summary>
+        /// A child node of parent as T, or defaultValue when it is missing.
+        /// </summary>
+        public static T GetValue<T>(XElement parent, string node, T defaultValue) where T : struct
+        {
+            return GetValue<T>(parent, node) ?? defaultValue;
+        }
+
+        /// <summary>
+        /// A child node as T (string, bool or a type Convert reads), or default(T) when it is missing.
+        /// </summary>
+        public T GetXMLValue<T>(string node)
+        {
+            return GetXMLValue(this.Root, node, default(T));
+        }
+
+        /// <summary>
+        /// A child node of parent as T (string, bool or a type Convert reads), or defaultValue when it is missing.
+        /// </summary>
+        public static T GetXMLValue<T>(XElement parent, string node, T defaultValue)
+        {
+            var text = GetString(parent, node);
+            if (text == null)
+            {
+                return defaultValue;
+            }
+
+            if (typeof(T) == typeof(bool))
+            {
+                return (T)(object)text.ToBool();
+            }
+
+            return (T)Convert.ChangeType(text, typeof(T), System.Globalization.CultureInfo.InvariantCulture);
+        }
+
+        public static string GetElementAsString(XElement parent, string node)
+        {
+            return GetString(parent, node);
+        }
+
+        public static bool? GetElementAsBool(XElement parent, string node)
+        {
+            return GetBool(parent, node);
+        }
+
+        public static string GetAttributeAsString(XElement node, string attribute)
+        {
+            return GetStringAttribute(node, attribute);
+        }
+
+        #endregion
     }
 }

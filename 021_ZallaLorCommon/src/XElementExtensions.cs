@@ -22,5 +22,13 @@ namespace ZallaLor.Common
             if (element.Attribute(DateTimeAttribute) != null)
                 XElementBase.SetAttribute(element, DateTimeAttribute, DateTime.UtcNow);
         }
+
+        /// <summary>
+        /// A child node as T, or defaultValue when it is missing (XElementBase.GetXMLValue).
+        /// </summary>
+        public static T GetXMLValue<T>(this XElement element, string node, T defaultValue = default(T))
+        {
+            return XElementBase.GetXMLValue(element, node, defaultValue);
+        }
     }
 }

@@ -60,6 +60,45 @@ namespace ZallaLor.Common
             setter(getValue());
         }
 
+        private string rootName;
+
+        /// <summary>
+        /// Gets or sets the name the root node must carry; setting it validates the root (ValidateRoot), so a root
+        /// of another name leaves the container without one.
+        /// </summary>
+        public string RootName
+        {
+            get
+            {
+                return this.rootName;
+            }
+
+            set
+            {
+                this.rootName = value;
+                this.ValidateRoot(value);
+            }
+        }
+
+        /// <summary>
+        /// Gets the element the container's values are read from and written to (the root).
+        /// </summary>
+        public XElement Container
+        {
+            get { return this.Root; }
+        }
+
+        /// <summary>
+        /// Makes sure the container has the tag: the root itself when it carries that name, else a child of that
+        /// name, added when missing.
+        /// </summary>
+        /// <param name="tag">The tag name.</param>
+        /// <returns>The element of that name.</returns>
+        protected XElement EnsureTagExists(string tag)
+        {
+            return this.Root.Name.LocalName == tag ? this.Root : AddNode(this.Root, tag);
+        }
+
         #region static methods
 
         /// <summary>

@@ -89,5 +89,23 @@ namespace ZallaLor.SystemTypes.Properties {
                 return ResourceManager.GetString("QualetoTemplatesSettingsPath", resourceCulture);
             }
         }
+
+        /// <summary>
+        /// Looks up the settings file Profiles.config.
+        /// </summary>
+        public static string ProfilesSettingsPath {
+            get {
+                return ResourceManager.GetString("ProfilesSettingsPath", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        /// Looks up the settings file Session.config.
+        /// </summary>
+        public static string UserSessionSettingsPath {
+            get {
+                return ResourceManager.GetString("UserSessionSettingsPath", resourceCulture);
+            }
+        }
     }
 }
