@@ -19,11 +19,18 @@ namespace ZallaLor.Client.Common.Tests
         public TemporaryMachineRegistry()
         {
             Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", _folder);
+            string probe = "ZallaLorTests" + Guid.NewGuid().ToString("N");
+            using (var machine = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64))
+            {
+                machine.CreateSubKey(probe).Dispose();
+                bool moved = Directory.Exists(_folder);
+                machine.DeleteSubKeyTree(probe);
+                Assert.True(moved, "HKLM could not be moved to a temporary folder");
+            }
+
             using (var root = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64).CreateSubKey(Constants.ClientRegistryRootPath))
                 root.SetValue("Name", "TestMachine");
             Set("IsAllUser", "True");
-
-            Assert.True(Directory.Exists(_folder), "HKLM was not moved to the temporary folder");
         }
 
         private static RegistryKey ClientKey()
