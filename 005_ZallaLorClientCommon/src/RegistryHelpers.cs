@@ -355,7 +355,7 @@ namespace ZallaLor.Client.Common
 
         private static void CreateKey()
         {
-            CreateSubKey( @"HKEY_CURRENT_USER\Software", "ZallaLor" );
+            CreateSubKey( "Software", "ZallaLor" );
             // Creates only the last level. SOFTWARE\ZallaLor\Qualeto must already exist under HKCU,
             // otherwise nothing is created.
             CreateSubKey( Constants.ClientRegistryRootPath, "Qualeto Client" );
