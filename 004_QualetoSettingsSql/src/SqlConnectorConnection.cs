@@ -21,7 +21,7 @@ namespace Qualeto.Settings.Sql
         internal event EventHandler<SqlPropertyChangedEventArgs<string>> PropertyChanged;
 
         /// <summary>
-        /// Raised for changes made through <see cref="IConnectorConnection"/> by other editors of the connection.
+        /// Watched with PropertyChanged by the connections' name tracking; nothing in this part raises it.
         /// </summary>
         internal event EventHandler<SqlPropertyChangedEventArgs<string>> Updated;
 
@@ -199,17 +199,16 @@ namespace Qualeto.Settings.Sql
                 return null;
             }
 
-            // An existing entry is matched by its key (connection and property); SingleOrDefault throws if
+            // An existing entry is matched by byte-for-byte equal Value; SingleOrDefault throws if
             // more than one entry matches.
             SqlConnectionProperty cp = (SqlConnectionProperty)Properties
-                .SingleOrDefault(x => x.Id.SequenceEqual(property.Id));
+                .SingleOrDefault(x => x.Value.SequenceEqual(property.Value));
             
             // On a match the stored instance is updated and returned, not the argument, so callers
             // should use the returned object.
             if (cp != null) {
                 cp.ConnectorId = property.ConnectorId;
                 cp.PropertyId = property.PropertyId;
-                cp.SetValue(property.GetValue());
                 return cp;
             }
             
