@@ -34,7 +34,9 @@ namespace ZallaLorServer
                 if (edition != null) server.Edition = edition;
                 server.Start();
                 Console.WriteLine($"ZallaLorServer listening on http://127.0.0.1:{port}/ (data: {args[1]}); press Enter to stop");
-                Console.ReadLine();
+                // Without an input (started in the background) it runs until it is ended.
+                if (Console.ReadLine() == null)
+                    System.Threading.Thread.Sleep(System.Threading.Timeout.Infinite);
             }
 
             return 0;

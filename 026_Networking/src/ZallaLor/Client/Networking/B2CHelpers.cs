@@ -67,7 +67,8 @@ namespace ZallaLor.Client.Networking
         private static IPublicClientApplication CreatePublicClientApp()
         {
             PublicClientApplicationBuilder builder = PublicClientApplicationBuilder.Create(ValidAudiences[0]).WithB2CAuthority(Authority);
-            IPublicClientApplication app = (_redirectUrl == null ? builder : builder.WithRedirectUri(_redirectUrl)).Build();
+            // MSAL takes only an absolute URI; a bare application name keeps MSAL's default redirect.
+            IPublicClientApplication app = (Uri.TryCreate(_redirectUrl, UriKind.Absolute, out _) ? builder.WithRedirectUri(_redirectUrl) : builder).Build();
             TokenCacheHelper.GetUserCache(app.UserTokenCache);
             return app;
         }
