@@ -14,6 +14,11 @@ namespace Qualeto.CSCommon
     {
         public static readonly string QualetoApplicationGuid = "{42F87BA6-4FB1-44C1-A06E-ABE0B5D7F5F5}";
         public static readonly string QualetoProductName = "Qualeto";
+        /// <summary>
+        /// The licence manager's message box caption and the name its offline request file starts with.
+        /// </summary>
+        public static readonly string ProductFullName = QualetoProductName;
+        public static readonly string QualetoProductCode = QualetoProductName;
         public static readonly string ProgramDataFolderDirToken = "FolderPath";
         public static readonly string QualetoConfigDirectoryToken = "ConfigFolder";
         public static readonly string QualetoProgramDataPathToken = "DataPath";

@@ -1,0 +1,23 @@
+using Qualeto.CSCommon.Licensing;
+
+namespace Qualeto.CSCommon.Interfaces
+{
+    /// <summary>
+    /// The product licence as the client holds it (registered in the container as QualetoLicense): the
+    /// concurrent-licence login details the main view sets before Login, and the licence holder it reads.
+    /// </summary>
+    public interface IQualetoLicense
+    {
+        string Username { get; set; }
+
+        string Password { get; set; }
+
+        string LicenseHolderObjectId { get; set; }
+
+        string WebServerUrl { get; set; }
+
+        LicenseHolderDto LicenseHolder { get; }
+
+        bool Login();
+    }
+}
