@@ -85,6 +85,14 @@ namespace ZallaLor.Client.Ui.Common.ViewModels
             PropertyChanged?.Invoke(sender, e);
         }
 
+        /// <summary>
+        ///     Raises PropertyChanged for a property computed from others (e.g. a visibility).
+        /// </summary>
+        protected void RaisePropertyChanged(string propertyName)
+        {
+            OnPropertyChanged(propertyName);
+        }
+
         protected void SetNotifyingProperty<T>(Expression<Func<T>> expression, ref T field, T value)
         {
             // A null field never counts as equal, so setting null over null still raises the
