@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Xml.Linq;
 
 namespace ZallaLor.Common
@@ -29,6 +30,14 @@ namespace ZallaLor.Common
         public static T GetXMLValue<T>(this XElement element, string node, T defaultValue = default(T))
         {
             return XElementBase.GetXMLValue(element, node, defaultValue);
+        }
+
+        /// <summary>
+        /// The item nodes under the list node, or null when the list node is missing (XElementBase.GetElements).
+        /// </summary>
+        public static IEnumerable<XElement> GetAsEnumerable(this XElement element, string listNode, string itemNode)
+        {
+            return XElementBase.GetElements(element, listNode, itemNode);
         }
     }
 }
