@@ -26,7 +26,7 @@ namespace Braravik.Engine.Standard
    /// <summary>
    ///    Class provides the toolset for OCRing the documents (images, pdfs)
    /// </summary>
-   public class DocumentProcessor : IDisposable
+   public partial class DocumentProcessor : IDisposable
    {
       private static readonly Logger Logger = LogManager.GetCurrentClassLogger();
       public static int noOfThreads = 1;

@@ -12,7 +12,7 @@ using NLog;
 namespace Braravik.Engine.Standard
 {
 // ReSharper disable once InconsistentNaming
-    public class ImageProcessor : IDisposable
+    public partial class ImageProcessor : IDisposable
     {
         /// <summary>
         /// Holds the image the native calls read. Every public operation uses whatever was last set

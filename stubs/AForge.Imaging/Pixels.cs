@@ -30,17 +30,22 @@ namespace AForge.Imaging
             set => Data[(y * Width + x) * Channels + c] = value;
         }
 
+        /// <summary>Other formats than 8 bpp grey are read as 32 bpp and kept as B, G, R.</summary>
         public static Pixels Read(Bitmap bitmap)
         {
             var grey = bitmap.PixelFormat == PixelFormat.Format8bppIndexed;
-            var source = grey || bitmap.PixelFormat == PixelFormat.Format24bppRgb ? bitmap : bitmap.Clone(new Rectangle(0, 0, bitmap.Width, bitmap.Height), PixelFormat.Format24bppRgb);
             var pixels = new Pixels(bitmap.Width, bitmap.Height, grey ? 1 : 3);
-            var data = source.LockBits(new Rectangle(0, 0, source.Width, source.Height), ImageLockMode.ReadOnly, source.PixelFormat);
+            var data = bitmap.LockBits(new Rectangle(0, 0, bitmap.Width, bitmap.Height), ImageLockMode.ReadOnly, grey ? bitmap.PixelFormat : PixelFormat.Format32bppArgb);
+            var row = new byte[grey ? pixels.Width : pixels.Width * 4];
             for (var y = 0; y < pixels.Height; y++)
-                Marshal.Copy(data.Scan0 + y * data.Stride, pixels.Data, y * pixels.Width * pixels.Channels, pixels.Width * pixels.Channels);
-            source.UnlockBits(data);
-            if (source != bitmap)
-                source.Dispose();
+            {
+                Marshal.Copy(data.Scan0 + y * data.Stride, row, 0, row.Length);
+                for (var x = 0; x < row.Length; x++)
+                    if (grey || x % 4 < 3)
+                        pixels.Data[y * pixels.Width * pixels.Channels + (grey ? x : x / 4 * 3 + x % 4)] = row[x];
+            }
+
+            bitmap.UnlockBits(data);
             return pixels;
         }
 

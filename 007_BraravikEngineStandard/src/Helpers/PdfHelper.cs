@@ -313,8 +313,8 @@ namespace Braravik.Engine.Standard.Helpers
         /// <summary>
         /// Writes the Producer entry straight into the saved file, because PdfDocument.Save sets
         /// its own producer string. The new bytes overwrite the old ones in place, so the file
-        /// length and every cross-reference offset stay the same. The trailing '%' starts a PDF
-        /// comment, so whatever remains of the old value on that line is ignored.
+        /// length and every cross-reference offset stay the same. Spaces blank the rest of the old
+        /// value up to its closing parenthesis, so whatever follows it on that line is kept.
         /// </summary>
         private static void OverwriteProducer(string fileName, long metadataPosition)
         {
@@ -328,7 +328,7 @@ namespace Braravik.Engine.Standard.Helpers
 
                 var originalProducer = prevEncoding.GetBytes("/Producer");
 
-                var replacedProducer = prevEncoding.GetBytes("/Producer(" + Producer + ")%");
+                var replacedProducer = "/Producer(" + Producer + ")";
 
                 // Only the 4096 bytes that start at the Info dictionary's offset are searched. If
                 // "/Producer" is not found in that window, the file is left unchanged.
@@ -344,7 +344,8 @@ namespace Braravik.Engine.Standard.Helpers
                     if (!isFound)
                     {
                         fs.Seek(metadataPosition + j, SeekOrigin.Begin);
-                        fs.Write(replacedProducer, 0, replacedProducer.Length);
+                        var replacement = prevEncoding.GetBytes(replacedProducer.PadRight(Array.IndexOf(buffer, (byte) ')', j) + 1 - j));
+                        fs.Write(replacement, 0, replacement.Length);
                         break;
                     }
                 }

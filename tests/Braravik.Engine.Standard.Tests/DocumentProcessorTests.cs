@@ -1,0 +1,132 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using Braravik.Engine.Standard.Models;
+using DocumentFormat.OpenXml.Packaging;
+using PdfSharp.Pdf;
+using PdfSharp.Pdf.IO;
+using Xunit;
+
+namespace Braravik.Engine.Standard.Tests
+{
+    public class DocumentProcessorTests : Engine
+    {
+        private static int Pages(string file)
+        {
+            using (var reader = new DocumentProcessor())
+            {
+                reader.LoadDocument(file);
+                return reader.PageCount;
+            }
+        }
+
+        [Fact]
+        public void LoadsPngAndTiffAndRasterisesTheirPages()
+        {
+            var png = Page("page.png", g => g.FillRectangle(Brushes.Black, 10, 10, 50, 50));
+            var tiff = File("pages.tif");
+            using (var processor = new DocumentProcessor())
+            {
+                processor.AddPage(new Bitmap(png), false);
+                processor.AddPage(new Bitmap(png), false);
+                Assert.True(processor.SaveTiff(tiff, "", false, 90));
+            }
+
+            using (var processor = new DocumentProcessor())
+            {
+                processor.Open(png, "", false);
+                processor.AddImage(tiff, "", false);
+                Assert.Equal(new[] { DocumentType.ImageFiles, DocumentType.Tiff }, processor.Documents.Select(d => d.Type).ToArray());
+                Assert.Equal(3, processor.PageCount);
+                using (var page = processor.GetOriginalPageImage(processor.Documents[0], 0))
+                    Assert.Equal(Color.Black.ToArgb(), page.GetPixel(20, 20).ToArgb());
+                using (var page = processor.RasterizePage(processor.Documents[1], 1, 300))
+                    Assert.True(page.GetPixel(page.Width / 2, page.Height / 2).GetBrightness() > 0.9);
+            }
+        }
+
+        [Fact]
+        public void WritesEachOutputThatOpensAgain()
+        {
+            using (var processor = new DocumentProcessor())
+            {
+                processor.Open(Page("a.png"), "", false);
+                processor.Open(Page("b.png"), "", false);
+                Assert.True(processor.GeneratePdf(File("image.pdf")));
+                Assert.True(processor.Save(File("searchable.pdf")));
+                Assert.True(processor.Save(File("pages.docx")));
+                Assert.True(processor.Save(File("pages.xlsx")));
+                Assert.True(processor.Save(File("pages.tiff")));
+                Assert.True(processor.Save(File("pages.txt")));
+            }
+
+            Assert.Equal(2, Pages(File("image.pdf")));
+            Assert.Equal(2, Pages(File("searchable.pdf")));
+            Assert.Equal(2, Pages(File("pages.tiff")));
+            using (var docx = WordprocessingDocument.Open(File("pages.docx"), false))
+                Assert.NotNull(docx.MainDocumentPart.Document.Body);
+            using (var xlsx = SpreadsheetDocument.Open(File("pages.xlsx"), false))
+                Assert.Equal(2, xlsx.WorkbookPart.WorksheetParts.Count());
+        }
+
+        [Fact]
+        public void PdfACarriesTheColourProfile()
+        {
+            using (var processor = new DocumentProcessor())
+            {
+                processor.Open(Page("a.png"), "", false);
+                Assert.True(processor.SavePdfA(File("a.pdf"), "", false, (int) PdfAConformanceLevel.PdfA2B));
+                Assert.Equal(PdfAConformanceLevel.None, processor.Config.GetPdfAConformance());
+            }
+
+            var catalog = PdfReader.Open(File("a.pdf"), PdfDocumentOpenMode.Import).Internals.Catalog;
+            var intent = catalog.Elements.GetArray("/OutputIntents").Elements.GetDictionary(0);
+            var profile = intent.Elements.GetDictionary("/DestOutputProfile").Stream.UnfilteredValue;
+            Assert.Equal("acsp", System.Text.Encoding.ASCII.GetString(profile, 36, 4));
+            Assert.Equal(profile.Length, (profile[0] << 24) | (profile[1] << 16) | (profile[2] << 8) | profile[3]);
+            var xmp = System.Text.Encoding.UTF8.GetString(catalog.Elements.GetDictionary("/Metadata").Stream.Value);
+            // PDFsharp 6 writes its own XMP packet on save, in place of the one made from the resx.
+            Assert.Contains("<xmp:CreatorTool>Braravik</xmp:CreatorTool>", xmp);
+        }
+
+        [Fact]
+        public void ZonalOmrTellsFilledFromUnfilled()
+        {
+            var page = Page("omr.png", g =>
+            {
+                g.FillEllipse(Brushes.Black, 100, 100, 60, 60);
+                g.DrawEllipse(new Pen(Color.Black, 3), 300, 100, 60, 60);
+            });
+            using (var processor = new DocumentProcessor())
+            {
+                processor.Open(page, "", false);
+                Assert.Equal("Filled", processor.ZonalOmr(0, new ZoneImage(80, 80, 100, 100, 600, 800)));
+                Assert.Equal("Unfilled", processor.ZonalOmr(0, new ZoneImage(280, 80, 100, 100, 600, 800)));
+            }
+        }
+
+        [Fact]
+        public void MissingOrUnsupportedFilesGiveTheEngineError()
+        {
+            using (var processor = new DocumentProcessor())
+            {
+                var missing = Assert.ThrowsAny<Exception>(() => processor.AddInputFile(File("missing.pdf"), "", false));
+                Assert.Equal("Unable to open the document: missing.pdf", missing.Message);
+                Assert.ThrowsAny<Exception>(() => processor.LoadDocument(File("notes.odt")));
+                processor.Open(Page("a.png"), "", false);
+                var save = Assert.ThrowsAny<Exception>(() => processor.Save(File("out.odt")));
+                Assert.Contains("extension not supported", save.Message);
+            }
+        }
+
+        [Fact]
+        public void EachLanguageNeedsItsOwnOcrData()
+        {
+            var config = new Configure();
+            Assert.ThrowsAny<Exception>(() => config.SetOcrLanguages(OcrLanguage.Polish));
+            OcrData("Dutch");
+            config.SetOcrLanguages(OcrLanguage.Dutch);
+        }
+    }
+}
