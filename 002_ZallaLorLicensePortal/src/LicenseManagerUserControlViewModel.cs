@@ -17,11 +17,11 @@ using Caliburn.Micro;
 using NLog;
 using ZallaLor.Client.Ui.Common.ViewModels;
 using Ubunye.Licensing.Client;
-using Ubunye.Licensing.Client.Extensions;
 using Ubunye.Licensing.Crypto;
 using Ubunye.Licensing.Extensions;
 using Ubunye.Licensing.Types;
 using MessageBox = System.Windows.MessageBox;
+using LicenseStatus = Ubunye.Licensing.Types.LicenseStatus;
 
 namespace ZallaLor.LicensePortal
 {
@@ -123,7 +123,7 @@ namespace ZallaLor.LicensePortal
 
             await DoApiCallAsync(async () =>
             {
-                var response = await LicenseActivation.DeactivateLicense(LicenseKey, QualetoLicense.QualetoVersion(_qualetoLicense));
+                var response = await PortalApi.DeactivateAsync(LicenseKey, LicenseManager.GetComputerIdHash());
 
                 Notes = null;
                 License = null;
@@ -150,7 +150,7 @@ namespace ZallaLor.LicensePortal
 
             await DoApiCallAsync(async () =>
             {
-                var response = await LicenseActivation.VerifyLicense(LicenseKey);
+                var response = await PortalApi.VerifyAsync(LicenseKey);
 
                 LicenseStatus = response.LicenseStatus;
                 RemainingActivations = response.RemainingActivations;
@@ -209,7 +209,7 @@ namespace ZallaLor.LicensePortal
                     { "timestamp", DateTime.UtcNow }
                 };
 
-                var success = await LicenseActivation.PhoneHome(_qualetoLicense.LicenseResponse.LicenseKey, parameters);
+                var success = await PortalApi.PhoneHomeAsync(_qualetoLicense.LicenseResponse.LicenseKey, parameters);
                 var message = success
                     ? Caption.PhoneHomeActivationSuccessful
                     : Caption.PhoneHomeActivationFailed;
@@ -234,14 +234,14 @@ namespace ZallaLor.LicensePortal
             await DoApiCallAsync(async () =>
             {
                 var informationRequest = GetLicenseActivationInformation();
-                var license = await LicenseActivation.ActivateLicense(LicenseKey, informationRequest);
+                var license = await PortalApi.ActivateAsync(LicenseKey, informationRequest);
 
-                if (LicenseActivation.ServerCertificate == null)
+                if (PortalApi.RootCertificate == null)
                 {
                     throw new ApplicationException(Caption.ErrorServerCertificateMissing);
                 }
 
-                LicenseKeyGenerator.VerifyExceptionThrows(LicenseActivation.ServerCertificate.Export(X509ContentType.Cert));
+                LicenseKeyGenerator.VerifyExceptionThrows(PortalApi.RootCertificate.Export(X509ContentType.Cert));
 
                 _qualetoLicense = (QualetoLicense)IoC.Get<IQualetoLicense>();
                 QualetoLicense.CreateLicenseFile(QualetoConstants.QualetoLicenseFileName, license);

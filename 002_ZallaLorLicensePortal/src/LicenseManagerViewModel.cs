@@ -21,7 +21,7 @@ public class LicenseManagerViewModel : ViewModelBase
   public LicenseManagerViewModel(Window owner)
    : base(owner)
   {
-    licenseManagerContentControl = new ContentControl(owner);
+    licenseManagerContentControl = new LicenseManagerUserControl(owner);
   }
 
   public ContentControl LicenseManagerContentControl
