@@ -43,6 +43,7 @@ namespace Qualeto.Connector.RenmeNex
         private readonly ObservableCollection<UserFolder> _folders = new ThreadSafeObservableCollection<UserFolder>();
         private string _targetFolderPath;
         private FolderService _folderService;
+        private string _locale = "";
 
         #endregion
 
@@ -133,7 +134,12 @@ namespace Qualeto.Connector.RenmeNex
 
         public void SetLocale(string locale)
         {
+            _locale = locale ?? "";
         }
+
+        public string Language => _locale.Split('-')[0];
+
+        public string Country => _locale.Contains("-") ? _locale.Substring(_locale.IndexOf('-') + 1) : "";
 
         /// <summary>
         /// Shows the setup dialog. Cancelling restores the settings that were in place before it

@@ -4,13 +4,13 @@ using Qualeto.Connector.RenmeNex.Api.Classes.Exceptions;
 
 namespace Qualeto.Connector.RenmeNex.Helpers
 {
-    public class ExceptionHelper
+    public static class ExceptionHelper
     {
         /// <summary>
         /// Flattens an exception into readable lines for the user, one line per message, and drops
         /// blank lines.
         /// </summary>
-        public static string GetExceptionMessage(Exception ex)
+        public static string GetExceptionMessage(this Exception ex)
         {
             StringBuilder sb = new StringBuilder();
 

@@ -16,7 +16,7 @@ namespace Qualeto.Connector.RenmeNex.Helpers
         /// Turns every forward slash into a backslash, then collapses runs of backslashes, so
         /// "a//b\\\\c" becomes "a\b\c".
         /// </summary>
-        public static string FixForwardAndBackSlashesInString(string folderPath)
+        public static string FixForwardAndBackSlashesInString(this string folderPath)
         {
             while(folderPath.Contains("/"))
                 folderPath = folderPath.Replace("/", "\\");

@@ -19,7 +19,7 @@ namespace Qualeto.Connector.RenmeNex.Api.Classes
         public FolderService(IConnection connection, IResponseParser parser) : base(connection, parser)
         {
         }
-        public async Task<NodeEntryWrapper<NodeEntry>> GetUserRootFolder(CancellationToken token)
+        public async Task<NodeEntryWrapper<NodeEntry>> GetUserRootFolder(CancellationToken token = default)
         {
             CheckConnection();
 
@@ -54,7 +54,7 @@ namespace Qualeto.Connector.RenmeNex.Api.Classes
 
             return folders;
         }
-        public async Task<EntriesListWrapper<NodeEntryWrapper<NodeEntry>>> GetFoldersById(string id, CancellationToken token)
+        public async Task<EntriesListWrapper<NodeEntryWrapper<NodeEntry>>> GetFoldersById(string id, CancellationToken token = default)
         {
             CheckConnection();
 
@@ -173,7 +173,7 @@ namespace Qualeto.Connector.RenmeNex.Api.Classes
 
             return node.CreatedNode;
         }
-        public async Task<NodeEntryWrapper<NodeEntry>> GetUserSharedFolder(CancellationToken token)
+        public async Task<NodeEntryWrapper<NodeEntry>> GetUserSharedFolder(CancellationToken token = default)
         {
             CheckConnection();
 
@@ -182,7 +182,7 @@ namespace Qualeto.Connector.RenmeNex.Api.Classes
             return folder;
         }
 
-        public async Task<string> FindFolderId(string[] folders, CancellationToken token)
+        public async Task<string> FindFolderId(string[] folders, CancellationToken token = default)
         {
             string currentParent = folders[0];
             NodeEntry subFolder = null;

@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using Qualeto.Connector.RenmeNex.Api.Classes;
 using Qualeto.Connector.RenmeNex.Api.Classes.Models;
 using Qualeto.Connector.RenmeNex.Api.Classes.Models.Repository_API;
-using Qualeto.Connector.RenmeNex.Api.Classes.Results;
 using Qualeto.Connector.RenmeNex.Api.Interfaces;
 using Qualeto.Connector.RenmeNex.Api.Resources;
 using RestSharp;

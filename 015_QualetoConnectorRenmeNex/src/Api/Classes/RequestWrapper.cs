@@ -20,7 +20,7 @@ namespace Qualeto.Connector.RenmeNex.Api.Classes
             set { _ticket = value; }
         }
 
-        public RequestWrapper(string ticket)
+        public RequestWrapper(string ticket = null)
         {
             Ticket = ticket;
         }

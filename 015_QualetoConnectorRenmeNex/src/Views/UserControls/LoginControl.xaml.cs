@@ -4,6 +4,7 @@ using System.Windows.Controls;
 using Qualeto.Connector.RenmeNex.Helpers;
 using Qualeto.Connector.RenmeNex.ViewModels;
 using Qualeto.Types;
+using ZallaLor.Client.Ui.Common;
 
 namespace Qualeto.Connector.RenmeNex.Views.UserControls
 {

@@ -23,7 +23,7 @@ namespace Qualeto.Connector.RenmeNex.Api.Classes.Models
                 // A null name throws a NullReferenceException here instead of the property
                 // exception.
                 if (value.IndexOfAny(Path.GetInvalidFileNameChars()) != -1)
-                    throw new RenmeNexPropertyException("Name", Resources.IllegalFileName + " *\"<>\\/?:| " + Resources.OrEndsIn + "\".\".");
+                    throw new RenmeNexPropertyException("Name", RenmeNex.Properties.Resources.IllegalFileName + " *\"<>\\/?:| " + RenmeNex.Properties.Resources.OrEndsIn + "\".\".");
 
                 _name = value;
             }
