@@ -3790,5 +3790,1421 @@ namespace ZallaLor.Client.UserControls.Properties {
                 return ResourceManager.GetString("Yes", resourceCulture);
             }
         }
+        
+        public static string APTGNDSCNLCLINT_RCYTE {
+            get {
+                return ResourceManager.GetString("APTGNDSCNLCLINT_RCYTE", resourceCulture);
+            }
+        }
+        
+        public static string APTGNDSCNLCLINT_THMNLS {
+            get {
+                return ResourceManager.GetString("APTGNDSCNLCLINT_THMNLS", resourceCulture);
+            }
+        }
+        
+        public static string ATA_REPLACE_LANGUAGE {
+            get {
+                return ResourceManager.GetString("ATA_REPLACE_LANGUAGE", resourceCulture);
+            }
+        }
+        
+        public static string AcquireCanceled {
+            get {
+                return ResourceManager.GetString("AcquireCanceled", resourceCulture);
+            }
+        }
+        
+        public static string AddRegex {
+            get {
+                return ResourceManager.GetString("AddRegex", resourceCulture);
+            }
+        }
+        
+        public static string AlwaysAsks {
+            get {
+                return ResourceManager.GetString("AlwaysAsks", resourceCulture);
+            }
+        }
+        
+        public static string ApplicationTitle {
+            get {
+                return ResourceManager.GetString("ApplicationTitle", resourceCulture);
+            }
+        }
+        
+        public static string AreYouSure {
+            get {
+                return ResourceManager.GetString("AreYouSure", resourceCulture);
+            }
+        }
+        
+        public static string AutoDeleteUploadedDocumentsCaption {
+            get {
+                return ResourceManager.GetString("AutoDeleteUploadedDocumentsCaption", resourceCulture);
+            }
+        }
+        
+        public static string AutoSelectLastTemplateCaption {
+            get {
+                return ResourceManager.GetString("AutoSelectLastTemplateCaption", resourceCulture);
+            }
+        }
+        
+        public static string AutomaticallySelectLastTemplate {
+            get {
+                return ResourceManager.GetString("AutomaticallySelectLastTemplate", resourceCulture);
+            }
+        }
+        
+        public static string AvailableExpressions {
+            get {
+                return ResourceManager.GetString("AvailableExpressions", resourceCulture);
+            }
+        }
+        
+        public static string BusyReloadCaption {
+            get {
+                return ResourceManager.GetString("BusyReloadCaption", resourceCulture);
+            }
+        }
+        
+        public static string CMMON_UNDO {
+            get {
+                return ResourceManager.GetString("CMMON_UNDO", resourceCulture);
+            }
+        }
+        
+        public static string Cancel {
+            get {
+                return ResourceManager.GetString("Cancel", resourceCulture);
+            }
+        }
+        
+        public static string CancelLabel {
+            get {
+                return ResourceManager.GetString("CancelLabel", resourceCulture);
+            }
+        }
+        
+        public static string CannotClearDocuments {
+            get {
+                return ResourceManager.GetString("CannotClearDocuments", resourceCulture);
+            }
+        }
+        
+        public static string Caption_Info {
+            get {
+                return ResourceManager.GetString("Caption_Info", resourceCulture);
+            }
+        }
+        
+        public static string CheckingWebServerLicense {
+            get {
+                return ResourceManager.GetString("CheckingWebServerLicense", resourceCulture);
+            }
+        }
+        
+        public static string ClearAnswersCaption {
+            get {
+                return ResourceManager.GetString("ClearAnswersCaption", resourceCulture);
+            }
+        }
+        
+        public static string ClearQuestion {
+            get {
+                return ResourceManager.GetString("ClearQuestion", resourceCulture);
+            }
+        }
+        
+        public static string ClearSavedUser {
+            get {
+                return ResourceManager.GetString("ClearSavedUser", resourceCulture);
+            }
+        }
+        
+        public static string ClearSavedUserNameButton {
+            get {
+                return ResourceManager.GetString("ClearSavedUserNameButton", resourceCulture);
+            }
+        }
+        
+        public static string ClearValuesTooltip {
+            get {
+                return ResourceManager.GetString("ClearValuesTooltip", resourceCulture);
+            }
+        }
+        
+        public static string CloudAddressMissing {
+            get {
+                return ResourceManager.GetString("CloudAddressMissing", resourceCulture);
+            }
+        }
+        
+        public static string ComboItemPdfA1A {
+            get {
+                return ResourceManager.GetString("ComboItemPdfA1A", resourceCulture);
+            }
+        }
+        
+        public static string ComboItemPdfA1B {
+            get {
+                return ResourceManager.GetString("ComboItemPdfA1B", resourceCulture);
+            }
+        }
+        
+        public static string ComboItemPdfA2A {
+            get {
+                return ResourceManager.GetString("ComboItemPdfA2A", resourceCulture);
+            }
+        }
+        
+        public static string ComboItemPdfA3U {
+            get {
+                return ResourceManager.GetString("ComboItemPdfA3U", resourceCulture);
+            }
+        }
+        
+        public static string ComboItemPdfA4L {
+            get {
+                return ResourceManager.GetString("ComboItemPdfA4L", resourceCulture);
+            }
+        }
+        
+        public static string Common_Cancel {
+            get {
+                return ResourceManager.GetString("Common_Cancel", resourceCulture);
+            }
+        }
+        
+        public static string Common_WhatsNew {
+            get {
+                return ResourceManager.GetString("Common_WhatsNew", resourceCulture);
+            }
+        }
+        
+        public static string Compare_Original {
+            get {
+                return ResourceManager.GetString("Compare_Original", resourceCulture);
+            }
+        }
+        
+        public static string Compare_Result {
+            get {
+                return ResourceManager.GetString("Compare_Result", resourceCulture);
+            }
+        }
+        
+        public static string ComposedDocumentsCaption {
+            get {
+                return ResourceManager.GetString("ComposedDocumentsCaption", resourceCulture);
+            }
+        }
+        
+        public static string CompositionUploadPendingQuestion {
+            get {
+                return ResourceManager.GetString("CompositionUploadPendingQuestion", resourceCulture);
+            }
+        }
+        
+        public static string Compositions {
+            get {
+                return ResourceManager.GetString("Compositions", resourceCulture);
+            }
+        }
+        
+        public static string ConnectionTimeout {
+            get {
+                return ResourceManager.GetString("ConnectionTimeout", resourceCulture);
+            }
+        }
+        
+        public static string ConnectorsInstanceIdsInvalid {
+            get {
+                return ResourceManager.GetString("ConnectorsInstanceIdsInvalid", resourceCulture);
+            }
+        }
+        
+        public static string Content {
+            get {
+                return ResourceManager.GetString("Content", resourceCulture);
+            }
+        }
+        
+        public static string ContinueLabel {
+            get {
+                return ResourceManager.GetString("ContinueLabel", resourceCulture);
+            }
+        }
+        
+        public static string CurrentItemOfTotalProcessed {
+            get {
+                return ResourceManager.GetString("CurrentItemOfTotalProcessed", resourceCulture);
+            }
+        }
+        
+        public static string DESKTOPCLIENTMAINVIEWMODEL_API_CAPTION {
+            get {
+                return ResourceManager.GetString("DESKTOPCLIENTMAINVIEWMODEL_API_CAPTION", resourceCulture);
+            }
+        }
+        
+        public static string DESKTOPCLIENTMAINVIEWMODEL_CLEAR_COMPOSITION_TOOLTIP {
+            get {
+                return ResourceManager.GetString("DESKTOPCLIENTMAINVIEWMODEL_CLEAR_COMPOSITION_TOOLTIP", resourceCulture);
+            }
+        }
+        
+        public static string DESKTOPCLIENTMAINVIEWMODEL_CLEAR_DOCUMENTS_CAPTION {
+            get {
+                return ResourceManager.GetString("DESKTOPCLIENTMAINVIEWMODEL_CLEAR_DOCUMENTS_CAPTION", resourceCulture);
+            }
+        }
+        
+        public static string DESKTOPCLIENTMAINVIEWMODEL_CLEAR_DOCUMENTS_TOOLTIP {
+            get {
+                return ResourceManager.GetString("DESKTOPCLIENTMAINVIEWMODEL_CLEAR_DOCUMENTS_TOOLTIP", resourceCulture);
+            }
+        }
+        
+        public static string DESKTOPCLIENTMAINVIEWMODEL_CROP_CAPTION {
+            get {
+                return ResourceManager.GetString("DESKTOPCLIENTMAINVIEWMODEL_CROP_CAPTION", resourceCulture);
+            }
+        }
+        
+        public static string DESKTOPCLIENTMAINVIEWMODEL_CROP_TOOLTIP {
+            get {
+                return ResourceManager.GetString("DESKTOPCLIENTMAINVIEWMODEL_CROP_TOOLTIP", resourceCulture);
+            }
+        }
+        
+        public static string DESKTOPCLIENTMAINVIEWMODEL_DELETE_BLANK_PAGES_CAPTION {
+            get {
+                return ResourceManager.GetString("DESKTOPCLIENTMAINVIEWMODEL_DELETE_BLANK_PAGES_CAPTION", resourceCulture);
+            }
+        }
+        
+        public static string DESKTOPCLIENTMAINVIEWMODEL_DELETE_BLANK_PAGES_TOOLTIP {
+            get {
+                return ResourceManager.GetString("DESKTOPCLIENTMAINVIEWMODEL_DELETE_BLANK_PAGES_TOOLTIP", resourceCulture);
+            }
+        }
+        
+        public static string DESKTOPCLIENTMAINVIEWMODEL_DELETE_PAGES_CAPTION {
+            get {
+                return ResourceManager.GetString("DESKTOPCLIENTMAINVIEWMODEL_DELETE_PAGES_CAPTION", resourceCulture);
+            }
+        }
+        
+        public static string DESKTOPCLIENTMAINVIEWMODEL_DOCUMENTS_CAPTION {
+            get {
+                return ResourceManager.GetString("DESKTOPCLIENTMAINVIEWMODEL_DOCUMENTS_CAPTION", resourceCulture);
+            }
+        }
+        
+        public static string DESKTOPCLIENTMAINVIEWMODEL_FLIP_PAGE_CAPTION {
+            get {
+                return ResourceManager.GetString("DESKTOPCLIENTMAINVIEWMODEL_FLIP_PAGE_CAPTION", resourceCulture);
+            }
+        }
+        
+        public static string DESKTOPCLIENTMAINVIEWMODEL_FLIP_PAGE_TOOLTIP {
+            get {
+                return ResourceManager.GetString("DESKTOPCLIENTMAINVIEWMODEL_FLIP_PAGE_TOOLTIP", resourceCulture);
+            }
+        }
+        
+        public static string DESKTOPCLIENTMAINVIEWMODEL_INSERT_BLANK_PAGE_CAPTION {
+            get {
+                return ResourceManager.GetString("DESKTOPCLIENTMAINVIEWMODEL_INSERT_BLANK_PAGE_CAPTION", resourceCulture);
+            }
+        }
+        
+        public static string DESKTOPCLIENTMAINVIEWMODEL_INSERT_BLANK_PAGE_TOOLTIP {
+            get {
+                return ResourceManager.GetString("DESKTOPCLIENTMAINVIEWMODEL_INSERT_BLANK_PAGE_TOOLTIP", resourceCulture);
+            }
+        }
+        
+        public static string DESKTOPCLIENTMAINVIEWMODEL_INSERT_SPLITTER_PAGE_CAPTION {
+            get {
+                return ResourceManager.GetString("DESKTOPCLIENTMAINVIEWMODEL_INSERT_SPLITTER_PAGE_CAPTION", resourceCulture);
+            }
+        }
+        
+        public static string DESKTOPCLIENTMAINVIEWMODEL_INSERT_SPLITTER_PAGE_TOOLTIP {
+            get {
+                return ResourceManager.GetString("DESKTOPCLIENTMAINVIEWMODEL_INSERT_SPLITTER_PAGE_TOOLTIP", resourceCulture);
+            }
+        }
+        
+        public static string DESKTOPCLIENTMAINVIEWMODEL_LARGE_THUMBNAILS {
+            get {
+                return ResourceManager.GetString("DESKTOPCLIENTMAINVIEWMODEL_LARGE_THUMBNAILS", resourceCulture);
+            }
+        }
+        
+        public static string DESKTOPCLIENTMAINVIEWMODEL_LOADING_DOCUMENT_CAPTION {
+            get {
+                return ResourceManager.GetString("DESKTOPCLIENTMAINVIEWMODEL_LOADING_DOCUMENT_CAPTION", resourceCulture);
+            }
+        }
+        
+        public static string DESKTOPCLIENTMAINVIEWMODEL_MEDIUM_THUMBNAILS {
+            get {
+                return ResourceManager.GetString("DESKTOPCLIENTMAINVIEWMODEL_MEDIUM_THUMBNAILS", resourceCulture);
+            }
+        }
+        
+        public static string DESKTOPCLIENTMAINVIEWMODEL_MERGE_CAPTION {
+            get {
+                return ResourceManager.GetString("DESKTOPCLIENTMAINVIEWMODEL_MERGE_CAPTION", resourceCulture);
+            }
+        }
+        
+        public static string DESKTOPCLIENTMAINVIEWMODEL_NO_BUTTON_CAPTION {
+            get {
+                return ResourceManager.GetString("DESKTOPCLIENTMAINVIEWMODEL_NO_BUTTON_CAPTION", resourceCulture);
+            }
+        }
+        
+        public static string DESKTOPCLIENTMAINVIEWMODEL_OVERWRITE_CAPTION {
+            get {
+                return ResourceManager.GetString("DESKTOPCLIENTMAINVIEWMODEL_OVERWRITE_CAPTION", resourceCulture);
+            }
+        }
+        
+        public static string DESKTOPCLIENTMAINVIEWMODEL_PAGE_CAPTION {
+            get {
+                return ResourceManager.GetString("DESKTOPCLIENTMAINVIEWMODEL_PAGE_CAPTION", resourceCulture);
+            }
+        }
+        
+        public static string DESKTOPCLIENTMAINVIEWMODEL_QUESTIONS_CAPTION {
+            get {
+                return ResourceManager.GetString("DESKTOPCLIENTMAINVIEWMODEL_QUESTIONS_CAPTION", resourceCulture);
+            }
+        }
+        
+        public static string DESKTOPCLIENTMAINVIEWMODEL_RELOAD_HOTFOLDERS_CAPTION {
+            get {
+                return ResourceManager.GetString("DESKTOPCLIENTMAINVIEWMODEL_RELOAD_HOTFOLDERS_CAPTION", resourceCulture);
+            }
+        }
+        
+        public static string DESKTOPCLIENTMAINVIEWMODEL_RELOAD_HOT_FOLDERS_TOOLTIP {
+            get {
+                return ResourceManager.GetString("DESKTOPCLIENTMAINVIEWMODEL_RELOAD_HOT_FOLDERS_TOOLTIP", resourceCulture);
+            }
+        }
+        
+        public static string DESKTOPCLIENTMAINVIEWMODEL_REMOVE_DOCUMENT_CAPTION {
+            get {
+                return ResourceManager.GetString("DESKTOPCLIENTMAINVIEWMODEL_REMOVE_DOCUMENT_CAPTION", resourceCulture);
+            }
+        }
+        
+        public static string DESKTOPCLIENTMAINVIEWMODEL_REMOVE_DOCUMENT_TOOLTIP {
+            get {
+                return ResourceManager.GetString("DESKTOPCLIENTMAINVIEWMODEL_REMOVE_DOCUMENT_TOOLTIP", resourceCulture);
+            }
+        }
+        
+        public static string DESKTOPCLIENTMAINVIEWMODEL_RESET_ZOOM_TOOLTIP {
+            get {
+                return ResourceManager.GetString("DESKTOPCLIENTMAINVIEWMODEL_RESET_ZOOM_TOOLTIP", resourceCulture);
+            }
+        }
+        
+        public static string DESKTOPCLIENTMAINVIEWMODEL_ROTATE_PAGE_CCW_CAPTION {
+            get {
+                return ResourceManager.GetString("DESKTOPCLIENTMAINVIEWMODEL_ROTATE_PAGE_CCW_CAPTION", resourceCulture);
+            }
+        }
+        
+        public static string DESKTOPCLIENTMAINVIEWMODEL_ROTATE_PAGE_CCW_TOOLTIP {
+            get {
+                return ResourceManager.GetString("DESKTOPCLIENTMAINVIEWMODEL_ROTATE_PAGE_CCW_TOOLTIP", resourceCulture);
+            }
+        }
+        
+        public static string DESKTOPCLIENTMAINVIEWMODEL_ROTATE_PAGE_CW_CAPTION {
+            get {
+                return ResourceManager.GetString("DESKTOPCLIENTMAINVIEWMODEL_ROTATE_PAGE_CW_CAPTION", resourceCulture);
+            }
+        }
+        
+        public static string DESKTOPCLIENTMAINVIEWMODEL_ROTATE_PAGE_CW_TOOLTIP {
+            get {
+                return ResourceManager.GetString("DESKTOPCLIENTMAINVIEWMODEL_ROTATE_PAGE_CW_TOOLTIP", resourceCulture);
+            }
+        }
+        
+        public static string DESKTOPCLIENTMAINVIEWMODEL_SAVE_AS_CAPTION {
+            get {
+                return ResourceManager.GetString("DESKTOPCLIENTMAINVIEWMODEL_SAVE_AS_CAPTION", resourceCulture);
+            }
+        }
+        
+        public static string DESKTOPCLIENTMAINVIEWMODEL_SAVE_AS_TOOLTIP {
+            get {
+                return ResourceManager.GetString("DESKTOPCLIENTMAINVIEWMODEL_SAVE_AS_TOOLTIP", resourceCulture);
+            }
+        }
+        
+        public static string DESKTOPCLIENTMAINVIEWMODEL_SAVE_COMPOSITION_CAPTION {
+            get {
+                return ResourceManager.GetString("DESKTOPCLIENTMAINVIEWMODEL_SAVE_COMPOSITION_CAPTION", resourceCulture);
+            }
+        }
+        
+        public static string DESKTOPCLIENTMAINVIEWMODEL_SAVE_COMPOSITION_TOOLTIP {
+            get {
+                return ResourceManager.GetString("DESKTOPCLIENTMAINVIEWMODEL_SAVE_COMPOSITION_TOOLTIP", resourceCulture);
+            }
+        }
+        
+        public static string DESKTOPCLIENTMAINVIEWMODEL_SAVE_DOCUMENT_MESSAGE {
+            get {
+                return ResourceManager.GetString("DESKTOPCLIENTMAINVIEWMODEL_SAVE_DOCUMENT_MESSAGE", resourceCulture);
+            }
+        }
+        
+        public static string DESKTOPCLIENTMAINVIEWMODEL_SAVE_PDF_TOOLTIP {
+            get {
+                return ResourceManager.GetString("DESKTOPCLIENTMAINVIEWMODEL_SAVE_PDF_TOOLTIP", resourceCulture);
+            }
+        }
+        
+        public static string DESKTOPCLIENTMAINVIEWMODEL_SMALL_THUMBNAILS {
+            get {
+                return ResourceManager.GetString("DESKTOPCLIENTMAINVIEWMODEL_SMALL_THUMBNAILS", resourceCulture);
+            }
+        }
+        
+        public static string DESKTOPCLIENTMAINVIEWMODEL_UNDO_DELETE_PAGES_TOOLTIP {
+            get {
+                return ResourceManager.GetString("DESKTOPCLIENTMAINVIEWMODEL_UNDO_DELETE_PAGES_TOOLTIP", resourceCulture);
+            }
+        }
+        
+        public static string DESKTOPCLIENTMAINVIEWMODEL_XLARGE_THUMBNAILS {
+            get {
+                return ResourceManager.GetString("DESKTOPCLIENTMAINVIEWMODEL_XLARGE_THUMBNAILS", resourceCulture);
+            }
+        }
+        
+        public static string DESKTOPCLIENTMAINVIEWMODEL_YES_BUTTON_CAPTION {
+            get {
+                return ResourceManager.GetString("DESKTOPCLIENTMAINVIEWMODEL_YES_BUTTON_CAPTION", resourceCulture);
+            }
+        }
+        
+        public static string DLT {
+            get {
+                return ResourceManager.GetString("DLT", resourceCulture);
+            }
+        }
+        
+        public static string Delete {
+            get {
+                return ResourceManager.GetString("Delete", resourceCulture);
+            }
+        }
+        
+        public static string DeleteExpressions {
+            get {
+                return ResourceManager.GetString("DeleteExpressions", resourceCulture);
+            }
+        }
+        
+        public static string Disable {
+            get {
+                return ResourceManager.GetString("Disable", resourceCulture);
+            }
+        }
+        
+        public static string DocumentSave {
+            get {
+                return ResourceManager.GetString("DocumentSave", resourceCulture);
+            }
+        }
+        
+        public static string Document_SuccessMsg {
+            get {
+                return ResourceManager.GetString("Document_SuccessMsg", resourceCulture);
+            }
+        }
+        
+        public static string Documents {
+            get {
+                return ResourceManager.GetString("Documents", resourceCulture);
+            }
+        }
+        
+        public static string DocumentsInCompositionWarning {
+            get {
+                return ResourceManager.GetString("DocumentsInCompositionWarning", resourceCulture);
+            }
+        }
+        
+        public static string DontSaveCaption {
+            get {
+                return ResourceManager.GetString("DontSaveCaption", resourceCulture);
+            }
+        }
+        
+        public static string DownloadTemplatesBusyMessage {
+            get {
+                return ResourceManager.GetString("DownloadTemplatesBusyMessage", resourceCulture);
+            }
+        }
+        
+        public static string Enable {
+            get {
+                return ResourceManager.GetString("Enable", resourceCulture);
+            }
+        }
+        
+        public static string EnabledCaption {
+            get {
+                return ResourceManager.GetString("EnabledCaption", resourceCulture);
+            }
+        }
+        
+        public static string EnabledExpressions {
+            get {
+                return ResourceManager.GetString("EnabledExpressions", resourceCulture);
+            }
+        }
+        
+        public static string EnterRegex {
+            get {
+                return ResourceManager.GetString("EnterRegex", resourceCulture);
+            }
+        }
+        
+        public static string Enterphrase {
+            get {
+                return ResourceManager.GetString("Enterphrase", resourceCulture);
+            }
+        }
+        
+        public static string ErrorSavingSettings {
+            get {
+                return ResourceManager.GetString("ErrorSavingSettings", resourceCulture);
+            }
+        }
+        
+        public static string ExpressionEditorDuplicate {
+            get {
+                return ResourceManager.GetString("ExpressionEditorDuplicate", resourceCulture);
+            }
+        }
+        
+        public static string ExpressionEditorDuplicateDesc {
+            get {
+                return ResourceManager.GetString("ExpressionEditorDuplicateDesc", resourceCulture);
+            }
+        }
+        
+        public static string ExpressionEditorPAttern {
+            get {
+                return ResourceManager.GetString("ExpressionEditorPAttern", resourceCulture);
+            }
+        }
+        
+        public static string Expressions {
+            get {
+                return ResourceManager.GetString("Expressions", resourceCulture);
+            }
+        }
+        
+        public static string FileSystemQuestionCaption {
+            get {
+                return ResourceManager.GetString("FileSystemQuestionCaption", resourceCulture);
+            }
+        }
+        
+        public static string Files {
+            get {
+                return ResourceManager.GetString("Files", resourceCulture);
+            }
+        }
+        
+        public static string FilterTooltip {
+            get {
+                return ResourceManager.GetString("FilterTooltip", resourceCulture);
+            }
+        }
+        
+        public static string FolderOrShareCaption {
+            get {
+                return ResourceManager.GetString("FolderOrShareCaption", resourceCulture);
+            }
+        }
+        
+        public static string GLBLSTNGSVLDTR_DELETE {
+            get {
+                return ResourceManager.GetString("GLBLSTNGSVLDTR_DELETE", resourceCulture);
+            }
+        }
+        
+        public static string Generic_Remove {
+            get {
+                return ResourceManager.GetString("Generic_Remove", resourceCulture);
+            }
+        }
+        
+        public static string HideOpenTemplateButton {
+            get {
+                return ResourceManager.GetString("HideOpenTemplateButton", resourceCulture);
+            }
+        }
+        
+        public static string HideUploadScreenCaption {
+            get {
+                return ResourceManager.GetString("HideUploadScreenCaption", resourceCulture);
+            }
+        }
+        
+        public static string HighlightControl_DeleteCaption {
+            get {
+                return ResourceManager.GetString("HighlightControl_DeleteCaption", resourceCulture);
+            }
+        }
+        
+        public static string HotFolderRemoveQuestion {
+            get {
+                return ResourceManager.GetString("HotFolderRemoveQuestion", resourceCulture);
+            }
+        }
+        
+        public static string IMGPRCSSNGMNGR_BINARIZATION {
+            get {
+                return ResourceManager.GetString("IMGPRCSSNGMNGR_BINARIZATION", resourceCulture);
+            }
+        }
+        
+        public static string IMGPRCSSNGMNGR_DELETE_BORDER {
+            get {
+                return ResourceManager.GetString("IMGPRCSSNGMNGR_DELETE_BORDER", resourceCulture);
+            }
+        }
+        
+        public static string IMGPRCSSNGMNGR_DEL_EMPTY_PAGE {
+            get {
+                return ResourceManager.GetString("IMGPRCSSNGMNGR_DEL_EMPTY_PAGE", resourceCulture);
+            }
+        }
+        
+        public static string IMGPRCSSNGMNGR_DEL_WHITESPACE {
+            get {
+                return ResourceManager.GetString("IMGPRCSSNGMNGR_DEL_WHITESPACE", resourceCulture);
+            }
+        }
+        
+        public static string IMGPRCSSNGMNGR_DENOISE {
+            get {
+                return ResourceManager.GetString("IMGPRCSSNGMNGR_DENOISE", resourceCulture);
+            }
+        }
+        
+        public static string IMGPRCSSNGMNGR_DENOISE_DOT_REMOVAL {
+            get {
+                return ResourceManager.GetString("IMGPRCSSNGMNGR_DENOISE_DOT_REMOVAL", resourceCulture);
+            }
+        }
+        
+        public static string IMGPRCSSNGMNGR_DENOISE_SMOOTHING {
+            get {
+                return ResourceManager.GetString("IMGPRCSSNGMNGR_DENOISE_SMOOTHING", resourceCulture);
+            }
+        }
+        
+        public static string IMGPRCSSNGMNGR_DESKEW {
+            get {
+                return ResourceManager.GetString("IMGPRCSSNGMNGR_DESKEW", resourceCulture);
+            }
+        }
+        
+        public static string IMGPRCSSNGMNGR_INVERT_TEXT {
+            get {
+                return ResourceManager.GetString("IMGPRCSSNGMNGR_INVERT_TEXT", resourceCulture);
+            }
+        }
+        
+        public static string IMGPRCSSNGMNGR_LINE_REMOVAL {
+            get {
+                return ResourceManager.GetString("IMGPRCSSNGMNGR_LINE_REMOVAL", resourceCulture);
+            }
+        }
+        
+        public static string IMGPRCSSNGMNGR_ORIENTATION {
+            get {
+                return ResourceManager.GetString("IMGPRCSSNGMNGR_ORIENTATION", resourceCulture);
+            }
+        }
+        
+        public static string IMGPRCSSNGMNGR_PUNCH_HOLE_REMOVAL {
+            get {
+                return ResourceManager.GetString("IMGPRCSSNGMNGR_PUNCH_HOLE_REMOVAL", resourceCulture);
+            }
+        }
+        
+        public static string Images {
+            get {
+                return ResourceManager.GetString("Images", resourceCulture);
+            }
+        }
+        
+        public static string InvalidUserNameOrPassword {
+            get {
+                return ResourceManager.GetString("InvalidUserNameOrPassword", resourceCulture);
+            }
+        }
+        
+        public static string IsRegex {
+            get {
+                return ResourceManager.GetString("IsRegex", resourceCulture);
+            }
+        }
+        
+        public static string LicenseSplashDemoMode {
+            get {
+                return ResourceManager.GetString("LicenseSplashDemoMode", resourceCulture);
+            }
+        }
+        
+        public static string LicenseStatusActivated {
+            get {
+                return ResourceManager.GetString("LicenseStatusActivated", resourceCulture);
+            }
+        }
+        
+        public static string LicenseStatusExpired {
+            get {
+                return ResourceManager.GetString("LicenseStatusExpired", resourceCulture);
+            }
+        }
+        
+        public static string LicenseStatusIssue {
+            get {
+                return ResourceManager.GetString("LicenseStatusIssue", resourceCulture);
+            }
+        }
+        
+        public static string LogFiles {
+            get {
+                return ResourceManager.GetString("LogFiles", resourceCulture);
+            }
+        }
+        
+        public static string Login {
+            get {
+                return ResourceManager.GetString("Login", resourceCulture);
+            }
+        }
+        
+        public static string MainWindowView_ExplrTabHeader_Caption {
+            get {
+                return ResourceManager.GetString("MainWindowView_ExplrTabHeader_Caption", resourceCulture);
+            }
+        }
+        
+        public static string ManageProfiles {
+            get {
+                return ResourceManager.GetString("ManageProfiles", resourceCulture);
+            }
+        }
+        
+        public static string NoAccess {
+            get {
+                return ResourceManager.GetString("NoAccess", resourceCulture);
+            }
+        }
+        
+        public static string NoCameraFound {
+            get {
+                return ResourceManager.GetString("NoCameraFound", resourceCulture);
+            }
+        }
+        
+        public static string NoCaptureAreaSelected {
+            get {
+                return ResourceManager.GetString("NoCaptureAreaSelected", resourceCulture);
+            }
+        }
+        
+        public static string NoComposition {
+            get {
+                return ResourceManager.GetString("NoComposition", resourceCulture);
+            }
+        }
+        
+        public static string NoDestinationConfigured {
+            get {
+                return ResourceManager.GetString("NoDestinationConfigured", resourceCulture);
+            }
+        }
+        
+        public static string NoDocuments {
+            get {
+                return ResourceManager.GetString("NoDocuments", resourceCulture);
+            }
+        }
+        
+        public static string NoDocumentsOrComposition {
+            get {
+                return ResourceManager.GetString("NoDocumentsOrComposition", resourceCulture);
+            }
+        }
+        
+        public static string NoDocumentsSelected {
+            get {
+                return ResourceManager.GetString("NoDocumentsSelected", resourceCulture);
+            }
+        }
+        
+        public static string NoTemplatesMessage {
+            get {
+                return ResourceManager.GetString("NoTemplatesMessage", resourceCulture);
+            }
+        }
+        
+        public static string OK {
+            get {
+                return ResourceManager.GetString("OK", resourceCulture);
+            }
+        }
+        
+        public static string OutputCaption {
+            get {
+                return ResourceManager.GetString("OutputCaption", resourceCulture);
+            }
+        }
+        
+        public static string Password {
+            get {
+                return ResourceManager.GetString("Password", resourceCulture);
+            }
+        }
+        
+        public static string ProgressMessageScanning {
+            get {
+                return ResourceManager.GetString("ProgressMessageScanning", resourceCulture);
+            }
+        }
+        
+        public static string QCKACCSSTLBR_ADD_INITS {
+            get {
+                return ResourceManager.GetString("QCKACCSSTLBR_ADD_INITS", resourceCulture);
+            }
+        }
+        
+        public static string QCKACCSSTLBR_ADD_SIGN {
+            get {
+                return ResourceManager.GetString("QCKACCSSTLBR_ADD_SIGN", resourceCulture);
+            }
+        }
+        
+        public static string QCKACCSSTLBR_ADD_STAMP {
+            get {
+                return ResourceManager.GetString("QCKACCSSTLBR_ADD_STAMP", resourceCulture);
+            }
+        }
+        
+        public static string QCKACCSSTLBR_ANNOTATION_TGGLE_BTTN_CONTENT {
+            get {
+                return ResourceManager.GetString("QCKACCSSTLBR_ANNOTATION_TGGLE_BTTN_CONTENT", resourceCulture);
+            }
+        }
+        
+        public static string QCKACCSSTLBR_ANNOTATION_TNDLBR_CAPTION {
+            get {
+                return ResourceManager.GetString("QCKACCSSTLBR_ANNOTATION_TNDLBR_CAPTION", resourceCulture);
+            }
+        }
+        
+        public static string QCKACCSSTLBR_HIGHLIGHT {
+            get {
+                return ResourceManager.GetString("QCKACCSSTLBR_HIGHLIGHT", resourceCulture);
+            }
+        }
+        
+        public static string QCKACCSSTLBR_HIGHLIGHT_TNDLBR_CAPTION {
+            get {
+                return ResourceManager.GetString("QCKACCSSTLBR_HIGHLIGHT_TNDLBR_CAPTION", resourceCulture);
+            }
+        }
+        
+        public static string QCKACCSSTLBR_INIT {
+            get {
+                return ResourceManager.GetString("QCKACCSSTLBR_INIT", resourceCulture);
+            }
+        }
+        
+        public static string QCKACCSSTLBR_MASK_TNDLBR_CAPTION {
+            get {
+                return ResourceManager.GetString("QCKACCSSTLBR_MASK_TNDLBR_CAPTION", resourceCulture);
+            }
+        }
+        
+        public static string QCKACCSSTLBR_OPEN_SIGN_INTITIALS_POPUP_TIP {
+            get {
+                return ResourceManager.GetString("QCKACCSSTLBR_OPEN_SIGN_INTITIALS_POPUP_TIP", resourceCulture);
+            }
+        }
+        
+        public static string QCKACCSSTLBR_QUALETO_TEMPLATES {
+            get {
+                return ResourceManager.GetString("QCKACCSSTLBR_QUALETO_TEMPLATES", resourceCulture);
+            }
+        }
+        
+        public static string QCKACCSSTLBR_REDACTION_TOGGLE_BTTN_CONTENT {
+            get {
+                return ResourceManager.GetString("QCKACCSSTLBR_REDACTION_TOGGLE_BTTN_CONTENT", resourceCulture);
+            }
+        }
+        
+        public static string QCKACCSSTLBR_SAVEPDF {
+            get {
+                return ResourceManager.GetString("QCKACCSSTLBR_SAVEPDF", resourceCulture);
+            }
+        }
+        
+        public static string QCKACCSSTLBR_SAVESEARCHABLEPDF {
+            get {
+                return ResourceManager.GetString("QCKACCSSTLBR_SAVESEARCHABLEPDF", resourceCulture);
+            }
+        }
+        
+        public static string QCKACCSSTLBR_SAVE_DOCX {
+            get {
+                return ResourceManager.GetString("QCKACCSSTLBR_SAVE_DOCX", resourceCulture);
+            }
+        }
+        
+        public static string QCKACCSSTLBR_SAVE_XLSX {
+            get {
+                return ResourceManager.GetString("QCKACCSSTLBR_SAVE_XLSX", resourceCulture);
+            }
+        }
+        
+        public static string QCKACCSSTLBR_SELECTION_TNDLBR_CAPTION {
+            get {
+                return ResourceManager.GetString("QCKACCSSTLBR_SELECTION_TNDLBR_CAPTION", resourceCulture);
+            }
+        }
+        
+        public static string QCKACCSSTLBR_SIGN {
+            get {
+                return ResourceManager.GetString("QCKACCSSTLBR_SIGN", resourceCulture);
+            }
+        }
+        
+        public static string QCKACCSSTLBR_SIGNATURE {
+            get {
+                return ResourceManager.GetString("QCKACCSSTLBR_SIGNATURE", resourceCulture);
+            }
+        }
+        
+        public static string QCKACCSSTLBR_TCH_TOGGLE_BTTN_CONTENT {
+            get {
+                return ResourceManager.GetString("QCKACCSSTLBR_TCH_TOGGLE_BTTN_CONTENT", resourceCulture);
+            }
+        }
+        
+        public static string Qualeto_Templates {
+            get {
+                return ResourceManager.GetString("Qualeto_Templates", resourceCulture);
+            }
+        }
+        
+        public static string ReadyToUploadCaption {
+            get {
+                return ResourceManager.GetString("ReadyToUploadCaption", resourceCulture);
+            }
+        }
+        
+        public static string RegistrationCancled {
+            get {
+                return ResourceManager.GetString("RegistrationCancled", resourceCulture);
+            }
+        }
+        
+        public static string ReloadQuestionsForTemplateFiltering {
+            get {
+                return ResourceManager.GetString("ReloadQuestionsForTemplateFiltering", resourceCulture);
+            }
+        }
+        
+        public static string ReloadTemplatesCaption {
+            get {
+                return ResourceManager.GetString("ReloadTemplatesCaption", resourceCulture);
+            }
+        }
+        
+        public static string RememberMe {
+            get {
+                return ResourceManager.GetString("RememberMe", resourceCulture);
+            }
+        }
+        
+        public static string RemoveQuestion {
+            get {
+                return ResourceManager.GetString("RemoveQuestion", resourceCulture);
+            }
+        }
+        
+        public static string SaveCompositionCaption {
+            get {
+                return ResourceManager.GetString("SaveCompositionCaption", resourceCulture);
+            }
+        }
+        
+        public static string SaveSettingsError {
+            get {
+                return ResourceManager.GetString("SaveSettingsError", resourceCulture);
+            }
+        }
+        
+        public static string SaveTiffCaption {
+            get {
+                return ResourceManager.GetString("SaveTiffCaption", resourceCulture);
+            }
+        }
+        
+        public static string ScreenCapture {
+            get {
+                return ResourceManager.GetString("ScreenCapture", resourceCulture);
+            }
+        }
+        
+        public static string ScreenManager_ErrorLoadingSettings {
+            get {
+                return ResourceManager.GetString("ScreenManager_ErrorLoadingSettings", resourceCulture);
+            }
+        }
+        
+        public static string SelectFolder {
+            get {
+                return ResourceManager.GetString("SelectFolder", resourceCulture);
+            }
+        }
+        
+        public static string SendToServerTooltip {
+            get {
+                return ResourceManager.GetString("SendToServerTooltip", resourceCulture);
+            }
+        }
+        
+        public static string ServerAddress {
+            get {
+                return ResourceManager.GetString("ServerAddress", resourceCulture);
+            }
+        }
+        
+        public static string ServerAddressFormat {
+            get {
+                return ResourceManager.GetString("ServerAddressFormat", resourceCulture);
+            }
+        }
+        
+        public static string ServerCaption {
+            get {
+                return ResourceManager.GetString("ServerCaption", resourceCulture);
+            }
+        }
+        
+        public static string SettingsNotLoaded {
+            get {
+                return ResourceManager.GetString("SettingsNotLoaded", resourceCulture);
+            }
+        }
+        
+        public static string SettingsUpdateAvailableViewModel_Cancel_Caption {
+            get {
+                return ResourceManager.GetString("SettingsUpdateAvailableViewModel_Cancel_Caption", resourceCulture);
+            }
+        }
+        
+        public static string SettingsUpdateAvailableViewModel_Cancel_Message {
+            get {
+                return ResourceManager.GetString("SettingsUpdateAvailableViewModel_Cancel_Message", resourceCulture);
+            }
+        }
+        
+        public static string SettingsUpdateAvailableViewModel_CurrentVersion {
+            get {
+                return ResourceManager.GetString("SettingsUpdateAvailableViewModel_CurrentVersion", resourceCulture);
+            }
+        }
+        
+        public static string SettingsUpdateAvailableViewModel_Download {
+            get {
+                return ResourceManager.GetString("SettingsUpdateAvailableViewModel_Download", resourceCulture);
+            }
+        }
+        
+        public static string SettingsUpdateAvailableViewModel_Download_Canceled {
+            get {
+                return ResourceManager.GetString("SettingsUpdateAvailableViewModel_Download_Canceled", resourceCulture);
+            }
+        }
+        
+        public static string SettingsUpdateAvailableViewModel_Install {
+            get {
+                return ResourceManager.GetString("SettingsUpdateAvailableViewModel_Install", resourceCulture);
+            }
+        }
+        
+        public static string SettingsUpdateAvailableViewModel_Install_Caption_Error {
+            get {
+                return ResourceManager.GetString("SettingsUpdateAvailableViewModel_Install_Caption_Error", resourceCulture);
+            }
+        }
+        
+        public static string SettingsUpdateAvailableViewModel_Install_Message {
+            get {
+                return ResourceManager.GetString("SettingsUpdateAvailableViewModel_Install_Message", resourceCulture);
+            }
+        }
+        
+        public static string SettingsUpdateAvailableViewModel_NewVersion {
+            get {
+                return ResourceManager.GetString("SettingsUpdateAvailableViewModel_NewVersion", resourceCulture);
+            }
+        }
+        
+        public static string SettingsUpdateAvailableViewModel_Update {
+            get {
+                return ResourceManager.GetString("SettingsUpdateAvailableViewModel_Update", resourceCulture);
+            }
+        }
+        
+        public static string SigningScreen_Apply {
+            get {
+                return ResourceManager.GetString("SigningScreen_Apply", resourceCulture);
+            }
+        }
+        
+        public static string SigningScreen_Cancel {
+            get {
+                return ResourceManager.GetString("SigningScreen_Cancel", resourceCulture);
+            }
+        }
+        
+        public static string SigningScreen_Clear {
+            get {
+                return ResourceManager.GetString("SigningScreen_Clear", resourceCulture);
+            }
+        }
+        
+        public static string SigningScreen_Import {
+            get {
+                return ResourceManager.GetString("SigningScreen_Import", resourceCulture);
+            }
+        }
+        
+        public static string StatusbarTab_SampleTabCaption {
+            get {
+                return ResourceManager.GetString("StatusbarTab_SampleTabCaption", resourceCulture);
+            }
+        }
+        
+        public static string StatusbarTab_SampleTabValue {
+            get {
+                return ResourceManager.GetString("StatusbarTab_SampleTabValue", resourceCulture);
+            }
+        }
+        
+        public static string SupportedExcelFilter {
+            get {
+                return ResourceManager.GetString("SupportedExcelFilter", resourceCulture);
+            }
+        }
+        
+        public static string SupportedPdfFilter {
+            get {
+                return ResourceManager.GetString("SupportedPdfFilter", resourceCulture);
+            }
+        }
+        
+        public static string SupportedTextFilter {
+            get {
+                return ResourceManager.GetString("SupportedTextFilter", resourceCulture);
+            }
+        }
+        
+        public static string SupportedWordFilter {
+            get {
+                return ResourceManager.GetString("SupportedWordFilter", resourceCulture);
+            }
+        }
+        
+        public static string THMBNLCNTRLVLDN_PGS_TOOLTIP {
+            get {
+                return ResourceManager.GetString("THMBNLCNTRLVLDN_PGS_TOOLTIP", resourceCulture);
+            }
+        }
+        
+        public static string THMBNLCNTRLVLDN_TMPLTS {
+            get {
+                return ResourceManager.GetString("THMBNLCNTRLVLDN_TMPLTS", resourceCulture);
+            }
+        }
+        
+        public static string TemplateDownloadingCaption {
+            get {
+                return ResourceManager.GetString("TemplateDownloadingCaption", resourceCulture);
+            }
+        }
+        
+        public static string TemplatesDownloadedStatusFormat {
+            get {
+                return ResourceManager.GetString("TemplatesDownloadedStatusFormat", resourceCulture);
+            }
+        }
+        
+        public static string TemplatesFetchingCaption {
+            get {
+                return ResourceManager.GetString("TemplatesFetchingCaption", resourceCulture);
+            }
+        }
+        
+        public static string Test {
+            get {
+                return ResourceManager.GetString("Test", resourceCulture);
+            }
+        }
+        
+        public static string TestPatternInvalid0 {
+            get {
+                return ResourceManager.GetString("TestPatternInvalid0", resourceCulture);
+            }
+        }
+        
+        public static string TestRegex {
+            get {
+                return ResourceManager.GetString("TestRegex", resourceCulture);
+            }
+        }
+        
+        public static string Toolbox_Compare {
+            get {
+                return ResourceManager.GetString("Toolbox_Compare", resourceCulture);
+            }
+        }
+        
+        public static string Toolbox_Sign {
+            get {
+                return ResourceManager.GetString("Toolbox_Sign", resourceCulture);
+            }
+        }
+        
+        public static string UploadAllDocumentsCaption {
+            get {
+                return ResourceManager.GetString("UploadAllDocumentsCaption", resourceCulture);
+            }
+        }
+        
+        public static string UploadCancelled {
+            get {
+                return ResourceManager.GetString("UploadCancelled", resourceCulture);
+            }
+        }
+        
+        public static string UploadCaption {
+            get {
+                return ResourceManager.GetString("UploadCaption", resourceCulture);
+            }
+        }
+        
+        public static string UploadCompleted {
+            get {
+                return ResourceManager.GetString("UploadCompleted", resourceCulture);
+            }
+        }
+        
+        public static string UploadComposedDocumentsCaption {
+            get {
+                return ResourceManager.GetString("UploadComposedDocumentsCaption", resourceCulture);
+            }
+        }
+        
+        public static string UploadDenomDocuments_ {
+            get {
+                return ResourceManager.GetString("UploadDenomDocuments_", resourceCulture);
+            }
+        }
+        
+        public static string UploadDocumentViewModel_UploadFile_File_already_exist___ {
+            get {
+                return ResourceManager.GetString("UploadDocumentViewModel_UploadFile_File_already_exist___", resourceCulture);
+            }
+        }
+        
+        public static string UploadDocumentViewModel_Upload_ {
+            get {
+                return ResourceManager.GetString("UploadDocumentViewModel_Upload_", resourceCulture);
+            }
+        }
+        
+        public static string UploadDocumentView_DoUpload_Processing___x0025___ {
+            get {
+                return ResourceManager.GetString("UploadDocumentView_DoUpload_Processing___x0025___", resourceCulture);
+            }
+        }
+        
+        public static string UploadDocumentView_DoUpload_Queued {
+            get {
+                return ResourceManager.GetString("UploadDocumentView_DoUpload_Queued", resourceCulture);
+            }
+        }
+        
+        public static string UploadFailed {
+            get {
+                return ResourceManager.GetString("UploadFailed", resourceCulture);
+            }
+        }
+        
+        public static string UploadSelectedDocumentsCaption {
+            get {
+                return ResourceManager.GetString("UploadSelectedDocumentsCaption", resourceCulture);
+            }
+        }
+        
+        public static string UploadStatus {
+            get {
+                return ResourceManager.GetString("UploadStatus", resourceCulture);
+            }
+        }
+        
+        public static string UploadStatusTitle {
+            get {
+                return ResourceManager.GetString("UploadStatusTitle", resourceCulture);
+            }
+        }
+        
+        public static string User {
+            get {
+                return ResourceManager.GetString("User", resourceCulture);
+            }
+        }
+        
+        public static string WatchFolderFailure {
+            get {
+                return ResourceManager.GetString("WatchFolderFailure", resourceCulture);
+            }
+        }
+        
+        public static string WebServerLicenseInvalid {
+            get {
+                return ResourceManager.GetString("WebServerLicenseInvalid", resourceCulture);
+            }
+        }
     }
 }
