@@ -80,6 +80,8 @@ namespace ZallaLor.Ui.Common.Converters
             switch (progressState)
             {
                 case ProgressState.Busy:
+                    return BusyImage;
+
                 case ProgressState.Done:
                     return DoneImage;
 

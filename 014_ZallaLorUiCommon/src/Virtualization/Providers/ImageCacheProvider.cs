@@ -31,7 +31,7 @@ namespace ZallaLor.Ui.Common.Virtualization.Providers
 
         private void OnImageAddedEvent(object sender, BitmapImageEventArgs e)
         {
-            var key = e.PageIndex.ToString();
+            var key = e.PageNumber.ToString();
             // Added pages are cached as display-ready images under the same page-number key the
             // getters use.
             var imageSource = e.Image.ToBitmapImageSource();
@@ -39,7 +39,7 @@ namespace ZallaLor.Ui.Common.Virtualization.Providers
             // ObjectCache.Add keeps an existing entry and does not replace it, so an added page
             // never overwrites a page already cached under that index.
             this.Cache.Add(key, imageSource, CachePolicy.GetCachePolicy());
-            this.DoImageAddedEvent(e.Image, e.PageIndex);
+            this.DoImageAddedEvent(e.Image, e.PageNumber);
         }
 
         private void DoImageAddedEvent(System.Drawing.Bitmap image, int pageNumber) => this.ImageAddedEvent?.Invoke(this, new BitmapImageEventArgs(image, pageNumber));

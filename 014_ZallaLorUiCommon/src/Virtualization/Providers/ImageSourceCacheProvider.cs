@@ -6,7 +6,6 @@ using ZallaLor.Ui.Common.Virtualization.Providers.Interfaces;
 using ZallaLor.Ui.Common.Virtualization.Providers.Tools;
 using System.Threading;
 using System.Windows.Interop;
-using ZallaLor.ImageProcessing.ImageProcessingFeatures;
 
 namespace ZallaLor.Ui.Common.Virtualization.Providers
 {
