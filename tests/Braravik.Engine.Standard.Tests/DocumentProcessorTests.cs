@@ -71,7 +71,7 @@ namespace Braravik.Engine.Standard.Tests
         }
 
         [Fact]
-        public void PdfACarriesTheColourProfile()
+        public void PdfACarriesTheColourProfileAndMetadata()
         {
             using (var processor = new DocumentProcessor())
             {
@@ -86,8 +86,8 @@ namespace Braravik.Engine.Standard.Tests
             Assert.Equal("acsp", System.Text.Encoding.ASCII.GetString(profile, 36, 4));
             Assert.Equal(profile.Length, (profile[0] << 24) | (profile[1] << 16) | (profile[2] << 8) | profile[3]);
             var xmp = System.Text.Encoding.UTF8.GetString(catalog.Elements.GetDictionary("/Metadata").Stream.Value);
-            // PDFsharp 6 writes its own XMP packet on save, in place of the one made from the resx.
-            Assert.Contains("<xmp:CreatorTool>Braravik</xmp:CreatorTool>", xmp);
+            Assert.Contains("<pdfaid:part>2</pdfaid:part>", xmp);
+            Assert.Contains("<pdfaid:conformance>B</pdfaid:conformance>", xmp);
         }
 
         [Fact]

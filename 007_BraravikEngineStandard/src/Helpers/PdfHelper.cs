@@ -33,6 +33,9 @@ namespace Braravik.Engine.Standard.Helpers
 
         private static short _zoomLevel;
 
+        [ThreadStatic]
+        private static byte[] _xmpPacket;
+
         /// <summary>
         /// A negative zoom level is rejected, and 0 is allowed.
         /// </summary>
@@ -71,6 +74,7 @@ namespace Braravik.Engine.Standard.Helpers
             RemoveCID(document);
 
             document.Save(inputPdf);
+            AppendMetadata(inputPdf, document.Internals.Catalog.Elements.GetReference("/Metadata"));
 
             // The object position is only valid once Save has written the file, so this read and
             // the patch that follows must stay after Save.
@@ -192,6 +196,7 @@ namespace Braravik.Engine.Standard.Helpers
 
             // The packet is serialised without indentation and encoded as code page 1252.
             var docBytes = prevEncoding.GetBytes(xd.ToString(SaveOptions.DisableFormatting));
+            _xmpPacket = docBytes;
 
             if (dMetadata.Stream == null)
             {
@@ -308,6 +313,31 @@ namespace Braravik.Engine.Standard.Helpers
             }
 
             structureRoot.Elements.Add("/Type", new PdfName("/StructTreeRoot"));
+        }
+
+        /// <summary>
+        /// PDFsharp 6 writes its own XMP packet on every save, so the packet made by SetMetadata is
+        /// appended as an incremental update that replaces the catalog's metadata object.
+        /// </summary>
+        private static void AppendMetadata(string fileName, PdfReference metadata)
+        {
+            var encoding = Encoding.GetEncoding(1252);
+            var text = encoding.GetString(File.ReadAllBytes(fileName));
+            var trailer = text.Substring(text.LastIndexOf("trailer", StringComparison.Ordinal) + 7);
+            var previous = Regex.Match(trailer, @"startxref\s+(\d+)").Groups[1].Value;
+            var dictionary = trailer.Substring(0, trailer.LastIndexOf(">>", trailer.IndexOf("startxref", StringComparison.Ordinal), StringComparison.Ordinal)).Trim();
+
+            using (var fs = File.Open(fileName, FileMode.Append))
+            {
+                var objectOffset = fs.Position + 1;
+                var head = encoding.GetBytes($"\n{metadata.ObjectNumber} {metadata.GenerationNumber} obj\n<</Type/Metadata/Subtype/XML/Length {_xmpPacket.Length}>>\nstream\n");
+                fs.Write(head, 0, head.Length);
+                fs.Write(_xmpPacket, 0, _xmpPacket.Length);
+                var xrefOffset = fs.Position + 18;
+                var tail = encoding.GetBytes($"\nendstream\nendobj\nxref\n{metadata.ObjectNumber} 1\n{objectOffset:D10} {metadata.GenerationNumber:D5} n \n" +
+                                             $"trailer\n{dictionary}/Prev {previous}>>\nstartxref\n{xrefOffset}\n%%EOF\n");
+                fs.Write(tail, 0, tail.Length);
+            }
         }
 
         /// <summary>
