@@ -1,7 +1,9 @@
 namespace ZallaLor.Ui.Common.Types
 {
     /// <summary>
-    /// Describes the life of a long task; the last three values end it.
+    /// Describes the life of a long task; Done, Cancelled and Error end it. The client's upload and
+    /// composition states follow them; the client treats every state after Creating, except
+    /// UploadDone, as one a composition can be reverted from.
     /// </summary>
     public enum ProgressState
     {
@@ -9,6 +11,19 @@ namespace ZallaLor.Ui.Common.Types
         Busy,
         Done,
         Cancelled,
-        Error
+        Error,
+        Queued,
+        Waiting,
+        Creating,
+        Processing,
+        InProgress,
+        Running,
+        Paused,
+        Completed,
+        Success,
+        UploadSuccessful,
+        UploadDone,
+        Failed,
+        Canceled
     }
 }

@@ -65,6 +65,11 @@ namespace ZallaLor.Ui.Common.Virtualization.Providers
 
 
         /// <summary>
+        /// Raises ImageAddedEvent for every page of the opened file.
+        /// </summary>
+        public void LoadAllImages() => LoadThumbnails();
+
+        /// <summary>
         /// File name for all ImageStore
         /// </summary>
         private string FileName { get; }

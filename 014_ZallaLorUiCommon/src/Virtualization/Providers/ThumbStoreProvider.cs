@@ -40,6 +40,14 @@ namespace ZallaLor.Ui.Common.Virtualization.Providers
             _imageReadProvider.ImageAddedEvent += OnImageAddedEvent;
         }
 
+        /// <summary>
+        /// Thumbnails of the given height at 96 dpi, WPF's own unit, until the provider is disposed.
+        /// </summary>
+        public ThumbStoreProvider(IBitmapImageReadProvider imageReadProvider, int thumbnailHeight)
+            : this(imageReadProvider, thumbnailHeight, 96, 96, CancellationToken.None)
+        {
+        }
+
         private int ThumbnailHeight => _thumbnailHeight;
         private int ThumbnailWidth => _thumbnailWidth;
         private double ThumbnailDpiX => _thumbnailDpiX;
