@@ -91,6 +91,30 @@ namespace Braravik.Engine.Standard.Tests
         }
 
         [Fact]
+        public void PageJobsRunThroughTheNativeEngine()
+        {
+            using (var processor = new DocumentProcessor())
+            {
+                processor.Open(Page("page.png"), "", false);
+                Assert.Equal("<text><page1></page1></text>", processor.OcrSinglePage(0, new OCRConfig()));
+                Assert.Equal("", processor.ZonalOcr(0, new ZoneImage(0, 0, 100, 50, 600, 800)));
+                Assert.Equal("", processor.GetMICR(0, new ZoneImage(0, 700, 600, 100, 600, 800)));
+                processor.GetOrientationAngle(out var upright, out var angle, 0);
+                Assert.Equal(0f, angle);
+                Assert.Equal(new Size(600, 800), upright.Size);
+            }
+        }
+
+        [Fact]
+        public void RedactionPreviewComesBackAsAPage()
+        {
+            var config = new Configure();
+            config.SetMaskedFilter("secret");
+            Assert.True(DocumentProcessor.TestRedaction(new Bitmap(Page("page.png")), out var preview, false, config));
+            Assert.True(preview.Width > preview.Height / 2);
+        }
+
+        [Fact]
         public void ZonalOmrTellsFilledFromUnfilled()
         {
             var page = Page("omr.png", g =>
