@@ -7,7 +7,6 @@ namespace ZallaLor.Client.UserControls.Converters
     using System.Windows;
     using System.Windows.Data;
     using System.Windows.Media;
-    using Telerik.Windows.Controls.PixelWriters;
 
 
     /// <summary>

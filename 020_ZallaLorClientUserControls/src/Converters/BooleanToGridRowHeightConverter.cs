@@ -21,6 +21,15 @@ namespace ZallaLor.Client.UserControls.Converters
         public GridLength RowHeight { get { return _rowHeight; } set { _rowHeight = value; } }
 
         #endregion
+
+        /// <summary>
+        /// True gives RowHeight and false a collapsed row; Inverted swaps the two.
+        /// </summary>
+        public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            return value is bool visible && visible != Inverted ? RowHeight : new GridLength(0);
+        }
+
         /// <summary>
         /// Returns the value unchanged, without converting it back to a bool.
         /// </summary>

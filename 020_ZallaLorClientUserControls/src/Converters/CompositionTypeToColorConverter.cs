@@ -50,7 +50,7 @@ namespace ZallaLor.Client.UserControls.Converters
                 // SplitterPage has no case here; it is reached through the fallback below.
                 switch (type)
                 {
-                    case CompositionType.Document:
+                    case CompositionType.DocumentPage:
                         return DocumentColor;
 
                     case CompositionType.Deleted:

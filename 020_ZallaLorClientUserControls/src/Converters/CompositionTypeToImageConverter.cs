@@ -51,7 +51,7 @@ namespace ZallaLor.Client.UserControls.Converters
                 // end at the fallback.
                 switch (type)
                 {
-                    case CompositionType.Document:
+                    case CompositionType.DocumentPage:
                         return DocumentImage;
 
                     case CompositionType.Deleted:

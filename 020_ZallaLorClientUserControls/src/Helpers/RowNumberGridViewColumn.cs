@@ -8,7 +8,7 @@ using System.Windows.Media.TextFormatting;
 
 namespace ZallaLor.Client.UserControls.Helpers
 {
-    public class RowNumberGridViewColumn : GridViewColumn
+    public class RowNumberGridViewColumn : Telerik.Windows.Controls.GridViewColumn
     {
         public override FrameworkElement CreateCellElement(GridViewCell cell, object dataItem)
         {
