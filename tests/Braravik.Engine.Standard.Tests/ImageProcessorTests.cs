@@ -29,6 +29,13 @@ namespace Braravik.Engine.Standard.Tests
                 Assert.True(processor.TransformImage(out processed, (int) (ImageProcessingFeatures.Binarization | ImageProcessingFeatures.InvertText)));
             Assert.Equal(Color.White.ToArgb(), processed.GetPixel(5, 5).ToArgb());
             Assert.Equal(Color.Black.ToArgb(), processed.GetPixel(30, 5).ToArgb());
+
+            // Orientation alone goes through auto-orientation, which keeps an upright page as it is.
+            Bitmap upright;
+            using (var processor = new ImageProcessor(processed, disposeOriginal: false))
+                Assert.True(processor.TransformImage(out upright, (int) ImageProcessingFeatures.Orientation));
+            Assert.Equal(processed.Size, upright.Size);
+            Assert.Equal(Color.White.ToArgb(), upright.GetPixel(5, 5).ToArgb());
         }
 
         [Fact]
