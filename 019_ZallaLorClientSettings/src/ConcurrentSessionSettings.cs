@@ -1,6 +1,7 @@
 using System;
 using System.Xml.Linq;
 using ZallaLor.Common;
+using ZallaLor.Client.Common;
 using ZallaLor.Client.Settings.Interfaces;
 using ZallaLor.Client.Settings.ExceptionTypes;
 using ZallaLor.SystemTypes;
@@ -22,7 +23,7 @@ namespace ZallaLor.Client.Settings
         /// <summary>
         /// Defines the root node string for the configuration file.
         /// </summary>
-        public const string RootNode = "usersessionsettings";
+        public const string RootNode = "concurrentsessionsettings";
 
         /// <summary>
         /// Defines the node string for the username.

@@ -4,9 +4,7 @@ using System.Collections.ObjectModel;
 using System.Net;
 using System.Windows.Media;
 using ZallaLor.Common;
-using ZallaLor.Common.Interfaces;
 using ZallaLor.Client.Common;
-using ZallaLor.Client.Common.Helpers;
 using ZallaLor.Client.Settings.Interfaces;
 using ZallaLor.Client.Settings.ExceptionTypes;
 using ZallaLor.Client.Settings.Enums;
@@ -16,6 +14,7 @@ using Qualeto.CSCommon;
 using System.Security;
 using Braravik.Engine.Standard.Models;
 using Qualeto.Types;
+using Crypto = ZallaLor.Common.Crypto;
 
 namespace ZallaLor.Client.Settings
 {
@@ -299,7 +298,7 @@ namespace ZallaLor.Client.Settings
             defaultTemplate.TemplateDisplayName = "Skanner-Vision-Standard";
             // The property holds a bit set, so None is stored as its int value, with no feature
             // bits set.
-            defaultTemplate.ImageProcessingFeatures = (int)ImageProcessingFeature.None;
+            defaultTemplate.ImageProcessingFeatures = (int)default(ImageProcessingFeatures);
             defaultTemplate.DotRemoval = false;
             defaultTemplate.LineRemoval = false;
             defaultTemplate.OcrLanguage = "nor";
@@ -320,7 +319,7 @@ namespace ZallaLor.Client.Settings
 
             defaultTemplate.OutputSaveFormat = SaveFormat.Pdf;
             // Set to a defined level even though it only matters when the save format is PdfA.
-            defaultTemplate.OutputPdfAConformanceLevel = PdfAConformanceLevel.Standard;
+            defaultTemplate.OutputPdfAConformanceLevel = PdfAConformanceLevel.None;
 
             defaultTemplate.CompositionUpload = CompositionUpload.CompositionAndQuestionnaire;
             defaultTemplate.CompositionDefaultFolder = string.Empty;
@@ -377,8 +376,6 @@ namespace ZallaLor.Client.Settings
             // Values use XElement's default text form, e.g. True for a bool and 8 for an int.
             node.Add(new XElement("uploadinbackground", UploadInBackground));
             node.Add(new XElement("effluxengineperformance", BraravikEnginePerformance));
-
-            XElementBase.Set<char>(root, "aivikatemplates", "templates", string.Empty);
 
             var templatesNode = root.Element("aivikatemplates");
 

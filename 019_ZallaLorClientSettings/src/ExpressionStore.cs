@@ -2,6 +2,7 @@ using System;
 using System.Xml.Linq;
 using System.Collections.ObjectModel;
 using ZallaLor.Common;
+using ZallaLor.Client.Common;
 using ZallaLor.SystemTypes;
 using ZallaLor.SystemTypes.Interfaces;
 using ZallaLor.Client.Settings.Enums;

@@ -1,5 +1,3 @@
-using ZallaLor.SystemTypes.Settings;
-
 namespace ZallaLor.Client.Settings
 {
     /// <summary>
@@ -93,5 +91,50 @@ namespace ZallaLor.Client.Settings
             get;
             set;
         }
+
+        /// <summary>
+        /// Gets or sets the unique name of the hot folder entry as InputSettings stores it
+        /// </summary>
+        public string Name { get; set; }
+
+        /// <summary>
+        /// Gets or sets the path of the watched folder
+        /// </summary>
+        public string Path { get; set; }
+
+        /// <summary>
+        /// Gets or sets the location shown for the folder; not stored, InputSettings works it out from the path
+        /// </summary>
+        public string Location { get; set; }
+
+        /// <summary>
+        /// Gets or sets if the folder is watched automatically
+        /// </summary>
+        public bool Auto { get; set; }
+
+        /// <summary>
+        /// Gets or sets if the documents of the folder are loaded asynchronously
+        /// </summary>
+        public bool Async { get; set; }
+
+        /// <summary>
+        /// Gets or sets the file extensions that are not loaded from the folder
+        /// </summary>
+        public string ExcludedExtensions { get; set; }
+
+        /// <summary>
+        /// Gets or sets the file extensions that are loaded from the folder
+        /// </summary>
+        public string IncludedExtensions { get; set; }
+
+        /// <summary>
+        /// Gets or sets if scanning into the folder is enabled
+        /// </summary>
+        public bool ScanEnabled { get; set; }
+
+        /// <summary>
+        /// Gets or sets if the documents are kept in the folder after they are loaded
+        /// </summary>
+        public bool IsRetain { get; set; }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Xml.Linq;
 using ZallaLor.Common;
+using ZallaLor.Client.Common;
 using ZallaLor.SystemTypes;
 using ZallaLor.SystemTypes.Enums;
 using ZallaLor.Client.Settings.Interfaces;

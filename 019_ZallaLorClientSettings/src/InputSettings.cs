@@ -3,8 +3,8 @@ using System.Collections.ObjectModel;
 using System.Xml.Linq;
 using ZallaLor.Client.Settings.Interfaces;
 using ZallaLor.Common;
+using Guid = System.Guid;
 using ZallaLor.SystemTypes.Interfaces;
-using ZallaLor.SystemTypes.Types;
 
 namespace ZallaLor.Client.Settings
 {

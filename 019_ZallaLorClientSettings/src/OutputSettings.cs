@@ -1,9 +1,10 @@
 using Qualeto.Connectors;
 using System.Xml.Linq;
+using ZallaLor.Client.Settings.Classes;
 using ZallaLor.Client.Settings.Interfaces;
 using ZallaLor.Common;
-using ZallaLor.SystemTypes.Types;
 using System;
+using System.Threading;
 
 namespace ZallaLor.Client.Settings
 {
@@ -39,8 +40,8 @@ namespace ZallaLor.Client.Settings
             // From here RootElement names the "connectors" child, not the settings root, which
             // base.RootElement still refers to.
             this.RootElement = XElementBase.GetElement(root, "connectors") ?? new XElement("connectors");
-            this.ConnectorsContainer = (this.RootElement != null) ? new ConnectorsContainer(this.RootElement) : new ConnectorsContainer();
-            this.Connectors = new Connectors();
+            this.ConnectorsContainer = new ConnectorsContainer();
+            this.Connectors = new XmlConnectors(this.RootElement);
         }
         
         /// <summary>
@@ -62,7 +63,7 @@ namespace ZallaLor.Client.Settings
             this.AutoSelectedLastTemplate = outputSettings.AutoSelectedLastTemplate;
             this.LastTemplateGuid = outputSettings.LastTemplateGuid;
             this.RootElement = outputSettings.RootElement;
-            this.ConnectorsContainer = (this.RootElement != null) ? new ConnectorsContainer(this.RootElement) : new ConnectorsContainer();
+            this.ConnectorsContainer = new ConnectorsContainer();
         }
 
         public OutputSettings() : this( new XElement("outputsettings"))
@@ -71,19 +72,18 @@ namespace ZallaLor.Client.Settings
         }
 
         /// <summary>
-        /// Save writes keys by property name, e.g. "SvServerPort", while loading reads lowercase
-        /// names such as "svserverport".
+        /// Save writes the keys under the lowercase names the constructor reads, e.g. "svserverport".
         /// </summary>
         public void Save()
         {
             base.RootElement?.RemoveNodes();
 
-            Set<string>(nameof(SvServerAddress), this.SvServerAddress);
-            Set<int>(nameof(SvServerPort), this.SvServerPort);
-            Set<int>(nameof(SvTimeout), this.SvTimeout);
-            Set<bool>(nameof(SvUseSsl), this.SvUseSsl);
-            Set<bool>(nameof(HideOpenButton), this.HideOpenButton);
-            Set<bool>(nameof(AutoSelectedLastTemplate), this.AutoSelectedLastTemplate);
+            Set<string>(SvServerAddressNode, this.SvServerAddress);
+            Set<int>(SvServerPortNode, this.SvServerPort);
+            Set<int>(SvConnectionTimeoutNode, this.SvTimeout);
+            Set<bool>(SvUseSslNode, this.SvUseSsl);
+            Set<bool>(HideOpenButtonNode, this.HideOpenButton);
+            Set<bool>("autoselectedlasttemplate", this.AutoSelectedLastTemplate);
 			Set<string>(nameof(LastTemplateGuid), this.LastTemplateGuid);
             // Puts the connectors element back under the root, since clearing the root above
             // detached it.
@@ -101,6 +101,71 @@ namespace ZallaLor.Client.Settings
         public global::Qualeto.Connectors.IConnectorsContainer ConnectorsContainer { get; set; }
         public string LastTemplateGuid { get; set; }
         
+        /// <summary>
+        /// Takes the server settings and the connectors from the user's output settings file
+        /// (UserSettingsPath), so they can be saved for all users; the values set on this instance
+        /// for the all-users file are kept.
+        /// </summary>
+        public void TransferToAllUserProfile()
+        {
+            var userSettings = new OutputSettings(SettingsFileHelper.GetRootElement(UserSettingsPath, FileMutex));
+
+            this.SvServerAddress = userSettings.SvServerAddress;
+            this.SvServerPort = userSettings.SvServerPort;
+            this.SvTimeout = userSettings.SvTimeout;
+            this.SvUseSsl = userSettings.SvUseSsl;
+            this.HideOpenButton = userSettings.HideOpenButton;
+            this.AutoSelectedLastTemplate = userSettings.AutoSelectedLastTemplate;
+            this.LastTemplateGuid = userSettings.LastTemplateGuid;
+            this.RootElement = userSettings.RootElement;
+            this.Connectors = userSettings.Connectors;
+        }
+
+        /// <summary>
+        /// Saves the settings, with the values of the all-users file, to the given file under the
+        /// lock the output settings file is written with.
+        /// </summary>
+        public void SaveSettingsToFile(string fileName)
+        {
+            Save();
+
+            Set<string>(ApplicationNameNode, this.ApplicationName);
+            Set<string>(CompanyNode, this.Company);
+            Set<bool>(UserDataNode, this.UserData);
+            Set<bool>(ImageQualityNode, this.ImageQuality);
+            Set<bool>(OutputFolderNode, this.OutputFolder);
+            Set<string>(FileNameNode, this.FileName);
+            Set<string>(ScannedImageLastPathNode, this.ScannedImageLastPath);
+
+            System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(fileName)));
+            SettingsFileHelper.SaveContainer(fileName, FileMutex, base.RootElement);
+        }
+
+        /// <summary>
+        /// The user's output settings file that TransferToAllUserProfile reads.
+        /// </summary>
+        public string UserSettingsPath { get; set; }
+        public string ApplicationName { get; set; }
+        public string Company { get; set; }
+        public bool UserData { get; set; }
+        public bool ImageQuality { get; set; }
+        public bool OutputFolder { get; set; }
+        public string FileName { get; set; }
+        public string ScannedImageLastPath { get; set; }
+
+        /// <summary>
+        /// The lock PersistOutputSettings takes on the output settings file.
+        /// </summary>
+        static readonly Mutex FileMutex = new Mutex(false, $"{SystemTypes.Properties.Resources.OutputSettingsPath}Mutex");
+
+        public const string ApplicationNameNode = "applicationname";
+        public const string CompanyNode = "company";
+        public const string UserDataNode = "userdata";
+        public const string ImageQualityNode = "imagequality";
+        public const string OutputFolderNode = "outputfolder";
+        public const string FileNameNode = "filename";
+        public const string ScannedImageLastPathNode = "scannedimagelastpath";
+
         public const string RootNode = "outputsettings";
         public const string SvServerAddressNode = "svserveraddress";
         public const string SvServerPortNode = "svserverport";

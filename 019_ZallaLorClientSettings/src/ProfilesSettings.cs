@@ -3,7 +3,6 @@ using System.Xml.Linq;
 using ZallaLor.Client.Settings.Interfaces;
 using ZallaLor.Common;
 using ZallaLor.SystemTypes.Interfaces;
-using ZallaLor.SystemTypes.Types;
 
 namespace ZallaLor.Client.Settings
 {
@@ -46,7 +45,7 @@ namespace ZallaLor.Client.Settings
                     profileSetting.ImageQuality = XElementBase.GetValue(profile, "imagequality");
                     // A missing "imagesperpage" reads as 0, which matches the default profile.
                     profileSetting.ImagesPerPage = XElementBase.GetValue<int>(profile, "imagesperpage", 0);
-                    profileSetting.AutocutMultipageGif = XElementBase.GetValue(profile, "autocutmultipagegif", false);
+                    profileSetting.AutocutMultipageGif = XElementBase.GetValue(profile, "autocutgif", false);
                     profileSetting.FileFormat = XElementBase.GetValue(profile, "fileformat");
                     
                     profilesSetting.Add(profileSetting);

@@ -34,5 +34,35 @@ namespace ZallaLor.Client.Settings
         /// Gets or sets the file name of the layout.
         /// </summary>
         public string LayoutFileName { get; set; }
+
+        /// <summary>
+        /// The file format name of a TIFF profile, the format of the default profile.
+        /// </summary>
+        public const string TiffFileFormat = "Tiff";
+
+        /// <summary>
+        /// Gets or sets the template the profile applies to.
+        /// </summary>
+        public string Template { get; set; }
+
+        /// <summary>
+        /// Gets or sets the image quality of the profile.
+        /// </summary>
+        public string ImageQuality { get; set; }
+
+        /// <summary>
+        /// Gets or sets the number of images per page.
+        /// </summary>
+        public int ImagesPerPage { get; set; }
+
+        /// <summary>
+        /// Gets or sets a flag that indicates if multipage GIF files are cut into single pages.
+        /// </summary>
+        public bool AutocutMultipageGif { get; set; }
+
+        /// <summary>
+        /// Gets or sets the file format of the profile.
+        /// </summary>
+        public string FileFormat { get; set; }
     }
 }

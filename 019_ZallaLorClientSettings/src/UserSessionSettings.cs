@@ -4,7 +4,6 @@ using ZallaLor.Client.Settings.Interfaces;
 using ZallaLor.Common;
 using System.Security;
 using ZallaLor.SystemTypes.Interfaces;
-using ZallaLor.SystemTypes.Types;
 
 namespace ZallaLor.Client.Settings
 {
@@ -65,10 +64,10 @@ namespace ZallaLor.Client.Settings
         {
             this.RootElement?.RemoveNodes();
 
-            Set<string>(nameof(Username), this.Username);
+            Set<string>(UsernameNode, this.Username);
             // The password goes out as plain text only briefly and is encrypted again before it is
             // written.
-            Set<string>(nameof(Password), _crypto.ToSecureString(Crypto.ToUnsecureString(Password), "aes"));
+            Set<string>(PasswordNode, _crypto.ToSecureString(Crypto.CreateString(Password), "aes"));
         }
         
         public string Username { get; set; }

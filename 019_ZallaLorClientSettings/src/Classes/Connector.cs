@@ -1,6 +1,5 @@
 using System;
 using Qualeto.Connectors;
-using Qualeto.CSCommon.Annotations;
 
 namespace ZallaLor.Client.Settings.Classes;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Xml.Linq;
-using Qualeto.CSCommon.Annotations;
 using Qualeto.Types;
 using ZallaLor.Common;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Xml.Linq;
 using Qualeto.Connectors;
-using Qualeto.CSCommon.Annotations;
 using ZallaLor.Common;
 using Qualeto.Types;
 

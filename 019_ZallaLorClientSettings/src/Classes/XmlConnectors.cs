@@ -4,9 +4,9 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Xml.Linq;
 using Qualeto.Connectors;
-using Qualeto.CSCommon.Annotations;
 using Qualeto.CSCommon.Types;
 using Qualeto.Types;
+using XmlContainerBase = ZallaLor.Common.XmlContainerBase;
 
 namespace ZallaLor.Client.Settings.Classes;
 
@@ -63,7 +63,7 @@ public class XmlConnectors : XmlContainerBase, IConnectors
             
             return string.IsNullOrEmpty(attribute)
                 ? null
-                : string.Compare(StoreTemplateMetadataAttribute, attribute, StringComparison.OrdinalIgnoreCase) == 0;
+                : string.Compare(bool.TrueString, attribute, StringComparison.OrdinalIgnoreCase) == 0;
         }
         set => XElementBase.SetAttribute(Container, StoreTemplateMetadataAttribute, value);
     }
@@ -138,7 +138,7 @@ public class XmlConnectors : XmlContainerBase, IConnectors
     /// <param name="index2">The index2.</param>
     public void SwapConnectors(int index1, int index2)
     {
-        if (_connectors.Count < 3 || index1 == index2 || index1 < 0 || index2 < 0)
+        if (_connectors.Count < 2 || index1 == index2 || index1 < 0 || index2 < 0)
         {
             return;
         }
@@ -146,11 +146,13 @@ public class XmlConnectors : XmlContainerBase, IConnectors
         var c = _connectors[index1];
         _connectors[index1] = _connectors[index2];
         _connectors[index2] = c;
+
+        Handler.OrderElements(this, Container);
     }
 
     public void MoveConnector(int fromPosition, int toPosition)
     {
-        if (fromPosition == toPosition || _connectors.Count < 3 || fromPosition < 0 || toPosition < 0)
+        if (fromPosition == toPosition || _connectors.Count < 2 || fromPosition < 0 || toPosition < 0)
         {
             return;
         }
@@ -158,6 +160,8 @@ public class XmlConnectors : XmlContainerBase, IConnectors
         var c = _connectors[fromPosition];
         _connectors.RemoveAt(fromPosition);
         _connectors.Insert(toPosition, c);
+
+        Handler.OrderElements(this, Container);
     }
 
     /// <summary>
@@ -208,6 +212,9 @@ public class XmlConnectors : XmlContainerBase, IConnectors
 
     public void RemoveAllConnectors()
     {
+        Container.Elements().Where(el => string.Compare(el.Name.LocalName,
+            XmlConnector.RootNode, StringComparison.OrdinalIgnoreCase) == 0).Remove();
+
         _connectors.RemoveAll(conn => true);
 
         Connectors = null;

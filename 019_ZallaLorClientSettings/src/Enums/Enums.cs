@@ -4,7 +4,8 @@ public enum CompositionUpload
 {
     Save,
     DontSave,
-    AlwaysAsk
+    AlwaysAsk,
+    CompositionAndQuestionnaire
 }
 
 /// <summary>
@@ -22,7 +23,8 @@ public enum FileExistsAction
 {
     OverWrite,
     SaveWithIndex,
-    Abort
+    Abort,
+    AutoGenerateFileName
 }
 
 /// <summary>

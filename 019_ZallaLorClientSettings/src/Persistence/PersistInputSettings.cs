@@ -2,7 +2,6 @@ using System;
 using System.Threading;
 using ZallaLor.Client.Settings.Interfaces;
 using ZallaLor.SystemTypes;
-using ZallaLor.SystemTypes.Persistence;
 using ZallaLor.SystemTypes.Interfaces;
 
 namespace ZallaLor.Client.Settings.Persistence

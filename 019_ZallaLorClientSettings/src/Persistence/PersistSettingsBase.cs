@@ -2,9 +2,11 @@ using System;
 using System.IO;
 using System.Threading;
 using System.Xml.Linq;
-using Qualeto.CSCommon.Annotations;
 using ZallaLor.Client.Settings.Interfaces;
 using ZallaLor.Common;
+using Directory = System.IO.Directory;
+using File = System.IO.File;
+using Path = System.IO.Path;
 
 namespace ZallaLor.Client.Settings.Persistence;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Threading;
-using Qualeto.CSCommon.Annotations;
 using ZallaLor.Client.Settings.Interfaces;
 using ZallaLor.Common;
 

@@ -1,0 +1,142 @@
+using System.Linq;
+using System.Security;
+using System.Xml;
+using Xunit;
+using ZallaLor.Client.Settings.Interfaces;
+using ZallaLor.Client.Settings.Persistence;
+using ZallaLor.Common;
+using File = System.IO.File;
+using ZallaLor.SystemTypes.Interfaces;
+
+namespace ZallaLor.Client.Settings.Tests
+{
+    /// <summary>
+    /// Each kind of settings as the client keeps it: GetInstance, change, Save, Persist, then a fresh GetInstance.
+    /// </summary>
+    [Collection("settings files")]
+    public class PersistenceTests
+    {
+        private static T Reload<T>(IPersistence<T> persistence, T settings) where T : ISavable
+        {
+            settings.Save();
+            persistence.Persist(settings);
+            return persistence.GetInstance();
+        }
+
+        [Fact]
+        public void OutputSettingsSurviveAReload()
+        {
+            var persistence = new PersistOutputSettings();
+            var settings = persistence.GetInstance();
+            settings.SvServerAddress = "127.0.0.1";
+            settings.SvServerPort = 55001;
+            settings.SvTimeout = 33;
+            settings.SvUseSsl = false;
+            settings.HideOpenButton = true;
+            settings.AutoSelectedLastTemplate = false;
+
+            var loaded = Reload(persistence, settings);
+
+            Assert.Equal("127.0.0.1", loaded.SvServerAddress);
+            Assert.Equal(55001, loaded.SvServerPort);
+            Assert.Equal(33, loaded.SvTimeout);
+            Assert.False(loaded.SvUseSsl);
+            Assert.True(loaded.HideOpenButton);
+            Assert.False(loaded.AutoSelectedLastTemplate);
+        }
+
+        [Fact]
+        public void InfoAndConcurrentSessionSettingsSurviveAReload()
+        {
+            var info = new PersistInfoSettings();
+            var infoSettings = info.GetInstance();
+            infoSettings.ServerAddress = "server.local";
+            Assert.Equal("server.local", Reload(info, infoSettings).ServerAddress);
+
+            var session = new PersistConcurrentSessionSettings();
+            var sessionSettings = session.GetInstance();
+            sessionSettings.Username = "seat-user";
+            sessionSettings.Password = "seat-secret";
+            var loaded = Reload(session, sessionSettings);
+            Assert.Equal("seat-user", loaded.Username);
+            Assert.Equal("seat-secret", loaded.Password);
+            Assert.Equal(ConcurrentSessionSettings.RootNode, ((ConcurrentSessionSettings)loaded).Root.Name.LocalName);
+            Assert.NotEqual(UserSessionSettings.RootNode, ConcurrentSessionSettings.RootNode);
+        }
+
+        [Fact]
+        public void UserSessionPasswordIsStoredEncrypted()
+        {
+            var persistence = new PersistUserSessionSettings();
+            var settings = persistence.GetInstance();
+            settings.Username = "operator";
+            settings.Password = new SecureString();
+            foreach (var c in "pa55-word")
+            {
+                settings.Password.AppendChar(c);
+            }
+
+            var loaded = Reload(persistence, settings);
+
+            Assert.Equal("operator", loaded.Username);
+            Assert.Equal("pa55-word", Crypto.CreateString(loaded.Password));
+            Assert.DoesNotContain("pa55-word", File.ReadAllText(SettingsFileHelper.GetUserSessionSettingsFileName()));
+        }
+
+        [Fact]
+        public void HotFoldersAddedReorderedAndRemovedSurviveAReload()
+        {
+            var persistence = new PersistInputSettings();
+            var settings = persistence.GetInstance();
+            Assert.Single(settings.HotFolders);
+            settings.HotFolders.Add(new HotFolderBase { Name = "second", Path = "/scans/2", Auto = true, IncludedExtensions = ".pdf" });
+            settings.HotFolders.Add(new HotFolderBase { Name = "third", Path = "/scans/3", IsRetain = true });
+            settings.TwainSource = "Scanner A";
+            settings.UseADF = true;
+
+            var loaded = Reload(persistence, settings);
+            Assert.Equal(3, loaded.HotFolders.Count);
+            Assert.Equal("Scanner A", loaded.TwainSource);
+            Assert.True(loaded.UseADF);
+            var second = loaded.HotFolders[1];
+            Assert.Equal(new object[] { "second", "/scans/2", true, ".pdf" }, new object[] { second.Name, second.Path, second.Auto, second.IncludedExtensions });
+
+            loaded.HotFolders.RemoveAt(0);
+            loaded.HotFolders.Move(1, 0);
+            loaded = Reload(persistence, loaded);
+
+            Assert.Equal(new[] { "third", "second" }, loaded.HotFolders.Select(f => f.Name));
+            Assert.True(loaded.HotFolders[0].IsRetain);
+        }
+
+        [Fact]
+        public void ProfilesAndExpressionsSurviveAReload()
+        {
+            var profiles = new PersistProfilesSettings();
+            var profilesSettings = profiles.GetInstance();
+            profilesSettings.QualetoProfiles.Add(new QualetoProfileBase { ProfileName = "Letters", ImagesPerPage = 2, AutocutMultipageGif = true, FileFormat = "Pdf" });
+            var letters = Reload(profiles, profilesSettings).QualetoProfiles.Single(p => p.ProfileName == "Letters");
+            Assert.Equal(2, letters.ImagesPerPage);
+            Assert.True(letters.AutocutMultipageGif);
+
+            var store = new PersistExpressionStore();
+            var expressions = store.GetInstance();
+            Assert.Equal(2, expressions.RedactionExpressions.Count);
+            expressions.RedactionExpressions.Add(new ExpressionItem { Content = "[0-9]{11}", Description = "Personal number", IsRegex = true });
+            var added = Reload(store, expressions).RedactionExpressions.Last();
+            Assert.Equal("[0-9]{11}", added.Content);
+            Assert.True(added.IsRegex);
+        }
+
+        [Fact]
+        public void CorruptSettingsFileIsReported()
+        {
+            File.WriteAllText(SystemTypes.Properties.Resources.InfoSettingsPath, "<info ver=\"1.0\"><serveraddress>");
+
+            Assert.ThrowsAny<XmlException>(() => new PersistInfoSettings().GetInstance());
+
+            new PersistInfoSettings().Clear();
+            Assert.False(new PersistInfoSettings().Exists);
+        }
+    }
+}
