@@ -1,7 +1,8 @@
 // Stand-in for Caliburn.Micro.Autofac's AutofacBootstrapper<TRootViewModel>: starts on construction,
 // registers the window manager, the event aggregator (one for the run) and the root view model,
 // lets the application add its registrations, builds the container and hands it to IoC; the root
-// view model's view is shown at startup unless the application shows its own.
+// view model's view is shown at startup unless the application shows its own; objects that handle events
+// can be subscribed to the event aggregator as the container creates them.
 using System;
 using System.Collections.Generic;
 using System.Windows;
@@ -20,6 +21,9 @@ namespace Caliburn.Micro.Autofac
 
         protected IContainer Container { get; private set; }
 
+        // When set, each object the container activates that handles events is subscribed to the event aggregator.
+        public bool AutoSubscribeEventAggregatorHandlers { get; set; }
+
         protected override void Configure()
         {
             ConfigureBootstrapper();
@@ -29,6 +33,24 @@ namespace Caliburn.Micro.Autofac
             builder.RegisterType<EventAggregator>().As<IEventAggregator>().SingleInstance();
             builder.RegisterType<TRootViewModel>().AsSelf();
             ConfigureContainer(builder);
+            if (AutoSubscribeEventAggregatorHandlers)
+            {
+                // Runs after the registrations above are in the registry.
+                builder.RegisterCallback(registry =>
+                {
+                    foreach (var registration in registry.Registrations)
+                    {
+                        registration.Activated += (sender, e) =>
+                        {
+                            if (e.Instance is IHandle)
+                            {
+                                e.Context.Resolve<IEventAggregator>().Subscribe(e.Instance);
+                            }
+                        };
+                    }
+                });
+            }
+
             Container = builder.Build();
         }
 
