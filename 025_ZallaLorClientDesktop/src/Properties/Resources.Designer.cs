@@ -284,5 +284,527 @@ namespace ZallaLor.Client.Desktop.Properties {
                 return ResourceManager.GetString("SwitchProfilesTooltip", resourceCulture);
             }
         }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Abort.
+        /// </summary>
+        internal static string Caption_Abort {
+            get {
+                return ResourceManager.GetString("Caption_Abort", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Abort operation.
+        /// </summary>
+        internal static string Caption_AbortOperationTooltip {
+            get {
+                return ResourceManager.GetString("Caption_AbortOperationTooltip", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Abort.
+        /// </summary>
+        internal static string Caption_Abort_Operation {
+            get {
+                return ResourceManager.GetString("Caption_Abort_Operation", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Binarization.
+        /// </summary>
+        internal static string Caption_BinarizationCaption {
+            get {
+                return ResourceManager.GetString("Caption_BinarizationCaption", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Camera.
+        /// </summary>
+        internal static string Caption_Camera {
+            get {
+                return ResourceManager.GetString("Caption_Camera", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Camera description.
+        /// </summary>
+        internal static string Caption_Camera_Description {
+            get {
+                return ResourceManager.GetString("Caption_Camera_Description", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Clear all.
+        /// </summary>
+        internal static string Caption_ClearAll {
+            get {
+                return ResourceManager.GetString("Caption_ClearAll", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Clear all.
+        /// </summary>
+        internal static string Caption_ClearAll_Tooltip {
+            get {
+                return ResourceManager.GetString("Caption_ClearAll_Tooltip", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Clear composition.
+        /// </summary>
+        internal static string Caption_ClearCompositionCaption {
+            get {
+                return ResourceManager.GetString("Caption_ClearCompositionCaption", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Clear composition.
+        /// </summary>
+        internal static string Caption_ClearCompositionTooltip {
+            get {
+                return ResourceManager.GetString("Caption_ClearCompositionTooltip", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Composition image processing.
+        /// </summary>
+        internal static string Caption_CompositionImgProcessing {
+            get {
+                return ResourceManager.GetString("Caption_CompositionImgProcessing", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Composition image processing.
+        /// </summary>
+        internal static string Caption_CompositionImgProcessing_Tooltip {
+            get {
+                return ResourceManager.GetString("Caption_CompositionImgProcessing_Tooltip", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Composition toolbox.
+        /// </summary>
+        internal static string Caption_CompositionToolboxTooltip {
+            get {
+                return ResourceManager.GetString("Caption_CompositionToolboxTooltip", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Composition toolbox.
+        /// </summary>
+        internal static string Caption_Composition_Toolbox {
+            get {
+                return ResourceManager.GetString("Caption_Composition_Toolbox", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Configure.
+        /// </summary>
+        internal static string Caption_Configure {
+            get {
+                return ResourceManager.GetString("Caption_Configure", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Manage actions.
+        /// </summary>
+        internal static string Caption_Configure_Tooltip {
+            get {
+                return ResourceManager.GetString("Caption_Configure_Tooltip", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Crop.
+        /// </summary>
+        internal static string Caption_CropCaption {
+            get {
+                return ResourceManager.GetString("Caption_CropCaption", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Crop.
+        /// </summary>
+        internal static string Caption_CropTooltip {
+            get {
+                return ResourceManager.GetString("Caption_CropTooltip", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Delete blank pages.
+        /// </summary>
+        internal static string Caption_DeleteBlankPagesCaption {
+            get {
+                return ResourceManager.GetString("Caption_DeleteBlankPagesCaption", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Delete blank pages.
+        /// </summary>
+        internal static string Caption_DeleteBlankPagesTooltip {
+            get {
+                return ResourceManager.GetString("Caption_DeleteBlankPagesTooltip", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Delete pages.
+        /// </summary>
+        internal static string Caption_DeletePagesCaption {
+            get {
+                return ResourceManager.GetString("Caption_DeletePagesCaption", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Delete pages.
+        /// </summary>
+        internal static string Caption_DeletePagesTooltip {
+            get {
+                return ResourceManager.GetString("Caption_DeletePagesTooltip", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Denoise.
+        /// </summary>
+        internal static string Caption_DenoiseCaption {
+            get {
+                return ResourceManager.GetString("Caption_DenoiseCaption", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Deskew.
+        /// </summary>
+        internal static string Caption_DeskewCaption {
+            get {
+                return ResourceManager.GetString("Caption_DeskewCaption", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Dot removal.
+        /// </summary>
+        internal static string Caption_DotRemovalCaption {
+            get {
+                return ResourceManager.GetString("Caption_DotRemovalCaption", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Flip page.
+        /// </summary>
+        internal static string Caption_FlipPageCaption {
+            get {
+                return ResourceManager.GetString("Caption_FlipPageCaption", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Flip page clockwise.
+        /// </summary>
+        internal static string Caption_FlipPageClockwiseCaption {
+            get {
+                return ResourceManager.GetString("Caption_FlipPageClockwiseCaption", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Insert blank page.
+        /// </summary>
+        internal static string Caption_InsertBlankPageCaption {
+            get {
+                return ResourceManager.GetString("Caption_InsertBlankPageCaption", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Insert blank page.
+        /// </summary>
+        internal static string Caption_InsertBlankPageTooltip {
+            get {
+                return ResourceManager.GetString("Caption_InsertBlankPageTooltip", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Insert splitter page.
+        /// </summary>
+        internal static string Caption_InsertSplitterPageCaption {
+            get {
+                return ResourceManager.GetString("Caption_InsertSplitterPageCaption", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Insert splitter page.
+        /// </summary>
+        internal static string Caption_InsertSplitterPageTooltip {
+            get {
+                return ResourceManager.GetString("Caption_InsertSplitterPageTooltip", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Invert text.
+        /// </summary>
+        internal static string Caption_InvertTextCaption {
+            get {
+                return ResourceManager.GetString("Caption_InvertTextCaption", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Line removal.
+        /// </summary>
+        internal static string Caption_LineRemovalCaption {
+            get {
+                return ResourceManager.GetString("Caption_LineRemovalCaption", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Import.
+        /// </summary>
+        internal static string Caption_Open {
+            get {
+                return ResourceManager.GetString("Caption_Open", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Import.
+        /// </summary>
+        internal static string Caption_Open_Tooltip {
+            get {
+                return ResourceManager.GetString("Caption_Open_Tooltip", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Orientation.
+        /// </summary>
+        internal static string Caption_OrientationCaption {
+            get {
+                return ResourceManager.GetString("Caption_OrientationCaption", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Rotate page counterclockwise.
+        /// </summary>
+        internal static string Caption_RotatePageCcwCaption {
+            get {
+                return ResourceManager.GetString("Caption_RotatePageCcwCaption", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Rotate page counterclockwise.
+        /// </summary>
+        internal static string Caption_RotatePageCcwTooltip {
+            get {
+                return ResourceManager.GetString("Caption_RotatePageCcwTooltip", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Rotate page clockwise.
+        /// </summary>
+        internal static string Caption_RotatePageCwCaption {
+            get {
+                return ResourceManager.GetString("Caption_RotatePageCwCaption", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Rotate page clockwise.
+        /// </summary>
+        internal static string Caption_RotatePageCwTooltip {
+            get {
+                return ResourceManager.GetString("Caption_RotatePageCwTooltip", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Save composition.
+        /// </summary>
+        internal static string Caption_SaveCompositionCaption {
+            get {
+                return ResourceManager.GetString("Caption_SaveCompositionCaption", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Save composition.
+        /// </summary>
+        internal static string Caption_SaveCompositionTooltip {
+            get {
+                return ResourceManager.GetString("Caption_SaveCompositionTooltip", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Save DOCX.
+        /// </summary>
+        internal static string Caption_SaveDocxCaption {
+            get {
+                return ResourceManager.GetString("Caption_SaveDocxCaption", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Save PDF.
+        /// </summary>
+        internal static string Caption_SavePdfCaption {
+            get {
+                return ResourceManager.GetString("Caption_SavePdfCaption", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Save searchable PDF.
+        /// </summary>
+        internal static string Caption_SaveSearchablePdfCaption {
+            get {
+                return ResourceManager.GetString("Caption_SaveSearchablePdfCaption", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Save XLSX.
+        /// </summary>
+        internal static string Caption_SaveXlsxCaption {
+            get {
+                return ResourceManager.GetString("Caption_SaveXlsxCaption", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Scan.
+        /// </summary>
+        internal static string Caption_Scan {
+            get {
+                return ResourceManager.GetString("Caption_Scan", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Scan.
+        /// </summary>
+        internal static string Caption_ScanDoc_Tooltip {
+            get {
+                return ResourceManager.GetString("Caption_ScanDoc_Tooltip", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Hide composition image processing.
+        /// </summary>
+        internal static string Caption_ShowCompositionImgProcessing_Tooltip {
+            get {
+                return ResourceManager.GetString("Caption_ShowCompositionImgProcessing_Tooltip", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Hide composition toolbox.
+        /// </summary>
+        internal static string Caption_ShowCompositionToolbox_Tooltip {
+            get {
+                return ResourceManager.GetString("Caption_ShowCompositionToolbox_Tooltip", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Show toolbox.
+        /// </summary>
+        internal static string Caption_Show_Toolbox {
+            get {
+                return ResourceManager.GetString("Caption_Show_Toolbox", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Smoothing.
+        /// </summary>
+        internal static string Caption_SmoothingCaption {
+            get {
+                return ResourceManager.GetString("Caption_SmoothingCaption", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Switch profile.
+        /// </summary>
+        internal static string Caption_Switch {
+            get {
+                return ResourceManager.GetString("Caption_Switch", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Switch profile.
+        /// </summary>
+        internal static string Caption_SwitchProfile {
+            get {
+                return ResourceManager.GetString("Caption_SwitchProfile", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Undo.
+        /// </summary>
+        internal static string Caption_UndoCaption {
+            get {
+                return ResourceManager.GetString("Caption_UndoCaption", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Undo delete pages.
+        /// </summary>
+        internal static string Caption_UndoDeletePagesTooltip {
+            get {
+                return ResourceManager.GetString("Caption_UndoDeletePagesTooltip", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to  (a part could not be created) .
+        /// </summary>
+        internal static string DependencyResolutionException_Message {
+            get {
+                return ResourceManager.GetString("DependencyResolutionException_Message", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Sorry, the application cannot start because a part it needs could not be created..
+        /// </summary>
+        internal static string DependencyResolutionException_Sorry {
+            get {
+                return ResourceManager.GetString("DependencyResolutionException_Sorry", resourceCulture);
+            }
+        }
     }
 }

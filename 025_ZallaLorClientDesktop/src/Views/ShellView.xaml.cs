@@ -1,0 +1,10 @@
+namespace ZallaLor.Client.Desktop.Views
+{
+    public partial class ShellView
+    {
+        public ShellView()
+        {
+            InitializeComponent();
+        }
+    }
+}
