@@ -3,10 +3,8 @@ namespace ZallaLor.Client.UserControls.Converters
     using System;
     using System.Windows.Data;
     using Braravik.Engine.Standard.Models;
-    using Microsoft.WindowsAPICodePack.Shell;
     using ZallaLor.Client.UserControls.Helpers;
-    using ZallaLor.Client.UserControls.Localisation;
-    using ZallaLor.Common.Interfaces.Localisation;
+    using ZallaLor.Client.UserControls.Properties;
     using ZallaLor.SystemTypes.Interfaces;
 
     /// <summary>

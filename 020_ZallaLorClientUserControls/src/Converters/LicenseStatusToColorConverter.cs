@@ -3,9 +3,7 @@ namespace ZallaLor.Client.UserControls.Converters
     using System;
     using System.Windows.Data;
     using System.Windows.Media;
-    using ZallaLor.Client.UserControls.Localisation;
-    using ZallaLor.Common.Interfaces.Localisation;
-    using ZallaLor.SystemTypes.Enums.License;
+    using ZallaLor.Client.UserControls.Properties;
 
     /// <summary>
     /// Converts a status string to a color code.
