@@ -23,9 +23,9 @@ namespace ZallaLor.Client.UserControls.Helpers
             }
             catch (Exception ex)
             {
-                Logger.Error(ex.ExceptionToString());
+                Logger.Error(ex.GetFullExceptionDetails());
                 // Wraps and rethrows after logging, so callers still see the failure.
-                throw new Exception(ex.ExceptionToString(), ex);
+                throw new Exception(ex.GetFullExceptionDetails(), ex);
             }
         }
         #endregion

@@ -79,7 +79,7 @@ namespace ZallaLor.Client.UserControls.Helpers
 
         private static void UpdateStatusBar(IEventAggregator eventAggregator, int index, string caption, string value = null)
         {
-            eventAggregator.PublishOnUIThreadAsync(new UpdateStatusBarEvent(UpdateStatusBarEvent.Value(index, caption, value)));
+            eventAggregator.PublishOnUIThreadAsync(new StatusBarUpdateEvent(index, caption, value));
         }
     }
 }
