@@ -47,6 +47,8 @@ namespace ZallaLor.Client.Desktop
         {
             try
             {
+                ConfigureLogging();
+                SetApplicationLanguage();
                 BootstrapManager.AddBootstrapConvention(this);
                 BootstrapManager.SetupConvention();
                 BootstrapManager.PasswordBoxViewModelBindings(this);
@@ -175,7 +177,7 @@ namespace ZallaLor.Client.Desktop
             builder.RegisterType<SettingsProfilesViewModel>().As<IProfilesSettingsScreen>();
             builder.RegisterType<QuestionsViewModel>().As<IQuestionsScreen>().SingleInstance();
 
-            builder.RegisterType<WebService>().As<IWebService>().SingleInstance();
+            builder.RegisterType<ZallaLor.Client.Networking.WebService>().As<IWebService>().SingleInstance();
         }
 
         /// <summary>
@@ -213,7 +215,7 @@ namespace ZallaLor.Client.Desktop
         protected override void OnExit(object sender, EventArgs e)
         {
             // Null when startup failed before resolving it.
-            _sessionManager?.SetClientStopped(true);
+            _sessionManager?.Closing = true;
 
             var webService = Container.Resolve<IWebService>();
 

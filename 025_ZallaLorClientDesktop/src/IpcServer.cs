@@ -223,7 +223,7 @@ namespace ZallaLor.Client.Desktop
 
                 if (!string.IsNullOrEmpty(metadataFilename) && string.Compare(metadataFilename, Path.GetFileName(file), StringComparison.InvariantCultureIgnoreCase) == 0)
                 {
-                    fileRepository.AddFile(file, source, false).IsMetadata = true;
+                    fileRepository.Add(file, source, false).SetIsMetadataFile(true);
 
                     continue;
                 }
@@ -252,7 +252,7 @@ namespace ZallaLor.Client.Desktop
             // Exclusion rules apply only to ExternalMemory files and only when settings are given.
             if (source != FileSource.ExternalMemory || inputSettings == null)
             {
-                fileRepository.AddFile(fileName, source, true);
+                fileRepository.Add(fileName, source, true);
 
                 return;
             }
@@ -286,7 +286,7 @@ namespace ZallaLor.Client.Desktop
                 }
             }
 
-            fileRepository.AddFile(fileName, source, true);
+            fileRepository.Add(fileName, source, true);
         }
 
         /// <summary>

@@ -3,6 +3,7 @@ using Xunit;
 
 namespace ZallaLor.Client.Desktop.Tests
 {
+    [Collection("FirstInstance")]
     public class FirstInstanceTests
     {
         // App.OnStartup: the first start creates the named mutex; a later start finds it held until the first releases it.

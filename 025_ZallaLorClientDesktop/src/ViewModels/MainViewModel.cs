@@ -13,7 +13,6 @@ using ZallaLor.Client.Desktop.Properties;
 using ZallaLor.Client.Networking.Interfaces;
 using ZallaLor.Client.Settings;
 using ZallaLor.Client.Settings.Interfaces;
-using ZallaLor.Client.UserControls.Enums;
 using ZallaLor.Client.UserControls.Events;
 using ZallaLor.Client.UserControls.Helpers;
 using ZallaLor.Client.UserControls.Interfaces;
@@ -82,7 +81,7 @@ namespace ZallaLor.Client.Desktop.ViewModels
                 this.MainScreen = IoC.Get<IDesktopClientMainScreen>();
                 this.StatusBar = IoC.Get<IStatusbarScreen>();
 
-                this.HideOpenDocumentButton = _outputSettings.HideOpenDocumentButton;
+                this.HideOpenDocumentButton = _outputSettings.HideOpenButton;
 
                 _scanCommand = new Telerik.Windows.Controls.DelegateCommand(ScanDocument);
                 this._switchProfileCommand = new Telerik.Windows.Controls.DelegateCommand(SwitchProfile);
@@ -138,7 +137,7 @@ namespace ZallaLor.Client.Desktop.ViewModels
         public void Configure()
         {
             _eventAggregator.PublishOnUIThread(new ViewBusyEvent());
-            _eventAggregator.PublishOnUIThread(new NavigateEvent(NavigateEvent.Screen.Capture));
+            _eventAggregator.PublishOnUIThread(new NavigateEvent(NavigateEvent.Screen.Settings));
         }
 
         public void SendButtonEvent(ToolbarButtonEvent.Button button, object param = null)
@@ -148,7 +147,7 @@ namespace ZallaLor.Client.Desktop.ViewModels
 
         public void OpenDocument()
         {
-            this.SendButtonEvent(ToolbarButtonEvent.Button.OpenDocument);
+            this.SendButtonEvent(ToolbarButtonEvent.Button.Open);
         }
 
         /// <summary>
@@ -167,12 +166,12 @@ namespace ZallaLor.Client.Desktop.ViewModels
             // Abort is disabled before the scan event goes out. It is turned on again only by a
             // later Capturing state.
             this.CanScanAbort = false;
-            this.SendButtonEvent(ToolbarButtonEvent.Button.ScanDocument, profileName);
+            this.SendButtonEvent(ToolbarButtonEvent.Button.Scan, profileName);
         }
 
         public void CameraCapture(object o)
         {
-            this.SendButtonEvent(ToolbarButtonEvent.Button.CameraCapture);
+            this.SendButtonEvent(ToolbarButtonEvent.Button.Camera);
         }
 
         /// <summary>
@@ -194,18 +193,18 @@ namespace ZallaLor.Client.Desktop.ViewModels
 
         public void ClearAll()
         {
-            this.SendButtonEvent(ToolbarButtonEvent.Button.ClearAll);
+            this.SendButtonEvent(ToolbarButtonEvent.Button.Clear);
         }
 
         public void ScanAbort()
         {
             _eventAggregator.PublishOnUIThread(new ToolbarButtonEvent(
-                this, ToolbarButtonEvent.Button.AbortOperation, null));
+                this, ToolbarButtonEvent.Button.ScanAbort, null));
         }
 
         public void CompositionAbort()
         {
-            this.SendButtonEvent(ToolbarButtonEvent.Button.CompositionAbort);
+            this.SendButtonEvent(ToolbarButtonEvent.Button.Abort);
         }
 
         /// <summary>
@@ -213,7 +212,7 @@ namespace ZallaLor.Client.Desktop.ViewModels
         /// </summary>
         private void CompositionEditCommandExecute(object obj)
         {
-            _eventAggregator.PublishOnUIThread(new CompositionEditEvent(obj.ToString()));
+            _eventAggregator.PublishOnUIThread(new EditCompositionEvent(obj.ToString()));
         }
 
         public void Handle(UpdateCompositionToolboxEvent message)
@@ -329,7 +328,7 @@ namespace ZallaLor.Client.Desktop.ViewModels
 
         public void Handle(UiStatusEvent message)
         {
-            this.HideOpenDocumentButton = _outputSettings.HideOpenDocumentButton;
+            this.HideOpenDocumentButton = _outputSettings.HideOpenButton;
         }
 
         /// <summary>

@@ -5,6 +5,8 @@ using System.Windows.Media;
 using Caliburn.Micro;
 using ZallaLor.Client.Desktop.Events;
 using ZallaLor.Client.Desktop.Interfaces;
+using ZallaLor.Client.Ui.Common.ViewModels;
+using ZallaLor.Client.UserControls.Events;
 using ZallaLor.Client.UserControls.Interfaces;
 using UserControlsResources = ZallaLor.Client.UserControls.Properties.Resources;
 

@@ -9,11 +9,9 @@ using ZallaLor.Client.Networking.Interfaces;
 using ZallaLor.Client.UserControls.Events;
 using ZallaLor.Client.UserControls.Helpers;
 using ZallaLor.Client.UserControls.Interfaces;
-using ZallaLor.Common.Settings;
 using ZallaLor.Client.Settings.Interfaces;
 using ZallaLor.Client.Common;
 using ZallaLor.Client.Desktop.Models;
-using ZallaLor.Common.Utils;
 using System.Security.Principal;
 
 namespace ZallaLor.Client.Desktop.ViewModels
@@ -77,7 +75,7 @@ namespace ZallaLor.Client.Desktop.ViewModels
             if (ReadCommandLine())
             {
                 _ipcServer = new IpcServer(_fileRepository, inputSettings);
-                _ipcServer.StartServing();
+                _ipcServer.ListenForConnection();
             }
             else
             {
@@ -116,7 +114,7 @@ namespace ZallaLor.Client.Desktop.ViewModels
                 throw;
             }
 
-            return true;
+            return FirstInstance.IsFirst;
         }
 
         private bool ReadCommandLine()
@@ -137,7 +135,15 @@ namespace ZallaLor.Client.Desktop.ViewModels
                 return true;
             }
 
+            return ReadCommandLine(args);
+        }
 
+        /// <summary>
+        /// Reads the arguments (the executable's path first) into the start-up actions. True when this is the first
+        /// instance, which serves the pipe; false when the file goes to the running one.
+        /// </summary>
+        internal bool ReadCommandLine(string[] args)
+        {
             _goToConfigure = false;
             _fileSource = FileSource.None;
             _readMetadata = false;
@@ -184,7 +190,7 @@ namespace ZallaLor.Client.Desktop.ViewModels
 
 
 
-            return true;
+            return IsFirstInstance();
         }
 
         private static void SendFileNameToRunningInstance(string fileName, FileSource fileSource, bool readMetadata)
@@ -194,7 +200,7 @@ namespace ZallaLor.Client.Desktop.ViewModels
                 if (string.IsNullOrWhiteSpace(fileName))
                     return;
 
-                IpcClient.Send(fileName, fileSource, readMetadata);
+                IpcClient.SendFileName(fileName, fileSource, readMetadata);
             }
             catch (Exception exc)
             {
@@ -225,7 +231,7 @@ namespace ZallaLor.Client.Desktop.ViewModels
 
             if (!string.IsNullOrWhiteSpace(_pathOrFileName))
             {
-                _fileRepository.ImportFile(_pathOrFileName, _readMetadata, _fileSource, _inputSettings);
+                IpcServer.SendDocuments(_fileRepository, _pathOrFileName, _readMetadata, _fileSource, _inputSettings);
             }
             if (_goToConfigure)
                 _eventAggregator.Publish(new NavigateEvent(NavigateEvent.Screen.Settings));
