@@ -102,11 +102,9 @@ namespace Qualeto.Connectors
 
                     // Create the streams used for decryption.
                     using (var csDecrypt = new CryptoStream(ms, decryptor, CryptoStreamMode.Read))
-                        using (var srDecrypt = new StreamReader(csDecrypt))
+                        using (var srDecrypt = new StreamReader(csDecrypt, Encoding.Unicode))
                         {
-                            var bytes = Encoding.ASCII.GetBytes(srDecrypt.ReadToEnd());
-                            
-                            plaintext = Encoding.Unicode.GetString(bytes);
+                            plaintext = srDecrypt.ReadToEnd();
                         }
                 }
             }

@@ -7,18 +7,20 @@ namespace Qualeto.Connectors
     /// </summary>
     public class QualetoConnectorWrapper : IQualetoConnectorWrapper
     {
+        private readonly QualetoResource _resource;
+
         public QualetoConnectorWrapper(string guid, IQualetoConnector connector, QualetoResource resource)
         {
             Guid = guid;
             Connector = connector;
-            Resource = resource;
+            _resource = resource;
         }
 
         public IQualetoConnector Connector { get; }
 
         public string Guid { get; }
 
-        public IQualetoResource Resource { get; }
+        public IQualetoResource Resource => _resource?.Icons;
 
         /// <summary>
         /// The name a configured connector instance keeps to find this connector again: its Guid.

@@ -7,13 +7,11 @@ namespace Qualeto.Connectors
 {
     /// <summary>
     /// The icons a connector assembly embeds: its *.ico manifest resources, the one named "Disabled" being the
-    /// disabled icon. They are read when first asked for.
+    /// disabled icon. <see cref="Icons"/> reads them when asked, so a host without WPF can load connectors.
     /// </summary>
-    public class QualetoResource : IQualetoResource
+    public class QualetoResource
     {
         private readonly Assembly _assembly;
-        private BitmapSource _activeIcon;
-        private BitmapSource _disabledIcon;
 
         public QualetoResource(Assembly assembly, string language, string country)
         {
@@ -23,15 +21,13 @@ namespace Qualeto.Connectors
         }
 
         /// <summary>
-        /// The locale the connector was set to when its icons were taken.
+        /// The locale the connector was set to when it was loaded.
         /// </summary>
         public string Language { get; }
 
         public string Country { get; }
 
-        public BitmapSource ActiveIcon => _activeIcon ?? (_activeIcon = LoadIcon(false));
-
-        public BitmapSource DisabledIcon => _disabledIcon ?? (_disabledIcon = LoadIcon(true));
+        public IQualetoResource Icons => new ResourceIcons(this);
 
         private BitmapSource LoadIcon(bool disabled)
         {
@@ -39,6 +35,20 @@ namespace Qualeto.Connectors
                 n.EndsWith(".ico", StringComparison.OrdinalIgnoreCase) &&
                 n.IndexOf("Disabled", StringComparison.OrdinalIgnoreCase) >= 0 == disabled);
             return name == null ? null : ConnectionServices.LoadBitmapFromStream(_assembly.GetManifestResourceStream(name), true);
+        }
+
+        private sealed class ResourceIcons : IQualetoResource
+        {
+            private readonly QualetoResource _resource;
+
+            public ResourceIcons(QualetoResource resource)
+            {
+                _resource = resource;
+            }
+
+            public BitmapSource ActiveIcon => _resource.LoadIcon(false);
+
+            public BitmapSource DisabledIcon => _resource.LoadIcon(true);
         }
     }
 }

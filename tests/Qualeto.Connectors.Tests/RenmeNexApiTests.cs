@@ -1,0 +1,102 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using Qualeto.Connector.RenmeNex;
+using Qualeto.Connector.RenmeNex.Api.Classes;
+using Qualeto.Connector.RenmeNex.Api.Interfaces;
+using Xunit;
+
+namespace Qualeto.Connectors.Tests
+{
+    /// <summary>
+    /// The repository calls RenmeNexConnector makes (its Upload, GetFolders and GetTypes run these services), against
+    /// the server stand-in. RenmeNexConnector itself cannot be created under Mono: its collections are
+    /// ThreadSafeObservableCollections, whose constructor calls WPF's BindingOperations.
+    /// </summary>
+    public class RenmeNexApiTests : IClassFixture<RepositoryFixture>
+    {
+        private readonly RepositoryFixture _fixture;
+
+        public RenmeNexApiTests(RepositoryFixture fixture)
+        {
+            _fixture = fixture;
+        }
+
+        private Connection SignIn(string password)
+        {
+            var connection = new Connection(new ResponseParser(), new RequestWrapper(), "localhost", _fixture.Server.ContentPort, _fixture.Server.IdentityPort, 0);
+            connection.GetTicket("alice", password, CancellationToken.None).GetAwaiter().GetResult();
+            return connection;
+        }
+
+        private static FileService Files(Connection connection) =>
+            new FileService(connection, new FolderService(connection, new ResponseParser()), new MetadataService(connection, new ResponseParser()), new ResponseParser());
+
+        [Fact]
+        public void An_upload_creates_the_missing_folders_and_the_document_and_overwrite_replaces_its_content()
+        {
+            var files = Files(SignIn("secret"));
+            const string destination = @"User Homes\alice\Invoices\2026";
+            var fields = new Dictionary<string, string> { ["dv:number"] = "INV-42" };
+            var first = new byte[] { 37, 80, 68, 70, 1, 2, 3 };
+            files.UploadOrUpdateFile(_fixture.Scan("scan.pdf", first), "scan.pdf", destination, "Invoice-1", FileAction.Overwrite, CancellationToken.None,
+                destination.Split('\\'), "dv:invoice", fields).GetAwaiter().GetResult();
+
+            var folder = _fixture.Server.Find("User Homes", "alice", "Invoices", "2026");
+            var document = Assert.Single(folder.Children);
+            Assert.Equal(new[] { "Invoice-1.pdf", "dv:invoice", "INV-42" }, new[] { document.Name, document.NodeType, (string)document.Properties["dv:number"] });
+            Assert.Equal(first, document.Content);
+
+            var second = new byte[] { 37, 80, 68, 70, 9 };
+            fields["dv:number"] = "INV-43";
+            files.UploadOrUpdateFile(_fixture.Scan("scan.pdf", second), "scan.pdf", destination, "Invoice-1", FileAction.Overwrite, CancellationToken.None,
+                destination.Split('\\'), "dv:invoice", fields).GetAwaiter().GetResult();
+            Assert.Same(document, Assert.Single(folder.Children));
+            Assert.Equal(second, document.Content);
+            Assert.Equal("INV-43", (string)document.Properties["dv:number"]);
+        }
+
+        [Fact]
+        public void A_wrong_password_gives_the_login_error()
+        {
+            var ex = Assert.Throws<Exception>(() => SignIn("guess"));
+            Assert.Equal("The action you requested has failed. Please try again.", ex.Message);
+        }
+
+        [Fact]
+        public void Folder_and_document_type_browsing_returns_what_the_server_holds()
+        {
+            var connection = SignIn("secret");
+            var home = _fixture.Server.Find("User Homes", "alice");
+            home.Children.Add(new RenmeNexServer.Node { Name = "Browse", IsFolder = true, NodeType = "cm:folder", Parent = home });
+            var folders = new FolderService(connection);
+            var root = folders.GetUserRootFolder().GetAwaiter().GetResult().NodeEntry;
+            Assert.Equal("alice", root.Name);
+            Assert.Contains("Browse", folders.GetFoldersById(root.Id).GetAwaiter().GetResult().List.Entries.Select(e => e.NodeEntry.Name));
+
+            var metadata = new MetadataService(connection);
+            var types = metadata.GetRepositoryTypes(CancellationToken.None, "dv", "dv:document").GetAwaiter().GetResult();
+            Assert.Equal("dv:invoice", Assert.Single(types).Name);
+            var property = Assert.Single(metadata.GetProperties("dv:invoice", CancellationToken.None).GetAwaiter().GetResult());
+            Assert.True(property.Name == "dv:number" && property.IsMandatory);
+        }
+
+        [Fact]
+        public void Connector_settings_saved_and_read_back_keep_their_values_and_encode_secrets()
+        {
+            const string salt = "0123456789abcdef", secret = "fedcba9876543210";
+            var settings = new RenmeNexConnectorSettingsBase(null, salt) { Connection = "Repository", ConnectionId = "c-1" };
+            settings.SetEncoded("password", "pa55-wörd", secret);
+            settings.SetEncoded("retries", 3, secret);
+            var xml = settings.GetSettingsXml();
+            Assert.DoesNotContain("pa55", xml);
+
+            var reread = new RenmeNexConnectorSettingsBase(xml, salt);
+            Assert.Equal(new[] { "Repository", "c-1" }, new[] { reread.Connection, reread.ConnectionId });
+            Assert.Equal(3, reread.GetEncodedInt("retries", 0, secret));
+            Assert.Equal("pa55-wörd", reread.GetEncodedString("password", secret));
+            Assert.Equal(7, reread.GetEncodedInt("missing", 7, secret));
+        }
+    }
+}
