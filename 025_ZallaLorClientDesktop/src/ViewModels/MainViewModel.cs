@@ -164,7 +164,7 @@ namespace ZallaLor.Client.Desktop.ViewModels
             }
 
             // Abort is disabled before the scan event goes out. It is turned on again only by a
-            // later Capturing state.
+            // later Scanning state.
             this.CanScanAbort = false;
             this.SendButtonEvent(ToolbarButtonEvent.Button.Scan, profileName);
         }
@@ -234,15 +234,15 @@ namespace ZallaLor.Client.Desktop.ViewModels
             this.CanClearComposition = message.CanClearComposition;
             this.CanCrop = message.CanCrop;
 
-            this.IsBinarization = message.IsBinarizationChecked;
-            this.IsOrientation = message.IsOrientationChecked;
-            this.IsDeskew = message.IsDeskewChecked;
-            this.IsDenoise = message.IsDenoiseChecked;
+            this.IsBinarization = message.IsBinarization;
+            this.IsOrientation = message.IsOrientation;
+            this.IsDeskew = message.IsDeskew;
+            this.IsDenoise = message.IsDenoise;
 
-            this.IsSmoothing = message.IsSmoothingChecked;
-            this.IsInvertText = message.IsInvertTextChecked;
-            this.IsDotRemoval = message.IsDotRemovalChecked;
-            this.IsLineRemoval = message.IsLineRemovalChecked;
+            this.IsSmoothing = message.IsSmoothing;
+            this.IsInvertText = message.IsInvertText;
+            this.IsDotRemoval = message.IsDotRemoval;
+            this.IsLineRemoval = message.IsLineRemoval;
 
             // The setters above raise no change notification. The whole toolbox state is copied
             // first and then announced here in one pass, so bound buttons never read a
@@ -302,28 +302,28 @@ namespace ZallaLor.Client.Desktop.ViewModels
 
         public void Handle(ScanStateChangedEvent message)
         {
-            // Abort is offered only while capturing. Any other state, including Idle, turns it
+            // Abort is offered only while capturing. Any other state, including Stopped, turns it
             // off. ScanDocument also clears it before a new scan starts.
-            this.CanScanAbort = message.State == ScanStateChangedEvent.States.Capturing;
-            // Here ClearAll follows the scan state alone: it is on when Idle, whatever the busy or
+            this.CanScanAbort = message.State == ScanStateChangedEvent.ScanState.Scanning;
+            // Here ClearAll follows the scan state alone: it is on when Stopped, whatever the busy or
             // document state.
-            this.CanClearAll = message.State == ScanStateChangedEvent.States.Idle;
-            // The states are compared by order, so every state declared after Idle counts as busy.
-            // A new state added before Idle would leave IsBusy false.
-            this.IsBusy = message.State > ScanStateChangedEvent.States.Idle;
+            this.CanClearAll = message.State == ScanStateChangedEvent.ScanState.Stopped;
+            // The states are compared by order, so every state declared after Stopped counts as busy.
+            // A new state added before Stopped would leave IsBusy false.
+            this.IsBusy = message.State > ScanStateChangedEvent.ScanState.Stopped;
         }
 
         public void Handle(SetShowBusyEvent message)
         {
-            this.ShowBusy = message.Value;
-            this.BusyContent = message.Content;
+            this.ShowBusy = message.IsBusy;
+            this.BusyContent = message.BusyContent;
         }
 
         public void Handle(DocumentsChangedEvent message)
         {
             // Documents allow ClearAll only while IsBusy is false. An empty document set always
             // disables ClearAll.
-            this.CanClearAll = message.HasDocuments && this.IsBusy == false;
+            this.CanClearAll = message.AnyDocuments && this.IsBusy == false;
         }
 
         public void Handle(UiStatusEvent message)
@@ -344,20 +344,20 @@ namespace ZallaLor.Client.Desktop.ViewModels
 
             this.TwainProfileListBoxItems.Clear();
 
-            if (message.SourceName != null)
+            if (message.ProfileName != null)
             {
                 // The first table wins when a source name appears in both tables. The second table
                 // is only searched when the first has no entry.
-                if (TwainProfileManager.TwainProfiles.Keys.Contains(message.SourceName))
+                if (TwainProfileManager.TwainProfiles.Keys.Contains(message.ProfileName))
                 {
-                    foreach (TwainProfile tp in TwainProfileManager.TwainProfiles[message.SourceName])
+                    foreach (TwainProfile tp in TwainProfileManager.TwainProfiles[message.ProfileName])
                     {
                         this.TwainProfileListBoxItems.Add(tp.ProfileName);
                     }
                 }
-                else if (TwainProfileManager.KyoceraTwainProfiles.Keys.Contains(message.SourceName))
+                else if (TwainProfileManager.KyoceraTwainProfiles.Keys.Contains(message.ProfileName))
                 {
-                    foreach (KyoceraTwainProfile tp in TwainProfileManager.KyoceraTwainProfiles[message.SourceName])
+                    foreach (KyoceraTwainProfile tp in TwainProfileManager.KyoceraTwainProfiles[message.ProfileName])
                     {
                         this.TwainProfileListBoxItems.Add(tp.ProfileName);
                     }

@@ -253,7 +253,7 @@ namespace ZallaLor.Client.Desktop.ViewModels
         {
             var reason = new WindowClosedEvent();
             await _eventAggregator.PublishOnUIThreadAsync(reason);
-            var closedSuccessfully = reason.IsHandled;
+            var closedSuccessfully = reason.CanClose;
             if (!closedSuccessfully)
             {
                 DialogHelper.Alert(DisplayName, string.IsNullOrWhiteSpace(reason.Message)
@@ -281,7 +281,7 @@ namespace ZallaLor.Client.Desktop.ViewModels
 
         public void Handle(UiStatusEvent message)
         {
-            _modified = message.ModifiedFilesExist;
+            _modified = message.Modified;
             SetTitle();
         }
 

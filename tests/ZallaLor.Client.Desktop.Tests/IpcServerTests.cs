@@ -1,0 +1,92 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Xunit;
+using ZallaLor.Client.UserControls.Helpers;
+using ZallaLor.Client.UserControls.Interfaces;
+
+namespace ZallaLor.Client.Desktop.Tests
+{
+    // What reaches the file repository when a path comes in, from the command line (-o/-i) or from a later instance
+    // over the pipe (IpcServer.SendDocuments). Mono has no message-mode named pipes, so the pipe itself is reviewed.
+    public class IpcServerTests : IDisposable
+    {
+        private readonly string _root = Path.Combine(Path.GetTempPath(), "IpcServerTests-" + Guid.NewGuid().ToString("N"));
+
+        public void Dispose() => Directory.Delete(_root, true);
+
+        [Fact]
+        public void AFolderGoesInFileByFileWithItsMetadataFileMarked()
+        {
+            // The folder's name is read after the last backslash, as on Windows.
+            var folder = Path.Combine(_root, @"scans\Batch7");
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, "page1.tif"), "1");
+            File.WriteAllText(Path.Combine(folder, "BATCH7.json"), "{}");
+            var repository = new Repository();
+
+            IpcServer.SendDocuments(repository, folder, true, FileSource.File, null);
+
+            Assert.Equal(new[] { "BATCH7.json:metadata", "page1.tif:upload" },
+                repository.Files.Select(f => Path.GetFileName(f.FileName) + (f.IsMetadataFile ? ":metadata" : f.MustBeUploaded ? ":upload" : "")).OrderBy(n => n));
+            Assert.All(repository.Files, f => Assert.Equal(FileSource.File, f.Source));
+        }
+
+        [Fact]
+        public void AFileGoesInAloneAndAMissingPathIsIgnored()
+        {
+            Directory.CreateDirectory(_root);
+            var file = Path.Combine(_root, "one.pdf");
+            File.WriteAllText(file, "1");
+            var repository = new Repository();
+
+            IpcServer.SendDocuments(repository, Path.Combine(_root, "gone.pdf"), false, FileSource.Open, null);
+            IpcServer.SendDocuments(repository, file, false, FileSource.Open, null);
+
+            Assert.Equal(file, Assert.Single(repository.Files).FileName);
+        }
+
+        private class Repository : IFileRepository
+        {
+            private readonly List<IRepositoryFile> _files = new List<IRepositoryFile>();
+
+            public IRepositoryFile this[string fileName] => _files.FirstOrDefault(f => f.FileName == fileName);
+
+            public IReadOnlyCollection<IRepositoryFile> Files => _files;
+
+            public bool AnyFilesToUpload => _files.Any(f => f.MustBeUploaded);
+
+            public IRepositoryFile Add(string fileName, FileSource source, bool mustBeUploaded)
+            {
+                var file = new RepositoryFile { FileName = fileName, Source = source };
+                file.SetMustBeUploaded(mustBeUploaded);
+                _files.Add(file);
+                return file;
+            }
+
+            public void Remove(string fileName) => _files.RemoveAll(f => f.FileName == fileName);
+
+            public void Clear(bool deleteOnDisk = true) => _files.Clear();
+
+            public void Dispose()
+            {
+            }
+        }
+
+        private class RepositoryFile : IRepositoryFile
+        {
+            public string FileName { get; set; }
+
+            public FileSource Source { get; set; }
+
+            public bool MustBeUploaded { get; private set; }
+
+            public bool IsMetadataFile { get; private set; }
+
+            public void SetMustBeUploaded(bool state) => MustBeUploaded = state;
+
+            public void SetIsMetadataFile(bool state) => IsMetadataFile = state;
+        }
+    }
+}
