@@ -33,7 +33,7 @@ namespace ZallaLor.Client.UserControls.Helpers
 
         public static StreamPair CreateSourceFileStreamPair(NamePair filenamePair)
         {
-            return CreateSourceFileStreamPair(StreamOrNamePair.FromNamePair(filenamePair));
+            return CreateSourceFileStreamPair(StreamOrNamePair.Create(filenamePair));
         }
 
         public static StreamPair CreateSourceFileStreamPair(StreamOrNamePair streamOrNamePair)
@@ -46,7 +46,7 @@ namespace ZallaLor.Client.UserControls.Helpers
         {
             var mode = GetFileMode(fileExistsAction);
             var accessPair = new FileAccessPair() { Doc = FileAccess.ReadWrite };
-            return new StreamPair(StreamOrNamePair.FromNamePair(filenamePair), mode, accessPair, FileShare.None);
+            return new StreamPair(StreamOrNamePair.Create(filenamePair), mode, accessPair, FileShare.None);
         }
 
         protected StreamPair(StreamOrNamePair streamOrNamePair, FileMode mode, FileAccessPair accessPair, FileShare share)
@@ -65,7 +65,7 @@ namespace ZallaLor.Client.UserControls.Helpers
             try
             {
                 // A null stream-or-name leaves Doc null, and Dispose then does nothing with it.
-                Doc = streamOrNamePair.Stream != null ? GetStream(streamOrNamePair.Stream, mode, accessPair.Doc, share) : null;
+                Doc = streamOrNamePair.Doc != null ? GetStream(streamOrNamePair.Doc, mode, accessPair.Doc, share) : null;
 
                 _deleteOnClose = true;
             }
@@ -73,7 +73,7 @@ namespace ZallaLor.Client.UserControls.Helpers
             {
                 // If opening fails, the named file is removed before the exception is rethrown,
                 // even when it was opened with FileMode.Open.
-                TryDelete(streamOrNamePair.Name);
+                TryDelete(streamOrNamePair.Doc as string);
                 throw;
             }
         }
@@ -133,7 +133,7 @@ namespace ZallaLor.Client.UserControls.Helpers
         }
 
         /// <summary>
-        /// Maps the action to a mode. Overwrite gives Create; Rename, KeepBothOriginals and null
+        /// Maps the action to a mode. OverWrite gives Create; SaveWithIndex, AutoGenerateFileName and null
         /// give CreateNew, which throws if the file already exists.
         /// </summary>
         public static FileMode GetFileMode(FileExistsAction? fileExistsAction)
@@ -142,10 +142,10 @@ namespace ZallaLor.Client.UserControls.Helpers
             {
                 switch (fileExistsAction.Value)
                 {
-                    case FileExistsAction.Overwrite:
+                    case FileExistsAction.OverWrite:
                         return FileMode.Create;
-                    case FileExistsAction.Rename:
-                    case FileExistsAction.KeepBothOriginals:
+                    case FileExistsAction.SaveWithIndex:
+                    case FileExistsAction.AutoGenerateFileName:
                         return FileMode.CreateNew;
                     default:
                         throw new ArgumentOutOfRangeException("fileExistsAction", fileExistsAction, null);
