@@ -9,13 +9,7 @@ using System.Threading.Tasks;
 
 namespace ZallaLor.Client.UserControls.ViewModels
 {
-    public partial class DesktopClientMainViewModel : Screen, IDesktopClientMainScreen,
-        IHandle<ToolbarButtonEvent>, IHandle<WindowClosedEvent>, IHandle<ResetScreenLayoutEvent>,
-        IHandle<FileRepositoryFileEvent>, IHandle<ScanStateChangedEvent>, IHandle<SendToServerEvent>,
-        IHandle<DeletePageEvent>, IHandle<RemoveUploadItemEvent>, IHandle<UndoDeletePageEvent>,
-        IHandle<UploadFinishedEvent>, IHandle<UploadInBackgroundFinishedEvent>, IHandle<SettingsUpdatedEvent>,
-        IHandle<ImageSelected>, IHandle<ImageProcessingEvent>, IHandle<NavigateToSettingsEvent>,
-        IHandle<SignatureAddedEvent>, IHandle<ImageProcessingEventSelect>, IHandle<EditCompositionEvent>
+    public partial class DesktopClientMainViewModel
     {
         #region readonly
 

@@ -10,26 +10,7 @@ using ZallaLor.Client.UserControls.Interfaces;
 
 namespace ZallaLor.Client.UserControls.ViewModels
 {
-    public partial class DesktopClientMainViewModel : Screen,
-        IHandle<ToolbarButtonEvent>,
-        IHandle<WindowClosedEvent>,
-        IHandle<ResetScreenLayoutEvent>,
-        IHandle<FileRepositoryFileEvent>,
-        IHandle<ScanStateChangedEvent>,
-        IHandle<SendToServerEvent>,
-        IHandle<DeletePageEvent>,
-        IHandle<RemoveUploadItemEvent>,
-        IHandle<UndoDeletePageEvent>,
-        IHandle<UploadFinishedEvent>,
-        IHandle<UploadInBackgroundFinishedEvent>,
-        IHandle<SettingsUpdatedEvent>,
-        IHandle<ImageSelected>,
-        IHandle<ImageProcessingEvent>,
-        IHandle<NavigateToSettingsEvent>,
-        IHandle<SignatureAddedEvent>,
-        IHandle<ImageProcessingEventSelect>,
-        IHandle<EditCompositionEvent>,
-        IDesktopClientMainScreen
+    public partial class DesktopClientMainViewModel
     {
         private async Task<bool> checkToShowLogin()
         {

@@ -25,25 +25,7 @@ using HorizontalAlignment = System.Windows.HorizontalAlignment;
 
 namespace ZallaLor.Client.UserControls.ViewModels
 {
-    public partial class DesktopClientMainViewModel : Screen, IDesktopClientMainScreen,
-        IHandle<ToolbarButtonEvent>,
-        IHandle<WindowClosedEvent>,
-        IHandle<ResetScreenLayoutEvent>,
-        IHandle<FileRepositoryFileEvent>,
-        IHandle<ScanStateChangedEvent>,
-        IHandle<SendToServerEvent>,
-        IHandle<DeletePageEvent>,
-        IHandle<RemoveUploadItemEvent>,
-        IHandle<UndoDeletePageEvent>,
-        IHandle<UploadFinishedEvent>,
-        IHandle<UploadInBackgroundFinishedEvent>,
-        IHandle<SettingsUpdatedEvent>,
-        IHandle<ImageSelected>,
-        IHandle<ImageProcessingEvent>,
-        IHandle<NavigateToSettingsEvent>,
-        IHandle<SignatureAddedEvent>,
-        IHandle<ImageProcessingEventSelect>,
-        IHandle<EditCompositionEvent>
+    public partial class DesktopClientMainViewModel
     {
         /// <summary>
         /// Async void, so exceptions thrown here are not returned to any caller. The finally block

@@ -19,7 +19,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
     using ZallaLor.Client.UserControls.Properties;
     using ZallaLor.Ui.Common.Types;
 
-    public partial class DesktopClientMainViewModel : IDesktopClientMainScreen
+    public partial class DesktopClientMainViewModel
     {
         private partial struct ExportDocumentsState : IAsyncStateMachine
         {

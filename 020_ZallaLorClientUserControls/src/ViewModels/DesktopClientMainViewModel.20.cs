@@ -18,25 +18,7 @@ using ZallaLor.WebService.Json.Dto;
 namespace ZallaLor.Client.UserControls.ViewModels
 {
     
-    public partial class DesktopClientMainViewModel : Screen, IDesktopClientMainScreen,
-        IHandle<ToolbarButtonEvent>,
-        IHandle<WindowClosedEvent>,
-        IHandle<ResetScreenLayoutEvent>,
-        IHandle<FileRepositoryFileEvent>,
-        IHandle<ScanStateChangedEvent>,
-        IHandle<SendToServerEvent>,
-        IHandle<DeletePageEvent>,
-        IHandle<RemoveUploadItemEvent>,
-        IHandle<UndoDeletePageEvent>,
-        IHandle<UploadFinishedEvent>,
-        IHandle<UploadInBackgroundFinishedEvent>,
-        IHandle<SettingsUpdatedEvent>,
-        IHandle<ImageSelected>,
-        IHandle<ImageProcessingEvent>,
-        IHandle<NavigateToSettingsEvent>,
-        IHandle<SignatureAddedEvent>,
-        IHandle<ImageProcessingEventSelect>,
-        IHandle<EditCompositionEvent>
+    public partial class DesktopClientMainViewModel
     {
         /// <summary>
         /// Uploads one batch of composition thumbnails behind the shared semaphore, so only one

@@ -21,42 +21,9 @@ using Action = System.Action;
 
 namespace ZallaLor.Client.UserControls.ViewModels
 {
-    public partial class DesktopClientMainViewModel : Screen, IDesktopClientMainScreen,
-        IHandle<ToolbarButtonEvent>,
-        IHandle<WindowClosedEvent>,
-        IHandle<ResetScreenLayoutEvent>,
-        IHandle<FileRepositoryFileEvent>,
-        IHandle<ScanStateChangedEvent>,
-        IHandle<SendToServerEvent>,
-        IHandle<DeletePageEvent>,
-        IHandle<RemoveUploadItemEvent>,
-        IHandle<UndoDeletePageEvent>,
-        IHandle<UploadFinishedEvent>,
-        IHandle<UploadInBackgroundFinishedEvent>,
-        IHandle<SettingsUpdatedEvent>,
-        IHandle<ImageSelected>,
-        IHandle<ImageProcessingEvent>,
-        IHandle<NavigateToSettingsEvent>,
-        IHandle<SignatureAddedEvent>,
-        IHandle<ImageProcessingEventSelect>,
-        IHandle<EditCompositionEvent>
+    public partial class DesktopClientMainViewModel
     {
         #region Fields
-
-        private readonly IEventAggregator _eventAggregator;
-
-        private readonly DocumentManager _documentManager;
-
-        /// <summary>
-        /// The input settings that have to be used for resetting the select hot folder document.
-        /// </summary>
-        private readonly IInputSettings _inputSettings;
-
-        private bool _bulkOperation;
-
-        private bool _abortComposition;
-
-        private static readonly Logger Logger = LogManager.GetCurrentClassLogger();
 
         #endregion
 
@@ -165,29 +132,6 @@ namespace ZallaLor.Client.UserControls.ViewModels
             }
         }
 
-        /// <summary>
-        /// Handles the <see cref="WindowClosedEvent"/> event.
-        /// </summary>
-        /// <param name="message">Event arguments describing the closed window.</param>
-        public async void Handle(WindowClosedEvent message)
-        {
-            if (LicenseMtConnection.IsLicenseConnectionError)
-            {
-                bool logout = await this.Session.HandleMtLicenseServerConnectionErrorAsync() ?? false;
-                if (logout)
-                {
-                    //close session
-                    WindowManager wndManager = (WindowManager)this.Session.Container.GetInstance(typeof(IWindowManager), string.Empty);
-                    await this.Session.CloseSessionAsync(_isCloseSessionRequest: true, wndManager);
-                    //close application
-                    this.Session.EventAggregator.PublishOnUIThread(new CloseApplicationEvent());
-                }
-            }
-
-            //close session wide license server connection
-            LicenseMtConnection.CloseSessionWideProductFeatureConnection();
-        }
-
         /// <inheritdoc/>
         public void Handle(SignatureAddedEvent message)
         {
@@ -201,28 +145,6 @@ namespace ZallaLor.Client.UserControls.ViewModels
         public void Handle(ResetScreenLayoutEvent message)
         {
             OnResetScreenLayout(GetLayoutPath());
-        }
-
-        /// <summary>
-        /// Handles the <see cref="FileRepositoryFileEvent"/> event, because document thumbnails are displayed only for the fileRepository.
-        /// </summary>
-        /// <param name="message">Event arguments describing the file repository event.</param>
-        public async void Handle(FileRepositoryFileEvent message)
-        {
-            if (message.FileRepositoryChange == FileRepositoryChanges.Removed)
-            {
-                DeleteHotFolderDocuments(message.DocumentsPath);
-            }
-
-            //load thumbs only for changed documents
-            if (ThumbnailsVisibility == Visibility.Visible)
-            {
-                var documentsPath = message.DocumentsPath.ToList();
-                foreach (var document in Documents.Where(doc => documentsPath.Contains(doc.Path)).ToList())
-                {
-                    await LoadDocumentThumbnails(document);
-                }
-            }
         }
 
         /// <summary>

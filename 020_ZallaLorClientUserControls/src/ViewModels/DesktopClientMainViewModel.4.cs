@@ -66,12 +66,7 @@ using WinForms = System.Windows.Forms;
 
 namespace ZallaLor.Client.UserControls.ViewModels
 {
-    public partial class DesktopClientMainViewModel : Screen, IDesktopClientMainScreen,
-        IHandle<ToolbarButtonEvent>, IHandle<WindowClosedEvent>, IHandle<ResetScreenLayoutEvent>, IHandle<FileRepositoryFileEvent>,
-        IHandle<ScanStateChangedEvent>, IHandle<SendToServerEvent>, IHandle<DeletePageEvent>, IHandle<RemoveUploadItemEvent>,
-        IHandle<UndoDeletePageEvent>, IHandle<UploadFinishedEvent>, IHandle<UploadInBackgroundFinishedEvent>, IHandle<SettingsUpdatedEvent>,
-        IHandle<ImageSelected>, IHandle<ImageProcessingEvent>, IHandle<NavigateToSettingsEvent>, IHandle<SignatureAddedEvent>,
-        IHandle<ImageProcessingEventSelect>, IHandle<EditCompositionEvent>
+    public partial class DesktopClientMainViewModel
     {
         public void InsertSplitterPage()
         {
@@ -209,97 +204,6 @@ namespace ZallaLor.Client.UserControls.ViewModels
         }
 
         #region Handle
-
-        /// <summary>
-        /// Upload all Selected, Upload Selected Selected, Upload Selected All
-        /// </summary>
-        /// <param name="message"></param>
-        public async void Handle(SendToServerEvent message)
-        {
-            var stopwatchTotal = new Stopwatch();
-
-            var stopwatchValidation = new Stopwatch();
-            var stopwatchMetaData = new Stopwatch();
-            var stopwatchConnectorMetaData = new Stopwatch();
-            var stopwatchImageManipulating = new Stopwatch();
-
-            var stopwatchUpload = new Stopwatch();
-
-            {
-                // Only the description and the receiver department are validated here. Any error
-                // opens the general information screen and stops before the busy animation starts.
-                var validationErrors = MainGeneralInformationViewModel.ValidationErrors(v => v.Description)
-                                       .Concat(MainGeneralInformationViewModel.ValidationErrors(v => v.SelectedReceiverDepartment))
-                                       .ToList();
-
-                if (validationErrors.Count > 0)
-                {
-                    ActivateScreen(MainGeneralInformationViewModel);
-                    _eventAggregator.Publish(new NavigateToDocumentPropertiesEvent());
-                    return;
-                }
-
-                UiThreadStartAnimation(UploadButtonBusy);
-            }
-            stopwatchTotal.Start();
-            try
-            {
-                stopwatchValidation.Start();
-                // A failed pre-check returns through the finally block, which still stops the
-                // animation and prints the timings.
-                if (!PreUploadChecks())
-                {
-                    return;
-                }
-
-                stopwatchValidation.Stop();
-
-                HashSet<string> imageFileNames = new HashSet<string>();
-                // Each opened composition is saved to the temp folder before the metadata is
-                // built. The set keeps each returned file name only once.
-                foreach (var composeViewmodel in RepositoryViewModel.ComposeRepositoryViewModel.OpenedComposableFiles.OfType<ComposeViewModel>())
-                {
-                    var model = new ComposeImageSaveToFolderModel(composeViewmodel, CompositionThumbnails.ToList());
-                    imageFileNames.Add(model.SaveCompositionToTempFolder());
-                }
-
-                stopwatchMetaData.Restart();
-                // Get metaData and save the configured answers
-                var metadata = GetMetadata(message);
-                stopwatchMetaData.Stop();
-
-                // Reads the first cached output setting, so the cache must hold at least one
-                // entry.
-                bool imgProcessing = OutputSettingsCache[0].ImageProcessingEnabled;
-
-                // Only the two selected-document menu ids cause an upload. Any other id only does
-                // the validation, temp saving and metadata work.
-                switch (message.MenuButtonId)
-                {
-                    case MenuButtonId.Documents_Upload_Selected_Selected:
-                        stopwatchUpload.Restart();
-                        await UploadOrSaveSelected(RepositoryViewModel.DocumentRepositoryViewModel.OpenedDocuments, imgProcessing);
-                        stopwatchUpload.Stop();
-                        break;
-                    case MenuButtonId.Documents_Upload_Selected_All:
-                        stopwatchUpload.Restart();
-                        await UploadOrSaveSelected(RepositoryViewModel.DocumentRepositoryViewModel.OpenedDocuments, imgProcessing, true);
-                        stopwatchUpload.Stop();
-                        break;
-                }
-            }
-            finally
-            {
-                stopwatchTotal.Stop();
-                Debug.WriteLine($"Upload Validation       : {stopwatchValidation.Elapsed}");
-                Debug.WriteLine($"Upload Metadata         : {stopwatchMetaData.Elapsed}");
-                Debug.WriteLine($"Upload Connector Meta   : {stopwatchConnectorMetaData.Elapsed}");
-                Debug.WriteLine($"Upload Manipulating     : {stopwatchImageManipulating.Elapsed}");
-                Debug.WriteLine($"Upload Upload           : {stopwatchUpload.Elapsed}");
-                Debug.WriteLine($"Upload Total            : {stopwatchTotal.Elapsed}");
-                UiThreadStopAnimation(UploadButtonBusy);
-            }
-        }
 
         /// <summary>
         /// 1st pass to check if doc is valid

@@ -37,7 +37,7 @@ using Telerik.Windows.Controls.GridView;
 
 namespace ZallaLor.Client.UserControls.ViewModels
 {
-    public partial class DesktopClientMainViewModel : Screen, IDesktopClientMainScreen
+    public partial class DesktopClientMainViewModel
     {
         /// <summary>
         /// Gets the rectangle details.

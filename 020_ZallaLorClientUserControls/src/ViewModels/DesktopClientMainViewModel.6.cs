@@ -38,25 +38,7 @@ using ZallaLor.Client.UserControls.UserControls.UserControlHelpers.FormEditor;
 
 namespace ZallaLor.Client.UserControls.ViewModels
 {
-    public partial class DesktopClientMainViewModel : Screen, IDesktopClientMainScreen,
-        IHandle<ZallaLor.Client.UserControls.Events.ToolbarButtonEvent>,
-        IHandle<ZallaLor.Client.UserControls.Events.WindowClosedEvent>,
-        IHandle<ZallaLor.Client.UserControls.Events.ResetScreenLayoutEvent>,
-        IHandle<ZallaLor.Client.UserControls.Events.FileRepositoryFileEvent>,
-        IHandle<ZallaLor.Client.UserControls.Events.ScanStateChangedEvent>,
-        IHandle<ZallaLor.Client.UserControls.Events.SendToServerEvent>,
-        IHandle<ZallaLor.Client.UserControls.Events.DeletePageEvent>,
-        IHandle<ZallaLor.Client.UserControls.Events.RemoveUploadItemEvent>,
-        IHandle<ZallaLor.Client.UserControls.Events.UndoDeletePageEvent>,
-        IHandle<ZallaLor.Client.UserControls.Events.UploadFinishedEvent>,
-        IHandle<ZallaLor.Client.UserControls.Events.UploadInBackgroundFinishedEvent>,
-        IHandle<ZallaLor.Client.UserControls.Events.SettingsUpdatedEvent>,
-        IHandle<ZallaLor.Client.UserControls.Events.ImageSelected>,
-        IHandle<ZallaLor.Client.UserControls.Events.ImageProcessingEvent>,
-        IHandle<ZallaLor.Client.UserControls.Events.NavigateToSettingsEvent>,
-        IHandle<ZallaLor.Client.UserControls.Events.SignatureAddedEvent>,
-        IHandle<ZallaLor.Client.UserControls.Events.ImageProcessingEventSelect>,
-        IHandle<ZallaLor.Client.UserControls.Events.EditCompositionEvent>
+    public partial class DesktopClientMainViewModel
     {
         #region Public Methods
 

@@ -26,13 +26,7 @@ namespace ZallaLor.Client.UserControls.ViewModels {
     /// <summary>
     /// Hauptansicht
     /// </summary>
-    public partial class DesktopClientMainViewModel : Screen, IDesktopClientMainScreen,
-        IHandle<ToolbarButtonEvent>, IHandle<WindowClosedEvent>, IHandle<ResetScreenLayoutEvent>,
-        IHandle<FileRepositoryFileEvent>, IHandle<ScanStateChangedEvent>, IHandle<SendToServerEvent>,
-        IHandle<DeletePageEvent>, IHandle<RemoveUploadItemEvent>, IHandle<UndoDeletePageEvent>,
-        IHandle<UploadFinishedEvent>, IHandle<UploadInBackgroundFinishedEvent>, IHandle<SettingsUpdatedEvent>,
-        IHandle<ImageSelected>, IHandle<ImageProcessingEvent>, IHandle<NavigateToSettingsEvent>,
-        IHandle<SignatureAddedEvent>, IHandle<ImageProcessingEventSelect>, IHandle<EditCompositionEvent> {
+    public partial class DesktopClientMainViewModel {
 
         /// <summary>
         /// Zum Aactualistieren der Bilddarstellung temporär temp verwenden!
