@@ -4675,7 +4675,7 @@ namespace ZallaLor.Client.UserControls.Properties {
         
         public static string OK {
             get {
-                return ResourceManager.GetString("OK", resourceCulture);
+                return ResourceManager.GetString("Ok", resourceCulture);
             }
         }
         

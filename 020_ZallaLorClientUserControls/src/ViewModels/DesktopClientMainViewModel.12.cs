@@ -7,8 +7,6 @@ using ZallaLor.Client.UserControls.Events;
 using ZallaLor.Client.UserControls.Helpers;
 using ZallaLor.Client.UserControls.Interfaces;
 using ZallaLor.Client.Settings;
-using ZallaLor.Client.Settings.Localization;
-using ZallaLor.Ui.Common.Helpers;
 using ZallaLor.Ui.Common.Types;
 using ServiceStack;
 

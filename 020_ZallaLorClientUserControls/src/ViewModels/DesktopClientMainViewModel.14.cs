@@ -2,12 +2,9 @@
 #pragma warning disable VSTHRD100
 using Caliburn.Micro;
 using ZallaLor.Client.Common;
-using ZallaLor.Client.Logic;
 using ZallaLor.Client.UserControls.Events;
 using ZallaLor.Client.UserControls.Helpers;
 using ZallaLor.Client.UserControls.Interfaces;
-using ZallaLor.Client.UserControls.Scanning;
-using ZallaLor.Client.UserControls.Uploading;
 using ZallaLor.Client.UserControls.Views;
 using System;
 using System.Collections.Concurrent;

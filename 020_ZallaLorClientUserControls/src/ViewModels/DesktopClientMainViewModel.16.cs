@@ -18,9 +18,7 @@ using ZallaLor.Client.UserControls.Helpers;
 using ZallaLor.Client.UserControls.Interfaces;
 using ZallaLor.Client.UserControls.Properties;
 using ZallaLor.Client.UserControls.ViewModels.Toolbox;
-using ZallaLor.Elevation;
 using ZallaLor.WebService.Json.Dto;
-using ZallaLor.Ui.Common.Helpers;
 using HorizontalAlignment = System.Windows.HorizontalAlignment;
 
 namespace ZallaLor.Client.UserControls.ViewModels

@@ -6,12 +6,10 @@ using System.Linq;
 using System.Threading.Tasks;
 using Caliburn.Micro;
 using NLog;
-using ZallaLor.Client.Common.Helpers;
 using ZallaLor.Client.Settings.Enums;
 using ZallaLor.Client.UserControls.Events;
 using ZallaLor.Client.UserControls.Helpers;
 using ZallaLor.Client.UserControls.Interfaces;
-using ZallaLor.Client.UserControls.Models;
 
 namespace ZallaLor.Client.UserControls.ViewModels
 {

@@ -21,7 +21,6 @@ using ZallaLor.Client.UserControls.Events;
 using ZallaLor.Client.UserControls.Helpers;
 using ZallaLor.Client.UserControls.Interfaces;
 using ZallaLor.Client.UserControls.Properties;
-using ZallaLor.Client.UserControls.Types;
 using ZallaLor.Common;
 using ZallaLor.SystemTypes;
 using ZallaLor.WebService.Json.Dto;
@@ -33,10 +32,8 @@ using System.Windows.Controls;
 using ZallaLor.Client.UserControls.Views;
 using Telerik.Windows.Controls.GridView;
 using ZallaLor.Client.Common;
-using Telerik.Windows.Controls.ImageEditor;
 using System.Xml.Linq;
 using ZallaLor.Ui.Common.Types;
-using ZallaLor.Client.UserControls.Views.Dialogs;
 using Qualeto.Connectors;
 using Qualeto.Connector.RenmeNex;
 

@@ -1,17 +1,12 @@
-using Qualeto.Question;
 using Qualeto.Types;
 using Caliburn.Micro;
 using ZallaLor.Client.Common;
 using ZallaLor.Client.Networking;
 using ZallaLor.Client.Settings;
 using ZallaLor.Client.Settings.Enums;
-using ZallaLor.Client.UserControls.Elevation;
 using ZallaLor.Client.UserControls.Events;
-using ZallaLor.Client.UserControls.Functions;
 using ZallaLor.Client.UserControls.Helpers;
 using ZallaLor.Client.UserControls.Interfaces;
-using ZallaLor.Client.UserControls.Networking;
-using ZallaLor.Ui.Common.Enums;
 using ZallaLor.WebService.Json.Dto;
 using Saraff.Twain;
 using System;

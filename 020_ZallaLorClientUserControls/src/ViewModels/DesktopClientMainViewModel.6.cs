@@ -3,8 +3,6 @@ using Caliburn.Micro;
 using ZallaLor.Client.UserControls.Events;
 using ZallaLor.Client.UserControls.Helpers;
 using ZallaLor.Client.UserControls.Interfaces;
-using ZallaLor.Client.UserControls.ViewModels.ViewModelBase;
-using ZallaLor.Client.UserControls.Views.Helpers;
 using ZallaLor.WebService.Json.Dto;
 using System;
 using System.Collections.Generic;
@@ -16,25 +14,11 @@ using System.Windows.Documents;
 using System.Windows.Media.Animation;
 using System.Windows.Media.Imaging;
 using ZallaLor.Client.Networking;
-using ZallaLor.Client.UserControls.Enums;
-using ZallaLor.Client.UserControls.Events.DesktopClient;
-using ZallaLor.Client.UserControls.Helpers.DesktopClient;
-using ZallaLor.Client.UserControls.Helpers.EntityHelpers;
-using ZallaLor.Client.UserControls.UserControls.DocumentComposition;
 using ZallaLor.Client.UserControls.Views.Toolbox;
-using ZallaLor.Client.Common.ConfigSettings.DesktopClient;
-using ZallaLor.Client.Common.ConfigSettings.Helpers;
-using ZallaLor.Client.Common.ConfigSettings.OfficeAddIn;
-using ZallaLor.Client.Common.Types.DesktopClient;
-using ZallaLor.Client.I18.Resources.DesktopClientMainPageResources;
 using ZallaLor.Client.Settings.Interfaces;
-using ZallaLor.Common.Tiff;
 using ZallaLor.Ui.Common.Types;
 using ZallaLor.Ui.Common.Virtualization.Providers.Helpers;
 using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.ImageEditor;
-using Telerik.Windows.Controls.RibbonView;
-using ZallaLor.Client.UserControls.UserControls.UserControlHelpers.FormEditor;
 
 namespace ZallaLor.Client.UserControls.ViewModels
 {

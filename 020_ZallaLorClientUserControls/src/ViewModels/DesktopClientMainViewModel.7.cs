@@ -5,13 +5,9 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Windows;
-using Qualeto.CSCommon.CSCommon;
-using Qualeto.CSCommon.Utilities.ExtensionMethods.String;
-using Qualeto.Question;
 using Caliburn.Micro;
 using Braravik.Engine.Standard;
 using Braravik.Engine.Standard.Helpers;
-using Braravik.Engine.Standard.Imaging;
 using Braravik.Engine.Standard.Models;
 using ZallaLor.Client.Common;
 using ZallaLor.Client.Settings;
@@ -19,7 +15,6 @@ using ZallaLor.Client.UserControls.Events;
 using ZallaLor.Client.UserControls.Interfaces;
 using ZallaLor.Common;
 using ZallaLor.Ui.Common;
-using ZallaLor.Ui.Common.Utils;
 using ServiceStack;
 
 namespace ZallaLor.Client.UserControls.ViewModels {

@@ -12,6 +12,8 @@ using System;
 using System.Collections.ObjectModel;
 using System.Text.RegularExpressions;
 using System.Windows.Media;
+using ServiceStack;
+using ZallaLor.Client.Ui.Common.ViewModels;
 
 namespace ZallaLor.Client.UserControls.ViewModels
 {

@@ -1,6 +1,7 @@
 using Caliburn.Micro;
 using ZallaLor.Client.Settings.Enums;
 using ZallaLor.Client.Settings.Interfaces;
+using ZallaLor.Client.UserControls.Properties;
 
 namespace ZallaLor.Client.UserControls.ViewModels
 {

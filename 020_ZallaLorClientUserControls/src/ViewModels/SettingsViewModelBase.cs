@@ -5,6 +5,8 @@ using System.Windows.Controls;
 using Caliburn.Micro;
 using NLog;
 using ZallaLor.Client.Common;
+using ZallaLor.Client.UserControls.Events;
+using ZallaLor.Client.UserControls.Properties;
 
 namespace ZallaLor.Client.UserControls.ViewModels
 {

@@ -1,5 +1,4 @@
 using ZallaLor.Client.UserControls.ViewModels;
-using ZallaLor.Client.UserControls.ViewModels.Settings;
 using System.Windows;
 using System.Windows.Interop;
 using ZallaLor.Client.Networking;

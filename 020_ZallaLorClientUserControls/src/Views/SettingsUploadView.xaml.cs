@@ -1,5 +1,4 @@
 using ZallaLor.Client.UserControls.ViewModels;
-using ZallaLor.Client.UserControls.ViewModels.Settings;
 using System.Windows;
 
 namespace ZallaLor.Client.UserControls.Views
