@@ -63,6 +63,11 @@ namespace Qualeto.Connector.RenmeNex.Views
         /// <summary>
         /// Disposes the view model on close regardless of the dialog result.
         /// </summary>
+        private void FolderSelected(object sender, RoutedPropertyChangedEventArgs<object> e)
+        {
+            _viewModel.SelectedFolder = e.NewValue as Models.UserFolder;
+        }
+
         private void WindowClosed(object sender, EventArgs e)
         {
             _viewModel?.Dispose();
