@@ -1,4 +1,5 @@
 using System.Windows;
+using System.Windows.Media;
 
 namespace ZallaLor.Client.UserControls
 {
@@ -10,6 +11,19 @@ namespace ZallaLor.Client.UserControls
         public static void ShowMessageBox(string message, string caption)
         {
             MessageBox.Show(message, caption, MessageBoxButton.OK);
+        }
+
+        /// <summary>
+        /// The theme colour as text (#AARRGGBB).
+        /// </summary>
+        public static string GetThemeColorName()
+        {
+            return ThemeColorSource.GetThemeColor().ToString();
+        }
+
+        public static SolidColorBrush ToBrush(string colorName)
+        {
+            return new SolidColorBrush((Color)ColorConverter.ConvertFromString(colorName));
         }
     }
 }
