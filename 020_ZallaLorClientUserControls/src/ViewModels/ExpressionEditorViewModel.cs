@@ -54,7 +54,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
         protected override void Save()
         {
-            _expressionStorePersistence.Save(AvailableExpressionStore);
+            _expressionStorePersistence.Persist(AvailableExpressionStore);
         }
         
         protected override void Initialise()
@@ -235,7 +235,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
                 foreach (ExpressionItem selectedItem in itemsToCopy)
                 {
-                    AvailableExpressionStore.StoredExpressions.Remove(selectedItem);
+                    AvailableExpressionStore.RedactionExpressions.Remove(selectedItem);
                 }
 
                 itemsToCopy.Clear();
@@ -251,7 +251,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
             // A regex entry counts as a duplicate only when both its pattern and its description
             // match, so the same pattern may be stored with a different description.
-            if (AvailableExpressionStore?.StoredExpressions.Where(x => x.IsRegex == true && x.Content == RegexPatternString && x.Description == RegexDescriptionString).FirstOrDefault() != null)
+            if (AvailableExpressionStore?.RedactionExpressions.Where(x => x.IsRegex == true && x.Content == RegexPatternString && x.Description == RegexDescriptionString).FirstOrDefault() != null)
             {
                 Notifier.ShowError(Properties.Resources.ExpressionEditorDuplicate, Properties.Resources.ExpressionEditorDuplicateDesc);
                 return;
@@ -265,7 +265,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
             };
 
             // Nothing is added when no store is loaded.
-            AvailableExpressionStore?.StoredExpressions.Add(expressionItem);
+            AvailableExpressionStore?.RedactionExpressions.Add(expressionItem);
         }
 
         private void AddPhrase(object o)
@@ -277,7 +277,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
             // Phrases are compared by content only, and the comparison is case-sensitive. Unlike
             // AddRegex, this throws if the store is null.
-            if (AvailableExpressionStore.StoredExpressions.Where(x => x.IsRegex == false && x.Content == PhraseString).FirstOrDefault() != null)
+            if (AvailableExpressionStore.RedactionExpressions.Where(x => x.IsRegex == false && x.Content == PhraseString).FirstOrDefault() != null)
             {
                 Notifier.ShowError(Properties.Resources.ExpressionEditorDuplicate, Properties.Resources.ExpressionEditorDuplicateDesc);
                 return;
@@ -290,7 +290,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                 IsRegex = false,
             };
 
-            AvailableExpressionStore.StoredExpressions.Add(expressionItem);
+            AvailableExpressionStore.RedactionExpressions.Add(expressionItem);
         }
 
         /// <summary>

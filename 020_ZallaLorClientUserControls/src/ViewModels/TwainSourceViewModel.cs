@@ -25,7 +25,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 			// The three display fields are copied once here. Later changes to the source object
 			// are not reflected.
 			SourceManufacturer = sourceInfo.Manufacturer;
-			SourceName = sourceInfo.ProductName;
+			SourceName = sourceInfo.Name;
 			SourceProductFamily = sourceInfo.ProductFamily;
 		}
 
