@@ -9,7 +9,6 @@ using ZallaLor.Client.UserControls.Properties;
 using System.Net;
 using ZallaLor.WebService.Json.Dto;
 using System.Reflection;
-using ZallaLor.UI.Common.ExtensionHelpers;
 using System.IO;
 using NLog;
 using ZallaLor.Client.UserControls.Common;
@@ -59,7 +58,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
             _webClient = new WebClient();
             _webClient.DownloadProgressChanged += ClientOnDownloadProgressChanged;
-            var url = UpdateInformation.UpdateLocations;
+            var url = UpdateInformation.Url;
             var file = HttpPortalCaller.GetFileName(url);
             _destination = Path.Combine(FilePathConstants.SvUpdatesFolder, file);
 
@@ -117,10 +116,10 @@ namespace ZallaLor.Client.UserControls.ViewModels
         {
             if (IsBusy == false)
                 TryClose();
-            else
-                MessageBox.Show(Resources.SettingsUpdateAvailableViewModel_Cancel_Message,
+            else if (MessageBox.Show(Resources.SettingsUpdateAvailableViewModel_Cancel_Message,
                 Resources.SettingsUpdateAvailableViewModel_Cancel_Caption, MessageBoxButton.YesNo, MessageBoxImage.Question,
-                MessageBoxResult.No, MessageBoxOptions.None, () => _webClient?.CancelAsync());
+                MessageBoxResult.No, MessageBoxOptions.None) == MessageBoxResult.Yes)
+                _webClient?.CancelAsync();
         }
 
         #region Properties
@@ -149,7 +148,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
             {
                 _updateInformation = value;
                 ReleaseNotes = _updateInformation?.ReleaseNotes;
-                NewVersionNumber = _updateInformation?.VersionInfo;
+                NewVersionNumber = _updateInformation?.DesktopVersion;
                 NotifyOfPropertyChange(() => UpdateInformation);
                 NotifyOfPropertyChange(() => CanDownload);
             }
@@ -230,7 +229,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
             get { return File.Exists(_destination) ? _completed : false; }
         }
         public bool CanCancel { get { return IsBusy; } }
-        public bool CanDownload { get { return _updateInformation?.UpdateLocations != null && IsBusy == false && _completed == false; } }
+        public bool CanDownload { get { return _updateInformation?.Url != null && IsBusy == false && _completed == false; } }
 
         public string DownloadCaption { get { return Resources.SettingsUpdateAvailableViewModel_Download; } }
         public string InstallCaption { get { return Resources.SettingsUpdateAvailableViewModel_Install; } }
