@@ -35,10 +35,9 @@ using ZallaLor.SystemTypes.Interfaces;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Data;
 using Norvedor.Licensing.Types;
-using CollectionView = Telerik.Windows.Data.CollectionView;
+using License = Norvedor.Licensing.Types.License;
 using Color = System.Windows.Media.Color;
 using Constants = ZallaLor.Client.UserControls.Constants;
-using ImageFormatType = ZallaLor.Client.Common.ImageFormatType;
 using Rectangle = System.Windows.Shapes.Rectangle;
 using UIElement = System.Windows.UIElement;
 
