@@ -1,0 +1,33 @@
+using Newtonsoft.Json;
+using ZallaLor.Client.UserControls.Common;
+using ZallaLor.Client.UserControls.ViewModels;
+using ZallaLor.WebService.Json.Dto;
+using Xunit;
+
+namespace ZallaLor.Client.UserControls.Tests
+{
+    public class SettingsUpdateAvailableTests
+    {
+        [Fact]
+        public void UpdateResponseShowsItsVersionAndAllowsTheDownload()
+        {
+            var response = JsonConvert.DeserializeObject<JsonCapturePackUpdateResponse>(
+                "{\"Url\":\"http://127.0.0.1/updates/Setup%20Server.exe?build=7\",\"DesktopVersion\":\"9.1.0\",\"ReleaseNotes\":\"notes\"}");
+            var screen = new SettingsUpdateAvailableViewModel { UpdateInformation = response };
+
+            Assert.Equal("9.1.0", screen.NewVersionNumber);
+            Assert.Equal("notes", screen.ReleaseNotes);
+            Assert.True(screen.CanDownload);
+            Assert.False(screen.CanInstall);
+            Assert.Equal("Setup Server.exe", HttpPortalCaller.GetFileName(response.Url));
+        }
+
+        [Fact]
+        public void ResponseWithoutDownloadAddressAllowsNoDownload()
+        {
+            var screen = new SettingsUpdateAvailableViewModel { UpdateInformation = new JsonCapturePackUpdateResponse { DesktopVersion = "9.1.0" } };
+
+            Assert.False(screen.CanDownload);
+        }
+    }
+}
