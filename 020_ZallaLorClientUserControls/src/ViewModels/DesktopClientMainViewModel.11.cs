@@ -212,25 +212,25 @@ namespace ZallaLor.Client.UserControls.ViewModels
             switch (message.PressedButton)
             {
                 case ToolbarButtonEvent.Button.Scan:
-                    await ScanAsync((string)message.Parameter);
+                    await ScanAsync((string)message.CommandParameter);
                     break;
                 case ToolbarButtonEvent.Button.ScanAbort:
                     if (_twain != null)
                     {
-                        _twain.StopScan(true);
+                        _twain.Cancel = true;
                     }
                     break;
                 case ToolbarButtonEvent.Button.Abort:
                     _abortComposition = true;
                     break;
                 case ToolbarButtonEvent.Button.Clear:
-                    Clear();
+                    ClearDocuments();
                     break;
                 case ToolbarButtonEvent.Button.SwitchProfile:
-                    ApplyProfile((string)message.Parameter);
+                    SwitchProfile((string)message.CommandParameter);
                     break;
                 case ToolbarButtonEvent.Button.Camera:
-                    await OpenCameraAsync();
+                    await OpenCameraView();
                     break;
                 case ToolbarButtonEvent.Button.Open:
                     await OpenFileAsync();

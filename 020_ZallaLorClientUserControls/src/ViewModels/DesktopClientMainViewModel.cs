@@ -590,9 +590,8 @@ namespace ZallaLor.Client.UserControls.ViewModels
         /// </summary>
         protected override async void OnViewLoaded(object view)
         {
-            _twain = (Twain)view;
             ThumbnailViewLoaded = true;
-            _dock = _twain.RadDocking;
+            _dock = ((DesktopClientMainView)view).MainDock;
             SetupDockingInfo();
             ConfigureScreenElements();
             SubscribeToLayoutSerialization();
