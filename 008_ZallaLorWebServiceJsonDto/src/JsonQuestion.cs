@@ -33,6 +33,14 @@ namespace ZallaLor.WebService.Json.Dto
 
         public bool HideDefaultValue { get; set; }
 
+        // Read by the client's question view models: the question this one depends on, its tag name, and the input
+        // mask shown in the question's tooltip.
+        public string DependsOn { get; set; }
+
+        public string DependsOnTagName { get; set; }
+
+        public string InputMask { get; set; }
+
         public enum QuestionType
         {
             Edit,

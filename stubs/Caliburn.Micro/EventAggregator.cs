@@ -172,6 +172,13 @@ namespace Caliburn.Micro
             eventAggregator.Publish(message, action => Task.Factory.StartNew(action));
         }
 
+        public static Task PublishOnBackgroundThreadAsync(this IEventAggregator eventAggregator, object message)
+        {
+            var tasks = new List<Task>();
+            eventAggregator.Publish(message, action => tasks.Add(Task.Run(action)));
+            return Task.WhenAll(tasks);
+        }
+
         public static void PublishOnUIThread(this IEventAggregator eventAggregator, object message)
         {
             eventAggregator.Publish(message, Execute.OnUIThread);

@@ -11,6 +11,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
 using ZallaLor.Client.Ui.Common;
+using ZallaLor.Client.Ui.Common.ViewModels;
 using Telerik.Windows.Controls;
 
 namespace ZallaLor.Client.UserControls.ViewModels;
@@ -72,6 +73,20 @@ public class ListQuestionViewModel : QuestionViewModel, IHandle<PicklistValueSel
 
     public BindableCollection<KeyValuePair<string, string>> PicklistValues { get; } = [];
 
+    /// <summary>
+    /// The value of the chosen picklist item: the question's answer.
+    /// </summary>
+    public string SelectedPicklistValue
+    {
+        get => Value;
+        set => Value = value;
+    }
+
+    /// <summary>
+    /// True while the picklist is being fetched again.
+    /// </summary>
+    public bool CurrentlyReloading { get; set; }
+
     public ICommand PicklistOpenedCommand { get; }
     public ICommand PicklistClosedCommand { get; }
 
@@ -83,7 +98,7 @@ public class ListQuestionViewModel : QuestionViewModel, IHandle<PicklistValueSel
     public virtual void Handle(PicklistValueSelected message)
     {
         // Ignores its own selection event.
-        if (string.Compare(Json?.Guid, message.Guid, StringComparison.Ordinal) == 0)
+        if (string.Compare(JsonQuestion?.PicklistGuid, message.PicklistGuid, StringComparison.Ordinal) == 0)
         {
             return;
         }
@@ -115,21 +130,21 @@ public class ListQuestionViewModel : QuestionViewModel, IHandle<PicklistValueSel
     private void SendPicklistValueSelected()
     {
         _ = EventAggregator.PublishOnBackgroundThreadAsync(
-            new ZallaLor.Client.UserControls.Events.PicklistValueSelected(Json?.Guid, Index));
+            new ZallaLor.Client.UserControls.Events.PicklistValueSelected(JsonQuestion?.PicklistGuid, Index));
     }
 
     private async void PicklistOpened(object obj)
     {
-        var e = new GetAnsweredQuestionsEvent(Json?.Guid);
+        var e = new GetAnsweredQuestionsEvent(JsonQuestion?.PicklistGuid);
         await EventAggregator.PublishOnUIThreadAsync(e);
-        await GetPicklistValues(Json?.Guid, e.Answers);
+        await GetPicklistValues(JsonQuestion?.PicklistGuid, e.Answers);
     }
 
     private async Task GetPicklistValues(string picklistGuid, IDictionary<string, string> answers, bool isReload = false)
     {
         try
         {
-            var response = await WebService.FindPicklistItemsAsync(Json?.Guid, picklistGuid, answers);
+            var response = await WebService.GetPicklistItemsAsync(JsonQuestion?.TemplateGuid, picklistGuid, answers);
 
             if (response?.Items == null)
             {
@@ -171,7 +186,7 @@ public class ListQuestionViewModel : QuestionViewModel, IHandle<PicklistValueSel
             // Despite the name, true means at least one pair differs; equal lists return early so
             // the current selection is kept.
             var identical = PicklistValues
-                .Where((t, i) => t.Key != items[i].Text ||
+                .Where((t, i) => t.Key != items[i].Key ||
                                  t.Value != items[i].Value).Any();
             if (!identical)
             {
@@ -187,7 +202,7 @@ public class ListQuestionViewModel : QuestionViewModel, IHandle<PicklistValueSel
 
         foreach (var item in items)
         {
-            PicklistValues?.Add(new KeyValuePair<string, string>(item.Text, item.Value));
+            PicklistValues?.Add(new KeyValuePair<string, string>(item.Key, item.Value));
         }
     }
 
@@ -208,15 +223,15 @@ public class ListQuestionViewModel : QuestionViewModel, IHandle<PicklistValueSel
     public async Task ReloadPickList()
     {
         // Without a guid there is no picklist to query and no answers to collect.
-        if (Json?.Guid == null)
+        if (JsonQuestion?.PicklistGuid == null)
         {
             return;
         }
 
-        var e = new GetAnsweredQuestionsEvent(Json.Guid);
+        var e = new GetAnsweredQuestionsEvent(JsonQuestion.PicklistGuid);
         // Subscribers fill e.Answers during publishing, so the await must finish before the
         // answers are read.
         await EventAggregator.PublishOnUIThreadAsync(e);
-        await GetPicklistValues(Json.Guid, e.Answers, true);
+        await GetPicklistValues(JsonQuestion.PicklistGuid, e.Answers, true);
     }
 }

@@ -5,6 +5,8 @@ using System.Windows.Input;
 using Caliburn.Micro;
 using ZallaLor.Client.Common;
 using ZallaLor.Client.Settings.Interfaces;
+using ZallaLor.Client.Ui.Common.ViewModels;
+using ZallaLor.Client.UserControls.Properties;
 using ZallaLor.SystemTypes.Interfaces;
 
 namespace ZallaLor.Client.UserControls.ViewModels
@@ -65,13 +67,13 @@ namespace ZallaLor.Client.UserControls.ViewModels
             // UniversalClient start with empty fields.
             switch (BuildSystem.CapturePackType)
             {
-                case CapturePackType.Remote:
-                    UserName = _userSessionSettings.UserName;
+                case CapturePackType.Desktop:
+                    UserName = _userSessionSettings.Username;
                     if (_userSessionSettings.Password != null)
                         Password = _userSessionSettings.Password.Copy();
                     break;
-                case CapturePackType.ConcurrentZallaLor:
-                    UserName = _concurrentSessionSettings.UserName;
+                case CapturePackType.Concurrent:
+                    UserName = _concurrentSessionSettings.Username;
                     // The concurrent settings keep the password as plain text, so it is rebuilt
                     // into a SecureString one character at a time.
                     if (!string.IsNullOrEmpty(_concurrentSessionSettings.Password))
@@ -82,15 +84,15 @@ namespace ZallaLor.Client.UserControls.ViewModels
                             Password.AppendChar(password[i]);
                     }
                     break;
-                case CapturePackType.Enterprise:
+                case CapturePackType.LocalServer:
                     break;
-                case CapturePackType.UniversalClient:
+                case CapturePackType.Cloud:
                     break;
             }
 
             // The command is bound to key events; only a KeyEventArgs carrying Enter triggers a
             // login, anything else is ignored.
-            _loginCommand = new CaliburnCommand(LoginExecute);
+            _loginCommand = new RelayCommand(LoginExecute);
         }
 
         #endregion Constructors
@@ -118,8 +120,8 @@ namespace ZallaLor.Client.UserControls.ViewModels
             {
                 switch (BuildSystem.CapturePackType)
                 {
-                    case CapturePackType.Remote:
-                        _userSessionSettings.UserName = UserName;
+                    case CapturePackType.Desktop:
+                        _userSessionSettings.Username = UserName;
                         // With no password typed, an empty SecureString is stored so the saved
                         // Remote password is never left null.
                         if (Password == null) Password = new SecureString();
@@ -128,22 +130,22 @@ namespace ZallaLor.Client.UserControls.ViewModels
                         // The settings object is saved first and then handed to the persistence
                         // layer; both steps run for every successful Remote login, whatever
                         // RememberMe says.
-                        _persistence.Save(_userSessionSettings);
+                        _persistence.Persist(_userSessionSettings);
                         break;
 
-                    case CapturePackType.ConcurrentZallaLor:
+                    case CapturePackType.Concurrent:
                         // Concurrent credentials are kept only when RememberMe is ticked and both
                         // a user name and a password were entered.
                         if (Password != null && !string.IsNullOrEmpty(UserName) && RememberMe)
                         {
                             try
                             {
-                                _concurrentSessionSettings.UserName = UserName;
+                                _concurrentSessionSettings.Username = UserName;
                                 // The password leaves the SecureString here and is stored as plain
                                 // text.
                                 _concurrentSessionSettings.Password = Password.AsPlainText();
                                 _concurrentSessionSettings.Save();
-                                _concurrentSessionPersistence.Save(_concurrentSessionSettings);
+                                _concurrentSessionPersistence.Persist(_concurrentSessionSettings);
                             }
                             catch (Exception)
                             {
@@ -152,7 +154,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                         }
                         break;
 
-                    case CapturePackType.Enterprise:
+                    case CapturePackType.LocalServer:
                         break;
                 }
             }

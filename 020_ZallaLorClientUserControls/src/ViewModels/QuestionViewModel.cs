@@ -1,4 +1,3 @@
-using Qualeto.Extensions;
 using Qualeto.Question.Models;
 using ZallaLor.Client.UserControls.Events;
 using ZallaLor.Client.UserControls.Interfaces;
@@ -17,7 +16,6 @@ using PropertyDefinition = Qualeto.Connector.RenmeNex.Api.Classes.Models.Reposit
 using System.Timers;
 using System.Windows.Controls;
 using System.Windows.Threading;
-using Qualeto.Extensions.SystemTypes;
 using Caliburn.Micro;
 using ZallaLor.Client.Ui.Common;
 using ZallaLor.WebService.Json;
@@ -77,11 +75,11 @@ namespace ZallaLor.Client.UserControls.ViewModels
             _jsonQuestion = jsonQuestion;
             _tagName = jsonQuestion.TagName;
 
-            Question = jsonQuestion.Text;
+            Question = jsonQuestion.Question;
 
             // Assigning through the property runs validation and UpdateRequired during
             // construction, before the flags are reset below.
-            Value = jsonQuestion?.Answer;
+            Value = jsonQuestion?.Default;
 
             _isRequired = jsonQuestion.IsMandatory();
             _minLength = jsonQuestion.GetMinLength();
@@ -151,7 +149,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                         // empty string.
                         Value =
                             xElement.Elements().FirstOrDefault(x => x.Name == "QuestionProperties")
-                                ?.Elements().FirstOrDefault(x => x.GetValue().Contains(propertyDefinition?.PropertyId))
+                                ?.Elements().FirstOrDefault(x => x.GetValue().Contains(propertyDefinition?.Name))
                                 ?.Elements().FirstOrDefault(x => x.Name == "DefaultValue")?.Value ??
                             string.Empty;
                     }
@@ -229,7 +227,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
             // A question that depends on the tag being asked about does not report its own answer
             // for it.
             if (JsonQuestion.DependsOn != null &&
-                string.Compare(JsonQuestion.DependsOnTagName, message.TagName, StringComparison.InvariantCultureIgnoreCase) == 0)
+                string.Compare(JsonQuestion.DependsOnTagName, message.PicklistGuid, StringComparison.InvariantCultureIgnoreCase) == 0)
             {
                 return;
             }
@@ -239,7 +237,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                 return;
             }
 
-            message.UpdateValue(JsonQuestion.TagName, Value);
+            message.AddAnswer(JsonQuestion.TagName, Value);
         }
 
         /// <summary>
@@ -386,7 +384,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                 {
                     // With neither JSON nor connector source, ConnectorQuestion is null here and
                     // this line throws.
-                    value = JsonQuestion != null ? JsonQuestion.Answer : ConnectorQuestion.MetaDataValue;
+                    value = JsonQuestion != null ? JsonQuestion.Default : ConnectorQuestion.MetaDataValue;
                 }
                 _value = value;
                 NotifyOfPropertyChange(() => Value);
@@ -413,7 +411,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                     UpdateRequired();
                     // Restarting debounces typing: the delayed event fires once, 1 s after the
                     // last non-null change of a modified JSON question.
-                    if (_jsonQuestion?.IsModified == true && valor)
+                    if (_jsonQuestion?.Dynamic == true && valor)
                     {
                         _answerValueTimer.Stop();
                         _answerValueTimer.Start();
@@ -426,9 +424,9 @@ namespace ZallaLor.Client.UserControls.ViewModels
         {
             // Passes when the value is blank, when neither source has a pattern, or when the value
             // matches the pattern that is set.
-            if (string.IsNullOrWhiteSpace(value) || string.IsNullOrWhiteSpace(_jsonQuestion?.RegExp) &&
+            if (string.IsNullOrWhiteSpace(value) || string.IsNullOrWhiteSpace(_jsonQuestion?.Regex) &&
                 string.IsNullOrWhiteSpace(_connectorQuestion?.RegExp) ||
-                !string.IsNullOrWhiteSpace(_jsonQuestion?.RegExp) && Regex.IsMatch(value, _jsonQuestion.RegExp) ||
+                !string.IsNullOrWhiteSpace(_jsonQuestion?.Regex) && Regex.IsMatch(value, _jsonQuestion.Regex) ||
                 !string.IsNullOrWhiteSpace(_connectorQuestion?.RegExp) && Regex.IsMatch(value, _connectorQuestion.RegExp))
             {
                 RegexMatches = true;
@@ -510,8 +508,8 @@ namespace ZallaLor.Client.UserControls.ViewModels
             // generic invalid-entry message.
             if (!RegexMatches)
             {
-                var result = !string.IsNullOrWhiteSpace(_jsonQuestion?.RegExp)
-                    ? string.Format(Pelreno.ZallaLor.Client.UserControls.Resources.X.Tooltip_RegexDoesntMatch, _jsonQuestion.RegExp)
+                var result = !string.IsNullOrWhiteSpace(_jsonQuestion?.Regex)
+                    ? string.Format(Pelreno.ZallaLor.Client.UserControls.Resources.X.Tooltip_RegexDoesntMatch, _jsonQuestion.Regex)
                     : string.IsNullOrWhiteSpace(_connectorQuestion?.RegExp)
                         ? Pelreno.ZallaLor.Client.UserControls.Resources.X.Tooltip_EntryInvalid
                         : string.Format(Pelreno.ZallaLor.Client.UserControls.Resources.X.Tooltip_RegexDoesntMatch, _connectorQuestion.GetRegexErrorText());
@@ -534,9 +532,9 @@ namespace ZallaLor.Client.UserControls.ViewModels
             }
 
             // When the value matches, the pattern description is still appended as a hint.
-            if (RegexMatches && !string.IsNullOrWhiteSpace(_jsonQuestion?.RegExp))
+            if (RegexMatches && !string.IsNullOrWhiteSpace(_jsonQuestion?.Regex))
             {
-                regexTooltip = string.Concat(regexTooltip, NewLine(regexTooltip), string.Format(Pelreno.ZallaLor.Client.UserControls.Resources.X.Tooltip_RegexDoesntMatch, _jsonQuestion.RegExp));
+                regexTooltip = string.Concat(regexTooltip, NewLine(regexTooltip), string.Format(Pelreno.ZallaLor.Client.UserControls.Resources.X.Tooltip_RegexDoesntMatch, _jsonQuestion.Regex));
             }
             else if (RegexMatches && !string.IsNullOrWhiteSpace(_connectorQuestion?.RegExp))
             {

@@ -19,9 +19,9 @@ namespace ZallaLor.Client.UserControls.ViewModels
         {
             _template = template;
             TemplateGuid = template.Guid;
-            TemplateName = template.Caption;
-            TemplateTooltip = string.IsNullOrEmpty(template.Tooltip) ? TemplateName : template.Tooltip;
-            TemplateImage = template.TemplateIconUrl.ToBitmapImage();
+            TemplateName = template.Name;
+            TemplateTooltip = string.IsNullOrEmpty(template.Description) ? TemplateName : template.Description;
+            TemplateImage = template.Icon.ToBitmapImage();
         }
 
         public JsonTemplate Template { get { return _template; } }
