@@ -43,7 +43,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
     {
         private void ReloadCompositionThumbnails()
         {
-            var compositionet = CompositedDocument ?? new BindableCollection<CompositionThumbnailViewModel>();
+            var compositionet = CompositionThumbnails ?? new BindableCollection<CompositionThumbnailViewModel>();
             var newCompositionet = new BindableCollection<CompositionThumbnailViewModel>();
             int initX = 1;
             foreach (var vm in compositionet)
@@ -91,9 +91,9 @@ namespace ZallaLor.Client.UserControls.ViewModels
             }
             // A whole new collection is swapped in rather than edited in place, so bindings must
             // be told the property itself changed.
-            CompositedDocument = newCompositionet;
+            CompositionThumbnails = newCompositionet;
             // Raised explicitly so bound views pick up the replaced collection instance.
-            NotifyOfPropertyChange(nameof(CompositedDocument));
+            NotifyOfPropertyChange(nameof(CompositionThumbnails));
         }
 
         private async Task HandleDroppedCompositionDocuments(IEnumerable<object> documents)
@@ -114,7 +114,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                     // Dropped thumbnails are copied, so the dragged source item stays owned by its
                     // original collection.
                     var copy = comp.Copy();
-                    CompositedDocument.Add(copy);
+                    CompositionThumbnails.Add(copy);
 
                 }
                 else if (obj is ThumbnailViewModelBase)
@@ -123,7 +123,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
                     var copy = thumb.Copy();
 
-                    await Task.Run(() => { CompositedDocument.Add(copy); });
+                    await Task.Run(() => { CompositionThumbnails.Add(copy); });
                 }
             }
             // Reset here so later loads that do not come from a drop are not treated as existing
@@ -144,14 +144,14 @@ namespace ZallaLor.Client.UserControls.ViewModels
             {
                 var comp = (obj as CompositionThumbnailViewModel);
                 var copy = comp.Copy();
-                CompositedDocument.Add(copy);
+                CompositionThumbnails.Add(copy);
             }
             else if (obj is ThumbnailViewModelBase)
             {
                 var thumb = (obj as ThumbnailViewModelBase);
 
                 var copy = thumb.Copy();
-                await Task.Run(() => { CompositedDocument.Add(copy); });
+                await Task.Run(() => { CompositionThumbnails.Add(copy); });
             }
             else if (obj is IEnumerable<object>)
             {
@@ -291,7 +291,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
         private async void SaveFilesAs(SaveFormat saveFormat)
         {
-            if (CompositedDocument == null)
+            if (CompositionThumbnails == null)
             {
                 return;
             }
@@ -303,7 +303,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
             // The whole composition is saved as one document built from a snapshot of the current
             // thumbnails.
-            var document = new Document(CompositedDocument.ToList(), "Sammensatt dokumenter");
+            var document = new Document(CompositionThumbnails.ToList(), "Sammensatt dokumenter");
 
             await ProcessSaveFile(new List<Document> { document }, outPutFile, saveFormat);
         }
@@ -341,7 +341,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
             // can run before the save has finished.
             if (_inputSettings.ClearCompositionAfterSave == true)
             {
-                CompositedDocument.Clear();
+                CompositionThumbnails.Clear();
                 IsCompositionMode = false;
             }
         }
@@ -677,16 +677,16 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
         private void CleanupDocumentComposition(Document document)
         {
-            if (CompositedDocument == null || !CompositedDocument.Any())
+            if (CompositionThumbnails == null || !CompositionThumbnails.Any())
             {
                 return;
             }
             // Uses Equals on the document, so every composition page built from it is removed. The
             // list is materialised first so removal does not disturb enumeration.
-            var addedCompositions = CompositedDocument.Where(x => x.Document.Equals(document)).ToList();
+            var addedCompositions = CompositionThumbnails.Where(x => x.Document.Equals(document)).ToList();
             foreach (var item in addedCompositions)
             {
-                CompositedDocument.Remove(item);
+                CompositionThumbnails.Remove(item);
             }
         }
 

@@ -46,13 +46,13 @@ namespace ZallaLor.Client.UserControls.ViewModels
                 {
                     removedDocsPath.Add(doc.Path);
                     _documentManager.TryDeleteNewDocuments(doc);
-                    if (ActiveComposition != null)
+                    if (CompositionThumbnails != null)
                     {
                         //must copy all documents because Documents.Remove will change current collection
-                        var docThumbViewModels = ActiveComposition.Where(t => t.Document == doc).ToList();
+                        var docThumbViewModels = CompositionThumbnails.Where(t => t.Document == doc).ToList();
 
                         //removes the thumbs with the same document
-                        ActiveComposition.RemoveRange(docThumbViewModels);
+                        CompositionThumbnails.RemoveRange(docThumbViewModels);
                     }
                 }
             }
@@ -102,13 +102,13 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
         private void RenumberCompositionThumbnails()
         {
-            if (ActiveComposition is null || !ActiveComposition.Any())
+            if (CompositionThumbnails is null || !CompositionThumbnails.Any())
             {
                 return;
             }
 
             int pageNumber = 1;
-            foreach (var thumbnail in ActiveComposition)
+            foreach (var thumbnail in CompositionThumbnails)
             {
                 switch (thumbnail.CompositionType)
                 {
@@ -242,7 +242,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
             if (message.CompositionThumbnail.CompositionType == CompositionType.Splitter || message.CompositionThumbnail.CompositionType == CompositionType.BlankPage)
             {
-                ActiveComposition.Remove(message.CompositionThumbnail);
+                CompositionThumbnails.Remove(message.CompositionThumbnail);
             }
 
             NotifyOfPropertyChange(() => CanUndoDeletePages);
@@ -360,11 +360,11 @@ namespace ZallaLor.Client.UserControls.ViewModels
         {
             PerformBulkOperation(() =>
                                  {
-                                     foreach (var viewModel in ActiveComposition.Where(t => t.IsChecked).ToList())
+                                     foreach (var viewModel in CompositionThumbnails.Where(t => t.IsChecked).ToList())
                                      {
                                          if (viewModel.CompositionType == CompositionType.Splitter)
                                          {
-                                             ActiveComposition.Remove(viewModel);
+                                             CompositionThumbnails.Remove(viewModel);
                                          }
                                          else
                                          {
@@ -382,7 +382,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
         /// </summary>
         public async void UndoDeletePages()
         {
-            foreach (var thumb in ActiveComposition.Where(t => t.IsChecked && t.CompositionType == CompositionType.Deleted).ToList())
+            foreach (var thumb in CompositionThumbnails.Where(t => t.IsChecked && t.CompositionType == CompositionType.Deleted).ToList())
             {
                 thumb.CompositionType = CompositionType.Heavy;
             }
@@ -402,7 +402,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
             IsInProgress = true;
             try
             {
-                var pages = ActiveComposition.Where(p => p.CompositionType != CompositionType.Deleted).Where(t => t.IsChecked).ToList();
+                var pages = CompositionThumbnails.Where(p => p.CompositionType != CompositionType.Deleted).Where(t => t.IsChecked).ToList();
                 int total = pages.Count;
                 int cnt = 1;
                 foreach (var thumbnail in pages)
@@ -600,7 +600,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
         {
             PerformBulkOperation(() =>
             {
-                foreach (var viewModel in ActiveComposition.Where(t => t.IsChecked).ToList())
+                foreach (var viewModel in CompositionThumbnails.Where(t => t.IsChecked).ToList())
                 {
                     CreateCompositionThumbnailViewModel(viewModel, CompositionType.BlankPage);
                 }

@@ -371,10 +371,10 @@ namespace ZallaLor.Client.UserControls.ViewModels {
             set {
                 // Filters can only be switched on while a document has pages; with no pages the
                 // flag is forced back to false.
-                var isComposition = CompositionThumbnailCollection?.Count > 0;
+                var isComposition = CompositionThumbnails?.Count > 0;
                 if (isComposition) {
                     _isBinarization = value;
-                    foreach (var thumbnail in CompositionThumbnailCollection) {
+                    foreach (var thumbnail in CompositionThumbnails) {
                         // Pages already in the requested state are skipped, so only changed pages
                         // are reloaded and reprocessed.
                         if (thumbnail.IsBinarization == value)
@@ -418,10 +418,10 @@ namespace ZallaLor.Client.UserControls.ViewModels {
         public bool IsDeleteBorder {
             get => _isDeleteBorder;
             set {
-                var isComposition = CompositionThumbnailCollection?.Count > 0;
+                var isComposition = CompositionThumbnails?.Count > 0;
                 if (isComposition) {
                     _isDeleteBorder = value;
-                    foreach (var thumbnail in CompositionThumbnailCollection) {
+                    foreach (var thumbnail in CompositionThumbnails) {
                         if (thumbnail.DeleteBorder == value)
                             continue;
                         thumbnail.DeleteBorder = value;
@@ -457,10 +457,10 @@ namespace ZallaLor.Client.UserControls.ViewModels {
         public bool IsDeleteEmptyPages {
             get => _isDeleteEmptyPages;
             set {
-                var isComposition = CompositionThumbnailCollection?.Count > 0;
+                var isComposition = CompositionThumbnails?.Count > 0;
                 if (isComposition) {
                     _isDeleteEmptyPages = value;
-                    foreach (var thumbnail in CompositionThumbnailCollection) {
+                    foreach (var thumbnail in CompositionThumbnails) {
                         if (thumbnail.DeleteBlankPages == value)
                             continue;
                         thumbnail.DeleteBlankPages = value;
@@ -495,10 +495,10 @@ namespace ZallaLor.Client.UserControls.ViewModels {
         public bool IsDeleteWhiteSpace {
             get => _isDeleteWhiteSpace;
             set {
-                var isComposition = CompositionThumbnailCollection?.Count > 0;
+                var isComposition = CompositionThumbnails?.Count > 0;
                 if (isComposition) {
                     _isDeleteWhiteSpace = value;
-                    foreach (var thumbnail in CompositionThumbnailCollection) {
+                    foreach (var thumbnail in CompositionThumbnails) {
                         if (thumbnail.DeleteWhitespace == value)
                             continue;
                         thumbnail.DeleteWhitespace = value;

@@ -53,14 +53,14 @@ namespace ZallaLor.Client.UserControls.ViewModels
             {
                 // Every composition action below is disabled while disconnected or before the
                 // collection exists. That keeps the Any and Count calls off a null collection.
-                if (!IsConnected || _compositionThumbnailCollection == null)
+                if (!IsConnected || _compositionThumbnails == null)
                 {
                     return false;
                 }
 
                 // Undo is offered only while at least one thumbnail is still in the Deleted state.
                 // Deleted pages stay in the collection until undone or cleared.
-                return _compositionThumbnailCollection.Any(c => c.State == CompositionThumbnailViewModel.CompositionThumbnailState.Deleted);
+                return _compositionThumbnails.Any(c => c.State == CompositionThumbnailViewModel.CompositionThumbnailState.Deleted);
             }
         }
 
@@ -68,13 +68,13 @@ namespace ZallaLor.Client.UserControls.ViewModels
         {
             get
             {
-                if (!IsConnected || _compositionThumbnailCollection == null)
+                if (!IsConnected || _compositionThumbnails == null)
                 {
                     return false;
                 }
 
                 // An empty composition has nothing to clear.
-                return _compositionThumbnailCollection.Any();
+                return _compositionThumbnails.Any();
             }
         }
 
@@ -97,14 +97,14 @@ namespace ZallaLor.Client.UserControls.ViewModels
         {
             get
             {
-                if (!IsConnected || _compositionThumbnailCollection == null)
+                if (!IsConnected || _compositionThumbnails == null)
                 {
                     return false;
                 }
 
                 // Saving needs at least one thumbnail. Selection is not required, because the
                 // whole composition is saved.
-                return _compositionThumbnailCollection.Any();
+                return _compositionThumbnails.Any();
             }
         }
 
@@ -112,13 +112,13 @@ namespace ZallaLor.Client.UserControls.ViewModels
         {
             get
             {
-                if (!IsConnected || _compositionThumbnailCollection == null)
+                if (!IsConnected || _compositionThumbnails == null)
                 {
                     return false;
                 }
 
                 // Delete acts on the selection, so at least one thumbnail must be selected.
-                return _compositionThumbnailCollection.Any(c => c.IsSelected);
+                return _compositionThumbnails.Any(c => c.IsSelected);
             }
         }
 
@@ -126,14 +126,14 @@ namespace ZallaLor.Client.UserControls.ViewModels
         {
             get
             {
-                if (!IsConnected || _compositionThumbnailCollection == null)
+                if (!IsConnected || _compositionThumbnails == null)
                 {
                     return false;
                 }
 
                 // Deleting blank pages scans the whole composition, so any thumbnail is enough and
                 // no selection is needed.
-                return _compositionThumbnailCollection.Any();
+                return _compositionThumbnails.Any();
             }
         }
 
@@ -141,14 +141,14 @@ namespace ZallaLor.Client.UserControls.ViewModels
         {
             get
             {
-                if (!IsConnected || _compositionThumbnailCollection == null)
+                if (!IsConnected || _compositionThumbnails == null)
                 {
                     return false;
                 }
 
                 // Count(...) >= 1 is the same test as Any(c => c.CanChangeZoom). This means a
                 // blank page can only be inserted while some thumbnail has CanChangeZoom set.
-                return _compositionThumbnailCollection.Count(c => c.CanChangeZoom) >= 1;
+                return _compositionThumbnails.Count(c => c.CanChangeZoom) >= 1;
             }
         }
 
@@ -156,14 +156,14 @@ namespace ZallaLor.Client.UserControls.ViewModels
         {
             get
             {
-                if (!IsConnected || _compositionThumbnailCollection == null)
+                if (!IsConnected || _compositionThumbnails == null)
                 {
                     return false;
                 }
 
                 // Enabled when at least one selected thumbnail can rotate counter-clockwise, even
                 // if other selected thumbnails cannot.
-                return _compositionThumbnailCollection.Any(c => c.IsSelected && c.CanRotateCcw);
+                return _compositionThumbnails.Any(c => c.IsSelected && c.CanRotateCcw);
             }
         }
 
@@ -171,14 +171,14 @@ namespace ZallaLor.Client.UserControls.ViewModels
         {
             get
             {
-                if (!IsConnected || _compositionThumbnailCollection == null)
+                if (!IsConnected || _compositionThumbnails == null)
                 {
                     return false;
                 }
 
                 // Enabled when at least one selected thumbnail can rotate clockwise. Selected
                 // thumbnails that cannot rotate are not counted against it.
-                return _compositionThumbnailCollection.Any(c => c.IsSelected && c.CanRotateCw);
+                return _compositionThumbnails.Any(c => c.IsSelected && c.CanRotateCw);
             }
         }
 
@@ -186,13 +186,13 @@ namespace ZallaLor.Client.UserControls.ViewModels
         {
             get
             {
-                if (!IsConnected || _compositionThumbnailCollection == null)
+                if (!IsConnected || _compositionThumbnails == null)
                 {
                     return false;
                 }
 
                 // Enabled when any selected thumbnail allows flipping.
-                return _compositionThumbnailCollection.Any(c => c.IsSelected && c.CanFlip);
+                return _compositionThumbnails.Any(c => c.IsSelected && c.CanFlip);
             }
         }
 
@@ -200,7 +200,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
         {
             get
             {
-                if (!IsConnected || _compositionThumbnailCollection == null)
+                if (!IsConnected || _compositionThumbnails == null)
                 {
                     return false;
                 }
@@ -208,9 +208,9 @@ namespace ZallaLor.Client.UserControls.ViewModels
                 // When exactly one thumbnail has CanChangeZoom, the decision rests on that
                 // thumbnail alone, whether or not it is selected. Single here cannot throw,
                 // because the count was just checked to be one.
-                if (_compositionThumbnailCollection.Count(c => c.CanChangeZoom) == 1)
+                if (_compositionThumbnails.Count(c => c.CanChangeZoom) == 1)
                 {
-                    CompositionThumbnailViewModel selected = _compositionThumbnailCollection.Single(c => c.CanChangeZoom);
+                    CompositionThumbnailViewModel selected = _compositionThumbnails.Single(c => c.CanChangeZoom);
                     // A one-page item gives nowhere to place a splitter inside it, so the action
                     // is refused.
                     if (selected.NumberOfPages == 1)
@@ -225,7 +225,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
                 // With no item having CanChangeZoom, or more than one, the action is allowed as
                 // soon as at least one thumbnail is selected.
-                return _compositionThumbnailCollection.Count(c => c.IsSelected) >= 1;
+                return _compositionThumbnails.Count(c => c.IsSelected) >= 1;
             }
         }
 
@@ -250,7 +250,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
             // by GetInt(57) before the two GetInt(54)/GetInt(55) terms are added. Multiplying
             // first keeps the integer division from truncating the factor to zero or one before it
             // is applied.
-            get { return _compositionThumbnailCollection != null && _compositionThumbnailCollection.Any(c => c.CanChangeZoom) ? EmbeddedData.GetInt(47) * NumberColumnsSliderValue + EmbeddedData.GetInt(54) + EmbeddedData.GetInt(55) : EmbeddedData.GetInt(47) * NumberColumnsSliderValue * EmbeddedData.GetInt(56) / EmbeddedData.GetInt(57) + EmbeddedData.GetInt(54) + EmbeddedData.GetInt(55);}
+            get { return _compositionThumbnails != null && _compositionThumbnails.Any(c => c.CanChangeZoom) ? EmbeddedData.GetInt(47) * NumberColumnsSliderValue + EmbeddedData.GetInt(54) + EmbeddedData.GetInt(55) : EmbeddedData.GetInt(47) * NumberColumnsSliderValue * EmbeddedData.GetInt(56) / EmbeddedData.GetInt(57) + EmbeddedData.GetInt(54) + EmbeddedData.GetInt(55);}
         }
 
         public ToolboxType ActiveToolbox
