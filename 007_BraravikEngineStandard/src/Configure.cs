@@ -27,6 +27,12 @@ namespace Braravik.Engine.Standard
         private AutoCorrectLanguage _autoCorrectLanguage;
         private bool _hybrid;
 
+        /// <summary>
+        /// Working folder for page images of a client (scans are buffered there); the scan helper
+        /// empties it when it starts.
+        /// </summary>
+        public string TempFolder { get; set; } = Path.Combine(Path.GetTempPath(), "BraravikEngine");
+
         public Configure()
         {
             // default(OcrLanguage) is the enum's zero value. Its data file must exist, or

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
+using System.Linq;
 using System.Xml.Linq;
 using ZallaLor.Client.Settings.Interfaces;
 using ZallaLor.Common;
@@ -78,6 +79,8 @@ namespace ZallaLor.Client.Settings
             OutlookPluginExcludedExtensions = Element("outlookpluginexcludedextensions");
             OutlookPluginExcludedFiles = Element("outlookpluginexcludedfiles");
             LastFileOpenLocation = Element("lastfileopenlocation");
+            TargetFolder = Element("targetfolder");
+            MultiPageScanningLegacySources = Element("multipagescanninglegacy");
         }
 
         // Get default hotfoler settings
@@ -126,6 +129,8 @@ namespace ZallaLor.Client.Settings
             OutlookPluginExcludedExtensions = inputSettings.OutlookPluginExcludedExtensions;
             OutlookPluginExcludedFiles = inputSettings.OutlookPluginExcludedFiles;
             LastFileOpenLocation = inputSettings.LastFileOpenLocation;
+            TargetFolder = inputSettings.TargetFolder;
+            MultiPageScanningLegacySources = inputSettings.MultiPageScanningLegacySources;
         }
 
         /// <summary>
@@ -184,6 +189,8 @@ namespace ZallaLor.Client.Settings
             Set("outlookpluginexcludedextensions", OutlookPluginExcludedExtensions);
             Set("outlookpluginexcludedfiles", OutlookPluginExcludedFiles);
             Set("lastfileopenlocation", LastFileOpenLocation);
+            Set("targetfolder", TargetFolder);
+            Set("multipagescanninglegacy", MultiPageScanningLegacySources);
         }
 
         private Crypto _crypto;
@@ -207,6 +214,11 @@ namespace ZallaLor.Client.Settings
         public string OutlookPluginExcludedExtensions { get; set; }
         public string OutlookPluginExcludedFiles { get; set; }
         public string LastFileOpenLocation { get; set; }
+        public string TargetFolder { get; set; }
+        public string MultiPageScanningLegacySources { get; set; }
+
+        public bool MultiPageScanningLegacy(string twainSource) =>
+            !string.IsNullOrEmpty(twainSource) && (MultiPageScanningLegacySources ?? string.Empty).Split(';').Contains(twainSource);
 
         public static string DefaultHotFolderName => Properties.Resources.DefaultHotFolder;
     }

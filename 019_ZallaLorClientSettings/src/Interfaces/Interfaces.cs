@@ -207,6 +207,20 @@ public interface IInputSettings : ISettings, ISavable, IVersion
     string? OutlookPluginExcludedFiles { get; set; }
 
     string? LastFileOpenLocation { get; set; }
+
+    /// <summary>
+    /// Folder, under the client's directory, the scanner library works in; empty means the client's
+    /// directory itself.
+    /// </summary>
+    string? TargetFolder { get; set; }
+
+    /// <summary>
+    /// Sources (names separated by ";") whose multi-page scans run in legacy mode, with the driver's own
+    /// dialog.
+    /// </summary>
+    string? MultiPageScanningLegacySources { get; set; }
+
+    bool MultiPageScanningLegacy(string? twainSource);
 }
 
 public interface IOutputSettings : ISettings, ISavable, IVersion

@@ -2,7 +2,9 @@ using System;
 using System.Drawing;
 using System.Linq;
 using System.Runtime.Caching;
+using System.Threading;
 using System.Threading.Tasks;
+using System.Windows.Media;
 using Caliburn.Micro;
 using NLog;
 using ZallaLor.Client.UserControls.ViewModels;
@@ -56,7 +58,7 @@ namespace ZallaLor.Client.UserControls.Helpers
                 FileName = System.IO.Path.GetFileName(Path);
                 _thumbnailScale = thumbnailScale;
 
-                ImageStoreProvider = new TImageStoreProvider(path, new FileDivider(), DesktopClientMainViewModel._configure);
+                ImageStoreProvider = new ImageStoreProvider(path, CancellationToken.None, DesktopClientMainViewModel._configure);
 
                 // The handler is attached before loading, so every page found by LoadAllImages
                 // adds a thumbnail through the event.
@@ -67,7 +69,7 @@ namespace ZallaLor.Client.UserControls.Helpers
             catch (Exception e)
             {
                 Logger.Error(e.ToString());
-                Notifier.Error(Strings.messageLoadDocumentFailed, e.ToString());
+                Notifier.ShowError(Strings.messageLoadDocumentFailed, e.ToString());
             }
         }
 
@@ -179,6 +181,15 @@ namespace ZallaLor.Client.UserControls.Helpers
         public async Task<Bitmap> GetBitmapImageAsync(int pageNumber)
         {
             return await ImageStoreProvider.GetBitmapImageAsync(pageNumber);
+        }
+
+        /// <summary>
+        /// A page's thumbnail, through the memory cache or straight from the thumbnail store.
+        /// </summary>
+        public Task<ImageSource> GetThumbnailAsync(int pageNumber, bool cache)
+        {
+            IImageSourceReadProvider provider = cache ? ImageCacheProvider : ThumbStoreProvider;
+            return provider.GetImageSourceAsync(DesktopClientMainViewModel._configure, pageNumber);
         }
 
         public void Dispose()

@@ -7,6 +7,7 @@ using System.Windows;
 using System.Reflection;
 using Caliburn.Micro;
 using ZallaLor.Client.Networking.Interfaces;
+using ZallaLor.Client.UserControls.Events;
 using ZallaLor.Client.UserControls.Interfaces;
 using ZallaLor.WebService.Json.Dto;
 using Telerik.Windows.Controls;
@@ -67,13 +68,13 @@ namespace ZallaLor.Client.UserControls.Helpers
             var fileName = (string)null;
             var documents = new List<Document>();
 
-            await _eventAggregator.PublishOnBackgroundThreadAsync(new CallbackMessage(true, LanguageSettingsHelper.Current.GetMessage("PleaseWait")));
+            await _eventAggregator.PublishOnBackgroundThreadAsync(new SetShowBusyEvent(true, Properties.Resources.PleaseWait));
             await Task.Run(() =>
             {
                 foreach (var file in dialog.FileNames)
                 {
                     fileName = file;
-                    var document = AddDocument(file, FileSource.System, true, thumbnailScale);
+                    var document = AddDocument(file, FileSource.Open, true, thumbnailScale);
                     documents.Add(document);
                 }
                 _lastPath = Path.GetDirectoryName(fileName);
@@ -81,7 +82,7 @@ namespace ZallaLor.Client.UserControls.Helpers
 
             _selectedFormat = GetSelectedFilterIndex(dialog);
 
-            await _eventAggregator.PublishOnBackgroundThreadAsync(new CallbackMessage(false));
+            await _eventAggregator.PublishOnBackgroundThreadAsync(new SetShowBusyEvent(false));
 
             return documents;
         }
@@ -93,9 +94,9 @@ namespace ZallaLor.Client.UserControls.Helpers
             if (document != null)
                 return document;
 
-            document = Document.Create(fileName, _eventAggregator, thumbnailScale);
+            document = new Document(fileName, _eventAggregator, thumbnailScale);
 
-            if (document.Thumbnail == null)
+            if (document.ImageStoreProvider == null)
                 return document;
 
             Documents.Add(document);
@@ -115,7 +116,7 @@ namespace ZallaLor.Client.UserControls.Helpers
 
             _documents.Remove(document);
             _fileRepository.Remove(document.FileName);
-            document.Clear();
+            document.Dispose();
         }
 
         public BindableCollection<Document> Documents
@@ -134,7 +135,7 @@ namespace ZallaLor.Client.UserControls.Helpers
 
             _dialog = new RadOpenFileDialog()
             {
-                Owner = _view,
+                Owner = Window.GetWindow(_view),
                 RestoreDirectory = true,
                 InitialDirectory = _lastPath,
                 MultipleSelection = true,
@@ -163,8 +164,8 @@ namespace ZallaLor.Client.UserControls.Helpers
             {
                 if (_webService != null && serverEnabled)
                 {
-                    await _webService.EnsureConnectedAsync(force: false);
-                    var allowedExt = ServiceSettingsHelper.GetCaptureSettings(_webService)?.AllowedExtensions;
+                    await _webService.CheckWebServiceIsRunning();
+                    var allowedExt = _webService.ServerInformation?.SupportedDocumentFormats;
                     filterExtensions = allowedExt?.OrderBy(f => f).ToList();
                 }
             }

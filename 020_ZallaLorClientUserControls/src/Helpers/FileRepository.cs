@@ -42,7 +42,7 @@ public class FileRepository : IFileRepository, IDisposable
             return repFile;
 
         repFile = new RepositoryFile(_eventAggregator, fileName, source);
-        // The Updated event from this call is published before the Added event below.
+        // The StateChanged event from this call is published before the Added event below.
         repFile.SetMustBeUploaded(mustBeUploaded);
         _files.Add(repFile);
 
@@ -90,7 +90,7 @@ public class FileRepository : IFileRepository, IDisposable
 
         _files.Clear();
 
-        _eventAggregator.PublishOnUIThread(new FileRepositoryEvent(FileRepositoryEvent.FileEventType.ItemsCleared));
+        _eventAggregator.PublishOnUIThread(new FileRepositoryClearedEvent());
     }
 
     protected void Dispose(bool disposing)

@@ -12,6 +12,16 @@ namespace ZallaLor.Client.UserControls.Helpers
         Outlook,
         Dropped,
         PrintDriver,
-        HotFolder
+        HotFolder,
+        None,
+        Open,
+        Scan,
+        ScanFlatbed,
+        ExternalMemory,
+        File,
+        Scanned,
+        SpooledImport,
+        Devised,
+        FileWatcher
     }
 }

@@ -140,7 +140,7 @@ namespace ZallaLor.Client.UserControls.Helpers
                 _fileEvents.Clear();
                 foreach (var fileEvent in events)
                 {
-                    var document = _fileRepository.SingleOrDefault(f => string.Compare(f.FileName, fileEvent.Key, StringComparison.InvariantCultureIgnoreCase) == 0);
+                    var document = _fileRepository.Files.SingleOrDefault(f => string.Compare(f.FileName, fileEvent.Key, StringComparison.InvariantCultureIgnoreCase) == 0);
 
                     if (document != null && fileEvent.Value.EventType == FileEvent.FileEventType.Removed)
                     {

@@ -27,7 +27,7 @@ public class RepositoryFile(IEventAggregator eventAggregator, string fileName, F
     {
         MustBeUploaded = state;
         eventAggregator.PublishOnUIThread(
-            new FileRepositoryFileEvent(this, FileRepositoryFileEvent.FileEventType.Updated));
+            new FileRepositoryFileEvent(this, FileRepositoryFileEvent.FileEventType.StateChanged));
     }
     
     /// <summary>

@@ -5,9 +5,7 @@ using ZallaLor.Client.Settings.Interfaces;
 using ZallaLor.Client.Ui.Common;
 using ZallaLor.Client.UserControls.Events;
 using ZallaLor.Client.UserControls.ViewModels;
-using ZallaLor.SystemTypes.Constants;
 using ZallaLor.SystemTypes.Enums;
-using ZallaLor.SystemTypes.EventArgs;
 using Saraff.Twain;
 using System;
 using System.Collections.Generic;
@@ -121,27 +119,27 @@ namespace ZallaLor.Client.UserControls.Helpers
                 }
                 catch (InvalidOperationException)
                 {
-                    MessageBox.Show(Language.Instance.MainWindow2Session3Find0Screens, LanguageWindowsCommon.Instance.WarningError, MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                    ShowNoScannerFound();
                     _eventAggregator.PublishOnUIThreadAsync(new GuiAccessEvent(false));
-                    _eventAggregator.PublishOnUIThreadAsync(new ScanStateChangedEvent(ScanStateChangedEvent.ScanState.ScanningFinished));
+                    _eventAggregator.PublishOnUIThreadAsync(new ScanStateChangedEvent(ScanStateChangedEvent.ScanState.Stopped));
                     return;
                 }
-                _eventAggregator.PublishOnUIThreadAsync(new ScanStateChangedEvent(ScanStateChangedEvent.ScanState.ScanningStarted));
+                _eventAggregator.PublishOnUIThreadAsync(new ScanStateChangedEvent(ScanStateChangedEvent.ScanState.Scanning));
                 try
                 {
                     // Without profiles the user always picks the source. With profiles the
                     // configured source name is used, and the picker appears only when that name
                     // is empty.
-                    if (!_inputSettings.UseProfiles)
+                    if (!_inputSettings.DefaultOrScanProfiles)
                     {
                         if (!twain.SelectSource())
                         {
                             return;
                         }
                     }
-                    else if (!string.IsNullOrEmpty(_inputSettings.Tweain))
+                    else if (!string.IsNullOrEmpty(_inputSettings.TwainSource))
                     {
-                        twain.OpenDataSource(_inputSettings.Tweain);
+                        twain.OpenDataSource(_inputSettings.TwainSource);
                     }
                     else if (!twain.SelectSource())
                     {
@@ -150,13 +148,13 @@ namespace ZallaLor.Client.UserControls.Helpers
 
                     // Only profile scans that are not in legacy multi-page mode run without the
                     // driver dialog. Every other path shows the driver's own UI.
-                    if (_inputSettings.UseProfiles && !_inputSettings.MultiPageScanningLegacy(_inputSettings.Tweain) && _inputSettings.AuUseProfile)
+                    if (_inputSettings.DefaultOrScanProfiles && !_inputSettings.MultiPageScanningLegacy(_inputSettings.TwainSource) && _inputSettings.SuppressDriverUi)
                     {
                         _eventAggregator.PublishOnUIThreadAsync(new GuiAccessEvent(true, Language.Instance.MainWindow9Session3Scanning1));
                         twain.ShowUI = false;
-                        if (_inputSettings.IncludeMoreScans)
+                        if (_inputSettings.UseDeviceCapabilities)
                         {
-                            EnableTwainUserInterface(twain);
+                            SetScanCapabilities(twain);
                         }
                         else
                         {
@@ -175,10 +173,16 @@ namespace ZallaLor.Client.UserControls.Helpers
                     twain.CloseDataSource();
                     _eventAggregator.PublishOnUIThreadAsync(new GuiAccessEvent(false));
                     _eventAggregator.PublishOnUIThreadAsync(
-                        new ScanStateChangedEvent(ScanStateChangedEvent.ScanState.ScanningFinished));
+                        new ScanStateChangedEvent(ScanStateChangedEvent.ScanState.Stopped));
                 }
             });
             return true;
+        }
+
+        // Apart from the scan, so the scan runs where no message box can be loaded.
+        private static void ShowNoScannerFound()
+        {
+            MessageBox.Show(Language.Instance.MainWindow2Session3Find0Screens, LanguageWindowsCommon.Instance.WarningError, MessageBoxButton.OK, MessageBoxImage.Exclamation);
         }
 
         /// <summary>
@@ -190,9 +194,9 @@ namespace ZallaLor.Client.UserControls.Helpers
         {
             try
             {
-                if (!string.IsNullOrEmpty(_inputSettings.ScanRate))
+                if (!string.IsNullOrEmpty(_inputSettings.ScanSize))
                 {
-                    SetScanCapability(twainCallback, TwCap.SupportedSizes, (TwSS)Enum.Parse(typeof(TwSS), _inputSettings.ScanRate));
+                    SetScanCapability(twainCallback, TwCap.SupportedSizes, (TwSS)Enum.Parse(typeof(TwSS), _inputSettings.ScanSize));
                 }
             }
             catch (Exception)
@@ -202,10 +206,10 @@ namespace ZallaLor.Client.UserControls.Helpers
 
             try
             {
-                if (!string.IsNullOrEmpty(_inputSettings.Resolution))
+                if (!string.IsNullOrEmpty(_inputSettings.ScanResolution))
                 {
-                    SetScanCapability(twainCallback, TwCap.XResolution, double.Parse(_inputSettings.Resolution));
-                    SetScanCapability(twainCallback, TwCap.YResolution, double.Parse(_inputSettings.Resolution));
+                    SetScanCapability(twainCallback, TwCap.XResolution, double.Parse(_inputSettings.ScanResolution));
+                    SetScanCapability(twainCallback, TwCap.YResolution, double.Parse(_inputSettings.ScanResolution));
                 }
             }
             catch (Exception)
@@ -215,9 +219,9 @@ namespace ZallaLor.Client.UserControls.Helpers
 
             try
             {
-                if (!string.IsNullOrEmpty(_inputSettings.Orientation))
+                if (!string.IsNullOrEmpty(_inputSettings.ScanOrientation))
                 {
-                    SetScanCapability(twainCallback, TwCap.Orientation, (TwOR)Enum.Parse(typeof(TwOR), _inputSettings.Orientation));
+                    SetScanCapability(twainCallback, TwCap.Orientation, (TwOR)Enum.Parse(typeof(TwOR), _inputSettings.ScanOrientation));
 
                 }
             }
@@ -229,9 +233,9 @@ namespace ZallaLor.Client.UserControls.Helpers
             try
             {
                 // Duplex is set only when multi-page scanning is on.
-                if (!string.IsNullOrEmpty(_inputSettings.Unit) && _inputSettings.MultiPageScanning)
+                if (!string.IsNullOrEmpty(_inputSettings.ScanSides) && _inputSettings.UseADF)
                 {
-                    SetScanCapability(twainCallback, TwCap.Duplex, (TwDX)Enum.Parse(typeof(TwDX), _inputSettings.Unit));
+                    SetScanCapability(twainCallback, TwCap.Duplex, (TwDX)Enum.Parse(typeof(TwDX), _inputSettings.ScanSides));
                 }
             }
             catch (Exception)
@@ -241,9 +245,9 @@ namespace ZallaLor.Client.UserControls.Helpers
 
             try
             {
-                if (!string.IsNullOrEmpty(_inputSettings.Color))
+                if (!string.IsNullOrEmpty(_inputSettings.ScanColor))
                 {
-                    SetScanCapability(twainCallback, TwCap.IPixelType, (TwPixelType)Enum.Parse(typeof(TwPixelType), _inputSettings.Color));
+                    SetScanCapability(twainCallback, TwCap.IPixelType, (TwPixelType)Enum.Parse(typeof(TwPixelType), _inputSettings.ScanColor));
 
                 }
             }
@@ -254,9 +258,9 @@ namespace ZallaLor.Client.UserControls.Helpers
 
             try
             {
-                if (!string.IsNullOrEmpty(_inputSettings.Format))
+                if (!string.IsNullOrEmpty(_inputSettings.ScanType))
                 {
-                    SetScanCapability(twainCallback, TwCap.ImageFileFormat, (TwFF)Enum.Parse(typeof(TwFF), _inputSettings.Format));
+                    SetScanCapability(twainCallback, TwCap.ImageFileFormat, (TwFF)Enum.Parse(typeof(TwFF), _inputSettings.ScanType));
                 }
             }
             catch (Exception)
@@ -266,7 +270,7 @@ namespace ZallaLor.Client.UserControls.Helpers
 
             try
             {
-                SetScanCapability(twainCallback, TwCap.DuplexEnabled, _inputSettings.MultiPageScanning);
+                SetScanCapability(twainCallback, TwCap.DuplexEnabled, _inputSettings.UseADF);
             }
             catch (Exception)
             {
@@ -283,11 +287,11 @@ namespace ZallaLor.Client.UserControls.Helpers
         {
             try
             {
-                if (!TwainProfileManager.KyoceraTwainProfiles.Keys.Contains(_inputSettings.Tweain))
+                if (!TwainProfileManager.KyoceraTwainProfiles.Keys.Contains(_inputSettings.TwainSource))
                 {
                     return;
                 }
-                var profile = TwainProfileManager.KyoceraTwainProfiles[_inputSettings.Tweain]
+                var profile = TwainProfileManager.KyoceraTwainProfiles[_inputSettings.TwainSource]
                     .Single(p => p.ProfileName == scanProfile);
                 SetScanProfile(profile);
             }

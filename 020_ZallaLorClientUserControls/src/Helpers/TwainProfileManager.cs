@@ -6,10 +6,10 @@ using System.Xml;
 using Saraff.Twain;
 using ZallaLor.Client.UserControls.Helpers;
 using ZallaLor.Client.UserControls.Properties;
-using Settings = ZallaLor.Client.UserControls.Properties.Settings;
 
 namespace ZallaLor.Client.UserControls.Helpers
 {
+    using Settings = ZallaLor.Client.UserControls.Properties.Settings;
     public class TwainProfileManager
     {
         public static Dictionary<string, List<TwainProfile>> TwainProfiles = new Dictionary<string, List<TwainProfile>>();

@@ -1,6 +1,8 @@
+using System;
+
 namespace ZallaLor.Client.UserControls.Interfaces
 {
-    public interface IFolderWatcher
+    public interface IFolderWatcher : IDisposable
     {
         void StartWatching(string folder, string filter, bool loadExisting);
         /// <summary>

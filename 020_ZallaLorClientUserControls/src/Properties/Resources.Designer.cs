@@ -5206,5 +5206,11 @@ namespace ZallaLor.Client.UserControls.Properties {
                 return ResourceManager.GetString("WebServerLicenseInvalid", resourceCulture);
             }
         }
+
+        public static string PleaseWait {
+            get {
+                return ResourceManager.GetString("PleaseWait", resourceCulture);
+            }
+        }
     }
 }

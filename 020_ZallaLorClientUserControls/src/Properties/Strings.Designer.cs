@@ -251,5 +251,11 @@ namespace ZallaLor.Client.UserControls {
                 return ResourceManager.GetString("namepagerItemsCountFormat", Culture);
             }
         }
+
+        public static string messageLoadDocumentFailed {
+            get {
+                return ResourceManager.GetString("messageLoadDocumentFailed", Culture);
+            }
+        }
     }
 }
