@@ -49,11 +49,11 @@ namespace ZallaLor.Client.Desktop.ViewModels
         {
             switch (ZallaLor.Client.Desktop.Models.AppVariables.Manager.PackType)
             {
-                case ZallaLor.Client.Common.CapturePackType.Standard:
+                case ZallaLor.Client.Common.CapturePackType.Standalone:
                     InitializeViews_Standard();
                     break;
                 case ZallaLor.Client.Common.CapturePackType.Desktop:
-                case ZallaLor.Client.Common.CapturePackType.DesktopPad:
+                case ZallaLor.Client.Common.CapturePackType.DesktopClient:
                     InitializeViews_Desktop();
                     break;
                 case ZallaLor.Client.Common.CapturePackType.Cloud:

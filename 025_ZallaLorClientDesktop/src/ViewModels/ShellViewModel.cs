@@ -68,7 +68,7 @@ namespace ZallaLor.Client.Desktop.ViewModels
                 _webService.ClientConnected += WebServiceOnClientConnected;
             }
 
-            _isDesktop = AppVariables.Manager.PackType == CapturePackType.DesktopPad ||
+            _isDesktop = AppVariables.Manager.PackType == CapturePackType.DesktopClient ||
                          AppVariables.Manager.PackType == CapturePackType.Desktop;
 
             //Read command line params
