@@ -6,7 +6,7 @@ using System.Windows.Media.Imaging;
 using Caliburn.Micro;
 using NLog;
 using ZallaLor.Client.Common;
-using ZallaLor.Client.Networking.B2C;
+using ZallaLor.Client.Networking;
 using ZallaLor.Client.Networking.Interfaces;
 using ZallaLor.Client.UserControls.Interfaces;
 

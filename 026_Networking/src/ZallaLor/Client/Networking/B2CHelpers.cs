@@ -12,6 +12,7 @@ using System.Net.Http;
 using System.Security.Claims;
 using System.Net.Http.Headers;
 using System.Security.Cryptography;
+using System.Threading;
 using ZallaLor.Client.Networking.Dtos;
 using ZallaLor.Client.Networking.Exceptions;
 using ZallaLor.Client.Networking.Interfaces;
@@ -156,6 +157,23 @@ namespace ZallaLor.Client.Networking
                 // lost to callers.
                 throw new B2CLoginException(ex.Message);
             }
+        }
+
+        /// <summary>
+        /// Registers this client with the cloud service under the signed-in user's token; returns the registration
+        /// code the service gives. The service's client record holds the name and description only.
+        /// </summary>
+        public static Task<string> CreateRegistration(string name, string description, string version, CancellationToken cancellationToken)
+        {
+            return CloudHelpers.RegisterClientAsync(name, description, Token ?? string.Empty, cancellationToken);
+        }
+
+        /// <summary>
+        /// Reports the registration code through StatusUpdate (this library has no windows of its own).
+        /// </summary>
+        public static void ShowRegistrationResults(string registrationCode)
+        {
+            OnStatusUpdate(registrationCode);
         }
 
         private static string? GetUser(string jwtToken)
