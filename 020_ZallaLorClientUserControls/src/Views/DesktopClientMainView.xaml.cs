@@ -51,7 +51,7 @@ namespace ZallaLor.Client.UserControls.Views
 
         protected override System.Windows.Automation.Peers.AutomationPeer OnCreateAutomationPeer()
         {
-            return new CommentaryAutomationPeer(this);
+            return new Helpers.CustomWindowAutomationPeer(this);
         }
 
         public DesktopClientMainView(IEventAggregator eventAggregator)
