@@ -39,5 +39,10 @@ namespace ZallaLor.Client.Common
         MobileClient,
 
         Standalone,
+
+        /// <summary>
+        /// A local single-user pack (the pack 020's ApplicationProperties reports)
+        /// </summary>
+        LocalSingleUserAxis,
     }
 }
