@@ -21,6 +21,14 @@ namespace ZallaLor.Client.UserControls
             return exception?.ToString() ?? string.Empty;
         }
 
+        /// <summary>
+        /// The exception as shown in a message box (its messages, as ProcessException gives them).
+        /// </summary>
+        public static string Format(this Exception exception)
+        {
+            return exception.ProcessException();
+        }
+
         private static System.Collections.Generic.IEnumerable<Exception> Chain(Exception exception)
         {
             for (var e = exception; e != null; e = e.InnerException)

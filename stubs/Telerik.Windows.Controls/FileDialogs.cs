@@ -24,6 +24,11 @@ namespace Telerik.Windows.Controls.FileDialogs
         public DirectoryInfo DirectoryInfo { get; set; }
 
         public DirectoryInfo Directory => DirectoryInfo;
+
+        public string Path => DirectoryInfo?.FullName;
+
+        /// <summary>Whether the folder may be chosen (false cancels it, as Cancel does).</summary>
+        public bool Available { get => !Cancel; set => Cancel = !value; }
     }
 
     public interface IFileExtensionFilterable

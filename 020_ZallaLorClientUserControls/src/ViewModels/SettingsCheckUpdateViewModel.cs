@@ -1,6 +1,5 @@
 using Caliburn.Micro;
 using NLog;
-using ZallaLor.Client.Resources;
 using ZallaLor.Client.UserControls.Helpers;
 using ZallaLor.Client.UserControls.Interfaces;
 using System;
@@ -13,7 +12,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
-using ZallaLor.Client.Controls;
 using ZallaLor.Client.Networking.RestCalls;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.FileDialogs;
@@ -76,7 +74,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
       System.Diagnostics.Process.Start(_destination);
 
-      RequestClose();
+      TryClose();
     }
 
 
@@ -131,7 +129,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
               MessageBox.Show(SettingsUiMessages.SettingsCheckUpdateViewModel_Download_Downloadcancelled);
 
-              RequestClose(false);
+              TryClose(false);
             }
           }
           catch (WebException exc)
@@ -143,7 +141,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
             {
               MessageBox.Show(SettingsUiMessages.SettingsCheckUpdateViewModel_Download_Downloadcancelled);
 
-              RequestClose(false);
+              TryClose(false);
             }
             else
             {
@@ -170,7 +168,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
           MessageBox.Show(SettingsUiMessages.SettingsCheckUpdateViewModel_Download_Downloadcancelled);
 
-          RequestClose(false);
+          TryClose(false);
         }
       }
       catch (Exception exc)
@@ -240,7 +238,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
       {
         _updateInformation = value;
         ReleaseNotes = _updateInformation?.ReleaseNotes;
-        NewVersionNumber = _updateInformation?.Version;
+        NewVersionNumber = _updateInformation?.SoftwareVersion;
         NotifyOfPropertyChange(() => UpdateInformation);
         NotifyOfPropertyChange(() => CanDownload);
       }
@@ -262,7 +260,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
     {
       if (!IsBusy)
       {
-        RequestClose();
+        TryClose();
         return;
       }
 
@@ -367,7 +365,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
     public string InstallCaption => SettingsUiMessages.SettingsCheckUpdateViewModel_InstallCaption;
 
-    public string CancelCaption => ZallaLor.Client.Resources.Controls.Cancel;
+    public string CancelCaption => SharedLocalization.Cancel;
 
     public string WhatsNew => SettingsUiMessages.SettingsCheckUpdateViewModel_WhatsNew;
 
