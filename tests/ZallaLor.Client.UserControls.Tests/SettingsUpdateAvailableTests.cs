@@ -1,4 +1,5 @@
 using Newtonsoft.Json;
+using Ubunye.Licensing.Types;
 using ZallaLor.Client.UserControls.Common;
 using ZallaLor.Client.UserControls.ViewModels;
 using ZallaLor.WebService.Json.Dto;
@@ -27,6 +28,20 @@ namespace ZallaLor.Client.UserControls.Tests
         {
             var screen = new SettingsUpdateAvailableViewModel { UpdateInformation = new JsonCapturePackUpdateResponse { DesktopVersion = "9.1.0" } };
 
+            Assert.False(screen.CanDownload);
+        }
+
+        [Fact]
+        public void PortalUpdateShowsItsSoftwareVersionAndNeedsALocationToDownload()
+        {
+            var update = new SoftwareUpdateInformation { SoftwareVersion = "9.2.0", ReleaseNotes = "notes", DownloadLocation = "http://127.0.0.1/Setup.exe" };
+            var screen = new SettingsCheckUpdateViewModel { UpdateInformation = update };
+
+            Assert.Equal("9.2.0", screen.NewVersionNumber);
+            Assert.True(screen.CanDownload);
+            Assert.False(screen.CanInstall);
+
+            screen.UpdateInformation = new SoftwareUpdateInformation { SoftwareVersion = "9.2.0" };
             Assert.False(screen.CanDownload);
         }
     }
