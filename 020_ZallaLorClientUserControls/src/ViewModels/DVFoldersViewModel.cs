@@ -8,6 +8,7 @@ using Qualeto.Types;
 using Qualeto.Connector.RenmeNex.Models;
 using ZallaLor.Client.UserControls.Helpers;
 using ZallaLor.Client.UserControls.Interfaces;
+using ZallaLor.Client.Ui.Common.ViewModels;
 using System.Runtime.CompilerServices;
 using System.Xml.Linq;
 using System.Threading;
@@ -88,7 +89,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                 // AggregateException.
                 object result = System.Threading.Tasks.Task.Run(async () =>
                 {
-                    return await Container.LoadFolderContent(Connector, folder, folderSource);
+                    return await Container.GetFolders(Connector, folder, folderSource);
                 }).Result;
                 
                 // The cast throws if the container returns a different type, and that is handled
@@ -143,6 +144,35 @@ namespace ZallaLor.Client.UserControls.ViewModels
         }
 
         public ICommand ReloadFoldersCommand { get; }
+
+        /// <summary>
+        /// Whether the folder list is open; null until the view says.
+        /// </summary>
+        public bool? IsOpen
+        {
+            get => _isOpen;
+            set
+            {
+                _isOpen = value;
+                OnPropertyChanged();
+            }
+        }
+
+        /// <summary>
+        /// False while folders load (the view shows a wait cursor), true again when they are in.
+        /// </summary>
+        public bool StandardCursor
+        {
+            get => _standardCursor;
+            set
+            {
+                _standardCursor = value;
+                OnPropertyChanged();
+            }
+        }
+
+        private bool? _isOpen;
+        private bool _standardCursor = true;
 
         private ThreadSafeObservableCollection<UserFolder> _folders;
         private UserFolder _selectedFolder;
