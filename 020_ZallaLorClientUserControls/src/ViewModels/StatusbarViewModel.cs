@@ -9,16 +9,15 @@ using System.Windows;
 using System.Windows.Controls;
 using Caliburn.Micro;
 using NLog;
-using ZallaLor.Client.Networking.Events;
 using ZallaLor.Client.Networking.Interfaces;
 using ZallaLor.Client.Settings.Interfaces;
 using ZallaLor.Client.UserControls.Events;
 using ZallaLor.Client.UserControls.Helpers;
 using ZallaLor.Client.UserControls.Interfaces;
-using ZallaLor.Client.UserControls.ViewModels.Interfaces;
 using ZallaLor.Client.UserControls.ViewModels.Statusbar;
 using ZallaLor.Client.UserControls.Views;
 using ZallaLor.WebService.Json.Dto;
+using ZallaLor.Settings;
 namespace ZallaLor.Client.UserControls.ViewModels 
 {
     ///<summary>
@@ -70,7 +69,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
         {
             var url = null as string;
             var outputSettings = IoC.Get<IOutputSettings>();
-            if (outputSettings != null) url = string.Format(@"http://{0}:{1}", outputSettings.WebServerHostName, outputSettings.WebServerPort);
+            if (outputSettings != null) url = string.Format(@"http://{0}:{1}", outputSettings.SvServerAddress, outputSettings.SvServerPort);
             if (!string.IsNullOrEmpty(userName)) url = $"{url}/{$@"ZallaLor/{userName}/Index.aspx"}";
 
             SetTab(Global.ApplicationTitle, url, 1, TimeSpan.FromSeconds(10));
@@ -91,18 +90,18 @@ namespace ZallaLor.Client.UserControls.ViewModels
                     StatusBarTabs.Add(tab);
                 tab.Caption = caption;
                 tab.Value = value;
-                tab.Lifetime = lifetime;
+                tab.SetLifetime(lifetime);
             }
         }
 
         public void Handle(StatusBarUpdateEvent message)
         {
-            SetTab(message.Caption, message.Value, message.Index, message.Lifetime);
+            SetTab(message.Caption, message.Value, message.Index, message.LifetimeTimeSpan);
         }
 
         public void Handle(StatusbarTabLifetimeLapsed message)
         {
-            var tabToRemove = StatusBarTabs.SingleOrDefault(t => t == message.LapsedTab);
+            var tabToRemove = StatusBarTabs.SingleOrDefault(t => t == message.ViewModel);
             if (tabToRemove != null)
                 StatusBarTabs.Remove(tabToRemove);
         }

@@ -2,6 +2,8 @@ using System;
 using System.Windows.Threading;
 using Caliburn.Micro;
 using ZallaLor.Client.Common;
+using ZallaLor.Client.UserControls.Events;
+using ZallaLor.Client.UserControls.Properties;
 
 namespace ZallaLor.Client.UserControls.ViewModels.Statusbar
 {
@@ -76,7 +78,7 @@ namespace ZallaLor.Client.UserControls.ViewModels.Statusbar
         {
             // Stopping the timer makes it fire once, not once every lifetime interval.
             StopTextChangedTimer(_lifetimeLapsedTimer);
-            _eventAggregator.PublishOnUIThread(this); // Inform the shell to remove this item from the tabs collection
+            _eventAggregator.PublishOnUIThread(new StatusbarTabLifetimeLapsed(this)); // Inform the shell to remove this item from the tabs collection
         }
 
         public int Index
