@@ -169,12 +169,12 @@ namespace ZallaLor.Client.UserControls.ViewModels
             NotifyOfPropertyChange(() => CanClearDocuments);
             NotifyOfPropertyChange(() => CanSaveDocument);
 
-            switch (message.Type)
+            switch (message.EventType)
             {
                 case FileRepositoryFileEvent.FileEventType.Added:
-                    if (message.File.Exists && message.File.Status != DocumentUploadState.Skipped)
+                    if (message.RepositoryFile.Exists && message.RepositoryFile.Status != DocumentUploadState.Skipped)
                     {
-                        var document = _documentManager.GetDocument(message.File.Path, _thumbnailScale);
+                        var document = _documentManager.GetDocument(message.RepositoryFile.Path, _thumbnailScale);
 
                         // A document without a thumbnail is not listed yet; the early return also
                         // skips the metadata update and the documents count event below.
@@ -194,7 +194,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                     break;
                 case FileRepositoryFileEvent.FileEventType.Removed:
                 {
-                    var document = Documents.SingleOrDefault(x => x.Path == message.File.Path);
+                    var document = Documents.SingleOrDefault(x => x.Path == message.RepositoryFile.Path);
 
                     if (document != null)
                     {
@@ -210,9 +210,9 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
             // Metadata is updated for newly added Imported files, and for any event whose file is
             // Toupload or DeletedFromDevice, including Removed and StateChanged.
-            if ((message.Type == FileRepositoryFileEvent.FileEventType.Added && message.File.Status == DocumentUploadState.Imported)
-                || message.File.Status == DocumentUploadState.Toupload
-                || message.File.Status == DocumentUploadState.DeletedFromDevice)
+            if ((message.EventType == FileRepositoryFileEvent.FileEventType.Added && message.RepositoryFile.Status == DocumentUploadState.Imported)
+                || message.RepositoryFile.Status == DocumentUploadState.Toupload
+                || message.RepositoryFile.Status == DocumentUploadState.DeletedFromDevice)
             {
                 if (CurrentProfile == null)
                 {
@@ -222,7 +222,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
                 if (CurrentProfile != null && CurrentProfile.UploadMetadata)
                 {
-                    var document = Documents.SingleOrDefault(x => x.Path == message.File.Path);
+                    var document = Documents.SingleOrDefault(x => x.Path == message.RepositoryFile.Path);
                     var documents = new ObservableCollection<Document>();
 
                     // A file not found in the list leads to an empty collection being passed on.

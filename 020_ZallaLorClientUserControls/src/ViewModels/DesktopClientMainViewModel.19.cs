@@ -9,6 +9,7 @@ using NLog;
 using ZallaLor.Client.Settings.Enums;
 using ZallaLor.Client.UserControls.Events;
 using ZallaLor.Client.UserControls.Helpers;
+using ZallaLor.Client.UserControls.Properties;
 using ZallaLor.Client.UserControls.Interfaces;
 
 namespace ZallaLor.Client.UserControls.ViewModels

@@ -672,7 +672,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
         public void Handle(RemoveUploadItemEvent message)
         {
-            _uploadScreen.RemoveUploadItem(message.Id);
+            _uploadScreen.RemoveDocument(message.FileName);
         }
 
         private void CleanupDocumentComposition(Document document)

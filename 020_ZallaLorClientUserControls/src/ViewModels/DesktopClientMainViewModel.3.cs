@@ -226,7 +226,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
         /// <param name="message">Busy state.</param>
         public void Handle(ScanStateChangedEvent message)
         {
-            this.IsBusy = message.ScanState != ScanState.StartPageScan;
+            this.IsBusy = message.State != ScanStateChangedEvent.ScanState.Stopped;
         }
 
         /// <summary>
@@ -240,9 +240,9 @@ namespace ZallaLor.Client.UserControls.ViewModels
                 return;
             }
 
-            if (message.CompositionThumbnail.CompositionType == CompositionType.Splitter || message.CompositionThumbnail.CompositionType == CompositionType.BlankPage)
+            if (message.ViewModel.CompositionType == CompositionType.Splitter || message.ViewModel.CompositionType == CompositionType.BlankPage)
             {
-                CompositionThumbnails.Remove(message.CompositionThumbnail);
+                CompositionThumbnails.Remove(message.ViewModel);
             }
 
             NotifyOfPropertyChange(() => CanUndoDeletePages);
@@ -294,18 +294,18 @@ namespace ZallaLor.Client.UserControls.ViewModels
         {
             var contextViewModelType = GetType();
 
-            var targetMethod = contextViewModelType.GetMethod(message.PropertyName,
+            var targetMethod = contextViewModelType.GetMethod(message.FunctionName,
                 BindingFlags.Instance | BindingFlags.Public | BindingFlags.IgnoreCase);
 
             if (targetMethod == null)
             {
-                var targetProperty = contextViewModelType.GetProperty(message.PropertyName);
+                var targetProperty = contextViewModelType.GetProperty(message.FunctionName);
                 var s = (bool)targetProperty.GetValue(this);
                 targetProperty.SetValue(this, !s);
                 return;
             }
 
-            switch (message.PropertyName)
+            switch (message.FunctionName)
             {
                 case nameof(IsScreenExpanded):
                     OnScreenExpanded(null);
