@@ -44,7 +44,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
         {
             // If server information is already loaded, the licence is judged at once with no busy
             // state and no settings reset.
-            if (_webService?.GetServerInformation() != null)
+            if (_webService?.ServerInformation != null)
             {
                 if (_webService?.HasValidLicense() == true)
                 {

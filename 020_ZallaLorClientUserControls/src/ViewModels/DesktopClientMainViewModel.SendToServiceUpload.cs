@@ -33,7 +33,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 			DocumentManager _documentManager)
 		{
 			EventAggregator uploadEventAggregator = new EventAggregator();
-			uploadEventAggregator.SubscribeOnUIThread(this);
+			uploadEventAggregator.Subscribe(this);
 			UploadDocumentsViewModel _uploadScreen2 = new UploadDocumentsViewModel(uploadEventAggregator, _webService, token);
 
 			// Held across both sends so another upload cannot slip in between the composition part

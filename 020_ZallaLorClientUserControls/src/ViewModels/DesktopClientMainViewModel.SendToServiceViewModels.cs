@@ -27,7 +27,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 			DocumentManager _documentManager)
 		{
 			EventAggregator uploadEventAggregator = new EventAggregator();
-			uploadEventAggregator.SubscribeOnUIThread(this);
+			uploadEventAggregator.Subscribe(this);
 			UploadDocumentsViewModel _uploadScreen2 = new UploadDocumentsViewModel(uploadEventAggregator, _webService, default(Guid));
 
 			// Only one caller may hold the semaphore at a time, so concurrent sends queue here

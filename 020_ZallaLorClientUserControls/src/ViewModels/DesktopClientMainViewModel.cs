@@ -385,7 +385,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
             {
                 // A null image is published first so the viewer starts empty before any thumbnail
                 // is selected.
-                await _eventAggregator.PublishAsync(new ImageToViewerMessage(null));
+                await _eventAggregator.PublishOnUIThreadAsync(new ImageToViewerMessage(null));
                 RefreshTempFolder();
                 // The template is kept if one was already chosen. The profile and OCR language, by
                 // contrast, always reset to the first entry, or to null when their list is empty.
@@ -393,7 +393,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                 SelectedQualetoProfile = QualetoProfiles.FirstOrDefault();
                 SelectedOcrLanguage = QualetoOcrProfiles.FirstOrDefault();
                 TwainShortcuts = await _inputSettings.ReadSettings();
-                await _eventAggregator.PublishAsync(new ThumbnailSizeModified(_thumbnailScale));
+                await _eventAggregator.PublishOnUIThreadAsync(new ThumbnailSizeModified(_thumbnailScale));
             }
         }
 
@@ -604,13 +604,13 @@ namespace ZallaLor.Client.UserControls.ViewModels
             // navigation.
             if (_qualetoTemplatesSettings.GetItems().Any())
             {
-                await _eventAggregator.PublishAsync(new NavigateToSettingsEvent(SettingsType.Inputs));
+                await _eventAggregator.PublishOnUIThreadAsync(new NavigateToSettingsEvent(SettingsType.Inputs));
             }
             else
             {
-                await _eventAggregator.PublishAsync(new NavigateToSettingsEvent(SettingsType.General));
+                await _eventAggregator.PublishOnUIThreadAsync(new NavigateToSettingsEvent(SettingsType.General));
             }
-            await _eventAggregator.PublishAsync(new ResetScreenLayoutEvent());
+            await _eventAggregator.PublishOnUIThreadAsync(new ResetScreenLayoutEvent());
 
         }
 
@@ -870,7 +870,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
             _tempPreviewImage?.Dispose();
             _tempPreviewImage = newBitmap.Clone() as Bitmap;
 
-            await _eventAggregator.PublishAsync(new ImageToViewerMessage(_tempPreviewImage));
+            await _eventAggregator.PublishOnUIThreadAsync(new ImageToViewerMessage(_tempPreviewImage));
 
             if (_tempPreviewImage != null)
             {
