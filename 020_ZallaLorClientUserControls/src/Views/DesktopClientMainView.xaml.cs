@@ -9,6 +9,7 @@ using System.Windows.Input;
 using System.Windows.Threading;
 using Caliburn.Micro;
 using ZallaLor.Client.Common;
+using ZallaLor.Client.UserControls.Events;
 using ZallaLor.Client.UserControls.Interfaces;
 using ZallaLor.Client.UserControls.ViewModels;
 using ZallaLor.Client.UserControls.Views.Toolbox;

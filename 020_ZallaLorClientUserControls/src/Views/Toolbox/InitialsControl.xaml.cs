@@ -1,0 +1,15 @@
+using System.Windows.Controls;
+using ZallaLor.Client.UserControls.ViewModels.Toolbox;
+
+namespace ZallaLor.Client.UserControls.Views.Toolbox
+{
+    /// <summary>An initials item the workspace view places on its designer canvas; its view model is the toolbox item.</summary>
+    public partial class InitialsControl : UserControl
+    {
+        public InitialsControl()
+        {
+            InitializeComponent();
+            DataContext = new InitialsControlViewModel();
+        }
+    }
+}
