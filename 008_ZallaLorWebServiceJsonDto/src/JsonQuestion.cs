@@ -41,6 +41,22 @@ namespace ZallaLor.WebService.Json.Dto
 
         public string InputMask { get; set; }
 
+        // A connector's search question put in a question's shape by the client: the tab (connector source) it
+        // belongs to, its prompt, the search range and type, and when its answer is cleared.
+        public string Tab { get; set; }
+
+        public string SearchPrompt { get; set; }
+
+        public string ConnectorSearchFrom { get; set; }
+
+        public string ConnectorSearchTo { get; set; }
+
+        public string ConnectorSearchType { get; set; }
+
+        public bool ClearOnNew { get; set; }
+
+        public bool ClearOnSearch { get; set; }
+
         public enum QuestionType
         {
             Edit,
@@ -53,7 +69,10 @@ namespace ZallaLor.WebService.Json.Dto
             Boolean,
             Integer,
             Double,
-            BrowseList
+            BrowseList,
+            // Questions the client builds for a connector: a list and a folder tree.
+            ConnectorList,
+            ConnectorTree
         }
 
     }

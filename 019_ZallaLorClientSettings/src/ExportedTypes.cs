@@ -108,6 +108,11 @@ namespace ZallaLor.Client.Settings
         public bool FileSystemEnabled { get; set; }
 
         /// <summary>
+        /// The connector (or file-system source) whose questions this template asks; empty for the server's own.
+        /// </summary>
+        public string ConnectorSource { get; set; }
+
+        /// <summary>
         /// Get or set if the qualeto connectors are to be enabled in the chosen template
         /// </summary>
         public bool QualetoConnectorsEnabled { get; set; }

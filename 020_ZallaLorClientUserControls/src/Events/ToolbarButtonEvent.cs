@@ -38,7 +38,11 @@ namespace ZallaLor.Client.UserControls.Events
             /// <summary>
             /// The Camera button was pressed.
             /// </summary>
-            Camera
+            Camera,
+            /// <summary>
+            /// The answers of the questions are to be cleared.
+            /// </summary>
+            ClearAnswers
         }
         /// <summary>
         /// The originating control travels with the message, so handlers can tell which toolbar the

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Runtime.InteropServices;
 using System.Security;
 using Caliburn.Micro;
@@ -24,6 +25,46 @@ namespace ZallaLor.Client.UserControls
         public static bool IsNullOrWhiteSpace(this string value) => string.IsNullOrWhiteSpace(value);
 
         public static string GetValue(this System.Xml.Linq.XElement element) => element.Value;
+
+        public static string GetElementValue(this System.Xml.Linq.XElement element) => element.Value;
+
+        /// <summary>
+        /// The connector's settings as XML.
+        /// </summary>
+        public static System.Xml.Linq.XElement GetConnectorSettingsXElement(this Qualeto.Connectors.IConnector connector)
+        {
+            return System.Xml.Linq.XElement.Parse(connector.Settings);
+        }
+
+        /// <summary>
+        /// The address the connector's settings name (a BaseUrl, ServerUrl or Url element), else its name.
+        /// </summary>
+        public static string BaseUrl(this Qualeto.Connectors.IConnector connector)
+        {
+            string url = null;
+            if (!string.IsNullOrWhiteSpace(connector.Settings))
+            {
+                url = connector.GetConnectorSettingsXElement().Descendants()
+                    .FirstOrDefault(e => e.Name.LocalName.Equals("BaseUrl", StringComparison.OrdinalIgnoreCase)
+                                         || e.Name.LocalName.Equals("ServerUrl", StringComparison.OrdinalIgnoreCase)
+                                         || e.Name.LocalName.Equals("Url", StringComparison.OrdinalIgnoreCase))?.Value;
+            }
+
+            return url ?? connector.Name ?? string.Empty;
+        }
+
+        /// <summary>
+        /// Every question answered as it must be: required ones not blank, patterns and minimum lengths met.
+        /// </summary>
+        public static bool CanSubmit(this Interfaces.IQuestionScreen[] questions)
+        {
+            return questions.All(q => (!q.IsRequired || !string.IsNullOrWhiteSpace(q.Value)) && q.RegexMatches && q.MinLengthMatches);
+        }
+
+        /// <summary>
+        /// There is something to upload.
+        /// </summary>
+        public static bool CanSubmit(this Interfaces.IFileRepository fileRepository) => fileRepository.AnyFilesToUpload;
 
         /// <summary>
         /// Logs a failure of a view model's background work under the view model's name.

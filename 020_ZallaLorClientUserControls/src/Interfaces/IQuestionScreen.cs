@@ -5,7 +5,7 @@ namespace ZallaLor.Client.UserControls.Interfaces
     /// <summary>
     /// Contract for a single index question shown on a screen, read back after the user answers.
     /// </summary>
-    public interface IQuestionScreen : IScreen
+    public interface IQuestionScreen : IScreen, System.IDisposable
     {
         string TagName { get; }
 
@@ -16,6 +16,11 @@ namespace ZallaLor.Client.UserControls.Interfaces
         bool RegexMatches { get; }
 
         bool MinLengthMatches { get; }
+
+        /// <summary>
+        /// The key the answer is sent under.
+        /// </summary>
+        string ResolvedValue { get; }
         void UnsubscribeEvent();
     }
 }

@@ -461,6 +461,22 @@ namespace ZallaLor.Client.UserControls.ViewModels
             EventAggregator.Unsubscribe(this);
         }
 
+        /// <summary>
+        /// The answer is sent under the question's tag.
+        /// </summary>
+        public string ResolvedValue => TagName;
+
+        /// <summary>
+        /// Stops the question's timers and its event subscription when the question is dropped.
+        /// </summary>
+        public void Dispose()
+        {
+            _answerValueTimer.Dispose();
+            _setFocusTimer?.Stop();
+            _isBusyTimer?.Stop();
+            EventAggregator?.Unsubscribe(this);
+        }
+
         public bool RegexMatches
         {
             get => _regexMatches;

@@ -8,7 +8,6 @@ using Qualeto.Connector.RenmeNex;
 using Qualeto.Connector.RenmeNex.Models;
 using Qualeto.Connectors;
 using Qualeto.Question;
-using Qualeto.Question.Helpers;
 using Qualeto.Question.Models;
 using Qualeto.Types;
 
@@ -20,6 +19,10 @@ using ZallaLor.Client.Settings.Enums;
 using ZallaLor.Client.Settings.Interfaces;
 using ZallaLor.Client.UserControls.Events;
 using ZallaLor.Client.UserControls.Interfaces;
+using ZallaLor.Client.UserControls.Helpers;
+using ZallaLor.Client.Ui.Common.ViewModels;
+using ZallaLor.Client.UserControls.Properties;
+using Qualeto.CSCommon.Licensing;
 
 using ZallaLor.WebService.Json.Dto;
 
@@ -139,12 +142,12 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
         private void UpdateStatusBar(int index, string caption, string value)
         {
-            _eventAggregator.PublishOnCurrentThread(new NotifyStatusMessageEvent(index, caption, value));
+            _eventAggregator.PublishOnCurrentThread(new StatusBarUpdateEvent(index, caption, value));
         }
 
         private void UpdateStatusBar(int index, string caption, string value, TimeSpan lifetimeTimeSpan)
         {
-            _eventAggregator.PublishOnCurrentThread(new NotifyStatusMessageEvent(index, caption, value, lifetimeTimeSpan));
+            _eventAggregator.PublishOnCurrentThread(new StatusBarUpdateEvent(index, caption, value, lifetimeTimeSpan));
         }
 
         public async Task InitialiseTemplatesAsync()
@@ -153,20 +156,20 @@ namespace ZallaLor.Client.UserControls.ViewModels
             {
                 UpdateStatusBar(3, Resources.TemplatesFetchingCaption, string.Empty);
                 _eventAggregator.PublishOnCurrentThread(new StatusMessageEvent(true, Resources.BusyReloadCaption));
-                _templatesCache.CacheInitializing();
+                _templatesCache.Items.Clear();
                 // Without a license the cache is only marked initializing and no templates are
                 // loaded.
                 if (LicenseState.Current != LicenseStatus.Licensed)
                 {
                     return;
                 }
-                await _templatesCache.LoadTemplatesAsync();
+                _templatesCache.Load(); await _templatesCache.UpdateAsync();
                 await LoadTemplatesAsync();
             });
             _eventAggregator.PublishOnCurrentThread(new StatusMessageEvent(false));
-            if (_outputSettings.UseIntegratedSearchPrimarySource && !string.IsNullOrWhiteSpace(_outputSettings.SelectedTemplateGuid))
+            if (_outputSettings.AutoSelectedLastTemplate && !string.IsNullOrWhiteSpace(_outputSettings.LastTemplateGuid))
             {
-                SelectTemplate(_outputSettings.SelectedTemplateGuid);
+                SelectTemplate(_outputSettings.LastTemplateGuid);
             }
         }
         
@@ -179,22 +182,22 @@ namespace ZallaLor.Client.UserControls.ViewModels
             {
                 UpdateStatusBar(9, Resources.TemplateDownloadingCaption, Resources.DownloadTemplatesBusyMessage);
                 _eventAggregator.PublishOnCurrentThread(new StatusMessageEvent(true, Resources.BusyReloadCaption));
-                _templatesCache.Cancel();
-                await _templatesCache.LoadTemplatesAsync();
+                _templatesCache.Load();
+                await _templatesCache.UpdateAsync();
                 var count = await LoadTemplatesAsync();
                 UpdateStatusBar(9, Resources.TemplateDownloadingCaption, string.Format(Resources.TemplatesDownloadedStatusFormat, count), TimeSpan.FromSeconds(5));
             });
             _eventAggregator.PublishOnCurrentThread(new StatusMessageEvent(false));
             if (selectedTemplate != null)
             {
-                SelectTemplate(selectedTemplate.Guid);
+                SelectTemplate(selectedTemplate.TemplateGuid);
             }
         }
         private void SelectTemplate(String templateGuid)
         {
             // SingleOrDefault throws when two templates share a GUID; string.Compare here is
             // case-sensitive.
-            var template = _templates.SingleOrDefault(t => string.Compare(t.Guid, templateGuid) == 0);
+            var template = _templates.SingleOrDefault(t => string.Compare(t.TemplateGuid, templateGuid) == 0);
             if (template != null)
             {
                 SelectedTemplate            = template;
@@ -218,11 +221,11 @@ namespace ZallaLor.Client.UserControls.ViewModels
             // read by the caller only after the task completes.
             await Task.Run(() =>
                                         {
-                                            var templates = _templatesCache.Templates.ToList();
+                                            var templates = _templatesCache.Items.ToList();
                                             count = templates.Count();
                                             UpdateStatusBar(3, Resources.TemplatesFetchingCaption, count.ToString());
                                             _templates.Clear();
-                                            foreach (var template in templates.OrderBy(t => t.FileName))
+                                            foreach (var template in templates.OrderBy(t => t.Name))
                                             {
                                                 _templates.Add(new TemplateViewModel(template));
                                             }
@@ -241,13 +244,13 @@ namespace ZallaLor.Client.UserControls.ViewModels
             {
                 SetIsBusy();
                 await task();
-                UpdateStatusBar(1, Resources.ServerCaption, string.Format(Resources.ServerAddressFormat, _outputSettings.ServerAddress, _outputSettings.ServerPort));
+                UpdateStatusBar(1, Resources.ServerCaption, string.Format(Resources.ServerAddressFormat, _outputSettings.SvServerAddress, _outputSettings.SvServerPort));
                 // A licensed client with an empty cache reports an error even though the task
                 // itself succeeded.
-                if (LicenseState.Current == LicenseStatus.Licensed && !_templatesCache.Templates.Any())
+                if (LicenseState.Current == LicenseStatus.Licensed && !_templatesCache.Items.Any())
                 {
                     IsBusy = false;
-                    ErrorNotifier.Instance.NotifyError(Resources.NoTemplatesMessage, null, null);
+                    Notifier.ShowError(null, Resources.NoTemplatesMessage);
                 }
             } catch (Exception ex)
             {
@@ -276,9 +279,9 @@ namespace ZallaLor.Client.UserControls.ViewModels
                     c.Dispose();
                 }
                 GlobalQuestions.Clear();
-                if (template.Questions != null)
+                if (template.GlobalQuestions != null)
                 {
-                    foreach (var q in template.Questions)
+                    foreach (var q in template.GlobalQuestions)
                     {
                         GlobalQuestions.Add(GetQuestion(q, idx++ == 0, tabsIdx++));
                     }
@@ -288,9 +291,9 @@ namespace ZallaLor.Client.UserControls.ViewModels
                     c.Dispose();
                 }
                 TemplateQuestions.Clear();
-                if (template.NonTabbedQuestions != null)
+                if (template.TemplateQuestions != null)
                 {
-                    foreach (var q in template.NonTabbedQuestions)
+                    foreach (var q in template.TemplateQuestions)
                     {
                         TemplateQuestions.Add(GetQuestion(q, idx++ == 0, tabsIdx++));
                     }
@@ -311,12 +314,12 @@ namespace ZallaLor.Client.UserControls.ViewModels
             {
                 var question = new JsonQuestion();
                 question.Tab = _selectedQualetoTemplate.ConnectorSource;
-                question.Type = JsonQuestion.QuestionType.ConnectorList;
+                question.PlQuestionType = JsonQuestion.QuestionType.ConnectorList;
 
                 question.TemplateGuid = new Guid().ToString();
 
-                question.DefaultCaption = Resources.FileSystemQuestionCaption;
-                question.DefaultValue = Resources.FileSystemQuestionCaption;
+                question.Question = Resources.FileSystemQuestionCaption;
+                question.Default = Resources.FileSystemQuestionCaption;
                 this.FileSystemQuestions.Add(GetQuestion(question, false, 0));
             }
             finally
@@ -345,19 +348,19 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
         private QuestionViewModel GetQuestion(JsonQuestion jsonQuestion, bool focused, int index)
         {
-            switch (jsonQuestion.Type)
+            switch (jsonQuestion.PlQuestionType)
             {
-                case JsonQuestion.QuestionType.Standard:
+                case JsonQuestion.QuestionType.Edit:
                     {
-                        return QuestionViewModel.GetInstance(_eventAggregator, jsonQuestion, focused, index);
+                        return new EditQuestionViewModel(_eventAggregator, jsonQuestion, focused, index);
                     }
                 case JsonQuestion.QuestionType.List:
                     {
-                        return ListQuestionViewModel.GetInstance(_eventAggregator, jsonQuestion, focused, index, _webService);
+                        return new ListQuestionViewModel(_eventAggregator, jsonQuestion, focused, index, _webService);
                     }
-                case JsonQuestion.QuestionType.MultiList:
+                case JsonQuestion.QuestionType.EditList:
                     {
-                        return MultipleListQuestionViewModel.GetInstance(_eventAggregator, jsonQuestion, focused, index, _webService);
+                        return new EditListQuestionViewModel(_eventAggregator, jsonQuestion, focused, index, _webService);
                     }
                 case JsonQuestion.QuestionType.ConnectorList:
                 case JsonQuestion.QuestionType.ConnectorTree:
@@ -415,6 +418,11 @@ namespace ZallaLor.Client.UserControls.ViewModels
         #endregion
 
         #region Properties
+        /// <summary>
+        /// The Qualeto templates of the settings, each naming where its questions come from.
+        /// </summary>
+        public ObservableCollection<QualetoTemplateBase> QualetoTemplates { get; set; }
+
         public BindableCollection<TemplateViewModel> Templates => _templates;
 
         public BindableCollection<IQuestionScreen> GlobalQuestions => _globalQuestions;
@@ -500,12 +508,12 @@ namespace ZallaLor.Client.UserControls.ViewModels
                 {
                     var jsonQuestion = new JsonQuestion();
                     jsonQuestion.Tab = q.Name;
-                    jsonQuestion.Type = JsonQuestion.QuestionType.ConnectorList;
+                    jsonQuestion.PlQuestionType = JsonQuestion.QuestionType.ConnectorList;
                     // new Guid() is the all-zero GUID, not a fresh one; every connector dropdown
                     // built here gets that same value.
                     jsonQuestion.TemplateGuid = new Guid().ToString();
-                    jsonQuestion.DefaultCaption = q.Label;
-                    jsonQuestion.DefaultValue = q.Label;
+                    jsonQuestion.Question = q.Label;
+                    jsonQuestion.Default = q.Label;
                     jsonQuestion.SearchPrompt = q.Prompt;
                     jsonQuestion.ConnectorSearchFrom = q.ValueFrom;
                     jsonQuestion.ConnectorSearchTo = q.ValueTo;
@@ -570,7 +578,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
         public void Handle(CheckUploadCompositionEvent message)
         {
             UploadCompositionRadio = true;
-            _uploadOption = global::ZallaLor.Client.Settings.Enums.UploadOption.COMP;
+            _uploadOption = global::ZallaLor.Client.Settings.Enums.UploadOption.ComposedDocument;
         }
 
         /// <summary>
@@ -621,8 +629,8 @@ namespace ZallaLor.Client.UserControls.ViewModels
             // A file-system source has already been handled above and stops here, because only
             // integrated sources go on to query connectors.
             if (_selectedQualetoTemplate.GetQuestionSourceType() != QuestionSourceType.Integrated) return;
-            var connectors = _outputSettings?.Connectors();
-            var connectorsContainer = _outputSettings?.ConnectorsContainer();
+            var connectors = _outputSettings?.Connectors?.Connectors;
+            var connectorsContainer = _outputSettings?.ConnectorsContainer;
             // The connector is matched by substring of its base URL, so the first connector whose
             // URL contains the source wins when several match.
             var connector = connectors?.FirstOrDefault(x=>x.BaseUrl().Contains(_selectedQualetoTemplate.ConnectorSource));
@@ -644,9 +652,9 @@ namespace ZallaLor.Client.UserControls.ViewModels
                             // the connector panels empty.
                             DvConnectorFolders = (ThreadSafeObservableCollection<UserFolder>)Task.Run(async () =>
                             {
-                                return await connectorsContainer.SelectDvConnectorTree(connector, selectedFolder, selectedFolderSource);
+                                return await connectorsContainer.GetFolders(connector, selectedFolder, selectedFolderSource);
                             }).GetAwaiter().GetResult();
-                        this.DvConnectorMetadataTypes = (ObservableCollection<PropertyDefinition>)connectorsContainer.GetQuestionsList(connector);
+                        this.DvConnectorMetadataTypes = (ObservableCollection<PropertyDefinition>)connectorsContainer.GetTypes(connector);
                         LoadConnectorMetaData(connector, connectorsContainer);
                     }
                     catch (Exception ex)
@@ -671,13 +679,13 @@ namespace ZallaLor.Client.UserControls.ViewModels
                 // Non-RenmeNex connectors return plain connector questions; an invalid cast or
                 // lookup failure is logged and shown to the user, and the send state is still
                 // refreshed.
-                var connectorQuestions = (List<ConnectorQuestion>) connectorsContainer.GetQuestionsList(connector);
+                var connectorQuestions = (List<ConnectorQuestion>) connectorsContainer.GetTypes(connector);
                 LoadConnectorQuestions(connectorQuestions);
             }
             catch (Exception ex)
             {
                 Logger.Error(ex.GetFullExceptionDetails());
-                ErrorNotifier.Instance.NotifyError(ex.GetFullExceptionDetails(), null, null);
+                Notifier.ShowError(null, ex.GetFullExceptionDetails());
             }
             SetCanSendToServer();
             NotifyOfPropertyChange(() => SelectedQualetoTemplate);
@@ -705,7 +713,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                                                                           GetQuestions(_connectorQuestions),
                                                                           GetQuestions(_dvFolderConnectorQuestions),
                                                                           _uploadOption,
-                                                                          _fileSystemQuestions.FirstOrDefault()?.Value ?? ""
+                                                                          new FileSystemInfo(_fileSystemQuestions.FirstOrDefault()?.Value ?? "")
                                                                           ));
         }
 
@@ -736,7 +744,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
         public bool CanDownloadTemplates => IsBusy == false;
 
-        public String SelectedTemplateGuid => SelectedTemplate?.Guid;
+        public String SelectedTemplateGuid => SelectedTemplate?.TemplateGuid;
 
         public TemplateViewModel SelectedTemplate 
         { 
@@ -777,9 +785,9 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
         public void Handle(ToolbarButtonEvent message)
         {
-            switch (message.ButtonId)
+            switch (message.PressedButton)
             {
-                case ToolbarButtonEvent.CLEAR_ANSWERS:
+                case ToolbarButtonEvent.Button.ClearAnswers:
                     ClearValues();
                     break;
             }
@@ -825,7 +833,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
         public void Handle(IsBusyEvent message)
         {
-            IsBusy = message.IsActive;
+            IsBusy = message.IsBusy;
         }
 
         public void Handle(WindowClosedEvent message)
@@ -835,9 +843,9 @@ namespace ZallaLor.Client.UserControls.ViewModels
             if (string.IsNullOrWhiteSpace(SelectedTemplateGuid)) return;
             try
             {
-                _outputSettings.SelectedTemplateGuid = SelectedTemplateGuid;
+                _outputSettings.LastTemplateGuid = SelectedTemplateGuid;
                 _outputSettings.Save();
-                this._outputSettingsPersistence?.Save(_outputSettings);
+                this._outputSettingsPersistence?.Persist(_outputSettings);
             }
             catch
             { 

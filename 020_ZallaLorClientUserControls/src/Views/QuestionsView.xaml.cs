@@ -34,7 +34,7 @@ namespace ZallaLor.Client.UserControls.Views
 					if (qvm == null)
 						return;
 
-					if (qvm.CanSendToServer())
+					if (qvm.CanSendToServer)
 						qvm.SendToServer();
 				}
 			}
