@@ -35,6 +35,19 @@ namespace ZallaLor.Client.UserControls.Toolbox
                 OnPropertyChanged();
             }
         }
+        /// <summary>
+        /// Whether the workspace's toolbox is on; items made while it is on can be deleted.
+        /// </summary>
+        public static bool IsToolboxAvailable { get; set; } = true;
+
+        private bool _isDeletable;
+        public bool IsDeletable
+        {
+            get { return _isDeletable; }
+            set { _isDeletable = value;
+                OnPropertyChanged();
+            }
+        }
         private bool _isSelected;
         public bool IsSelected
         {

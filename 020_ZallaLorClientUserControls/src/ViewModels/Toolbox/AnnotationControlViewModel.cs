@@ -4,6 +4,7 @@ using System.Windows.Input;
 using ZallaLor.Client.UserControls.Toolbox;
 using ZallaLor.Client.Common;
 using System.Windows.Media;
+using ZallaLor.Client.UserControls.Properties;
 
 namespace ZallaLor.Client.UserControls.ViewModels.Toolbox
 {

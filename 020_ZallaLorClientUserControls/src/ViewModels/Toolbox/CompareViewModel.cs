@@ -5,6 +5,7 @@ using System.Windows.Media.Imaging;
 using Caliburn.Micro;
 using ZallaLor.Client.UserControls.Interfaces;
 using Telerik.Windows.Controls;
+using ZallaLor.Client.UserControls.Properties;
 
 namespace ZallaLor.Client.UserControls.ViewModels.Toolbox
 {

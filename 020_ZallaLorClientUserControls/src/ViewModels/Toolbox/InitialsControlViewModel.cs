@@ -9,6 +9,7 @@ using ZallaLor.Client.Settings;
 using System.IO;
 using Caliburn.Micro;
 using System.Drawing;
+using ZallaLor.Client.UserControls.Helpers;
 
 namespace ZallaLor.Client.UserControls.ViewModels.Toolbox
 {

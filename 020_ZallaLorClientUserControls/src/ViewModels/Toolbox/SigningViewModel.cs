@@ -2,9 +2,10 @@ using System;
 using System.Windows.Controls;
 using System.Windows.Media.Imaging;
 using Caliburn.Micro;
-using ZallaLor.Client.Networking.Messages.Trader;
 using ZallaLor.Client.UserControls.Interfaces;
 using Telerik.Windows.Controls;
+using ZallaLor.Client.UserControls.Properties;
+using ZallaLor.Client.UserControls.Events;
 
 namespace ZallaLor.Client.UserControls.ViewModels.Toolbox
 {
@@ -77,7 +78,7 @@ namespace ZallaLor.Client.UserControls.ViewModels.Toolbox
         /// </summary>
         public async void SignaturesChanged()
         {
-            await _eventAggregator.PublishOnUIThreadAsync(new SignatureChanged());
+            await _eventAggregator.PublishOnUIThreadAsync(new SignatureAddedEvent());
         }
         #endregion
 
