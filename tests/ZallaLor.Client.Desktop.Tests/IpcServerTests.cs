@@ -1,10 +1,9 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Caliburn.Micro;
 using Xunit;
 using ZallaLor.Client.UserControls.Helpers;
-using ZallaLor.Client.UserControls.Interfaces;
 
 namespace ZallaLor.Client.Desktop.Tests
 {
@@ -24,7 +23,7 @@ namespace ZallaLor.Client.Desktop.Tests
             Directory.CreateDirectory(folder);
             File.WriteAllText(Path.Combine(folder, "page1.tif"), "1");
             File.WriteAllText(Path.Combine(folder, "BATCH7.json"), "{}");
-            var repository = new Repository();
+            var repository = new FileRepository(new EventAggregator());
 
             IpcServer.SendDocuments(repository, folder, true, FileSource.File, null);
 
@@ -39,54 +38,12 @@ namespace ZallaLor.Client.Desktop.Tests
             Directory.CreateDirectory(_root);
             var file = Path.Combine(_root, "one.pdf");
             File.WriteAllText(file, "1");
-            var repository = new Repository();
+            var repository = new FileRepository(new EventAggregator());
 
             IpcServer.SendDocuments(repository, Path.Combine(_root, "gone.pdf"), false, FileSource.Open, null);
             IpcServer.SendDocuments(repository, file, false, FileSource.Open, null);
 
             Assert.Equal(file, Assert.Single(repository.Files).FileName);
-        }
-
-        private class Repository : IFileRepository
-        {
-            private readonly List<IRepositoryFile> _files = new List<IRepositoryFile>();
-
-            public IRepositoryFile this[string fileName] => _files.FirstOrDefault(f => f.FileName == fileName);
-
-            public IReadOnlyCollection<IRepositoryFile> Files => _files;
-
-            public bool AnyFilesToUpload => _files.Any(f => f.MustBeUploaded);
-
-            public IRepositoryFile Add(string fileName, FileSource source, bool mustBeUploaded)
-            {
-                var file = new RepositoryFile { FileName = fileName, Source = source };
-                file.SetMustBeUploaded(mustBeUploaded);
-                _files.Add(file);
-                return file;
-            }
-
-            public void Remove(string fileName) => _files.RemoveAll(f => f.FileName == fileName);
-
-            public void Clear(bool deleteOnDisk = true) => _files.Clear();
-
-            public void Dispose()
-            {
-            }
-        }
-
-        private class RepositoryFile : IRepositoryFile
-        {
-            public string FileName { get; set; }
-
-            public FileSource Source { get; set; }
-
-            public bool MustBeUploaded { get; private set; }
-
-            public bool IsMetadataFile { get; private set; }
-
-            public void SetMustBeUploaded(bool state) => MustBeUploaded = state;
-
-            public void SetIsMetadataFile(bool state) => IsMetadataFile = state;
         }
     }
 }
