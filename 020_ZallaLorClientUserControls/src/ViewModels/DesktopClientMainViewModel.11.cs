@@ -194,7 +194,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                     }
                     else
                     {
-                        Documents.Add(_documentManager.CreateDocumentFromImageFile(file, FileSource.DragDrop, true, _thumbnailScale));
+                        Documents.Add(_documentManager.CreateDocumentFromImageFile(file, FileSource.Dropped, true, _thumbnailScale));
                     }
                 }
             }

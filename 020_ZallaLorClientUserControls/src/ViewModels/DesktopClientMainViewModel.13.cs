@@ -77,14 +77,14 @@ namespace ZallaLor.Client.UserControls.ViewModels
                                 return;
                             }
                             break;
-                        case UploadOption.Composition:
+                        case UploadOption.ComposedDocument:
                             if (CompositionThumbnails == null || !CompositionThumbnails.Any())
                             {
                                 Logger2.LogError(Application.Current.MainWindow, Resources.NoComposition, Resources.ApplicationTitle, null);
                                 return;
                             }
                             break;
-                        case UploadOption.DocumentsAndComposition:
+                        case UploadOption.AllAndComposedDocuments:
                             // For this option, an empty composition or an empty document list
                             // stops the upload. Both must have content.
                             if (CompositionThumbnails == null || !CompositionThumbnails.Any() || !((IEnumerable<Document>)Documents).Any())
@@ -99,8 +99,8 @@ namespace ZallaLor.Client.UserControls.ViewModels
                     // already used in the composition. Composition uploads are skipped because
                     // they send those pages on purpose. The flag is set only by the cancel
                     // callback, which assumes ShowConfirmation blocks until the user answers.
-                    if (ClientSettings.WarnBeforeUpload && message.UploadOption != UploadOption.Composition &&
-                        message.UploadOption != UploadOption.DocumentsAndComposition && CompositionThumbnails != null &&
+                    if (ClientSettings.WarnBeforeUpload && message.UploadOption != UploadOption.ComposedDocument &&
+                        message.UploadOption != UploadOption.AllAndComposedDocuments && CompositionThumbnails != null &&
                         CompositionThumbnails.Any(thumbnail => IsPartOfUpload(thumbnail, message)))
                     {
                         bool cancelUpload = false;
@@ -190,7 +190,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                                      .Each(d => d.ProgressState = ProgressState.Completed);
                             break;
                         }
-                        case UploadOption.Composition:
+                        case UploadOption.ComposedDocument:
                         {
                             if (_qualetoTemplatesSettings.UploadInBackground)
                             {
@@ -200,14 +200,14 @@ namespace ZallaLor.Client.UserControls.ViewModels
                                 // the outer catch then shows the exception message.
                                 switch (ClientSettings.CompositionUpload)
                                 {
-                                    case CompositionUpload.SaveDocument:
+                                    case CompositionUpload.Save:
                                         saveDocument = true;
                                         break;
-                                    case CompositionUpload.Ask:
+                                    case CompositionUpload.AlwaysAsk:
                                         DialogShower.ShowConfirmation(Application.Current.MainWindow, SaveCompositionQuestion, () => saveDocument = true, null, null,
                                                                       YesLabel, NoLabel);
                                         break;
-                                    case CompositionUpload.UploadOnly:
+                                    case CompositionUpload.DontSave:
                                         break;
                                     default:
                                         throw new ArgumentOutOfRangeException();
@@ -278,7 +278,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                             RefreshAfterUpload();
                             break;
                         }
-                        case UploadOption.DocumentsAndComposition:
+                        case UploadOption.AllAndComposedDocuments:
                         default:
                         {
                             ((IEnumerable<Document>)Documents).Each(d => d.ProgressState = ProgressState.InProgress);
@@ -288,14 +288,14 @@ namespace ZallaLor.Client.UserControls.ViewModels
                                 bool saveDocument = false;
                                 switch (ClientSettings.CompositionUpload)
                                 {
-                                    case CompositionUpload.SaveDocument:
+                                    case CompositionUpload.Save:
                                         saveDocument = true;
                                         break;
-                                    case CompositionUpload.Ask:
+                                    case CompositionUpload.AlwaysAsk:
                                         DialogShower.ShowConfirmation(Application.Current.MainWindow, SaveCompositionQuestion, () => saveDocument = true, null, null,
                                                                       YesLabel, NoLabel);
                                         break;
-                                    case CompositionUpload.UploadOnly:
+                                    case CompositionUpload.DontSave:
                                         break;
                                     default:
                                         throw new ArgumentOutOfRangeException();

@@ -157,7 +157,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                     }
 
                     IsSaving = false;
-                    if (saveFormat != SaveFormat.PDF || saveFormat != SaveFormat.None)
+                    if (saveFormat != SaveFormat.Pdf || saveFormat != SaveFormat.None)
                     {
                         Logger2.LogError(ActionBuilder.Build(), DesktopClientMainScreen.SaveFinished, DialogOptionsProvider.GetOptions(), null);
                     }
@@ -203,7 +203,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                     await SaveCompositionsToFileAsync(fileName, filePages, saveFormat, imgProcessing);
                 }
 
-                if (saveFormat != SaveFormat.PDF || saveFormat != SaveFormat.None)
+                if (saveFormat != SaveFormat.Pdf || saveFormat != SaveFormat.None)
                 {
                     Logger2.LogError(ActionBuilder.Build(), DesktopClientMainScreen.SaveFinished, DialogOptionsProvider.GetOptions(), null);
                 }

@@ -212,7 +212,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
         {
             foreach (var file in Directory.GetFiles(path, "*.*", SearchOption.TopDirectoryOnly))
             {
-                _documentManager.DoLoadExistingDocument(file, FileSource.Dragged, true, _thumbnailScale);
+                _documentManager.DoLoadExistingDocument(file, FileSource.Dropped, true, _thumbnailScale);
             }
         }
 
@@ -228,17 +228,17 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
         public void SaveAsPdfCommandExecute(object obj)
         {
-            SaveFilesAs(SaveFormat.PDF);
+            SaveFilesAs(SaveFormat.Pdf);
         }
 
         public void SaveAsDocxCommandExecute(object obj)
         {
-            SaveFilesAs(SaveFormat.DOCX);
+            SaveFilesAs(SaveFormat.Docx);
         }
 
         public void SaveAsXlsxCommandExecute(object obj)
         {
-            SaveFilesAs(SaveFormat.XLSX);
+            SaveFilesAs(SaveFormat.Xlsx);
         }
 
         private string GetFileName(SaveFormat saveFormat)
@@ -261,9 +261,9 @@ namespace ZallaLor.Client.UserControls.ViewModels
                 ExpandToCurrentDirectory = true,
                 DefaultExt = ".txt",
                 Filter = saveFormat == SaveFormat.TXT ? Resources.SupportedTextFilter :
-                    saveFormat == SaveFormat.XLSX ? Resources.SupportedExcelFilter :
-                    saveFormat == SaveFormat.DOCX ? Resources.SupportedWordFilter :
-                    saveFormat == SaveFormat.PDF ? Resources.SupportedPdfFilter : Resources.SupportedTextFilter,
+                    saveFormat == SaveFormat.Xlsx ? Resources.SupportedExcelFilter :
+                    saveFormat == SaveFormat.Docx ? Resources.SupportedWordFilter :
+                    saveFormat == SaveFormat.Pdf ? Resources.SupportedPdfFilter : Resources.SupportedTextFilter,
 
             };
             saveFileDialog.DirectoryRequesting += Dialog_DirectoryRequesting;
@@ -312,7 +312,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
         {
             // Word, Excel and text are exported by streaming and awaited. All other formats are
             // handed to a background save that is not awaited here.
-            if (saveFormat == SaveFormat.DOCX || saveFormat == SaveFormat.XLSX || saveFormat == SaveFormat.TXT)
+            if (saveFormat == SaveFormat.Docx || saveFormat == SaveFormat.Xlsx || saveFormat == SaveFormat.TXT)
             {
                 foreach (var document in documents)
                 {

@@ -240,7 +240,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                 return;
             }
 
-            if (message.ViewModel.CompositionType == CompositionType.Splitter || message.ViewModel.CompositionType == CompositionType.BlankPage)
+            if (message.ViewModel.CompositionType == CompositionType.Splitter || message.ViewModel.CompositionType == CompositionType.InsertedBlankPage)
             {
                 CompositionThumbnails.Remove(message.ViewModel);
             }
@@ -602,7 +602,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
             {
                 foreach (var viewModel in CompositionThumbnails.Where(t => t.IsChecked).ToList())
                 {
-                    CreateCompositionThumbnailViewModel(viewModel, CompositionType.BlankPage);
+                    CreateCompositionThumbnailViewModel(viewModel, CompositionType.InsertedBlankPage);
                 }
                 CompositionThumbnailsView.Refresh();
                 RenumberCompositionThumbnails();

@@ -146,7 +146,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
         public void HighlightToolbox(object o)
         {
             ToolboxViewModel = GetNewUploadToolboxViewModel();
-            SelectedToolboxType = ToolboxType.Highlight;
+            SelectedToolboxType = ToolboxType.HighLight;
         }
 
         public void AnnotationToolbox(object o)

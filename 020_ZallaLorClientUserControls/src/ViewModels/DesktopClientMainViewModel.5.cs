@@ -488,7 +488,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
             // composition falls through.
             if (CompositionThumbnails.Any())
             {
-                await SaveComposition(SaveFormat.Word);
+                await SaveComposition(SaveFormat.Docx);
                 return;
             }
 
@@ -514,7 +514,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
             }
             #endregion fileNames
 
-            var fileNames = GetCompositionFileNamesUpload(false, SaveFormat.Word);
+            var fileNames = GetCompositionFileNamesUpload(false, SaveFormat.Docx);
 
             if (fileNames == null)
             {
@@ -538,7 +538,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
             // after the save, and an empty one always returns inside the next block.
             if (CompositionThumbnails.Any())
             {
-                await SaveComposition(SaveFormat.Xls);
+                await SaveComposition(SaveFormat.Xlsx);
                 return;
             }
 
@@ -562,7 +562,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
             }
             #endregion fileNames
 
-            var fileNames = GetCompositionFileNamesUpload(false, SaveFormat.Xls);
+            var fileNames = GetCompositionFileNamesUpload(false, SaveFormat.Xlsx);
 
             if (fileNames == null)
             {
@@ -764,13 +764,13 @@ namespace ZallaLor.Client.UserControls.ViewModels
             // Word and Xls included, are given .tif.
             switch (saveFormat)
             {
-                case SaveFormat.Original:
+                case SaveFormat.Tiff:
                     return ".tif";
                 case SaveFormat.Jpeg:
                     return ".tif";
-                case SaveFormat.SaveAsBmp:
+                case SaveFormat.Bmp:
                     return ".bmp";
-                case SaveFormat.SaveAsPdf:
+                case SaveFormat.Pdf:
                     return ".pdf";
                 default:
                     return ".tif";
@@ -881,7 +881,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                 FileName = fileName,
                 ExpandToCurrentDirectory = false,
                 Filter = "TIF (*.tif)|*.tif|JPG (*.jpg)|*.jpg|BMP (*.bmp)|*.bmp|PDF (*.pdf)|*.pdf|DOCX (*.docx)|*.docx|XLSX (*.xlsx)|*.xlsx",
-                DefaultExt = saveFormat == SaveFormat.Original ? "tif" : saveFormat == SaveFormat.Jpeg ? "jpg" : saveFormat == SaveFormat.SaveAsBmp ? "bmp" : saveFormat == SaveFormat.SaveAsPdf ? "pdf" : "tif"
+                DefaultExt = saveFormat == SaveFormat.Tiff ? "tif" : saveFormat == SaveFormat.Jpeg ? "jpg" : saveFormat == SaveFormat.Bmp ? "bmp" : saveFormat == SaveFormat.Pdf ? "pdf" : "tif"
             };
 
             // The handler cancels navigation into blocked drives while the dialog is open.
@@ -968,7 +968,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                 FileName = fileName,
                 ExpandToCurrentDirectory = false,
                 Filter = "TIF (*.tif)|*.tif|JPG (*.jpg)|*.jpg|BMP (*.bmp)|*.bmp|PDF (*.pdf)|*.pdf|DOCX (*.docx)|*.docx|XLSX (*.xlsx)|*.xlsx",
-                DefaultExt = saveFormat == SaveFormat.Original ? "tif" : saveFormat == SaveFormat.Jpeg ? "jpg" : saveFormat == SaveFormat.SaveAsBmp ? "bmp" : saveFormat == SaveFormat.SaveAsPdf ? "pdf" : "tif"
+                DefaultExt = saveFormat == SaveFormat.Tiff ? "tif" : saveFormat == SaveFormat.Jpeg ? "jpg" : saveFormat == SaveFormat.Bmp ? "bmp" : saveFormat == SaveFormat.Pdf ? "pdf" : "tif"
             };
 
             saveFileDialog.DirectoryRequesting += Dialog_DirectoryRequesting;

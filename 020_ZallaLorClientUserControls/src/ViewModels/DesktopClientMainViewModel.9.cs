@@ -86,7 +86,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                 // active. A box left visible under another toolbox does not enable Crop.
                 if (SelectionBoxVisibility == Visibility.Visible)
                 {
-                    return ActiveToolbox == ToolboxType.Selection;
+                    return ActiveToolbox == ToolboxType.Select;
                 }
 
                 return false;

@@ -512,7 +512,7 @@ namespace ZallaLor.Client.UserControls.Views
             // acts as a plain selection.
             if (_viewModel.CompositionThumbnail == null)
             {
-                _viewModel.AddToolboxItem(ToolboxType.Selection);
+                _viewModel.AddToolboxItem(ToolboxType.Select);
             }
 
             // A click without movement ends here: no event is published and no control is created.
@@ -522,7 +522,7 @@ namespace ZallaLor.Client.UserControls.Views
             }
             switch (_viewModel.ToolboxType)
             {
-                case ToolboxType.Selection:
+                case ToolboxType.Select:
                     // A drag that is flat in either direction publishes an all-zero area instead
                     // of a one-pixel-thin selection.
                     if (actualMouseDown.X != actualMouseUp.X && actualMouseDown.Y != actualMouseUp.Y)
@@ -588,7 +588,7 @@ namespace ZallaLor.Client.UserControls.Views
                     }
                     break;
                 }
-                case ToolboxType.Highlight:
+                case ToolboxType.HighLight:
                 {
                     var control = new HighlightControl();
                     PlaceToolboxItem(control, mouseDownPos: actualMouseDown, mouseUpPos: actualMouseUp);
