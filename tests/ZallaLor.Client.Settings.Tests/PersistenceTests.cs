@@ -46,6 +46,24 @@ namespace ZallaLor.Client.Settings.Tests
         }
 
         [Fact]
+        public void CapturePackUploadSettingsSurviveAReload()
+        {
+            var persistence = new PersistCapturePackSettings();
+            var settings = persistence.GetInstance();
+            settings.AutoSelectedLastTemplate = true;
+            settings.AutoDeleteUploadedDocuments = true;
+            settings.HideUploadScreen = true;
+            settings.CompositionUploadSettingValue = Enums.CompositionUpload.DontSave;
+            settings.SaveFormatSettingValue = Enums.SaveFormat.Pdf;
+
+            var loaded = Reload(persistence, settings);
+
+            Assert.True(loaded.AutoSelectedLastTemplate && loaded.AutoDeleteUploadedDocuments && loaded.HideUploadScreen);
+            Assert.Equal(Enums.CompositionUpload.DontSave, loaded.CompositionUploadSettingValue);
+            Assert.Equal(Enums.SaveFormat.Pdf, loaded.SaveFormatSettingValue);
+        }
+
+        [Fact]
         public void InfoAndConcurrentSessionSettingsSurviveAReload()
         {
             var info = new PersistInfoSettings();

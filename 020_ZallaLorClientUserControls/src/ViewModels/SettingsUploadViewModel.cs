@@ -73,24 +73,24 @@ namespace ZallaLor.Client.UserControls.ViewModels
         {
             // Any new setting must be added here, in Initialise and in GetSettingsHash, or it will
             // not be saved, loaded or flagged as changed.
-            _capturePackSettings.AutomaticallySelectLastTemplate = AutomaticallySelectLastTemplate;
-            _capturePackSettings.AutomaticallyDeleteUploadedDocuments = AutomaticallyDeleteUploadedDocuments;
+            _capturePackSettings.AutoSelectedLastTemplate = AutomaticallySelectLastTemplate;
+            _capturePackSettings.AutoDeleteUploadedDocuments = AutomaticallyDeleteUploadedDocuments;
             _capturePackSettings.HideUploadScreen = HideUploadScreen;
-            _capturePackSettings.CompositionUpload = CompositionUpload;
-            _capturePackSettings.SaveFormat = SaveFormat;
+            _capturePackSettings.CompositionUploadSettingValue = CompositionUpload;
+            _capturePackSettings.SaveFormatSettingValue = SaveFormat;
 
             _capturePackSettings.Save();
             // Persistence is optional, so without it the settings object only saves itself.
-            _capturePackSettingsPersistence?.Save(_capturePackSettings);
+            _capturePackSettingsPersistence?.Persist(_capturePackSettings);
         }
 
         protected override void Initialise()
         {
-            AutomaticallySelectLastTemplate = _capturePackSettings.AutomaticallySelectLastTemplate;
-            AutomaticallyDeleteUploadedDocuments = _capturePackSettings.AutomaticallyDeleteUploadedDocuments;
+            AutomaticallySelectLastTemplate = _capturePackSettings.AutoSelectedLastTemplate;
+            AutomaticallyDeleteUploadedDocuments = _capturePackSettings.AutoDeleteUploadedDocuments;
             HideUploadScreen = _capturePackSettings.HideUploadScreen;
-            CompositionUpload = _capturePackSettings.CompositionUpload;
-            SaveFormat = _capturePackSettings.SaveFormat;
+            CompositionUpload = _capturePackSettings.CompositionUploadSettingValue;
+            SaveFormat = _capturePackSettings.SaveFormatSettingValue;
         }
         #region Properties
 
@@ -164,14 +164,14 @@ namespace ZallaLor.Client.UserControls.ViewModels
                 // AlwaysAsk.
                 switch (_compositionUpload)
                 {
-                    case CompositionUpload.SaveComposition:
+                    case CompositionUpload.Save:
                         // The selected flag is set before the others are cleared, so the three
                         // radio flags are never all false in between.
                         SaveComposition = true;
                         DontSaveComposition = false;
                         AlwaysAsk = false;
                         break;
-                    case CompositionUpload.DontSaveComposition:
+                    case CompositionUpload.DontSave:
                         DontSaveComposition = true;
                         SaveComposition = false;
                         AlwaysAsk = false;
@@ -227,7 +227,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                 // Setting this back into CompositionUpload clears the other two flags in turn.
                 if (_saveComposition)
                 {
-                    CompositionUpload = CompositionUpload.SaveComposition;
+                    CompositionUpload = CompositionUpload.Save;
                 }
 
                 NotifyOfPropertyChange(() => SaveComposition);
@@ -278,7 +278,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                 // Only a true value changes the mode; the setter only clears the other flags.
                 if (_dontSaveComposition)
                 {
-                    CompositionUpload = CompositionUpload.DontSaveComposition;
+                    CompositionUpload = CompositionUpload.DontSave;
                 }
 
                 NotifyOfPropertyChange(() => DontSaveComposition);
