@@ -21,6 +21,12 @@ namespace ZallaLor.Client.UserControls.ViewModels
             await _documentManager.OpenDocumentAsync(_inputSettings.LastDirectory, _thumbnailScale);
         }
 
+        // The window the dialogs belong to.
+        private static Window Owner => Application.Current?.MainWindow;
+
+        // Connected once the server has answered with its information (set just before ClientConnected is raised).
+        private bool IsConnected => _webService?.ServerInformation != null;
+
         // Logs an error; with a window as its source it is also shown there under the title passed.
         private static class Logger2
         {

@@ -588,8 +588,8 @@ namespace ZallaLor.Client.UserControls.ViewModels
         }
 
         /// <summary>
-        /// The view must be the Twain view, because the cast throws otherwise. Its docking control
-        /// replaces the one created in the constructor, so the docking setup runs again against it.
+        /// The view's docking control (MainDock) replaces the one created in the constructor, so the
+        /// docking setup runs again against it.
         /// </summary>
         protected override async void OnViewLoaded(object view)
         {
