@@ -45,6 +45,11 @@ namespace ZallaLor.WebService.Json.Dto
         // belongs to, its prompt, the search range and type, and when its answer is cleared.
         public string Tab { get; set; }
 
+        /// <summary>
+        /// The connector a browse question lists folders of; empty for a UNC path.
+        /// </summary>
+        public string ConnectorName { get; set; }
+
         public string SearchPrompt { get; set; }
 
         public string ConnectorSearchFrom { get; set; }

@@ -63,15 +63,15 @@ namespace ZallaLor.Client.UserControls.Helpers
 
             return await Execute(async list =>
             {
-                var response = await _webService.Browse(path, answers);
+                var response = await _webService.BrowseAsync(path, answers);
 
                 // When the server returns no folder data, the local directory listing is used in
                 // its place, keeping the server's response object.
-                if (response?.Data == null)
-                    response.Data = Directory.GetDirectories(path, "*.", SearchOption.TopDirectoryOnly);
+                if (response?.Folders == null)
+                    response.Folders = Directory.GetDirectories(path, "*.", SearchOption.TopDirectoryOnly);
 
 
-                BuildList(parent, response.Path, response.Data, list);
+                BuildList(parent, response.Path, response.Folders, list);
             });
         }
 
@@ -82,15 +82,15 @@ namespace ZallaLor.Client.UserControls.Helpers
 
             // The answered questions are gathered by publishing an event on the UI thread; it must
             // complete before its answers are read for the server call.
-            var answersEvent = _picklistGuid.CreateGetAnsweredQuestionsEvent();
+            var answersEvent = new GetAnsweredQuestionsEvent(_picklistGuid);
 
             await _eventAggregator.PublishOnUIThreadAsync(answersEvent);
 
             return await Execute(async list =>
             {
-                var response = await _webService.Browse(_templateGuid, _picklistGuid, path, answersEvent.AsNameValueConnectorString());
+                var response = await _webService.BrowsePicklistAsync(_templateGuid, _picklistGuid, path, answersEvent.Answers);
 
-                BuildList(parent, path, response?.Data, list);
+                BuildList(parent, path, response?.Folders, list);
 
             });
         }
@@ -109,7 +109,7 @@ namespace ZallaLor.Client.UserControls.Helpers
             }
             catch (Exception)
             {
-                list.Add(_webService.CreateItem(_eventAggregator, _templateGuid, _picklistGuid, null, null, "error", null));
+                list.Add(new BrowseTreeViewItem(_webService, _eventAggregator, _templateGuid, _picklistGuid, null, null, "error", null));
             }
             return list;
         }
@@ -124,7 +124,7 @@ namespace ZallaLor.Client.UserControls.Helpers
             if (!folders.Any())
                 return;
             // Each folder becomes one item sharing the same parent, path and credential.
-            var items = folders.Select(folder => _webService.CreateItem(_eventAggregator, _templateGuid, _picklistGuid, parent, path, folder, _networkCredential));
+            var items = folders.Select(folder => new BrowseTreeViewItem(_webService, _eventAggregator, _templateGuid, _picklistGuid, parent, path, folder, _networkCredential));
             list.AddRange(items);
         }
     }

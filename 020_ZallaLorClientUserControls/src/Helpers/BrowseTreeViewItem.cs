@@ -2,7 +2,6 @@ using Caliburn.Micro;
 using ZallaLor.Client.Networking.Interfaces;
 using ZallaLor.Client.UserControls.Events;
 using ZallaLor.Client.UserControls.Views;
-using ZallaLor.WebService.Json.Dto.Data;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -82,13 +81,13 @@ namespace ZallaLor.Client.UserControls.Helpers
                 // are listed under FullName.
                 if (!string.IsNullOrEmpty(_picklistGuid))
                 {
-                    IEnumerable<BrowseTreeViewItem> propertyNodes = await _browseHelper.BrowsePropertyNodesAsync(this, FullName, args.PackageAnswers);
+                    IEnumerable<BrowseTreeViewItem> propertyNodes = await _browseHelper.BrowsePicklistFolder(this, FullName);
                     SubFolders.AddRange(propertyNodes);
                     args = null;
                 }
                 else
                 {
-                    IEnumerable<BrowseTreeViewItem> folders = await _browseHelper.BrowseFoldersAsync(this, FullName);
+                    IEnumerable<BrowseTreeViewItem> folders = await _browseHelper.Browse(this, FullName, args.Answers);
                     SubFolders.AddRange(folders);
                 }
             }

@@ -12,6 +12,7 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using NLog;
 using ZallaLor.Common;
+using ZallaLor.Client.Ui.Common.ViewModels;
 
 namespace ZallaLor.Client.UserControls.ViewModels
 {
@@ -32,11 +33,11 @@ namespace ZallaLor.Client.UserControls.ViewModels
         public BrowseQuestionViewModel(IEventAggregator eventAggregator, JsonQuestion jsonQuestion, bool focused, int index, IWebService webService, NetworkCredential _networkCredential = null)
             : base(eventAggregator, jsonQuestion, focused, index, webService)
         {
-            _browseHelper = new BrowseHelper(webService, eventAggregator, jsonQuestion.Id, jsonQuestion.TypeName, _networkCredential);
+            _browseHelper = new BrowseHelper(webService, eventAggregator, jsonQuestion.TemplateGuid, jsonQuestion.PicklistGuid, _networkCredential);
 
             BrowseOpenedCommand = new RelayCommand(BrowseOpened);
             ReloadFoldersCommand = new RelayCommand(ReloadFolders, CanReloadFolders);
-            Answer = null;
+            Value = null;
         }
 
         private void BrowseOpened(object obj)
@@ -67,9 +68,9 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
                 NotifyOfPropertyChange(() => SelectedBrowseTreeViewItem);
 
-                Answer = _selectedBrowseTreeViewItem?.ItemPath;
+                Value = _selectedBrowseTreeViewItem?.FullName;
 
-                _selectedBrowseTreeViewItem?.LoadChildren();
+                _selectedBrowseTreeViewItem?.Browse();
             }
         }
 
@@ -96,7 +97,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
             try
             {
-                if (JsonQuestion.QuestionType == QuestionType.BrowsePicklist)
+                if (JsonQuestion.PlQuestionType == JsonQuestion.QuestionType.BrowseList)
                 {
                     await BrowsePicklistFolder();
                 }
@@ -127,8 +128,8 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
             // The service's current folder wins when it has a non-empty path; otherwise the
             // question's configured initial folder is the root.
-            var picklistPath = WebService.CurrentFolder != null && !string.IsNullOrEmpty(WebService.CurrentFolder.Path) ? WebService.CurrentFolder.Path : JsonQuestion.BrowseInitialFolder;
-            var eventToFire = new GetAnsweredQuestionsEvent(JsonQuestion.TypeName);
+            var picklistPath = WebService.CurrentFolder != null && !string.IsNullOrEmpty(WebService.CurrentFolder.Path) ? WebService.CurrentFolder.Path : JsonQuestion.Default;
+            var eventToFire = new GetAnsweredQuestionsEvent(JsonQuestion.PicklistGuid);
 
             // The event is awaited before IsCabinet is read, so the handler must set IsCabinet
             // during the publish for the local lookup to see it.
@@ -141,11 +142,11 @@ namespace ZallaLor.Client.UserControls.ViewModels
             // which selects the UNC path over the local one.
             if (string.Equals(JsonQuestion.ConnectorName, UncConnectorName))
             {
-                folders = await _browseHelper.GetUncFoldersAsync(root, picklistPath);
+                folders = await _browseHelper.BrowseFileSystem(root, picklistPath);
             }
             else
             {
-                folders = await _browseHelper.GetLocalFoldersAsync(null, picklistPath, eventToFire.IsCabinet);
+                folders = await _browseHelper.Browse(null, picklistPath, eventToFire.Answers);
             }
 
             PopulateFolders(folders);
@@ -158,7 +159,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                 return;
             }
 
-            var folders = await _browseHelper.GetPicklistLocalFoldersAsync(null, null);
+            var folders = await _browseHelper.BrowsePicklistFolder(null, null);
 
             PopulateFolders(folders);
         }
@@ -180,7 +181,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
         {
             // Only reacts to pick list changes at an earlier index whose question type does not
             // start this question's type name.
-            if (JsonQuestion.TypeName.IndexOf(message.QuestionType, StringComparison.OrdinalIgnoreCase) != 0 && message.Index < Index)
+            if (JsonQuestion.PicklistGuid.IndexOf(message.PicklistGuid, StringComparison.OrdinalIgnoreCase) != 0 && message.Index < Index)
             {
                 // The question is enabled only while it is not active.
                 IsEnabled = IsActive == false;
@@ -199,6 +200,21 @@ namespace ZallaLor.Client.UserControls.ViewModels
         /// Reloading is allowed only while the question is not active.
         /// </summary>
         private bool CanReloadFolders(object o) => IsActive == false;
+
+        private bool _isEnabled = true;
+
+        /// <summary>
+        /// Whether the folder can be chosen; an earlier question's change turns it off while the question is active.
+        /// </summary>
+        public bool IsEnabled
+        {
+            get => _isEnabled;
+            set
+            {
+                _isEnabled = value;
+                NotifyOfPropertyChange(() => IsEnabled);
+            }
+        }
 
         public string OkCaption { get => ZallaLor_Resources.Confirm; }
         public string ReloadFoldersTooltip { get => ZallaLor_Resources.ReloadFoldersToolTip; }

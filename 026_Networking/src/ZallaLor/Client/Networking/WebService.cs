@@ -349,6 +349,8 @@ namespace ZallaLor.Client.Networking
 
         #region Browsing
 
+        public JsonBrowseResponse CurrentFolder { get; private set; }
+
         public async Task<JsonBrowseResponse> BrowseAsync(string path, IDictionary<string, string> answers)
         {
             Version version = new Version(ServerInformation.ServerVersion);
@@ -361,6 +363,7 @@ namespace ZallaLor.Client.Networking
                     Answers = answers,
                 });
 
+                CurrentFolder = response;
                 return response;
             }
             else
@@ -370,6 +373,7 @@ namespace ZallaLor.Client.Networking
                     Path = path,
                 });
 
+                CurrentFolder = response;
                 return response;
             }
         }

@@ -21,6 +21,11 @@ namespace ZallaLor.Client.Networking.Interfaces
         bool IsPro { get; }
         JsonServerInformationResponse ServerInformation { get; }
 
+        /// <summary>
+        /// The folder the last browse listed; null before any.
+        /// </summary>
+        JsonBrowseResponse CurrentFolder { get; }
+
         Task CheckWebServiceIsRunning(bool isFailedLogin = false);
         void LogOut();
         Task<GetJsonTemplateInfosResponse> GetTemplateInfosAsync();

@@ -1,0 +1,12 @@
+namespace ZallaLor.Client.UserControls
+{
+    /// <summary>
+    /// Captions of the client's controls, read by name from Properties/Resources.resx like <see cref="Language"/>.
+    /// </summary>
+    public static class ZallaLor_Resources
+    {
+        public static string Confirm => Language.Get();
+        public static string ReloadFoldersToolTip => Language.Get();
+        public static string ReloadFoldersCaption => Language.Get();
+    }
+}
