@@ -12,23 +12,18 @@ using System.Windows.Media.Imaging;
 using Qualeto.CSCommon;
 using Caliburn.Micro;
 using ZallaLor.Client.Common;
-using ZallaLor.Client.Networking.Events;
 using ZallaLor.Client.Networking.Interfaces;
 using ZallaLor.Client.Settings;
 using ZallaLor.Client.Settings.Enums;
 using ZallaLor.Client.Settings.Interfaces;
 using ZallaLor.Client.UserControls.Events;
 using ZallaLor.Client.UserControls.Helpers;
-using ZallaLor.Client.UserControls.Helpers.Events;
-using ZallaLor.Client.UserControls.Helpers.FileSystem;
-using ZallaLor.Client.UserControls.Helpers.Interfaces;
 using NLog;
 using FileSystemInfo = ZallaLor.Client.UserControls.Helpers.FileSystemInfo;
 using ZallaLor.Client.UserControls.Properties;
 using ZallaLor.Ui.Common.Types;
 using ZallaLor.WebService.Json.Dto;
 using Qualeto.Connectors;
-using ZallaLor.Client.UserControls.Utils;
 
 namespace ZallaLor.Client.UserControls.ViewModels {
     public class UploadDocumentViewModel : Screen {
