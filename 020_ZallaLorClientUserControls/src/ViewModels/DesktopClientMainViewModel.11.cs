@@ -59,7 +59,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
             {
                 // Busy state goes on before the reset, and the finally turns it off on every path,
                 // including the error return.
-                await _eventAggregator.PublishOnUIThreadAsync(new BusyStateChangedEvent(true, Resources.CheckingWebServerLicense));
+                await _eventAggregator.PublishOnUIThreadAsync(new SetShowBusyEvent(true, Resources.CheckingWebServerLicense));
 
                 if (_webService != null)
                 {
@@ -77,7 +77,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
             }
             finally
             {
-                await _eventAggregator.PublishOnUIThreadAsync(new BusyStateChangedEvent(false));
+                await _eventAggregator.PublishOnUIThreadAsync(new SetShowBusyEvent(false));
             }
 
             if (_webService?.HasValidLicense() != null && _webService?.HasValidLicense() == true)

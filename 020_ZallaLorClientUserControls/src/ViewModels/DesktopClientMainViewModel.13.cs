@@ -162,7 +162,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                                 // The count is added rather than assigned, so several background
                                 // uploads running together add up in the status bar.
                                 _documentsUploadingCount = _documentsUploadingCount + documents.Count();
-                                _eventAggregator.PublishOnUIThread(new StatusBarMessageEvent(5, Resources.UploadStatusTitle,
+                                _eventAggregator.PublishOnUIThread(new StatusBarUpdateEvent(5, Resources.UploadStatusTitle,
                                     string.Format(StringResources.GetString(38219), _documentsUploadingCount, Resources.Documents,
                                                   _compositionUploadingCount, Resources.Compositions)));
                                 // The task is not awaited, so the handler returns straight away
@@ -257,7 +257,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                                 }
 
                                 _compositionUploadingCount = _compositionUploadingCount + 1;
-                                _eventAggregator.PublishOnUIThread(new StatusBarMessageEvent(5, Resources.UploadStatusTitle,
+                                _eventAggregator.PublishOnUIThread(new StatusBarUpdateEvent(5, Resources.UploadStatusTitle,
                                     string.Format(StringResources.GetString(38219), _documentsUploadingCount, Resources.Documents,
                                                   _compositionUploadingCount, Resources.Compositions)));
                                 // The thumbnails are copied into a list before the background task
@@ -340,7 +340,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
                                 _documentsUploadingCount = _documentsUploadingCount + ((IEnumerable<Document>)Documents).Count();
                                 _compositionUploadingCount = _compositionUploadingCount + 1;
-                                _eventAggregator.PublishOnUIThread(new StatusBarMessageEvent(5, Resources.UploadStatusTitle,
+                                _eventAggregator.PublishOnUIThread(new StatusBarUpdateEvent(5, Resources.UploadStatusTitle,
                                     string.Format(StringResources.GetString(38219), _documentsUploadingCount, Resources.Documents,
                                                   _compositionUploadingCount, Resources.Compositions)));
                                 // The list is copied before the task starts, for the same reason:

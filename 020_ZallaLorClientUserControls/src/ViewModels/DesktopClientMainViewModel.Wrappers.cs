@@ -1,0 +1,93 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using Caliburn.Micro;
+using NLog;
+using ZallaLor.Client.UserControls.Events;
+using ZallaLor.Client.UserControls.Helpers;
+
+namespace ZallaLor.Client.UserControls.ViewModels
+{
+    // The one-expression helpers .14-.16 call, each written from its callers over the members the class holds.
+    public partial class DesktopClientMainViewModel
+    {
+        // Camera check of the drop/compose paths: they go on only while the camera view is closed.
+        private bool IsCameraViewShowing { get; set; }
+        private DesktopClientMainViewModel CameraSettings => this;
+        private DesktopClientMainViewModel GetCameraSettings() => this;
+        private Task<bool> CheckCameraAsync() => Task.FromResult(!IsCameraViewShowing);
+        private static class CameraSettingsProvider { public static DesktopClientMainViewModel GetCameraSettings(DesktopClientMainViewModel vm) => vm; }
+        private static class BoolTaskFactory { public static Task<bool> CheckCameraAsync(DesktopClientMainViewModel vm) => vm.CheckCameraAsync(); }
+
+        // Bitmaps and pages.
+        private static class BitmapWidthProvider { public static int GetWidth(Image image) => image.Width; }
+        private static class BitmapHeightProvider { public static int GetHeight(Image image) => image.Height; }
+        private static class BlankBitmapFactory { public static Bitmap Create(int width, int height, PixelFormat format) => new Bitmap(width, height, format); }
+        private static class GraphicsFactory { public static Graphics FromImage(Image image) => Graphics.FromImage(image); }
+        private static class DocumentRendererFactory { public static Document Create(Document document) => document; }
+        private static class PageBitmapLoader { public static Task<Bitmap> LoadPageAsync(Document document, int pageNumber, bool original) => document.GetBitmapImageAsync(pageNumber); }
+        private static class OriginalPageLoader { public static Task<Bitmap> LoadPageAsync(Document document, int pageNumber) => document.GetBitmapImageAsync(pageNumber); }
+        private static class RectangleScaler
+        {
+            // Maps a rectangle drawn on the preview (previewHeight x previewWidth) onto the bitmap's own size.
+            public static Rectangle ScaleToImage(Rectangle area, int height, int width, float previewHeight, float previewWidth)
+            {
+                double sx = previewWidth > 0 ? width / previewWidth : 1, sy = previewHeight > 0 ? height / previewHeight : 1;
+                return Rectangle.Intersect(new Rectangle((int)(area.X * sx), (int)(area.Y * sy), (int)(area.Width * sx), (int)(area.Height * sy)), new Rectangle(0, 0, width, height));
+            }
+        }
+
+        // Thumbnails and the composition.
+        private static class ThumbnailPageReader { public static Document GetDocument(ThumbnailViewModelBase t) => t.Document; }
+        private static class ThumbnailDocumentReader { public static Document GetDocument(ThumbnailViewModelBase t) => t.Document; }
+        private static class CompositionDocumentReader { public static Document GetDocument(CompositionThumbnailViewModel t) => t.Document; }
+        private static class CompositionThumbnailDocumentReader { public static Document GetDocument(CompositionThumbnailViewModel t) => t.Document; }
+        private static class PageNumberReader { public static int GetPageNumber(ThumbnailViewModelBase t) => t?.PageNumber ?? 0; }
+        private static class DisplayPageNumberReader { public static int GetDisplayPageNumber(ThumbnailViewModelBase t) => (t as CompositionThumbnailViewModel)?.DisplayPageNumber ?? t.PageNumber; }
+        private static class CompositionIndexReader { public static int GetIndex(CompositionThumbnailViewModel t) => t.DisplayPageNumber; }
+        private static class DocumentNameProvider { public static string GetFileName(Document document) => document.Path; }
+        private static class CompositionPageCounter { public static int GetCount(ICollection<CompositionThumbnailViewModel> thumbnails) => thumbnails?.Count ?? 0; }
+        private static class ThumbnailsCountReader { public static int GetCount(ICollection<ThumbnailViewModel> thumbnails) => thumbnails?.Count ?? 0; }
+        private static class CompositionThumbnailListFactory { public static BindableCollection<CompositionThumbnailViewModel> Create() => new BindableCollection<CompositionThumbnailViewModel>(); }
+        private static class CompositionDocumentSource { public static BindableCollection<CompositionThumbnailViewModel> GetCompositionThumbnails(DesktopClientMainViewModel vm) => vm.CompositionThumbnails; }
+        private static class CompositionThumbnailsWriter { public static void SetCompositionThumbnails(DesktopClientMainViewModel vm, BindableCollection<CompositionThumbnailViewModel> thumbnails) => vm.CompositionThumbnails = thumbnails; }
+        private static class SelectedThumbnailsSource { public static BindableCollection<ThumbnailViewModel> GetSelectedThumbnails(DesktopClientMainViewModel vm) => vm.SelectedThumbnails; }
+        private static class SelectedCompositionThumbnailsSource { public static BindableCollection<CompositionThumbnailViewModel> GetSelectedCompositionThumbnails(DesktopClientMainViewModel vm) => vm.SelectedCompositionThumbnails; }
+        private static class CompositionBusyChecker { public static bool IsBusy(DesktopClientMainViewModel vm) => vm.IsCompositionBusy; }
+        private static class CompositionChangedEventFactory { public static CompositionChangedEvent Create() => new CompositionChangedEvent(); }
+
+        // Preview and status: the scale the view shows the page at, the page and composition item shown.
+        public double PreviewZoomScale { get; set; } = 1;
+        private Bitmap NoDocumentImage => null;
+        private object SelectedPage { get; set; }
+        private int SelectedCompositionIndex { get; set; }
+        private static class PreviewScaleReader { public static double GetScale(DesktopClientMainViewModel vm) => vm.PreviewZoomScale; }
+        private static class PreviewImageSetter { public static void SetPreviewImage(DesktopClientMainViewModel vm, Bitmap image) => vm.PreviewImage = image; }
+        private static class ProgressUpdater { public static void Update(DesktopClientMainViewModel vm, Bitmap image) => vm.PreviewImage = image; }
+        private static class EmptyPreviewSource { public static Bitmap GetEmptyPreview(DesktopClientMainViewModel vm) => vm.NoDocumentImage; }
+        private static class ImageSelectionNotifier { public static void SetStatus(DesktopClientMainViewModel vm, string caption) => vm.PreviewCaption = caption; }
+        private static class StatusMessageSource { public static string GetDefaultMessage() => string.Empty; }
+        private static class PathCombiner { public static string Combine(params string[] parts) => string.Concat(parts); }
+        private static class PageNumberFormatter { public static string Format(string fileName) => Path.GetFileName(fileName); }
+        private static class SelectedPageSetter { public static void SetSelectedPage(DesktopClientMainViewModel vm, int page) => vm.SelectedPage = page; }
+        private static class SelectedCompositionIndexSetter { public static void SetIndex(DesktopClientMainViewModel vm, int index) => vm.SelectedCompositionIndex = index; }
+        private static class LastPreviewSetter { public static void SetLastPreview(DesktopClientMainViewModel vm, ThumbnailViewModelBase last) => vm._lastPreviewImageVm = last; }
+        private static class PageLoader { public static Task LoadAsync(DesktopClientMainViewModel vm, Document document, int page, int displayPage) => vm.LoadPageAsync(document, page, displayPage); }
+        private static class EditedPageLoader { public static Task LoadAsync(DesktopClientMainViewModel vm, CompositionThumbnailViewModel t) => vm.LoadEditedPageAsync(t); }
+        private static class CompositionThumbnailEditState { public static bool IsEdited(CompositionThumbnailViewModel t) => t.CompositionType == CompositionType.Edited; }
+        private static class CropModeReader { public static int GetCropMode(DesktopClientMainViewModel vm) => vm.CropEnabled ? 0 : 1; }
+
+        // Messages and logging.
+        private static class ExceptionFormatter { public static string GetMessage(Exception e) => e.Message; public static string FormatException(object response) => response?.ToString(); }
+        private static class LogWriter { public static void Error(ILogger logger, string message) => logger.Error(message); }
+        private static class ActionBuilder { public static string Build() => nameof(DesktopClientMainViewModel); }
+        private static class DialogOptionsProvider { public static string GetDefault() => Properties.Resources.ApplicationTitle; public static string GetOptions() => GetDefault(); }
+        private static class SelectionHintProvider { public static string GetMessage() => Properties.Resources.NoCaptureAreaSelected; }
+        private static class EventPublisher { public static Task Publish(IEventAggregator aggregator, object message) => aggregator.PublishOnUIThreadAsync(message); }
+        private static class EventPublisherFactory { public static Task CreatePublishAction(IEventAggregator aggregator, object message) => aggregator.PublishOnUIThreadAsync(message); }
+    }
+}
