@@ -134,7 +134,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
         public void SelectionToolbox(object o)
         {
             ToolboxViewModel = GetNewToolboxViewModel();
-            SelectedToolboxType = ToolboxType.DocumentViewer_SelectRectangle;
+            SelectedToolboxType = ToolboxType.Select;
         }
 
         public void MaskToolbox(object o)
