@@ -164,6 +164,11 @@ namespace ZallaLor.Client.UserControls.Helpers
         public string FileName { get; }
 
         /// <summary>
+        /// The position the upload keeps the document at.
+        /// </summary>
+        public int Index { get; set; }
+
+        /// <summary>
         /// Page count this <see cref="Document"/> has
         /// </summary>
         public int PageCount => Thumbnails.Count;

@@ -6,5 +6,10 @@ namespace ZallaLor.Client.UserControls.Helpers
     public class NamePair
     {
         public string Doc;
+
+        /// <summary>
+        /// The name without its extension (a name fed back from an earlier round carries one).
+        /// </summary>
+        public static string CreateBaseName(string name) => System.IO.Path.GetFileNameWithoutExtension(name);
     }
 }

@@ -119,6 +119,20 @@ namespace ZallaLor.Client.UserControls.Helpers
             _deleteOnClose = false;
         }
 
+        /// <summary>
+        /// Disposes after a failed copy: a file created here (DeleteOnError) is removed again.
+        /// </summary>
+        public void Dispose(bool onError)
+        {
+            var name = (Doc as FileStream)?.Name;
+            var delete = onError && DeleteOnError;
+            Dispose();
+            if (delete && name != null)
+            {
+                TryDelete(name);
+            }
+        }
+
         private static bool TryDelete(string filename)
         {
             try

@@ -27,15 +27,15 @@ namespace ZallaLor.Client.UserControls.Helpers
         }
 
         /// <summary>
-        /// A null action is treated as Rename. In that case the returned NamePair is left at
-        /// default, and it is filled only on the overwrite or skip path. The directory is created
+        /// A null action is treated as SaveWithIndex. In that case the returned NamePair is left at
+        /// default, and it is filled only on the overwrite or abort path. The directory is created
         /// first on both paths.
         /// </summary>
         public static (StreamPair, NamePair) CreateDestinationFileStreams(string path, string filenameSuffixPattern, NamePair fileExtensions, FileExistsAction? fileExistsAction)
         {
             (StreamPair, NamePair) result;
             Directory.CreateDirectory(path);
-            if (fileExistsAction == null || fileExistsAction == FileExistsAction.Rename)
+            if (fileExistsAction == null || fileExistsAction == FileExistsAction.SaveWithIndex)
             {
                 result.Item1 = CreateUniqueDestinationFileStreams(path: path, filenameSuffixPattern: filenameSuffixPattern, fileExtensions: fileExtensions);
                 result.Item2 = default;
@@ -108,13 +108,13 @@ namespace ZallaLor.Client.UserControls.Helpers
                 Doc = fileExtensions.Doc != null ? Path.Combine(path, $"{name}{fileExtensions.Doc}") : (string)null,
             };
             // orgFilenames holds the existing path only when that file is already there. With
-            // Skip, the target Doc becomes null in that case.
+            // Abort, the target Doc becomes null in that case.
             var orgFilenames = new NamePair() { Doc = File.Exists(filenames.Doc) ? filenames.Doc : (string)null };
-            if (fileExistsAction == FileExistsAction.Skip)
+            if (fileExistsAction == FileExistsAction.Abort)
             {
                 filenames.Doc = orgFilenames.Doc == null ? filenames.Doc : (string)null;
             }
-            return (new StreamPair(filenames, fileExistsAction), orgFilenames);
+            return (StreamPair.CreateDestinationFileStreamPair(filenames, fileExistsAction), orgFilenames);
         }
 
         private static StreamPair CreateUniqueFileStreamPair(string path, string filenameSuffixPattern, NamePair fileExtensions, uint round)
@@ -129,7 +129,7 @@ namespace ZallaLor.Client.UserControls.Helpers
                     {
                         Doc = filenamePair.Doc != null ? Path.Combine(path, filenamePair.Doc) : (string)null,
                     };
-                    return new StreamPair(filenames, null);
+                    return StreamPair.CreateDestinationFileStreamPair(filenames, null);
                 }
                 catch (IOException ex)
                 {

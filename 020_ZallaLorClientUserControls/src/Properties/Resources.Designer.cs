@@ -5177,6 +5177,18 @@ namespace ZallaLor.Client.UserControls.Properties {
             }
         }
         
+        public static string RetryTooltip {
+            get {
+                return ResourceManager.GetString("RetryTooltip", resourceCulture);
+            }
+        }
+        
+        public static string notReindexingDocuments {
+            get {
+                return ResourceManager.GetString("notReindexingDocuments", resourceCulture);
+            }
+        }
+        
         public static string UploadStatus {
             get {
                 return ResourceManager.GetString("UploadStatus", resourceCulture);

@@ -69,8 +69,8 @@ namespace ZallaLor.Client.UserControls.ViewModels {
             _eventAggregator = eventAggregator;
             _metadata = metadata;
             _progressMessage = Resources.UploadDocumentView_DoUpload_Processing___x0025___;
-            _fullName = document.FileFullName;
-            _fileName = document.DisplayName;
+            _fullName = document.Path;
+            _fileName = document.FileName;
             // Every runtime entry starts queued with the queued message until StartUpload is
             // called.
             ProgressState = ProgressState.Queued;
@@ -84,8 +84,8 @@ namespace ZallaLor.Client.UserControls.ViewModels {
             _fileSystemCredential = fileSystemInfo.Credential;
             _fileExistsAction = fileSystemInfo.FileExistsAction;
             _progressMessage = Resources.UploadDocumentView_DoUpload_Processing___x0025___;
-            _fullName = document.FileFullName;
-            _fileName = document.DisplayName;
+            _fullName = document.Path;
+            _fileName = document.FileName;
             ProgressState = ProgressState.Queued;
             Message = Resources.UploadDocumentView_DoUpload_Queued;
             Queued = true;
@@ -96,8 +96,8 @@ namespace ZallaLor.Client.UserControls.ViewModels {
             ConnectorMetadata = connectorMetdata;
             _folderName = folder;
             _progressMessage = Resources.UploadDocumentView_DoUpload_Processing___x0025___;
-            _fullName = document.FileFullName;
-            _fileName = document.DisplayName;
+            _fullName = document.Path;
+            _fileName = document.FileName;
             ProgressState = ProgressState.Queued;
             Message = Resources.UploadDocumentView_DoUpload_Queued;
             Queued = true;
@@ -136,7 +136,7 @@ namespace ZallaLor.Client.UserControls.ViewModels {
                     ProgressState = ProgressState.Processing;
                     Message = _progressMessage;
 
-                    var template = IoC.Get<IQualetoTemplatesSettings>().GetCurrent();
+                    var template = IoC.Get<IQualetoTemplatesSettings>().SelectedTemplate;
                     // With no current template the method returns early and the entry stays in
                     // Processing, but the finally block still publishes UploadFinishedEvent.
                     if (string.IsNullOrEmpty(template?.TemplateName)) {
@@ -144,12 +144,12 @@ namespace ZallaLor.Client.UserControls.ViewModels {
                     }
 
                     // Three destinations, checked in this order: the web service when the template
-                    // tests the document type, else the output connector whose name matches the
-                    // template when FileDestinations parses as true, else the network folder.
-                    if (template.TestDocumentType()) {
-                        var response = await _webService.GetDocTypesAsync(FullName, _metadata, OnProgress);
-                        if (response.ErrorNumber != 0) {
-                            Message = response.Message;
+                    // has it enabled, else the output connector whose name matches the
+                    // template when its connectors are enabled, else the network folder.
+                    if (template.SvServerEnabled) {
+                        var response = await _webService.UploadAsync(FullName, _metadata, OnProgress);
+                        if (response.InError) {
+                            Message = response.ErrorMessage;
                             ProgressState = ProgressState.Failed;
                             CanRetry = true;
                         } else {
@@ -162,10 +162,10 @@ namespace ZallaLor.Client.UserControls.ViewModels {
                                 File.Delete(FullName);
                             }
                         }
-                    } else if (bool.TryParse(template.FileDestinations, out bool value) && value) {
+                    } else if (template.QualetoConnectorsEnabled) {
                         var outputSettings = IoC.Get<IOutputSettings>();
-                        var connectors = outputSettings.Connectors();
-                        var connectorsContainer = outputSettings.Container();
+                        var connectors = outputSettings.Connectors.Connectors;
+                        var connectorsContainer = outputSettings.ConnectorsContainer;
                         // Only the first connector whose name equals the template name is used; if
                         // none matches, no state is changed and the entry stays in Processing.
                         foreach (var item in connectors) {
@@ -177,7 +177,7 @@ namespace ZallaLor.Client.UserControls.ViewModels {
                             // responsive; an exception from it surfaces at the await and reaches
                             // the catch below.
                             await Task.Run(() => {
-                                connectorsContainer.Account(connectors[connectors.IndexOf(item)], FullName, ConnectorMetadata, ConnectorFileName, _folderName);
+                                connectorsContainer.UploadExternal(connectors[connectors.IndexOf(item)], FullName, ConnectorMetadata, ConnectorFileName, _folderName);
                             });
                             Message = Resources.Document_SuccessMsg;
                             ProgressState = ProgressState.UploadSuccessful;
@@ -238,19 +238,19 @@ namespace ZallaLor.Client.UserControls.ViewModels {
                         return;
                     }
 
-                    if (qualetoTemplate.TestDocumentType()) {
-                        var response = await _webService.GetDocTypesAsync(FullName, _metadata, OnProgress);
-                        if (response.ErrorNumber != 0) {
-                            Message = response.Message;
+                    if (qualetoTemplate.SvServerEnabled) {
+                        var response = await _webService.UploadAsync(FullName, _metadata, OnProgress);
+                        if (response.InError) {
+                            Message = response.ErrorMessage;
                             ProgressState = ProgressState.Failed;
                             CanRetry = true;
                             // A document matches when its full name starts with this entry's full
                             // name, compared case-insensitively. SingleOrDefault throws if more
                             // than one document matches, and that exception is handled by the
                             // catch below.
-                            var document = documentManager.Documents.SingleOrDefault(d => $"{d.FileFullName}".IndexOf($"{this.FullName}", StringComparison.CurrentCultureIgnoreCase) == 0);
+                            var document = documentManager.Documents.SingleOrDefault(d => $"{d.Path}".IndexOf($"{this.FullName}", StringComparison.CurrentCultureIgnoreCase) == 0);
                             if (document != null) {
-                                document.State = ProgressState.Failed;
+                                document.UploadState = ProgressState.Failed;
                             } else {
                                 // When no matching document is found, this is reported to
                                 // listeners through the documentMissing flag of
@@ -265,16 +265,16 @@ namespace ZallaLor.Client.UserControls.ViewModels {
                                 File.Delete(FullName);
                             }
                         }
-                    } else if (bool.TryParse(qualetoTemplate.FileDestinations, out bool value) && value) {
-                        var connectors = outputSettings.Connectors();
-                        var connectorsContainer = outputSettings.Container();
+                    } else if (qualetoTemplate.QualetoConnectorsEnabled) {
+                        var connectors = outputSettings.Connectors.Connectors;
+                        var connectorsContainer = outputSettings.ConnectorsContainer;
                         foreach (var item in connectors) {
                             if (item.Name != qualetoTemplate.TemplateName) {
                                 continue;
                             }
 
                             await Task.Run(() => {
-                                connectorsContainer.Account(connectors[connectors.IndexOf(item)], FullName, ConnectorMetadata, ConnectorFileName, _folderName);
+                                connectorsContainer.UploadExternal(connectors[connectors.IndexOf(item)], FullName, ConnectorMetadata, ConnectorFileName, _folderName);
                             });
                             Message = Resources.Document_SuccessMsg;
                             ProgressState = ProgressState.UploadSuccessful;
@@ -302,9 +302,9 @@ namespace ZallaLor.Client.UserControls.ViewModels {
                     ProgressState = ProgressState.Failed;
                     // Unlike the check above, only a matching document still in Processing is
                     // marked failed, and the first such match is taken.
-                    var document = documentManager.Documents.FirstOrDefault(d => $"{d.FileFullName}".IndexOf($"{this.FullName}", StringComparison.CurrentCultureIgnoreCase) == 0 && d.State == ProgressState.Processing);
+                    var document = documentManager.Documents.FirstOrDefault(d => $"{d.Path}".IndexOf($"{this.FullName}", StringComparison.CurrentCultureIgnoreCase) == 0 && d.UploadState == ProgressState.Processing);
                     if (document != null) {
-                        document.State = ProgressState.Failed;
+                        document.UploadState = ProgressState.Failed;
                     } else {
                         documentMissing = true;
                     }
@@ -331,7 +331,7 @@ namespace ZallaLor.Client.UserControls.ViewModels {
                     DirectoryUtils.CreateDirectory(_folderName, _fileSystemCredential);
                 }
 
-                FileSystemUpload.Upload(this, documentName);
+                DoSuffixesAndDoLockedUpload(documentName);
             } catch (UniqueSuffixSyntaxException e) {
                 throw new Exception(Resources.UploadDocumentViewModel_Upload_, e);
             } catch (CreateUniqueFileStreamException e) {
@@ -353,10 +353,10 @@ namespace ZallaLor.Client.UserControls.ViewModels {
                 Doc = Path.GetFileNameWithoutExtension(documentName)
             };
             // The name passed on is the display name with the source file's base name removed.
-            var (streams, newFileNames) = FileSystemUpload.GetUniqueFileStream(_folderName, FileName.Replace(namePair.Doc, ""), namePair, _fileExistsAction);
+            var (streams, newFileNames) = UniqueFilenameBuilder.CreateDestinationFileStreams(_folderName, FileName.Replace(namePair.Doc, ""), namePair, _fileExistsAction);
             using (streams) {
                 try {
-                    using (var sourceStreams = FileSystemUpload.GetSourceStreamPair(documentName)) {
+                    using (var sourceStreams = StreamPair.CreateSourceFileStreamPair(new NamePair { Doc = documentName })) {
                         Upload(sourceStreams, streams, newFileNames);
                     }
                 } catch {
@@ -371,18 +371,17 @@ namespace ZallaLor.Client.UserControls.ViewModels {
         }
 
         /// <summary>
-        /// With Overwrite the source is copied without checking for an existing file. With
-        /// AbortWithNotification or Cancel, or with no action set, an existing file name makes this
+        /// With OverWrite the source is copied without checking for an existing file. With
+        /// Abort, or with no action set, an existing file name makes this
         /// throw instead of copying; any other value throws ArgumentOutOfRangeException.
         /// </summary>
         public void UploadFile(Stream sourceFileStream, FileStream destinationFileStream, string existingFilename) {
             if (_fileExistsAction.HasValue) {
                 switch (_fileExistsAction.Value) {
-                    case FileExistsAction.Overwrite:
+                    case FileExistsAction.OverWrite:
                         sourceFileStream.CopyTo(destinationFileStream);
                         return;
-                    case FileExistsAction.AbortWithNotification:
-                    case FileExistsAction.Cancel:
+                    case FileExistsAction.Abort:
                         break;
                     default:
                         throw new ArgumentOutOfRangeException();
@@ -442,6 +441,11 @@ namespace ZallaLor.Client.UserControls.ViewModels {
         }
 
         public string FileName => _fileName;
+
+        /// <summary>
+        /// Only entries made for a document (not the design-time one) are uploaded.
+        /// </summary>
+        public bool IsValid => !string.IsNullOrEmpty(_fullName);
 
         public string FullName => _fullName;
 
@@ -531,7 +535,7 @@ namespace ZallaLor.Client.UserControls.ViewModels {
                 BitmapSizeOptions.FromEmptyOptions()) : null;
         }
 
-        public string RetryTooltip => UploadDocumentResources.RetryTooltip;
+        public string RetryTooltip => Resources.RetryTooltip;
 
         public string RemoveTooltip => Resources.Generic_Remove;
     }

@@ -17,7 +17,6 @@ using ZallaLor.Ui.Common;
 using ZallaLor.Ui.Common.Types;
 using Telerik.Windows.Controls;
 using DragDropEffects = Telerik.Windows.DragDrop.DragDropEffects;
-using MessageBox = ZallaLor.Ui.Common.MessageBox;
 using ZallaLor.WebService.Json.Dto;
 using NLog;
 
@@ -25,7 +24,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 {
     /// <summary>
     /// Lists the documents to upload and uploads them one at a time. Each finished upload raises
-    /// UploadFinishedEvent, which starts the next Waiting document until none remain.
+    /// UploadFinishedEvent, which starts the next Queued document until none remain.
     /// </summary>
     public class UploadDocumentsViewModel : Screen, ZallaLor.Client.UserControls.Interfaces.IUploadDocumentsScreen, IHandle<ZallaLor.Client.UserControls.Events.ComposingFinished>, IHandle<UploadFinishedEvent>, IHandle<WindowClosedEvent>
     {
@@ -58,10 +57,10 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
         public void AddDocument(Document document, JsonMetadataUploadRequest metadata)
         {
-            // Skips a document when an existing name starts with its ConnectorFileName, ignoring
+            // Skips a document when an existing name starts with its path, ignoring
             // case. For example, an existing "Scan-1.pdf" blocks a new "scan", not only an exact
             // "Scan".
-            if (_documentViewModels.All(d => d.DocumentName.IndexOf(document.ConnectorFileName, StringComparison.OrdinalIgnoreCase) != 0))
+            if (_documentViewModels.All(d => d.FullName.IndexOf(document.Path, StringComparison.OrdinalIgnoreCase) != 0))
             {
                 _documentViewModels.Add(new UploadDocumentViewModel(document, metadata, _webService, _eventAggregator));
             }
@@ -85,7 +84,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
             {
                 window.ShowInTaskbar = true;
             }
-            DisplayName = LocalizationHelper.Localization("UploadStatus");
+            DisplayName = Properties.Resources.UploadStatus;
         }
 
         /// <summary>
@@ -96,33 +95,33 @@ namespace ZallaLor.Client.UserControls.ViewModels
         /// <param name="value">status value</param>
         private void UpdateStatusBar(int index, string caption, string value)
         {
-            _eventAggregator.PublishOnUIThread(new StatusEvent(index, caption, value));
+            _eventAggregator.PublishOnUIThread(new StatusBarUpdateEvent(index, caption, value));
         }
 
         public override void CanClose(Action<bool> callback)
         {
             // Closes without asking only when every document has ended as Failed or Success. An
             // empty list passes, because All is true on no elements.
-            if (_documentViewModels.All(d => d.State == ProgressState.Failed || d.State == ProgressState.Success))
+            if (_documentViewModels.All(d => d.ProgressState == ProgressState.Failed || d.ProgressState == ProgressState.UploadSuccessful))
             {
                 callback(true);
                 return;
             }
 
-            MessageBox.Show(LocalizationHelper.Localization("AbortUploadQuestion"), () =>
+            SafeExecuter.ShowQuestion(null, Properties.Resources.ConfirmCancelUpload, () =>
             {
                 _cancelled = true;
-                // Only Waiting documents become Canceled. A Running upload goes on, and _cancelled
+                // Only Queued documents become Canceled. A Processing upload goes on, and _cancelled
                 // stops the chain from starting another one after it.
-                foreach (var doc in _documentViewModels.Where(d => d.State == ProgressState.Waiting))
+                foreach (var doc in _documentViewModels.Where(d => d.ProgressState == ProgressState.Queued))
                 {
-                    doc.State = ProgressState.Canceled;
+                    doc.ProgressState = ProgressState.Canceled;
                 }
                 callback(true);
             }, () =>
             {
                 callback(false);
-            }, LocalizationHelper.Localization("Yes"), LocalizationHelper.Localization("No"));
+            }, SafeExecuter.QuestionOptions, Properties.Resources.Yes, Properties.Resources.No);
         }
 
         public void Handle(WindowClosedEvent message)
@@ -134,24 +133,24 @@ namespace ZallaLor.Client.UserControls.ViewModels
             CanClose(b => _canClose = b);
             if (_canClose)
             {
-                message.SetResult(true, null);
+                message.SetCanClose(true);
                 TryClose(true);
                 TryClose();
             }
             else
             {
-                message.SetResult(false, new CloseSoftwareRequestedEvent());
+                message.SetCanClose(false, Properties.Resources.DocumentsAreBeingUploaded);
             }
         }
 
         /// <summary>
-        /// Each completed upload comes back here to start the next one. With no exception the
-        /// foreground path runs; otherwise the background path runs again with the arguments stored
-        /// by the last StartUploadAsync call.
+        /// Each completed upload comes back here to start the next one. Without a document manager
+        /// (a foreground upload) the foreground path runs; otherwise the background path runs again
+        /// with the arguments stored by the last StartUploadAsync call.
         /// </summary>
         public async void Handle(UploadFinishedEvent message)
         {
-            if (message.Exception == null)
+            if (message.DocumentManager == null)
             {
                 await StartUploadAsync();
             }
@@ -162,17 +161,17 @@ namespace ZallaLor.Client.UserControls.ViewModels
                     foreach (var doc in _documents)
                     {
                         // Copies Index from the first manager document with the same
-                        // DisplayDocumentName. Documents without a match keep their own Index.
-                        if (_documentManager.Documents.FirstOrDefault(o => o.DisplayDocumentName == doc.DisplayDocumentName) != null)
+                        // FileName. Documents without a match keep their own Index.
+                        if (_documentManager.Documents.FirstOrDefault(o => o.FileName == doc.FileName) != null)
                         {
-                            doc.Index = _documentManager.Documents.FirstOrDefault(o => o.DisplayDocumentName == doc.DisplayDocumentName).Index;
+                            doc.Index = _documentManager.Documents.FirstOrDefault(o => o.FileName == doc.FileName).Index;
                         }
                     }
                 }
 
                 // Once set, the composition failure stays true for the rest of this screen's
                 // uploads.
-                IsCompositionFailed = IsCompositionFailed || message.ComposeFailed;
+                IsCompositionFailed = IsCompositionFailed || message.IsCompositionFailed;
 
                 await StartUploadAsync(_qualetoTemplate, _outputSettings, _documentManager, _documents, _IsOnlyDoc);
             }
@@ -186,9 +185,9 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
         public void UploadFinished()
         {
-            // Returns while anything is still Running or Waiting, so the overall status is written
+            // Returns while anything is still Processing or Queued, so the overall status is written
             // only once, by the last upload.
-            if (_documentViewModels.Any(d => d.State == ProgressState.Running) || _documentViewModels.Any(d => d.State == ProgressState.Waiting))
+            if (_documentViewModels.Any(d => d.ProgressState == ProgressState.Processing) || _documentViewModels.Any(d => d.ProgressState == ProgressState.Queued))
             {
                 return;
             }
@@ -197,7 +196,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
             {
                 // Shows Failed only when every document failed; a single success gives Completed.
                 // An empty list also takes the Failed branch.
-                if (_documentViewModels.All(d => d.State == ProgressState.Failed))
+                if (_documentViewModels.All(d => d.ProgressState == ProgressState.Failed))
                 {
                     UpdateStatusBar(5, Properties.Resources.UploadStatus, Properties.Resources.UploadFailed);
                     return;
@@ -235,25 +234,25 @@ namespace ZallaLor.Client.UserControls.ViewModels
         private async Task DoStartUploadAsync()
         {
             // Documents that are not IsValid are never picked, whatever their state.
-            var next = _documentViewModels.FirstOrDefault(d => d.IsValid && d.State == ProgressState.Waiting);
+            var next = _documentViewModels.FirstOrDefault(d => d.IsValid && d.ProgressState == ProgressState.Queued);
             if (next == null)
             {
                 UploadFinished();
                 return;
             }
-            // Cancellation is checked only after a Waiting document is found. When none remain,
+            // Cancellation is checked only after a Queued document is found. When none remain,
             // the finished status is shown instead of Cancelled.
             if (_cancelled)
             {
                 UpdateStatusBar(5, Properties.Resources.UploadStatus, Properties.Resources.UploadCancelled);
                 return;
             }
-            await next.UploadAsync();
+            await next.StartUpload();
         }
 
         private async Task DoStartUploadInBackgroundAsync(QualetoTemplateBase qualetoTemplate, IOutputSettings outputSettings, DocumentManager documentManager)
         {
-            var next = _documentViewModels.FirstOrDefault(d => d.IsValid && d.State == ProgressState.Waiting);
+            var next = _documentViewModels.FirstOrDefault(d => d.IsValid && d.ProgressState == ProgressState.Queued);
             if (next == null)
             {
                 UploadFinished();
@@ -263,9 +262,9 @@ namespace ZallaLor.Client.UserControls.ViewModels
                     IsCompositionFailed = true;
                 }
 
-                // Published every time the background chain runs out of Waiting documents. It
+                // Published every time the background chain runs out of Queued documents. It
                 // carries the stored document list and the accumulated failure flag.
-                await _eventAggregator.PublishOnUIThreadAsync(new RefreshListEvent(_documents, (EventAggregator)_eventAggregator, _IsOnlyDoc, IsCompositionFailed, _token));
+                await _eventAggregator.PublishOnUIThreadAsync(new UploadInBackgroundFinishedEvent(_documents, (EventAggregator)_eventAggregator, _IsOnlyDoc, IsCompositionFailed, _token));
                 return;
             }
             if (_cancelled)
@@ -273,12 +272,12 @@ namespace ZallaLor.Client.UserControls.ViewModels
                 UpdateStatusBar(5, Properties.Resources.UploadStatus, Properties.Resources.UploadCancelled);
                 return;
             }
-            await next.UploadAsync(qualetoTemplate, outputSettings, documentManager);
+            await next.StartUploadInBackground(qualetoTemplate, outputSettings, documentManager);
         }
 
         public void AddDocument(Document document, FileSystemInfo fileSystemInfo)
         {
-            if (_documentViewModels.All(d => d.DocumentName.IndexOf(document.ConnectorFileName, StringComparison.OrdinalIgnoreCase) != 0))
+            if (_documentViewModels.All(d => d.FullName.IndexOf(document.Path, StringComparison.OrdinalIgnoreCase) != 0))
             {
                 _documentViewModels.Add(new UploadDocumentViewModel(document, fileSystemInfo, _eventAggregator));
             }
@@ -286,7 +285,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
         public void AddDocument(Document document, Dictionary<string, string> connectorMetadata, string folder)
         {
-            if (_documentViewModels.All(d => d.DocumentName.IndexOf(document.ConnectorFileName, StringComparison.OrdinalIgnoreCase) != 0))
+            if (_documentViewModels.All(d => d.FullName.IndexOf(document.Path, StringComparison.OrdinalIgnoreCase) != 0))
             {
                 _documentViewModels.Add(new UploadDocumentViewModel(document, connectorMetadata, folder, _eventAggregator));
             }
@@ -296,7 +295,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
         {
             // Removes only the first matching document. When nothing matches, the list is left
             // unchanged.
-            var document = _documentViewModels.FirstOrDefault(d => d.DocumentName.EqualsExt(filename));
+            var document = _documentViewModels.FirstOrDefault(d => d.FullName.Equals(filename, StringComparison.OrdinalIgnoreCase));
             _documentViewModels.Remove(document);
         }
 
@@ -348,8 +347,8 @@ namespace ZallaLor.Client.UserControls.ViewModels
             {
                 // Indexing is offered only for more than one document. The Yes callback has to run
                 // before the check below for indexing to take effect.
-                MessageBox.Show(LocalizationHelper.Localization("notReindexingDocuments"), () => indexing = true, () => { },
-                    LocalizationHelper.Localization("Yes"), LocalizationHelper.Localization("No"));
+                SafeExecuter.ShowQuestion(null, Properties.Resources.notReindexingDocuments, () => indexing = true, () => { },
+                    SafeExecuter.QuestionOptions, Properties.Resources.Yes, Properties.Resources.No);
             }
 
             if (indexing)
