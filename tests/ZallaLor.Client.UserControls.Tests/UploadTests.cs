@@ -1,0 +1,35 @@
+using System;
+using System.IO;
+using Xunit;
+using ZallaLor.Client.UserControls.Helpers;
+
+namespace ZallaLor.Client.UserControls.Tests
+{
+    /// <summary>
+    /// The upload to a folder (UploadDocumentViewModel.DoSuffixesAndUpload) opens its target through
+    /// UniqueFilenameBuilder. The upload view models themselves don't run under Mono: the template they read
+    /// (019's QualetoTemplateBase) holds a WPF Color and the entry an ImageSource.
+    /// </summary>
+    public class UploadTests : IDisposable
+    {
+        private readonly string _folder = Path.Combine(Path.GetTempPath(), "uc-upload-" + Guid.NewGuid().ToString("N"));
+
+        public UploadTests() => Directory.CreateDirectory(_folder);
+
+        public void Dispose() => Directory.Delete(_folder, true);
+
+        [Fact]
+        public void AnExistingNameGetsTheNextFreeIndex()
+        {
+            File.WriteAllText(Path.Combine(_folder, "invoice.pdf"), "first");
+
+            var (streams, existing) = UniqueFilenameBuilder.CreateDestinationFileStreams(_folder, "invoice", new NamePair { Doc = ".pdf" }, null);
+            using (streams)
+            {
+                Assert.Equal(Path.Combine(_folder, "invoice (1).pdf"), ((FileStream)streams.Doc).Name);
+                Assert.Null(existing);
+            }
+            Assert.Equal("first", File.ReadAllText(Path.Combine(_folder, "invoice.pdf")));
+        }
+    }
+}
