@@ -129,6 +129,9 @@ namespace ZallaLor.Client.Common
 			}
 		}
 
+		/// <summary>Whether the source is switched on for scanning; a listed source starts off.</summary>
+		public bool IsSourceEnabled { get; set; }
+
 		public bool IsDefault
 		{
 			get

@@ -136,5 +136,28 @@ namespace ZallaLor.Client.Settings
         /// Gets or sets if the documents are kept in the folder after they are loaded
         /// </summary>
         public bool IsRetain { get; set; }
+
+        /// <summary>
+        /// Gets or sets when the folder's documents are handled: daily, weekly or monthly
+        /// </summary>
+        public bool Daily { get; set; }
+        public bool Weekly { get; set; }
+        public bool Monthly { get; set; }
+
+        /// <summary>
+        /// Gets or sets if the documents are deleted or renamed then
+        /// </summary>
+        public bool Delete { get; set; }
+        public bool Rename { get; set; }
+
+        /// <summary>
+        /// Gets or sets the folder the documents are moved to
+        /// </summary>
+        public string DestinationPath { get; set; }
+
+        /// <summary>
+        /// Gets or sets the scripts run on the folder
+        /// </summary>
+        public string Scripts { get; set; }
     }
 }

@@ -52,7 +52,7 @@ namespace ZallaLor.Client.Settings
                 {
                     // Location falls back to the default hot folder name when "path" is empty,
                     // otherwise it mirrors the path.
-                    HotFolders.Add(new HotFolderBase() { Name = XElementBase.GetValue(element, "name"), Path = XElementBase.GetValue(element, "path"), Location = XElementBase.GetValue(element, "path") == string.Empty ? DefaultHotFolderName : XElementBase.GetValue(element, "path"), Auto = XElementBase.GetValue(element, "auto", false), Async = XElementBase.GetValue(element, "async", false), ExcludedExtensions = XElementBase.GetValue(element, "excludedextensions"), IncludedExtensions = XElementBase.GetValue(element, "includedextensions"), ScanEnabled = XElementBase.GetValue(element, "scanenabled", false), IsRetain = XElementBase.GetValue(element, "isretain", false) }
+                    HotFolders.Add(new HotFolderBase() { Name = XElementBase.GetValue(element, "name"), Path = XElementBase.GetValue(element, "path"), Location = XElementBase.GetValue(element, "path") == string.Empty ? DefaultHotFolderName : XElementBase.GetValue(element, "path"), Auto = XElementBase.GetValue(element, "auto", false), Async = XElementBase.GetValue(element, "async", false), ExcludedExtensions = XElementBase.GetValue(element, "excludedextensions"), IncludedExtensions = XElementBase.GetValue(element, "includedextensions"), ScanEnabled = XElementBase.GetValue(element, "scanenabled", false), IsRetain = XElementBase.GetValue(element, "isretain", false), Daily = XElementBase.GetValue(element, "daily", false), Weekly = XElementBase.GetValue(element, "weekly", false), Monthly = XElementBase.GetValue(element, "monthly", false), Delete = XElementBase.GetValue(element, "delete", false), Rename = XElementBase.GetValue(element, "rename", false), DestinationPath = XElementBase.GetValue(element, "destinationpath"), Scripts = XElementBase.GetValue(element, "scripts") }
                     );
                 }
             }
@@ -167,7 +167,14 @@ namespace ZallaLor.Client.Settings
                         new XElement("excludedextensions", folder.ExcludedExtensions),
                         new XElement("scanenabled", folder.ScanEnabled),
                         new XElement("includedextensions", folder.IncludedExtensions),
-                        new XElement("isretain", folder.IsRetain)));
+                        new XElement("isretain", folder.IsRetain),
+                        new XElement("daily", folder.Daily),
+                        new XElement("weekly", folder.Weekly),
+                        new XElement("monthly", folder.Monthly),
+                        new XElement("delete", folder.Delete),
+                        new XElement("rename", folder.Rename),
+                        new XElement("destinationpath", folder.DestinationPath),
+                        new XElement("scripts", folder.Scripts)));
                 }
             }
 

@@ -7,7 +7,7 @@ using System.Drawing;
 
 namespace Saraff.Twain
 {
-    public class Twain32 : IDisposable
+    public partial class Twain32 : IDisposable
     {
         private const string SourceName = "Stand-in Scanner";
         private readonly Dictionary<TwCap, object> _caps = new Dictionary<TwCap, object>();

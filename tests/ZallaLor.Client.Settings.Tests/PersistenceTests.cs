@@ -108,7 +108,7 @@ namespace ZallaLor.Client.Settings.Tests
             var settings = persistence.GetInstance();
             Assert.Single(settings.HotFolders);
             settings.HotFolders.Add(new HotFolderBase { Name = "second", Path = "/scans/2", Auto = true, IncludedExtensions = ".pdf" });
-            settings.HotFolders.Add(new HotFolderBase { Name = "third", Path = "/scans/3", IsRetain = true });
+            settings.HotFolders.Add(new HotFolderBase { Name = "third", Path = "/scans/3", IsRetain = true, Weekly = true, Delete = true, DestinationPath = "/done" });
             settings.TwainSource = "Scanner A";
             settings.UseADF = true;
 
@@ -125,6 +125,7 @@ namespace ZallaLor.Client.Settings.Tests
 
             Assert.Equal(new[] { "third", "second" }, loaded.HotFolders.Select(f => f.Name));
             Assert.True(loaded.HotFolders[0].IsRetain);
+            Assert.Equal(new object[] { true, false, true, false, "/done" }, new object[] { loaded.HotFolders[0].Weekly, loaded.HotFolders[0].Daily, loaded.HotFolders[0].Delete, loaded.HotFolders[0].Rename, loaded.HotFolders[0].DestinationPath });
         }
 
         [Fact]

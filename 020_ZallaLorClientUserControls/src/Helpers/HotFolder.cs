@@ -64,6 +64,16 @@ namespace ZallaLor.Client.UserControls.Helpers
         public ICommand SelectFolderCommand { get; }
         public string HotFolderGuid { get; }
 
+        /// <summary>What happens to the folder's documents on schedule (daily, weekly, monthly; delete or rename
+        /// them, move them to DestinationPath, run Scripts); the Input settings page edits and saves these.</summary>
+        public bool Daily { get; set; }
+        public bool Weekly { get; set; }
+        public bool Monthly { get; set; }
+        public bool Delete { get; set; }
+        public bool Rename { get; set; }
+        public string DestinationPath { get; set; }
+        public string Scripts { get; set; }
+
         public HotFolder(string name)
         {
             this.HotFolderName = name;

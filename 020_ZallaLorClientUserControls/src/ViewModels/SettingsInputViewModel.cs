@@ -146,23 +146,23 @@ namespace ZallaLor.Client.UserControls.ViewModels
 			// Device capabilities take precedence over the feeder: when both are stored, the
 			// capability branch wins and UseAdf is forced off, so the two modes are never on
 			// together.
-			if (_inputSettings != null && _inputSettings.UseTwainSuppressDriverUi && _inputSettings.UseDeviceCapabilities)
+			if (_inputSettings != null && _inputSettings.SuppressDriverUi && _inputSettings.UseDeviceCapabilities)
 			{
 				UseDeviceCapabilities = true;
 				SelectedSize = _inputSettings.ScanSize;
 				SelectedResolution = _inputSettings.ScanResolution;
-				SelectedType = _inputSettings.ScanPictureType;
+				SelectedType = _inputSettings.ScanType;
 				SelectedOrientation = _inputSettings.ScanOrientation;
-				DefaultOrScanProfiles = _inputSettings.SwitchScanSourceSizes;
+				DefaultOrScanProfiles = _inputSettings.DefaultOrScanProfiles;
 				SelectedSides = _inputSettings.ScanSides;
-				SelectedColor = _inputSettings.ScanColors;
+				SelectedColor = _inputSettings.ScanColor;
 				UseAdf = false;
 				return;
 			}
 
 			// Reached only when capabilities are not in use; otherwise both flags keep their
 			// defaults of false.
-			if (_inputSettings != null && _inputSettings.UseTwainSuppressDriverUi && _inputSettings.UseADF)
+			if (_inputSettings != null && _inputSettings.SuppressDriverUi && _inputSettings.UseADF)
 			{
 				UseAdf = true;
 				UseDeviceCapabilities = false;
@@ -174,7 +174,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 		/// </summary>
 		private bool Exist(string folderName)
 		{
-			var item = _inputSettings.HotFolders?.FirstOrDefault(x => x.FolderName == folderName);
+			var item = _inputSettings.HotFolders?.FirstOrDefault(x => x.Name == folderName);
 			return item != null;
 		}
 
@@ -204,13 +204,13 @@ namespace ZallaLor.Client.UserControls.ViewModels
 			// never null afterwards.
 			if (StringExtensions.IsNullOrEmpty(NewHotFolderName))
 			{
-				Alert.Warning(View, Localization.Resources.Dialogs.EmptyName);
+				TelerikWindowManager.Alert(LanguageWindowsCommon.Instance.WarningError, Localization.Resources.Dialogs.EmptyName, Window.GetWindow(View));
 				return;
 			}
 
 			// Names are compared exactly, so names that differ only in case count as separate
 			// folders. On a duplicate the typed name is kept in NewHotFolderName.
-			var alreadyCreatedFolder = HotFolders.FirstOrDefault(x => x.FolderName == NewHotFolderName);
+			var alreadyCreatedFolder = HotFolders.FirstOrDefault(x => x.HotFolderName == NewHotFolderName);
 
 			if (alreadyCreatedFolder == null)
 			{
@@ -219,7 +219,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 			}
 			else
 			{
-				Alert.Warning(View, Localization.Resources.Dialogs.ThisFolderExist);
+				TelerikWindowManager.Alert(LanguageWindowsCommon.Instance.WarningError, Localization.Resources.Dialogs.ThisFolderExist, Window.GetWindow(View));
 			}
 		}
 
@@ -247,10 +247,10 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
 				// The source is matched by product name. If no source with that name is found, the
 				// selection becomes null and the setter ignores it.
-				if (_inputSettings.SelectedTwainSource != null)
+				if (_inputSettings.TwainSource != null)
 				{
 					SelectedSource = TwainSources.FirstOrDefault(x =>
-						x.ProductName == _inputSettings.SelectedTwainSource);
+						x.SourceName == _inputSettings.TwainSource);
 				}
 			}
 			IsBusy = false;
@@ -261,7 +261,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 			if (SelectedHotFolder == null)
 				return;
 			// The auto-load folder can never be removed through this command.
-			if (SelectedHotFolder.FolderName == AutoLoadFolder)
+			if (SelectedHotFolder.HotFolderName == AutoLoadFolder)
 			{
 				return;
 			}
@@ -330,10 +330,10 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
 			foreach (var folder in HotFolders)
 			{
-				if (Exist(folder.FolderName))
+				if (Exist(folder.HotFolderName))
 				{
 					var oldFolder =
-						_inputSettings.HotFolders.FirstOrDefault(x => x.FolderName == folder.FolderName);
+						_inputSettings.HotFolders.FirstOrDefault(x => x.Name == folder.HotFolderName);
 
 					if (oldFolder != null)
 					{
@@ -355,7 +355,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 						Monthly = folder.Monthly,
 						Delete = folder.Delete,
 						Rename = folder.Rename,
-						FolderName = folder.FolderName,
+						Name = folder.HotFolderName,
 						Scripts = folder.Scripts
 					};
 
@@ -363,32 +363,32 @@ namespace ZallaLor.Client.UserControls.ViewModels
 				}
 			}
 
-			_inputSettings.IsTwainSourceEnabled = AutoSelectTwainSourceEnabled;
+			_inputSettings.AutoSelectTwainSourceEnabled = AutoSelectTwainSourceEnabled;
 
-			_inputSettings.SelectedTwainSource = SelectedSource != null ? SelectedSource.ProductName :string.Empty;
+			_inputSettings.TwainSource = SelectedSource != null ? SelectedSource.SourceName :string.Empty;
 
 			// A null or empty source list stores index 0 and an empty product name, whatever name
 			// was picked.
 			if (_twainSourcesList.IsNullOrEmpty())
 			{
-				_inputSettings.SelectedTwainSourceIndex = 0;
-				_inputSettings.SelectedTwainSourceProductName = string.Empty;
+				_inputSettings.SourceId = 0;
+				_inputSettings.TwainSource = string.Empty;
 			}
 			else
 			{
 				// An empty selected name maps to index 0. Otherwise the index and name are taken
 				// from the cached source whose ProductName matches.
-				_inputSettings.SelectedTwainSourceIndex = string.IsNullOrEmpty(_inputSettings.SelectedTwainSource)
+				_inputSettings.SourceId = string.IsNullOrEmpty(_inputSettings.TwainSource)
 					? 0
-					: _twainSourcesList.Find(new Predicate<TwainSourceViewModel>(x => x.ProductName ==
-																					 _inputSettings.SelectedTwainSource)).Source.Index;
+					: _twainSourcesList.Find(new Predicate<TwainSourceViewModel>(x => x.SourceName ==
+																					 _inputSettings.TwainSource)).SourceInfo.Id;
 
-				_inputSettings.SelectedTwainSourceProductName = string.IsNullOrEmpty(_inputSettings.SelectedTwainSource)
+				_inputSettings.TwainSource = string.IsNullOrEmpty(_inputSettings.TwainSource)
 					? string.Empty
-					: _twainSourcesList.Find(new Predicate<TwainSourceViewModel>(x => x.ProductName == _inputSettings.SelectedTwainSource)).Source.ProductName;
+					: _twainSourcesList.Find(new Predicate<TwainSourceViewModel>(x => x.SourceName == _inputSettings.TwainSource)).SourceInfo.Name;
 			}
 			
-			_inputSettings.UseTwainSuppressDriverUi = SuppressDriverUi;
+			_inputSettings.SuppressDriverUi = SuppressDriverUi;
 
 			// Capability values are written only when the driver UI is suppressed. Otherwise the
 			// previously stored scan values, UseDeviceCapabilities and UseADF stay as they were.
@@ -397,11 +397,11 @@ namespace ZallaLor.Client.UserControls.ViewModels
 				_inputSettings.UseDeviceCapabilities = UseDeviceCapabilities;
 				_inputSettings.ScanSize = SelectedSize;
 				_inputSettings.ScanResolution = SelectedResolution;
-				_inputSettings.ScanPictureType = SelectedType;
+				_inputSettings.ScanType = SelectedType;
 				_inputSettings.ScanOrientation = SelectedOrientation;
-				_inputSettings.SwitchScanSourceSizes = DefaultOrScanProfiles;
+				_inputSettings.DefaultOrScanProfiles = DefaultOrScanProfiles;
 				_inputSettings.ScanSides = SelectedSides;
-				_inputSettings.ScanColors = SelectedColor;
+				_inputSettings.ScanColor = SelectedColor;
 				_inputSettings.UseADF = false;
 			}
 			else if (SuppressDriverUi && UseAdf)
@@ -410,12 +410,12 @@ namespace ZallaLor.Client.UserControls.ViewModels
 				_inputSettings.UseADF = true;
 			}
 
-			_inputSettings.ExcludedExtensions = ExcludedExtensions;
-			_inputSettings.ExcludedFiles = ExcludedFiles;
+			_inputSettings.OutlookPluginExcludedExtensions = ExcludedExtensions;
+			_inputSettings.OutlookPluginExcludedFiles = ExcludedFiles;
 			// The settings are written twice, first through the helper and then through the
 			// injected persistence when it is present.
 			PersistHelper.SaveAboutUserSettings(_inputSettings);
-			_inputSettingsPersistence?.SaveChanges(_inputSettings);
+			_inputSettingsPersistence?.Persist(_inputSettings);
 		}
 
 		protected override void Initialise()
@@ -429,7 +429,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 			{
 				foreach (var item in _inputSettings.HotFolders)
 				{
-					var f = new HotFolder(item.FolderName) {
+					var f = new HotFolder(item.Name) {
 						Daily = item.Daily,
 						DestinationPath = item.DestinationPath,
 						Weekly = item.Weekly,
@@ -447,10 +447,10 @@ namespace ZallaLor.Client.UserControls.ViewModels
 			if (_inputSettings == null)
 				return;
 			
-			AutoSelectTwainSourceEnabled = _inputSettings.IsTwainSourceEnabled;
-			SuppressDriverUi = _inputSettings.UseTwainSuppressDriverUi;
-			ExcludedExtensions = _inputSettings.ExcludedExtensions;
-			ExcludedFiles = _inputSettings.ExcludedFiles;
+			AutoSelectTwainSourceEnabled = _inputSettings.AutoSelectTwainSourceEnabled;
+			SuppressDriverUi = _inputSettings.SuppressDriverUi;
+			ExcludedExtensions = _inputSettings.OutlookPluginExcludedExtensions;
+			ExcludedFiles = _inputSettings.OutlookPluginExcludedFiles;
 		}
 
 		/// <summary>
@@ -510,7 +510,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 				{
 					// Every change of this flag is announced with the current product name, but
 					// only when a source is selected.
-					EventAggregator.PublishOnUIThreadAsync(new SelectedTwainSourceEventArgs(SelectedSource.ProductName, _suppressDriverUi));
+					EventAggregator.PublishOnUIThreadAsync(new SelectedTwainSourceEventArgs(SelectedSource.SourceName, _suppressDriverUi));
 				}
 				if (_suppressDriverUi)
 				{
@@ -549,11 +549,11 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
 				// Capabilities are read synchronously from the driver before the lists are
 				// rebuilt, so the lists always reflect this source.
-				_GetCapsCore(SelectedSource.Source);
+				_GetCapsCore(SelectedSource.SourceInfo);
 
 				// The saved size, resolution and similar picks are kept only when returning to the
 				// source stored in settings. Any other source starts with empty picks.
-				if (value.ProductName != _inputSettings.SelectedTwainSource)
+				if (value.SourceName != _inputSettings.TwainSource)
 				{
 					ClearSelectedCapabilities();
 				}
@@ -634,10 +634,10 @@ namespace ZallaLor.Client.UserControls.ViewModels
 			if (SelectedSource == null)
 				return false;
 
-			EventAggregator.PublishOnUIThreadAsync(new SelectedTwainSourceEventArgs(SelectedSource.ProductName,
+			EventAggregator.PublishOnUIThreadAsync(new SelectedTwainSourceEventArgs(SelectedSource.SourceName,
 				_suppressDriverUi));
-			return TwainProfileManager.TwainProfiles.Keys.Contains(SelectedSource.ProductName)
-				   || TwainProfileManager.KyoceraTwainProfiles.Keys.Contains(SelectedSource.ProductName);
+			return TwainProfileManager.TwainProfiles.Keys.Contains(SelectedSource.SourceName)
+				   || TwainProfileManager.KyoceraTwainProfiles.Keys.Contains(SelectedSource.SourceName);
 		}
 
 		/// <summary>
@@ -655,12 +655,12 @@ namespace ZallaLor.Client.UserControls.ViewModels
 					for (var i = 0; i < twain.SourcesCount; i++)
 					{
 						var source = new Source();
-						source.Index = i;
-						source.ProductName = twain.GetSourceProductName(i);
+						source.Id = i;
+						source.Name = twain.GetSourceProductName(i);
 						source.ProductFamily = twain.GetSourceProductFamily(i);
 						source.Manufacturer = twain.GetSourceManufacturer(i);
 						source.IsSourceEnabled = false;
-						source.IsDefaultSource = twain.DefaultSourceIndex == i;
+						source.IsDefault = twain.DefaultSourceIndex == i;
 
 						result.Add(new TwainSourceViewModel(source));
 					}
@@ -684,7 +684,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 			{
 				try
 				{
-					twain.SourceIndex = source.Index;
+					twain.SourceIndex = source.Id;
 					twain.OpenDataSource();
 					try
 					{
@@ -1152,5 +1152,8 @@ namespace ZallaLor.Client.UserControls.ViewModels
 		public string AutoLoadFolderCaption => Localization.Resources.Options.Input.AutoLoadFolderCaption;
 
 		public string CreateCaption => Localization.Resources.Options.Input.CreateCaption;
+
+		/// <summary>The folder that loads on its own; the page never deletes it.</summary>
+		private static string AutoLoadFolder => Properties.Resources.AutoLoadFolder;
 	}
 }
