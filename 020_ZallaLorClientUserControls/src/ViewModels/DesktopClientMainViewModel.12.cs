@@ -97,9 +97,9 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
             if (!_compositionThumbnailsUploading.HasValue)
             {
-                _eventAggregator.PublishOnUIThread(new StatusBarMessageEvent(StatusBarSection.Uploading, Strings.UploadingTitle,
+                _eventAggregator.PublishOnUIThread(new StatusBarUpdateEvent((int)StatusbarSection.Uploading, Strings.UploadingTitle,
                     string.Format("", _documentsUploadingCount, Strings.Documents, _compositionUploadingCount, Strings.CompositionsUploading)));
-                _eventAggregator.PublishOnUIThread(new StatusBarMessageEvent(StatusBarSection.Uploaded, Strings.UploadedTitle,
+                _eventAggregator.PublishOnUIThread(new StatusBarUpdateEvent((int)StatusbarSection.Uploaded, Strings.UploadedTitle,
                     string.Format("", _documentsUploadedCount, Strings.Documents, _compositionUploadedCount, Strings.CompositionsUploaded)));
             }
         }
@@ -150,7 +150,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                 return;
             }
 
-            LoadDefaultLayout(CurrentProfile?.Name);
+            LoadDefaultLayout(CurrentProfile?.ProfileName);
 
             if (LicenseInfo.LicenseType != LicenseType.Concurrent)
             {
@@ -217,7 +217,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                 if (CurrentProfile == null)
                 {
                     // Falls back to the first profile, so at least one profile must exist here.
-                    CurrentProfile = _profilesSettings.Profiles[0];
+                    CurrentProfile = _profilesSettings.QualetoProfiles[0];
                 }
 
                 if (CurrentProfile != null && CurrentProfile.UploadMetadata)

@@ -127,7 +127,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
             // The result is null when neither exists.
             SelectedQualetoProfile =
                 GetCurrentProfile()?.ProfileName
-                ?? _profilesSettings.Profiles.FirstOrDefault()?.ProfileName;
+                ?? _profilesSettings.QualetoProfiles.FirstOrDefault()?.ProfileName;
 
             // Fills the template only when a name is remembered and no template is selected yet,
             // so an existing selection is never overwritten.

@@ -246,7 +246,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
             // With no profile chosen, the profile named "Generic" is used and stored as the
             // selection, so it stays selected after this dialog. If neither exists, no file name
             // is returned.
-            var profile = SelectedProfile ?? _profilesSettings.Profiles.Where(x => x.Name == "Generic").FirstOrDefault();
+            var profile = SelectedProfile ?? _profilesSettings.QualetoProfiles.Where(x => x.ProfileName == "Generic").FirstOrDefault();
             SelectedProfile = profile;
             if (SelectedProfile == null)
             {
@@ -585,14 +585,14 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
             // Choosing the profile that is already selected reloads its default layout instead of
             // switching.
-            if (SelectedProfile != null && profileName == SelectedProfile.Name)
+            if (SelectedProfile != null && profileName == SelectedProfile.ProfileName)
             {
-                LoadDefaultLayout(SelectedProfile?.Name);
+                LoadDefaultLayout(SelectedProfile?.ProfileName);
             }
 
             // If no profile has that name the selection becomes null, and the displayed name keeps
             // its old value.
-            SelectedProfile = _profilesSettings?.Profiles.FirstOrDefault(x => x.Name == profileName);
+            SelectedProfile = _profilesSettings?.QualetoProfiles.FirstOrDefault(x => x.ProfileName == profileName);
 
             if (SelectedProfile != null)
                 SelectedProfileName = SelectedProfile.Name;

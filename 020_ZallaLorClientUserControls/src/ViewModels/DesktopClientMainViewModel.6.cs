@@ -516,8 +516,8 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
         private void SetStatusBarPageCount(string documentName, int pageCount)
         {
-            _eventAggregator.PublishOnUIThread(new LicenseInformationEvent(StatusbarSection.DocumentName, DesktopClientMainPage.PageCount, documentName));
-            _eventAggregator.PublishOnUIThread(new LicenseInformationEvent(StatusbarSection.PageCount, DesktopClientMainPage.StatusBarPages, $"{pageCount}"));
+            _eventAggregator.PublishOnUIThread(new StatusBarUpdateEvent((int)StatusbarSection.DocumentName, DesktopClientMainPage.PageCount, documentName));
+            _eventAggregator.PublishOnUIThread(new StatusBarUpdateEvent((int)StatusbarSection.PageCount, DesktopClientMainPage.StatusBarPages, $"{pageCount}"));
         }
         #endregion
 

@@ -1,0 +1,62 @@
+using System.Windows;
+using ZallaLor.Client.Settings;
+using ZallaLor.Client.UserControls.Helpers;
+
+namespace ZallaLor.Client.UserControls.ViewModels
+{
+    // State and names the pieces read as the class's own, written from their callers.
+    public partial class DesktopClientMainViewModel
+    {
+        // The profile in use is the one the profile settings hold as selected.
+        private QualetoProfileBase SelectedProfile
+        {
+            get => _profilesSettings.SelectedProfile;
+            set => _profilesSettings.SelectedProfile = value;
+        }
+
+        private QualetoProfileBase CurrentProfile
+        {
+            get => SelectedProfile;
+            set => SelectedProfile = value;
+        }
+
+        private QualetoProfileBase GetCurrentProfile() => SelectedProfile;
+
+        // The thumbnail the compare view opens: the selected composition page.
+        private ThumbnailViewModelBase SelectedItem => SelectedThumbnail;
+
+        // Turns of the preview in degrees (the rotate buttons add or take 90).
+        private int PreviewImageRotation { get; set; }
+
+        private bool _isSaving;
+        public bool IsSaving
+        {
+            get => _isSaving;
+            set { _isSaving = value; NotifyOfPropertyChange(() => IsSaving); }
+        }
+
+        // The status bar tabs the workspace writes (1, 3, 5 and 9 are the server, templates, upload and download tabs).
+        private enum StatusbarSection { Uploading = 5, DocumentName = 6, PageCount = 7, Uploaded = 8 }
+
+        // Where the captured signature, initials and stamp images stand: the client cache the toolbox controls read.
+        private static class DesktopClientApplicationReuseSettings
+        {
+            public static string SignatureImageFilename => SettingsHelper.PortalCachePath("sign.png");
+            public static string InitialsImageFilename => SettingsHelper.PortalCachePath("sign-p.png");
+            public static string StampImageFilename => SettingsHelper.PortalCachePath("stamp.png");
+        }
+
+        // The workspace's captions: a capture button reads "Add ..." until its image exists.
+        private static class DesktopClientMainPage
+        {
+            public static string CaptureSignature => Properties.Resources.AddSignatureCaption;
+            public static string CapturedSignature => Properties.Resources.Signature;
+            public static string CaptureInitial => Properties.Resources.AddInitialsCaption;
+            public static string CapturedInitial => Properties.Resources.Initials;
+            public static string CaptureStamp => Properties.Resources.AddStampCaption;
+            public static string CapturedStamp => Properties.Resources.Stamp;
+            public static string PageCount => Properties.Resources.DocumentName;
+            public static string StatusBarPages => Properties.Resources.Pages;
+        }
+    }
+}
