@@ -32,6 +32,11 @@ namespace ZallaLor.Client.UserControls.ViewModels.Toolbox
 
         #region Constructors
 
+        /// <summary>
+        /// The one stamp item the stamp controls share.
+        /// </summary>
+        public static StampControlViewModel Instance { get; } = new StampControlViewModel();
+
         public StampControlViewModel()
         {
             // The file is loaded through a memory copy, so the stamp in the cache is not locked

@@ -10,9 +10,9 @@ namespace ZallaLor.Client.UserControls.Views.Toolbox
         {
             this.InitializeComponent();
             
-            // Every stamp control shares the single StampViewModel instance, so settings changed
+            // Every stamp control shares the single StampControlViewModel instance, so settings changed
             // in one show in all.
-            this.DataContext = StampViewModel.Instance;
+            this.DataContext = StampControlViewModel.Instance;
         }
     }
 }
