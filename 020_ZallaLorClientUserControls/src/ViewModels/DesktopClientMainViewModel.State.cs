@@ -1,4 +1,6 @@
+using System.IO;
 using System.Windows;
+using System.Windows.Media.Imaging;
 using ZallaLor.Client.Settings;
 using ZallaLor.Client.UserControls.Helpers;
 
@@ -33,6 +35,20 @@ namespace ZallaLor.Client.UserControls.ViewModels
         {
             get => _isSaving;
             set { _isSaving = value; NotifyOfPropertyChange(() => IsSaving); }
+        }
+
+        // The captured images under the names LoadSignatures and Capture* use; the view shows them as *Image,
+        // and the "Add ..." texts while they are not captured.
+        private BitmapImage Signature { get => SignatureImage; set => SignatureImage = value; }
+        private BitmapImage Initials { get => InitialsImage; set => InitialsImage = value; }
+        private BitmapImage Stamp { get => StampImage; set => StampImage = value; }
+        private bool SignatureNotCaptured { get => SignatureTextVisibility; set => SignatureTextVisibility = value; }
+        private bool InitialsNotCaptured { get => InitialsTextVisibility; set => InitialsTextVisibility = value; }
+        private bool StampNotCaptured { get => StampTextVisibility; set => StampTextVisibility = value; }
+
+        private static class SigningHelper
+        {
+            public static void DeleteSignature(string path) => File.Delete(path);
         }
 
         // The status bar tabs the workspace writes (1, 3, 5 and 9 are the server, templates, upload and download tabs).

@@ -18,14 +18,14 @@ namespace ZallaLor.Client.UserControls.ViewModels
         // Editing mode while a composition page is shown; null leaves the editor read-only.
         public bool? IsCompositionEnabled => CompositionThumbnail != null ? true : null;
 
-        private ToolboxType _selectedToolboxType;
+        // The tool in use is ActiveToolbox (.9).
         public ToolboxType SelectedToolboxType
         {
-            get => _selectedToolboxType;
-            set { _selectedToolboxType = value; NotifyOfPropertyChange(() => SelectedToolboxType); }
+            get => ActiveToolbox;
+            set => ActiveToolbox = value;
         }
 
-        public ToolboxType ToolboxType => SelectedToolboxType;
+        public ToolboxType ToolboxType => ActiveToolbox;
 
         public void AddToolboxItem(ToolboxType type) => SelectedToolboxType = type;
 
