@@ -1,6 +1,7 @@
 using System;
 using Microsoft.Win32;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 
 namespace ZallaLor.Client.UserControls.Helpers
@@ -46,6 +47,20 @@ namespace ZallaLor.Client.UserControls.Helpers
         }
 
         public static List<string> DrivesToFilter = new List<string>();
+
+        /// <summary>
+        /// The folder itself when its drive is not filtered, else the root of the first ready drive that is not.
+        /// </summary>
+        public static DirectoryInfo GetFirstDirectoryInfoInDrivesNotMatch(List<string> drivesToFilter, string path)
+        {
+            if (!drivesToFilter.Any(drive => path.StartsWith(drive, StringComparison.OrdinalIgnoreCase)))
+            {
+                return new DirectoryInfo(path);
+            }
+
+            return DriveInfo.GetDrives().Where(d => d.IsReady).Select(d => d.RootDirectory)
+                .FirstOrDefault(root => !drivesToFilter.Contains(root.FullName, StringComparer.OrdinalIgnoreCase));
+        }
 
         private static List<string> GetDriveList(List<double> numbers, double target)
         {

@@ -15,7 +15,6 @@ namespace ZallaLor.Client.UserControls.Views.Toolbox
     using ZallaLor.Client.Networking;
     using ZallaLor.Client.UserControls.Helpers;
     using ZallaLor.Client.UserControls.ViewModels.Toolbox;
-    using ZallaLor.SystemTypes.Tools;
     using Telerik.Windows.Controls;
     using Telerik.Windows.Controls.FileDialogs;
 
@@ -116,7 +115,7 @@ namespace ZallaLor.Client.UserControls.Views.Toolbox
                 // Without a SigningViewModel as data context the file is still written but nothing
                 // reloads it.
                 var model = this.DataContext as SigningViewModel;
-                model?.ReloadSignature();
+                model?.SignaturesChanged();
 
                 this.Close();
             }
@@ -124,14 +123,14 @@ namespace ZallaLor.Client.UserControls.Views.Toolbox
             {
                 // A locked or inaccessible target leaves the window open, and the background image
                 // stays hidden because the reset above was skipped.
-                MessageBox.Show(Application.Current.Resources[Consts.Signing] as string, Application.Current.Resources[Consts.OpenFileLocked] as string, this);
+                SafeExecuter.ShowMessageBox(Application.Current.Resources[Consts.Signing] as string, Application.Current.Resources[Consts.OpenFileLocked] as string, this, null);
             }
             catch (Exception ex)
             {
                 // Any other failure is logged and shown with the full exception text; the window
                 // stays open.
                 Logger.Error(ex.ToString());
-                MessageBox.Show(Application.Current.Resources[Consts.Signing] as string, Application.Current.Resources[Consts.OpenFileError] + "\n" + ex, this);
+                SafeExecuter.ShowMessageBox(Application.Current.Resources[Consts.Signing] as string, Application.Current.Resources[Consts.OpenFileError] + "\n" + ex, this, null);
             }
         }
 
