@@ -41,6 +41,26 @@ namespace ZallaLor.Client.UserControls.ViewModels
             }
         }
 
+        // A page's processing flags applied to its image: DoProcessing (.7) under the names .7/.8 call.
+        private static Bitmap ProcessFlags(Bitmap image, CompositionThumbnailViewModel thumbnail) => DoProcessing(image, thumbnail);
+        private static class ImageHelper
+        {
+            public static Bitmap ApplyImageProcessingFeatures(Bitmap image, CompositionThumbnailViewModel thumbnail) => DoProcessing(image, thumbnail);
+            public static Bitmap CreateThumbnail(Image source, double width, double height) => new Bitmap(source, (int)width, (int)height);
+        }
+
+        // A page image read into memory, so its file stays free.
+        private static class ImageIOQualeto
+        {
+            public static Bitmap LoadNewImage(string path, bool keepFileOpen)
+            {
+                using var file = new Bitmap(path);
+                return new Bitmap(file);
+            }
+        }
+
+        private static class FileHelpers { public static void DeleteFile(string path) => File.Delete(path); }
+
         // Thumbnails and the composition.
         private static class ThumbnailPageReader { public static Document GetDocument(ThumbnailViewModelBase t) => t.Document; }
         private static class ThumbnailDocumentReader { public static Document GetDocument(ThumbnailViewModelBase t) => t.Document; }
