@@ -1,8 +1,11 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Windows;
 using System.Windows.Media.Imaging;
 using ZallaLor.Client.Settings;
+using Caliburn.Micro;
 using ZallaLor.Client.UserControls.Helpers;
+using ZallaLor.Client.UserControls.Interfaces;
 
 namespace ZallaLor.Client.UserControls.ViewModels
 {
@@ -49,6 +52,19 @@ namespace ZallaLor.Client.UserControls.ViewModels
         private static class SigningHelper
         {
             public static void DeleteSignature(string path) => File.Delete(path);
+        }
+
+        // The camera window .2 opens is the one .15 opens (created once, from the container).
+        private CameraViewModel CameraScan => _cameraViewModel ??= IoC.Get<ICameraScreen>() as CameraViewModel;
+
+        // Documents waiting to be saved; the info line tells how many.
+        private readonly List<Document> DocumentQueue = new();
+        public string InfoMessage => DocumentQueue.Count == 0 ? string.Empty : DocumentQueue.Count.ToString();
+
+        // Texts the save checks show by number: no numbered text table exists, so each shows the text it passes.
+        private static class ResourceReader
+        {
+            public static string GetResourceString(int id, string text) => text;
         }
 
         // The status bar tabs the workspace writes (1, 3, 5 and 9 are the server, templates, upload and download tabs).
