@@ -8,5 +8,10 @@ namespace ZallaLor.Client.UserControls
         public static string Confirm => Language.Get();
         public static string ReloadFoldersToolTip => Language.Get();
         public static string ReloadFoldersCaption => Language.Get();
+        public static string ImagesDirectoryPath => Language.Get();
+        public static string ApplicationName => Language.Get();
+        public static string Camera => Language.Get();
+        public static string CameraSnapshotFilePrefixName => Language.Get();
+        public static string SelectCamera => Language.Get();
     }
 }
