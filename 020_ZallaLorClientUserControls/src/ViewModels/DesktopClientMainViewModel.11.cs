@@ -71,8 +71,8 @@ namespace ZallaLor.Client.UserControls.ViewModels
             catch (Exception e)
             {
                 // Any failure is logged and shown in full, and is treated as an invalid licence.
-                Logger.Error(e.ToLogString());
-                MessageService.Instance.ShowMessage(e.ToLogString(), null, null);
+                Logger.Error(e.GetFullExceptionDetails());
+                MessageService.Instance.ShowMessage(e.GetFullExceptionDetails(), null, null);
                 return false;
             }
             finally

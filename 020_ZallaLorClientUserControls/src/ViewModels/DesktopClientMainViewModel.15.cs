@@ -6,6 +6,7 @@ using Qualeto.ConcurrentLicense.Dto;
 using Caliburn.Micro;
 using Braravik.Engine.Standard;
 using ZallaLor.Client.UserControls.Events;
+using ZallaLor.Client.UserControls.Helpers;
 using ZallaLor.Client.UserControls.Interfaces;
 
 namespace ZallaLor.Client.UserControls.ViewModels
@@ -44,7 +45,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                             if (!AuthenticationValidator.ValidateAuthentication(_authenticationScreen, false, true, false))
                                 return false;
 
-                            if (string.IsNullOrEmpty(_authenticationScreen.Password.MakeSecureStringToString()))
+                            if (string.IsNullOrEmpty(_authenticationScreen.Password.AsPlainText()))
                                 return false;
 
                             responseResult = await LoginTaskFactory.StartLogin(LoginRequestBuilder.BuildLoginRequest(_authenticationScreen.Username, PasswordConverter.ConvertPassword(_authenticationScreen.Password)));
@@ -60,7 +61,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
                     // The null-conditional makes a null password return false here instead of
                     // throwing.
-                    if (string.IsNullOrEmpty(_authenticationScreen.Password?.MakeSecureStringToString()))
+                    if (string.IsNullOrEmpty(_authenticationScreen.Password?.AsPlainText()))
                         return false;
 
                     responseResult = await LoginTaskFactory.StartLogin(LoginRequestBuilder.BuildLoginRequest(_authenticationScreen.Username, PasswordConverter.ConvertPassword(_authenticationScreen.Password)));
@@ -100,7 +101,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                         return false;
 
                     // Checks for null first because the password may be null on this path.
-                    if (_authenticationScreen.Password == null || string.IsNullOrEmpty(_authenticationScreen.Password.MakeSecureStringToString()))
+                    if (_authenticationScreen.Password == null || string.IsNullOrEmpty(_authenticationScreen.Password.AsPlainText()))
                         return false;
 
                     responseResult = await LoginTaskFactory.StartLogin(LoginRequestBuilder.BuildLoginRequest(_authenticationScreen.Username, PasswordConverter.ConvertPassword(_authenticationScreen.Password)));

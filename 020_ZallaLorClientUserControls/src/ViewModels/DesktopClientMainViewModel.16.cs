@@ -165,8 +165,8 @@ namespace ZallaLor.Client.UserControls.ViewModels
                 catch (Exception e)
                 {
                     IsSaving = false;
-                    Logger.Error(e.ToFormattedString());
-                    Logger2.LogError(ActionBuilder.Build(), e.ToFormattedString(), DialogOptionsProvider.GetOptions(), null);
+                    Logger.Error(e.ProcessException());
+                    Logger2.LogError(ActionBuilder.Build(), e.ProcessException(), DialogOptionsProvider.GetOptions(), null);
                 }
             }
             finally
@@ -210,8 +210,8 @@ namespace ZallaLor.Client.UserControls.ViewModels
             }
             catch (Exception e)
             {
-                Logger.Error(e.ToFormattedString());
-                Logger2.LogError(ActionBuilder.Build(), e.ToFormattedString(), DialogOptionsProvider.GetOptions(), null);
+                Logger.Error(e.ProcessException());
+                Logger2.LogError(ActionBuilder.Build(), e.ProcessException(), DialogOptionsProvider.GetOptions(), null);
             }
         }
     }

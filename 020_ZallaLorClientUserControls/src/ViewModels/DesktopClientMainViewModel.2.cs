@@ -442,11 +442,11 @@ namespace ZallaLor.Client.UserControls.ViewModels
             {
                 // A failure is logged and shown but not rethrown, so the remaining hot folders
                 // still start.
-                Logger.Error(ex.ToSummaryStringWithStackTrace());
+                Logger.Error(ex.GetFullExceptionDetails());
                 RadWindow.Alert(new DialogParameters
                 {
                     Header = DisplayName,
-                    Content = $"{Resources.WatchFolderFailure}{Environment.NewLine}{ex.ToSummaryStringWithStackTrace()}",
+                    Content = $"{Resources.WatchFolderFailure}{Environment.NewLine}{ex.GetFullExceptionDetails()}",
                     Owner = Owner
                 });
             }

@@ -643,7 +643,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
             // A null or empty name, for example from a cancelled or blocked dialog, gives null and
             // not an empty list.
-            if (fileName.IsEmpty())
+            if (string.IsNullOrEmpty(fileName))
             {
                 return null;
             }
@@ -785,7 +785,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
         {
             var fileName = GetUploadFileName(save, saveFormat);
 
-            if (fileName.IsEmpty())
+            if (string.IsNullOrEmpty(fileName))
             {
                 return null;
             }
@@ -829,7 +829,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
         {
             var fileName = GetUploadFileNameInBackground(save, saveFormat, SelectedQualetoTemplate, SelectedQualetoProfile);
 
-            if (fileName.IsEmpty())
+            if (string.IsNullOrEmpty(fileName))
             {
                 return null;
             }

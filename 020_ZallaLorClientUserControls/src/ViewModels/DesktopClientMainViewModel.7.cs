@@ -69,7 +69,7 @@ namespace ZallaLor.Client.UserControls.ViewModels {
                     newHeight = value?.Height ?? 0;
                     newWidth = value?.Width ?? 0;
                 } catch (Exception ex) {
-                    Logger.Error(ex.PrepareMessage());
+                    Logger.Error(ex.ProcessException());
                 }
 
                 PreviewImage?.Dispose();
@@ -249,8 +249,8 @@ namespace ZallaLor.Client.UserControls.ViewModels {
                 try {
                     _configure.OcrLanguage = new[] { (Braravik.Engine.Standard.Models.OcrLanguage)Enum.Parse(typeof(Braravik.Engine.Standard.Models.OcrLanguage), _selectedOcrLanguage) };
                 } catch (Exception ex) {
-                    Logger.Error(ex.PrepareMessage());
-                    MessageBox.Show(ex.PrepareMessage() + Environment.NewLine + UserControlsLanguage.Instance.Please_install_the_language_from_the_ProgramData_OCR4_Folder, "Info", MessageBoxButton.OK);
+                    Logger.Error(ex.ProcessException());
+                    MessageBox.Show(ex.ProcessException() + Environment.NewLine + UserControlsLanguage.Instance.Please_install_the_language_from_the_ProgramData_OCR4_Folder, "Info", MessageBoxButton.OK);
                 }
 
                 NotifyOfPropertyChange(() => SelectedOcrLanguage);
