@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Drawing;
 using System.IO;
 using System.Windows;
 using System.Windows.Media.Imaging;
@@ -53,6 +54,16 @@ namespace ZallaLor.Client.UserControls.ViewModels
         {
             public static void DeleteSignature(string path) => File.Delete(path);
         }
+
+        // The lists and the selection under the names .19 reads.
+        private BindableCollection<ThumbnailViewModel> ThumbnailViewModels => Thumbnails;
+        private BindableCollection<ThumbnailViewModel> SelectedThumbnailViewModels => SelectedThumbnails;
+        private BindableCollection<CompositionThumbnailViewModel> CompositionThumbnailViewModels => CompositionThumbnails;
+        private BindableCollection<CompositionThumbnailViewModel> SelectedCompositionThumbnailViewModels => SelectedCompositionThumbnails;
+        private CompositionThumbnailViewModel SelectedCompositionThumbnail { get => SelectedThumbnail; set => SelectedThumbnail = value; }
+        private DocumentManager DocumentManager => _documentManager;
+        private void NotifyCompositionThumbnailsChanged() => NotifyOfPropertyChange(() => CompositionThumbnails);
+        private void SetPreviewImage(int angle, bool cumulative, Bitmap image) => RotateFlipPreviewImage(angle, cumulative, image);
 
         // The camera window .2 opens is the one .15 opens (created once, from the container).
         private CameraViewModel CameraScan => _cameraViewModel ??= IoC.Get<ICameraScreen>() as CameraViewModel;
