@@ -39,7 +39,13 @@ public enum SaveFormat
     Docx,
     Xlsx,
     Jpeg,
-    Png
+    Png,
+    // The workspace's further formats (PDF/A, searchable PDF/A, text, GIF) and "none chosen".
+    PdfA,
+    SearchablePdfA,
+    Txt,
+    Gif,
+    None
 }
 
 public enum UploadOption

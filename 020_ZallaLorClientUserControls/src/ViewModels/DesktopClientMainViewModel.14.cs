@@ -245,7 +245,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
                 // When the backing file is gone or the composition is busy, the current preview is
                 // kept unchanged.
-                if (!FileHelper.FileExists(DocumentNameProvider.GetFileName(CompositionDocumentReader.GetDocument(thumbnail))))
+                if (!System.IO.File.Exists(DocumentNameProvider.GetFileName(CompositionDocumentReader.GetDocument(thumbnail))))
                 {
                     return;
                 }
@@ -294,7 +294,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                 }
                 else
                 {
-                    if (!FileHelper.FileExists(DocumentNameProvider.GetFileName(document)))
+                    if (!System.IO.File.Exists(DocumentNameProvider.GetFileName(document)))
                     {
                         return;
                     }

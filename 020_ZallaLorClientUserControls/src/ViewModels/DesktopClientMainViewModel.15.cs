@@ -169,7 +169,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
             _dock = helpers.FindName("Dock") as Telerik.Windows.Controls.RadDocking;
 
             // Writes a default layout only when no layout file exists at the layout path.
-            if (!FileHelper.FileExists(ExecutionContextProvider.GetLayoutPath()))
+            if (!System.IO.File.Exists(ExecutionContextProvider.GetLayoutPath()))
             {
                 // The flag is true only while the default layout is being written, and the finally
                 // block clears it even if loading throws.

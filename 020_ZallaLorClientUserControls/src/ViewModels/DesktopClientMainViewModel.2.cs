@@ -22,6 +22,8 @@ using ZallaLor.Client.UserControls.Helpers;
 using ZallaLor.Client.UserControls.Interfaces;
 using ZallaLor.Client.UserControls.Properties;
 using ZallaLor.Common;
+using Directory = System.IO.Directory;
+using Path = System.IO.Path;
 using ZallaLor.SystemTypes;
 using ZallaLor.WebService.Json.Dto;
 using Telerik.Windows.Controls;
@@ -223,7 +225,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
         public void SaveSearchablePdfCommandExecute(object obj)
         {
-            SaveFilesAs(SaveFormat.PDFA);
+            SaveFilesAs(SaveFormat.PdfA);
         }
 
         public void SaveAsPdfCommandExecute(object obj)
@@ -260,7 +262,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                 InitialDirectory = directoryName,
                 ExpandToCurrentDirectory = true,
                 DefaultExt = ".txt",
-                Filter = saveFormat == SaveFormat.TXT ? Resources.SupportedTextFilter :
+                Filter = saveFormat == SaveFormat.Txt ? Resources.SupportedTextFilter :
                     saveFormat == SaveFormat.Xlsx ? Resources.SupportedExcelFilter :
                     saveFormat == SaveFormat.Docx ? Resources.SupportedWordFilter :
                     saveFormat == SaveFormat.Pdf ? Resources.SupportedPdfFilter : Resources.SupportedTextFilter,
@@ -312,7 +314,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
         {
             // Word, Excel and text are exported by streaming and awaited. All other formats are
             // handed to a background save that is not awaited here.
-            if (saveFormat == SaveFormat.Docx || saveFormat == SaveFormat.Xlsx || saveFormat == SaveFormat.TXT)
+            if (saveFormat == SaveFormat.Docx || saveFormat == SaveFormat.Xlsx || saveFormat == SaveFormat.Txt)
             {
                 foreach (var document in documents)
                 {

@@ -14,6 +14,8 @@ using ZallaLor.Client.Settings;
 using ZallaLor.Client.UserControls.Events;
 using ZallaLor.Client.UserControls.Interfaces;
 using ZallaLor.Common;
+using Directory = System.IO.Directory;
+using Path = System.IO.Path;
 using ZallaLor.Ui.Common;
 using ServiceStack;
 

@@ -664,7 +664,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
         /// </summary>
         private void LoadLicenseFile()
         {
-            var hasLocalLicense = FileHelper.FileExists(QualetoConstants.QualetoLicenseFileName);
+            var hasLocalLicense = System.IO.File.Exists(QualetoConstants.QualetoLicenseFileName);
 
             _qualetoLicense = new QualetoLicense(false);
 
