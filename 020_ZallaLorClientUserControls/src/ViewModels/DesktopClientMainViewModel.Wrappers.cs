@@ -101,6 +101,29 @@ namespace ZallaLor.Client.UserControls.ViewModels
         private static class CompositionThumbnailEditState { public static bool IsEdited(CompositionThumbnailViewModel t) => t.CompositionType == CompositionType.Edited; }
         private static class CropModeReader { public static int GetCropMode(DesktopClientMainViewModel vm) => vm.CropEnabled ? 0 : 1; }
 
+        // Questions and messages through SafeExecuter (on the UI thread, over the window when one is given).
+        private static string YesLabel => Properties.Resources.Yes;
+        private static string NoLabel => Properties.Resources.No;
+        private static class DialogShower
+        {
+            public static void ShowConfirmation(object owner, string question, Action yes, Action no, string caption, string yesText, string noText) =>
+                SafeExecuter.ShowQuestion(caption ?? Properties.Resources.ApplicationTitle, question, yes, no, SafeExecuter.QuestionOptions, yesText, noText);
+        }
+        private sealed class MessageService
+        {
+            public static MessageService Instance { get; } = new MessageService();
+            public void ShowMessage(string message, string caption, object owner) => SafeExecuter.ShowMessageBox(caption ?? Properties.Resources.ApplicationTitle, message, owner, null);
+        }
+        private static class MessageBoxNotify
+        {
+            public static void Error(string caption, Exception exception, string details, object owner) => SafeExecuter.ShowMessageBox(caption, exception, owner, null);
+        }
+        private static class LogUtility
+        {
+            public static void Info(string message) => Logger.Info(message);
+            public static void Info(string source, string message) => Logger.Info("{0}: {1}", source, message);
+        }
+
         // Messages and logging.
         private static class ExceptionFormatter { public static string GetMessage(Exception e) => e.Message; public static string FormatException(object response) => response?.ToString(); }
         private static class LogWriter { public static void Error(ILogger logger, string message) => logger.Error(message); }
