@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Windows;
 using System.Windows.Media.Imaging;
 using ZallaLor.Client.Settings;
@@ -64,6 +65,22 @@ namespace ZallaLor.Client.UserControls.ViewModels
         private DocumentManager DocumentManager => _documentManager;
         private void NotifyCompositionThumbnailsChanged() => NotifyOfPropertyChange(() => CompositionThumbnails);
         private void SetPreviewImage(int angle, bool cumulative, Bitmap image) => RotateFlipPreviewImage(angle, cumulative, image);
+
+        // Layouts: the user's own file (005's Layout.config); the default one is a profile's layout file, a path
+        // passed, or 005's DefaultLayout.config. A reset drops the user's file and loads the default.
+        private static string GetLayoutPath() => ZallaLor.Client.Common.Constants.DesktopClientLayoutFileName;
+        private static class ExecutionContextProvider { public static string GetLayoutPath() => ZallaLor.Client.Common.Constants.DesktopClientLayoutFileName; }
+
+        private void LoadDefaultLayout(string profileOrPath) =>
+            LoadDock(File.Exists(profileOrPath) ? profileOrPath
+                : _profilesSettings.QualetoProfiles.FirstOrDefault(p => p.ProfileName == profileOrPath)?.LayoutFileName
+                  ?? ZallaLor.Client.Common.Constants.DesktopClientDefaultLayoutFileName);
+
+        private void OnResetScreenLayout(string layoutPath)
+        {
+            File.Delete(layoutPath);
+            LoadDefaultLayout(null);
+        }
 
         // The camera window .2 opens is the one .15 opens (created once, from the container).
         private CameraViewModel CameraScan => _cameraViewModel ??= IoC.Get<ICameraScreen>() as CameraViewModel;
