@@ -82,6 +82,14 @@ namespace ZallaLor.Client.UserControls.ViewModels
             LoadDefaultLayout(null);
         }
 
+        // The title of the save messages and the client's temp folder (005's).
+        private static string ProductName => Properties.Resources.ApplicationTitle;
+        private sealed class ZallaLorPaths
+        {
+            public static ZallaLorPaths Instance { get; } = new ZallaLorPaths();
+            public string TempClientFolder => ZallaLor.Client.Common.Constants.TempFolder;
+        }
+
         // The camera window .2 opens is the one .15 opens (created once, from the container).
         private CameraViewModel CameraScan => _cameraViewModel ??= IoC.Get<ICameraScreen>() as CameraViewModel;
 
