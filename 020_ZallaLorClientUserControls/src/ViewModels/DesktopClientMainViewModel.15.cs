@@ -26,11 +26,11 @@ namespace ZallaLor.Client.UserControls.ViewModels
                 if (string.IsNullOrEmpty(ConcurrentSessionAccessor.GetConcurrentSessionSettings(_concurrentSessionSettings))
                     || string.IsNullOrEmpty(ConcurrentSessionChecker.GetConcurrentSessionId(_concurrentSessionSettings)))
                 {
-                    if (!string.IsNullOrEmpty(_authenticationScreen.Username)
+                    if (!string.IsNullOrEmpty(_authenticationScreen.UserName)
                         && !string.IsNullOrEmpty(PasswordConverter.ConvertPassword(_authenticationScreen.Password))
                         && !LoginStateReader.IsLoginPending((LoginViewModel)_authenticationScreen))
                     {
-                        responseResult = await LoginTaskFactory.StartLogin(LoginRequestBuilder.BuildLoginRequest(_authenticationScreen.Username, PasswordConverter.ConvertPassword(_authenticationScreen.Password)));
+                        responseResult = await LoginTaskFactory.StartLogin(LoginRequestBuilder.BuildLoginRequest(_authenticationScreen.UserName, PasswordConverter.ConvertPassword(_authenticationScreen.Password)));
 
                         // Retries until a response is non-null and successful. The only other ways
                         // out are a failed validation or an empty password; there is no retry
@@ -48,7 +48,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                             if (string.IsNullOrEmpty(_authenticationScreen.Password.AsPlainText()))
                                 return false;
 
-                            responseResult = await LoginTaskFactory.StartLogin(LoginRequestBuilder.BuildLoginRequest(_authenticationScreen.Username, PasswordConverter.ConvertPassword(_authenticationScreen.Password)));
+                            responseResult = await LoginTaskFactory.StartLogin(LoginRequestBuilder.BuildLoginRequest(_authenticationScreen.UserName, PasswordConverter.ConvertPassword(_authenticationScreen.Password)));
                         }
 
                         return true;
@@ -64,7 +64,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                     if (string.IsNullOrEmpty(_authenticationScreen.Password?.AsPlainText()))
                         return false;
 
-                    responseResult = await LoginTaskFactory.StartLogin(LoginRequestBuilder.BuildLoginRequest(_authenticationScreen.Username, PasswordConverter.ConvertPassword(_authenticationScreen.Password)));
+                    responseResult = await LoginTaskFactory.StartLogin(LoginRequestBuilder.BuildLoginRequest(_authenticationScreen.UserName, PasswordConverter.ConvertPassword(_authenticationScreen.Password)));
 
                     while (responseResult == null || !LoginResponseChecker.IsSuccessful(responseResult))
                     {
@@ -76,7 +76,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                         if (!AuthenticationValidator.ValidateAuthentication(_authenticationScreen, false, true, false))
                             return false;
 
-                        responseResult = await LoginTaskFactory.StartLogin(LoginRequestBuilder.BuildLoginRequest(_authenticationScreen.Username, PasswordConverter.ConvertPassword(_authenticationScreen.Password)));
+                        responseResult = await LoginTaskFactory.StartLogin(LoginRequestBuilder.BuildLoginRequest(_authenticationScreen.UserName, PasswordConverter.ConvertPassword(_authenticationScreen.Password)));
                     }
 
                     return true;
@@ -85,12 +85,12 @@ namespace ZallaLor.Client.UserControls.ViewModels
                 // With a stored concurrent session, login uses the session settings and session id
                 // instead of user credentials when no username or password is available or a login
                 // is pending.
-                if (string.IsNullOrEmpty(_authenticationScreen.Username)
+                if (string.IsNullOrEmpty(_authenticationScreen.UserName)
                     || _authenticationScreen.Password == null
                     || LoginStateReader.IsLoginPending((LoginViewModel)_authenticationScreen))
                     responseResult = await LoginTaskFactory.StartLogin(LoginRequestBuilder.BuildLoginRequest(ConcurrentSessionAccessor.GetConcurrentSessionSettings(_concurrentSessionSettings), ConcurrentSessionChecker.GetConcurrentSessionId(_concurrentSessionSettings)));
                 else
-                    responseResult = await LoginTaskFactory.StartLogin(LoginRequestBuilder.BuildLoginRequest(_authenticationScreen.Username, PasswordConverter.ConvertPassword(_authenticationScreen.Password)));
+                    responseResult = await LoginTaskFactory.StartLogin(LoginRequestBuilder.BuildLoginRequest(_authenticationScreen.UserName, PasswordConverter.ConvertPassword(_authenticationScreen.Password)));
 
                 while (responseResult == null || !LoginResponseChecker.IsSuccessful(responseResult))
                 {
@@ -104,7 +104,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                     if (_authenticationScreen.Password == null || string.IsNullOrEmpty(_authenticationScreen.Password.AsPlainText()))
                         return false;
 
-                    responseResult = await LoginTaskFactory.StartLogin(LoginRequestBuilder.BuildLoginRequest(_authenticationScreen.Username, PasswordConverter.ConvertPassword(_authenticationScreen.Password)));
+                    responseResult = await LoginTaskFactory.StartLogin(LoginRequestBuilder.BuildLoginRequest(_authenticationScreen.UserName, PasswordConverter.ConvertPassword(_authenticationScreen.Password)));
                 }
 
                 return true;

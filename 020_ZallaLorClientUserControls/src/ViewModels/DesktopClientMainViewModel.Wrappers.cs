@@ -4,9 +4,14 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
+using System.Security;
 using System.Threading.Tasks;
 using Caliburn.Micro;
 using NLog;
+using Qualeto.ConcurrentLicense;
+using Qualeto.ConcurrentLicense.Dto;
+using ZallaLor.Client.Settings.Interfaces;
+using ZallaLor.SystemTypes.Interfaces;
 using ZallaLor.Client.UserControls.Events;
 using ZallaLor.Client.UserControls.Helpers;
 
@@ -124,8 +129,20 @@ namespace ZallaLor.Client.UserControls.ViewModels
             public static void Info(string source, string message) => Logger.Info("{0}: {1}", source, message);
         }
 
+        // Login to the concurrent licence server (012's ConcurrentLicenseApi) with the screen's or the stored credentials.
+        private static class LoginRequestBuilder { public static (string UserName, string Password) BuildLoginRequest(string userName, string password) => (userName, password); }
+        private static class LoginTaskFactory { public static Task<LoginResponse> StartLogin((string UserName, string Password) request) => ConcurrentLicenseApi.LoginAsync(request.UserName, request.Password); }
+        private static class LoginResponseChecker { public static bool IsSuccessful(LoginResponse response) => response.Success; }
+        private static class PasswordConverter { public static string ConvertPassword(SecureString password) => password.AsPlainText(); }
+        private static class ConcurrentSessionAccessor { public static string GetConcurrentSessionSettings(IConcurrentSessionSettings settings) => settings.Username; }
+        private static class ConcurrentSessionChecker { public static string GetConcurrentSessionId(IConcurrentSessionSettings settings) => settings.Password; }
+        private static class AuthenticationValidator
+        {
+            public static bool ValidateAuthentication(IAuthenticationScreen screen, bool showDomain, bool showRememberMe, bool isFailedLogin) => screen.ShowLogin(showDomain, showRememberMe, isFailedLogin);
+        }
+
         // Messages and logging.
-        private static class ExceptionFormatter { public static string GetMessage(Exception e) => e.Message; public static string FormatException(object response) => response?.ToString(); }
+        private static class ExceptionFormatter { public static string GetMessage(Exception e) => e.Message; public static string FormatException(LoginResponse response) => response?.Message; }
         private static class LogWriter { public static void Error(ILogger logger, string message) => logger.Error(message); }
         private static class ActionBuilder { public static string Build() => nameof(DesktopClientMainViewModel); }
         private static class DialogOptionsProvider { public static string GetDefault() => Properties.Resources.ApplicationTitle; public static string GetOptions() => GetDefault(); }
