@@ -103,7 +103,8 @@ namespace ZallaLor.Client.UserControls.ViewModels
         private static class LastPreviewSetter { public static void SetLastPreview(DesktopClientMainViewModel vm, ThumbnailViewModelBase last) => vm._lastPreviewImageVm = last; }
         private static class PageLoader { public static Task LoadAsync(DesktopClientMainViewModel vm, Document document, int page, int displayPage) => vm.LoadPageAsync(document, page, displayPage); }
         private static class EditedPageLoader { public static Task LoadAsync(DesktopClientMainViewModel vm, CompositionThumbnailViewModel t) => vm.LoadEditedPageAsync(t); }
-        private static class CompositionThumbnailEditState { public static bool IsEdited(CompositionThumbnailViewModel t) => t.CompositionType == CompositionType.Edited; }
+        // A page is edited once annotation controls stand on it.
+        private static class CompositionThumbnailEditState { public static bool IsEdited(CompositionThumbnailViewModel t) => t.Children.Count > 0; }
         private static class CropModeReader { public static int GetCropMode(DesktopClientMainViewModel vm) => vm.CropEnabled ? 0 : 1; }
 
         // Questions and messages through SafeExecuter (on the UI thread, over the window when one is given).
@@ -140,6 +141,15 @@ namespace ZallaLor.Client.UserControls.ViewModels
         {
             public static bool ValidateAuthentication(IAuthenticationScreen screen, bool showDomain, bool showRememberMe, bool isFailedLogin) => screen.ShowLogin(showDomain, showRememberMe, isFailedLogin);
         }
+
+        // Busy messages to the main window (SetShowBusyEvent) and the view's wait (ViewBusyEvent).
+        private static class EventArgsFactory { public static SetShowBusyEvent CreateEventArgs(bool isBusy) => new SetShowBusyEvent(isBusy); }
+        private static class EventMessageFactory { public static SetShowBusyEvent Create(bool isBusy, string content) => new SetShowBusyEvent(isBusy, content); }
+        private static class ViewAwaitArgsFactory { public static ViewBusyEvent CreateArgs() => new ViewBusyEvent(); }
+        private static class EventMessageBuilder { public static string Build(string message, string fileName) => $"{message} {fileName}"; }
+        private static class DocumentProcessorSource { public static string GetSavingMessage() => Properties.Resources.SaveDocumentMessage; }
+        private static class SigningDialogLauncher { public static void ShowWindow(IWindowManager windowManager, object screen, object context, IDictionary<string, object> settings) => windowManager.ShowWindow(screen, context, settings); }
+        private static class SplitterPageReader { public static int GetPageIndex(CompositionThumbnailViewModel t) => t.DisplayPageNumber; }
 
         // Messages and logging.
         private static class ExceptionFormatter { public static string GetMessage(Exception e) => e.Message; public static string FormatException(LoginResponse response) => response?.Message; }
