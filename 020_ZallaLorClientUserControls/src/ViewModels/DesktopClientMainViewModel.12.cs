@@ -236,7 +236,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
             }
 
             // Published on every path except the missing-thumbnail return above.
-            await _eventAggregator.PublishOnUIThreadAsync(new DocumentsCountEvent(Documents.Any()));
+            await _eventAggregator.PublishOnUIThreadAsync(new DocumentsChangedEvent(Documents.Any()));
         }
     }
 }

@@ -189,7 +189,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                 // The scanning handler is created once and reused for later scans.
                 if (this._twain == null)
                 {
-                    this._twain = new ScanningHandler(this._eventAggregator, this._inputSettings);
+                    this._twain = new Twain(this._eventAggregator, this._inputSettings);
                 }
 
                 // The scanner writes into this temp file. The catch block below uses the same name

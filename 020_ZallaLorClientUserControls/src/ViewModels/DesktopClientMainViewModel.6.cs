@@ -601,7 +601,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
             set
             {
                 _isCompositionBusy = value;
-                _eventAggregator.PublishOnUIThread(new IsCompositionBusyEvent(_isCompositionBusy));
+                _eventAggregator.PublishOnUIThread(new CompositionBusyStateChangedEvent(_isCompositionBusy));
                 NotifyOfPropertyChange(() => IsCompositionBusy);
             }
         }

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
@@ -88,6 +89,12 @@ namespace ZallaLor.Client.UserControls.ViewModels
         {
             public static ZallaLorPaths Instance { get; } = new ZallaLorPaths();
             public string TempClientFolder => ZallaLor.Client.Common.Constants.TempFolder;
+        }
+
+        // A scan that gave no document.
+        private sealed class ScanningException : Exception
+        {
+            public ScanningException(string message) : base(message) { }
         }
 
         // The camera window .2 opens is the one .15 opens (created once, from the container).
