@@ -91,6 +91,19 @@ namespace ZallaLor.Client.UserControls.ViewModels
             public string TempClientFolder => ZallaLor.Client.Common.Constants.TempFolder;
         }
 
+        // What the composition commands may act on: the selected pages, or all pages when none is selected.
+        private bool CompositionThumbnailsSelected => SelectedCompositionThumbnails.Any();
+        private bool CompositionThumbnailsSelectedOrAllInComposition => CompositionThumbnailsSelected || CompositionThumbnails?.Any() == true;
+
+        // The licence holder last read from the licence (its Pro flag and features).
+        private Qualeto.CSCommon.Licensing.LicenseHolderDto LicenseTypeDto { get; set; }
+
+        // The capture buttons' texts.
+        private string _captureSignatureText, _captureInitialText, _captureStampText;
+        public string CaptureSignatureText { get => _captureSignatureText; set { _captureSignatureText = value; NotifyOfPropertyChange(() => CaptureSignatureText); } }
+        public string CaptureInitialText { get => _captureInitialText; set { _captureInitialText = value; NotifyOfPropertyChange(() => CaptureInitialText); } }
+        public string CaptureStampText { get => _captureStampText; set { _captureStampText = value; NotifyOfPropertyChange(() => CaptureStampText); } }
+
         // A scan that gave no document.
         private sealed class ScanningException : Exception
         {
