@@ -11,6 +11,7 @@ using Caliburn.Micro;
 using ZallaLor.Client.Common;
 using ZallaLor.Client.UserControls.Events;
 using ZallaLor.Client.UserControls.Interfaces;
+using ZallaLor.Client.UserControls.Helpers;
 using ZallaLor.Client.UserControls.ViewModels;
 using ZallaLor.Client.UserControls.Views.Toolbox;
 using Telerik.Windows.Controls;
