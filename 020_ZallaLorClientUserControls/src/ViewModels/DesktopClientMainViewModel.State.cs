@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Media.Imaging;
 using ZallaLor.Client.Settings;
@@ -103,6 +104,17 @@ namespace ZallaLor.Client.UserControls.ViewModels
         public string CaptureSignatureText { get => _captureSignatureText; set { _captureSignatureText = value; NotifyOfPropertyChange(() => CaptureSignatureText); } }
         public string CaptureInitialText { get => _captureInitialText; set { _captureInitialText = value; NotifyOfPropertyChange(() => CaptureInitialText); } }
         public string CaptureStampText { get => _captureStampText; set { _captureStampText = value; NotifyOfPropertyChange(() => CaptureStampText); } }
+
+        // A failed upload is logged and shown over the main window.
+        private Task HandleUploadException(Exception exception)
+        {
+            Logger.Error(exception);
+            SafeExecuter.ShowMessageBox(Properties.Resources.ApplicationTitle, exception, Owner, null);
+            return Task.CompletedTask;
+        }
+
+        // The composition list shows its pages' new thumbnails.
+        private void UpdateThumbnails() => NotifyOfPropertyChange(() => CompositionThumbnails);
 
         // A scan that gave no document.
         private sealed class ScanningException : Exception
