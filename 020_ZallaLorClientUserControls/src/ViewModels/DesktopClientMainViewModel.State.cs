@@ -116,6 +116,11 @@ namespace ZallaLor.Client.UserControls.ViewModels
         // The composition list shows its pages' new thumbnails.
         private void UpdateThumbnails() => NotifyOfPropertyChange(() => CompositionThumbnails);
 
+        // .15's start: the preview shown again, the composition list refreshed, the view attached.
+        private Task DisplayImageViewAsync(ThumbnailViewModelBase last) => LoadPreviewImageAsync(last);
+        private void RefreshCompositionThumbnails() => UpdateThumbnails();
+        private bool IsViewReady() => GetView() != null;
+
         // A scan that gave no document.
         private sealed class ScanningException : Exception
         {
