@@ -78,6 +78,10 @@ namespace ZallaLor.Client.Settings
             UseADF = GetValue("useadf", false);
             OutlookPluginExcludedExtensions = Element("outlookpluginexcludedextensions");
             OutlookPluginExcludedFiles = Element("outlookpluginexcludedfiles");
+            ExcludedDirectories = Element("excludeddirectories")?.Split(';');
+            // Not "excludedextensions": that name is a hot folder's child, which the lookup would find too.
+            ExcludedExtensions = Element("excludedscanextensions")?.Split(';');
+            InputMethodIsCamera = GetValue("inputmethodiscamera", false);
             LastFileOpenLocation = Element("lastfileopenlocation");
             TargetFolder = Element("targetfolder");
             MultiPageScanningLegacySources = Element("multipagescanninglegacy");
@@ -128,6 +132,9 @@ namespace ZallaLor.Client.Settings
             DefaultOrScanProfiles = inputSettings.DefaultOrScanProfiles;
             OutlookPluginExcludedExtensions = inputSettings.OutlookPluginExcludedExtensions;
             OutlookPluginExcludedFiles = inputSettings.OutlookPluginExcludedFiles;
+            ExcludedDirectories = inputSettings.ExcludedDirectories;
+            ExcludedExtensions = inputSettings.ExcludedExtensions;
+            InputMethodIsCamera = inputSettings.InputMethodIsCamera;
             LastFileOpenLocation = inputSettings.LastFileOpenLocation;
             TargetFolder = inputSettings.TargetFolder;
             MultiPageScanningLegacySources = inputSettings.MultiPageScanningLegacySources;
@@ -195,6 +202,9 @@ namespace ZallaLor.Client.Settings
             Set("useadf", UseADF);
             Set("outlookpluginexcludedextensions", OutlookPluginExcludedExtensions);
             Set("outlookpluginexcludedfiles", OutlookPluginExcludedFiles);
+            Set("excludeddirectories", ExcludedDirectories == null ? null : string.Join(";", ExcludedDirectories));
+            Set("excludedscanextensions", ExcludedExtensions == null ? null : string.Join(";", ExcludedExtensions));
+            Set("inputmethodiscamera", InputMethodIsCamera);
             Set("lastfileopenlocation", LastFileOpenLocation);
             Set("targetfolder", TargetFolder);
             Set("multipagescanninglegacy", MultiPageScanningLegacySources);
@@ -220,6 +230,9 @@ namespace ZallaLor.Client.Settings
         public string ScanType { get; set; }
         public string OutlookPluginExcludedExtensions { get; set; }
         public string OutlookPluginExcludedFiles { get; set; }
+        public string[] ExcludedDirectories { get; set; }
+        public string[] ExcludedExtensions { get; set; }
+        public bool InputMethodIsCamera { get; set; }
         public string LastFileOpenLocation { get; set; }
         public string TargetFolder { get; set; }
         public string MultiPageScanningLegacySources { get; set; }

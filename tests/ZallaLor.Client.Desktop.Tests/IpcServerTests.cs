@@ -45,5 +45,25 @@ namespace ZallaLor.Client.Desktop.Tests
 
             Assert.Equal(file, Assert.Single(repository.Files).FileName);
         }
+
+        [Fact]
+        public void AScannedFileInAnExcludedFolderIsDeletedAndAnExcludedExtensionSkipped()
+        {
+            var excluded = Path.Combine(_root, "tmp");
+            Directory.CreateDirectory(excluded);
+            string Write(string path) { File.WriteAllText(path, "1"); return path; }
+            var inExcluded = Write(Path.Combine(excluded, "a.pdf"));
+            var skipped = Write(Path.Combine(_root, "b.bak"));
+            var kept = Write(Path.Combine(_root, "c.pdf"));
+            var settings = new ZallaLor.Client.Settings.InputSettings { ExcludedDirectories = new[] { excluded }, ExcludedExtensions = new[] { ".bak", ".tmp" } };
+            var repository = new FileRepository(new EventAggregator());
+
+            foreach (var file in new[] { inExcluded, skipped, kept })
+                IpcServer.SendDocuments(repository, file, false, FileSource.ExternalMemory, settings);
+
+            Assert.False(File.Exists(inExcluded));
+            Assert.True(File.Exists(skipped));
+            Assert.Equal(kept, Assert.Single(repository.Files).FileName);
+        }
     }
 }

@@ -206,6 +206,15 @@ public interface IInputSettings : ISettings, ISavable, IVersion
 
     string? OutlookPluginExcludedFiles { get; set; }
 
+    /// <summary>
+    /// Folders and extensions (with the dot) whose scanned-in files are not taken in; stored ";"-separated.
+    /// </summary>
+    string[]? ExcludedDirectories { get; set; }
+
+    string[]? ExcludedExtensions { get; set; }
+
+    bool InputMethodIsCamera { get; set; }
+
     string? LastFileOpenLocation { get; set; }
 
     /// <summary>

@@ -114,9 +114,9 @@ namespace ZallaLor.Client.Desktop.ViewModels
 
         private void WebServiceOnClientConnected(object sender)
         {
-            // The pro state mirrors whether the web service reports a connected scanner. This can
+            // The pro state mirrors the web service's. This can
             // undo the true set in OnViewLoaded.
-            this.IsPro = this._webService.IsScannerConnected;
+            this.IsPro = this._webService.IsPro;
         }
 
         protected override void OnViewLoaded(object view)

@@ -37,6 +37,8 @@ namespace ZallaLor.Client.Networking
 
         public bool IsPro => string.Compare(ServerInformation?.Edition, "Free Edition", StringComparison.InvariantCultureIgnoreCase) == 0;
 
+        public bool IsFormConnected => ServerInformation != null;
+
         #region Events
         public event UserLoggedInEventHandler UserLoggedIn;
         public event UserLoggedOutEventHandler UserLoggedOut;

@@ -19,6 +19,11 @@ namespace ZallaLor.Client.Networking.Interfaces
         string Uri { get; }
         string Username { get; }
         bool IsPro { get; }
+
+        /// <summary>
+        /// True once the server's information was fetched on connecting.
+        /// </summary>
+        bool IsFormConnected { get; }
         JsonServerInformationResponse ServerInformation { get; }
 
         /// <summary>
