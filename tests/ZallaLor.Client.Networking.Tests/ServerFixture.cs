@@ -6,6 +6,10 @@ using System.Net.Sockets;
 using ZallaLor.Client.Networking;
 using ZallaLor.Client.Settings;
 
+// One test class at a time: Mono's runtime has crashed here (in class loading) with the classes' servers and clients
+// running side by side under a loaded machine.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace ZallaLor.Client.Networking.Tests
 {
     /// <summary>
