@@ -27,17 +27,6 @@ namespace ZallaLor.Client.UserControls.ViewModels
         // Connected once the server has answered with its information (set just before ClientConnected is raised).
         private bool IsConnected => _webService?.ServerInformation != null;
 
-        // Logs an error; with a window as its source it is also shown there under the title passed.
-        private static class Logger2
-        {
-            public static void LogError(object source, string message, object title, Exception exception)
-            {
-                Logger.Error(exception, "{0}: {1}", source, message);
-                if (source is Window owner)
-                    RadWindow.Alert(new DialogParameters { Header = title, Content = message, Owner = owner });
-            }
-        }
-
         // The captions .10 shows, read from the resources.
         private static readonly string _StampCaption = Properties.Resources.Stamp;
         private static readonly string _ComparePreviewCaption = Properties.Resources.Compare;
