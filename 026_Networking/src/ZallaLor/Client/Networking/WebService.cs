@@ -17,7 +17,7 @@ using ServiceStack.Text;
 using Resources = ZallaLor.Client.Networking.Properties;
 namespace ZallaLor.Client.Networking
 {
-    public class WebService : IWebService
+    public class WebService : IWebService, IWebSocket
     {
         public const string RequiredHpnVersion = "9.0.1.0";
         public const string RequiredHpnVersionJsonBrowseRequest2 = "9.6.0.0";
@@ -38,6 +38,19 @@ namespace ZallaLor.Client.Networking
         public bool IsPro => string.Compare(ServerInformation?.Edition, "Free Edition", StringComparison.InvariantCultureIgnoreCase) == 0;
 
         public bool IsFormConnected => ServerInformation != null;
+
+        /// <summary>
+        /// The service's own clients; Close drops the connections they hold open (the next call connects anew).
+        /// </summary>
+        public IWebSocket WebSocket => this;
+
+        void IWebSocket.Close()
+        {
+            _uploadClient?.Dispose();
+            _uploadClient = null;
+            _client?.Dispose();
+            _client = null;
+        }
 
         #region Events
         public event UserLoggedInEventHandler UserLoggedIn;

@@ -31,6 +31,11 @@ namespace ZallaLor.Client.Networking.Interfaces
         /// </summary>
         JsonBrowseResponse CurrentFolder { get; }
 
+        /// <summary>
+        /// The connection to the server, closed on exit.
+        /// </summary>
+        IWebSocket WebSocket { get; }
+
         Task CheckWebServiceIsRunning(bool isFailedLogin = false);
         void LogOut();
         Task<GetJsonTemplateInfosResponse> GetTemplateInfosAsync();
