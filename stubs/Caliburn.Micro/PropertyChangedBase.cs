@@ -35,6 +35,11 @@ namespace Caliburn.Micro
             NotifyOfPropertyChange(string.Empty);
         }
 
+        public virtual void OnUIThread(Action action)
+        {
+            action.OnUIThread();
+        }
+
         public virtual void NotifyOfPropertyChange([CallerMemberName] string propertyName = null)
         {
             if (IsNotifying && PropertyChanged != null)

@@ -115,7 +115,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                     // Image processing runs only when the selected template is enabled, the
                     // template does not skip it, and the processing count is above zero. The value
                     // is worked out once and passed to every send path below.
-                    bool imgProcessing = _selectedQualetoTemplate.IsEnabled && !_selectedQualetoTemplate.SkipImageProcessing &&
+                    bool imgProcessing = _selectedQualetoTemplate.IsEnabled && _selectedQualetoTemplate.ImageProcessingEnabled &&
                                          ClientSettings.ImageProcessingCount > 0;
 
                     // The upload screen is created once and reused, so it has to be reset before
@@ -156,7 +156,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                                 {
                                     _documentsUploadedCount = 0;
                                     _compositionUploadedCount = 0;
-                                    SaveLayout();
+                                    SaveLayout(GetLayoutPath());
                                 }
 
                                 // The count is added rather than assigned, so several background
@@ -253,7 +253,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                                 {
                                     _documentsUploadedCount = 0;
                                     _compositionUploadedCount = 0;
-                                    SaveLayout();
+                                    SaveLayout(GetLayoutPath());
                                 }
 
                                 _compositionUploadingCount = _compositionUploadingCount + 1;
@@ -335,7 +335,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                                 {
                                     _documentsUploadedCount = 0;
                                     _compositionUploadedCount = 0;
-                                    SaveLayout();
+                                    SaveLayout(GetLayoutPath());
                                 }
 
                                 _documentsUploadingCount = _documentsUploadingCount + ((IEnumerable<Document>)Documents).Count();

@@ -127,8 +127,8 @@ namespace ZallaLor.Client.UserControls.ViewModels
             // Uses the current profile if there is one, otherwise the first configured profile.
             // The result is null when neither exists.
             SelectedQualetoProfile =
-                GetCurrentProfile()?.ProfileName
-                ?? _profilesSettings.QualetoProfiles.FirstOrDefault()?.ProfileName;
+                GetCurrentProfile()
+                ?? _profilesSettings.QualetoProfiles.FirstOrDefault();
 
             // Fills the template only when a name is remembered and no template is selected yet,
             // so an existing selection is never overwritten.
@@ -163,8 +163,8 @@ namespace ZallaLor.Client.UserControls.ViewModels
             ElementLayoutInitializer.InitializeElement(helpers);
             // The layout is loaded and then saved straight away, before the docking control is
             // looked up.
-            LoadLayout(null, 0);
-            SaveLayout();
+            LoadDock(GetLayoutPath());
+            SaveLayout(GetLayoutPath());
             DocumentManagerBinder2.BindDocumentManager(_documentManager, view as UserControl);
             _dock = helpers.FindName("Dock") as Telerik.Windows.Controls.RadDocking;
 

@@ -167,7 +167,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                         result = documentProcessor.SaveTiff(tmpFileName, "", imageProcessing, 100);
                         break;
                     case SaveFormat.Pdf:
-                        result = documentProcessor.SavePdf(tmpFileName, ref ocrResults, true, "", imageProcessing);
+                        result = documentProcessor.SavePdf(tmpFileName, out ocrResults, true, "", imageProcessing);
                         break;
                     case SaveFormat.Docx:
                         result = documentProcessor.SaveDocx(tmpFileName, ref ocrResults, null);
@@ -210,8 +210,8 @@ namespace ZallaLor.Client.UserControls.ViewModels
         {
             // Image processing runs only when it is not disabled, is enabled, and has at least one
             // process configured.
-            var imgProcessing = !ImageProcessingSettings.IsDisabled && ImageProcessingSettings.IsEnabled
-                                && ImageProcessingSettings.ProcessesCount > 0;
+            var imgProcessing = SelectedQualetoTemplate?.ImageProcessingEnabled == true && SelectedQualetoTemplate.IsEnabled
+                                && ClientSettings.ImageProcessingCount > 0;
 
             if (!await CanSaveAsync())
                 return;

@@ -182,7 +182,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                     {
                         progressWindow = new RadProgressWindow
                         {
-                            Owner = new OwnerFinder().TryGetOwner(this.DisplayName),
+                            Owner = Owner,
                             WindowStartupLocation = WindowStartupLocation.CenterOwner,
                             Message = Resources.ProgressMessageScanning,
                             IsCancelable = true,
@@ -205,7 +205,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                 }
 
                 //Remove any directories outside of documents directory;
-                _uploadScreen?.LoadDocuments(newPaths.Where(x => x.StartsWith(_inputSettings.LastDirectory)).ToArray());
+                _uploadScreen?.LoadDocuments(newPaths.Where(x => x.StartsWith(_inputSettings.LastFileOpenLocation)).ToArray());
             }
             _documentManager.LoadExisting = false;
         }
@@ -254,7 +254,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
             {
                 return null;
             }
-            var directoryName = (SelectedProfile != null && Directory.Exists(SelectedProfile.OutputDirectory)) ? _lastPath : SelectedProfile.OutputDirectory;
+            var directoryName = (SelectedProfile != null && Directory.Exists(SelectedProfile.CompositionDefaultFolder)) ? _lastPath : SelectedProfile.CompositionDefaultFolder;
 
             var saveFileDialog = new RadSaveFileDialog
             {
@@ -400,8 +400,8 @@ namespace ZallaLor.Client.UserControls.ViewModels
                     newFolderWatcher,
                     hotFolder.IsEnabled,
                     hotFolder.AutoLoadFolder,
-                    hotFolder.Filter,
-                    hotFolder.LoadExistingDocuments);
+                    hotFolder.AutoLoadFilter,
+                    hotFolder.AutoLoadExistingDocuments);
             }
         }
 
@@ -424,11 +424,11 @@ namespace ZallaLor.Client.UserControls.ViewModels
                 }
                 if (string.IsNullOrWhiteSpace(filter))
                 {
-                    if (_webService?.ServerInformation?.SupportedInputFileFormats != null)
+                    if (_webService?.ServerInformation?.SupportedDocumentFormats != null)
                     {
                         // Server formats are joined with " | ", so "*.pdf" and "*.tif" give "*.pdf
                         // | *.tif | ". After trimming spaces this becomes "*.pdf | *.tif |".
-                        filter = _webService.ServerInformation.SupportedInputFileFormats.Aggregate(string.Empty, (current, next) => current + next + " | ");
+                        filter = _webService.ServerInformation.SupportedDocumentFormats.Aggregate(string.Empty, (current, next) => current + next + " | ");
                         filter = filter.Trim(new[] { ' ' });
                     }
 
@@ -597,7 +597,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
             SelectedProfile = _profilesSettings?.QualetoProfiles.FirstOrDefault(x => x.ProfileName == profileName);
 
             if (SelectedProfile != null)
-                SelectedProfileName = SelectedProfile.Name;
+                SelectedProfileName = SelectedProfile.ProfileName;
         }
 
         private Task<string> ImageProcessing(bool isBarcode)
@@ -632,7 +632,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
             {
                 // Only the folder part of the path is kept. Failures while saving are ignored so
                 // they never interrupt loading.
-                _inputSettings.LastDirectory = Path.GetDirectoryName(path);
+                _inputSettings.LastFileOpenLocation = Path.GetDirectoryName(path);
                 _inputSettings.Save();
             }
             catch
@@ -711,7 +711,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
             }
             finally
             {
-                RemoveDocuments(filestoRemove);
+                filestoRemove.ForEach(_fileRepository.Remove);
             }
             // The manager is cleared only after the per-document cleanup and the file removal have
             // run.
@@ -737,7 +737,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
             ActivePageNumber = 0;
             _lastPreviewImageVm = null;
 
-            PreviewImage = Array.Empty<byte>();
+            PreviewImage = null;
         }
 
         public void RemoveDocuments()

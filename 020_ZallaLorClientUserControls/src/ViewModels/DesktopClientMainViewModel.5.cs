@@ -242,7 +242,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
             // The clear is published only when there are answers, so the UI thread does not get an
             // empty event. The call is not awaited.
             if (SendBatchAnswers.Any())
-                _eventAggregator.PublishOnUIThreadAsync(new ClearAnswers());
+                _eventAggregator.PublishOnUIThreadAsync(new ToolbarButtonEvent(this, ToolbarButtonEvent.Button.ClearAnswers, null));
 
             SelectAnswerDocument(true);
 
@@ -389,9 +389,8 @@ namespace ZallaLor.Client.UserControls.ViewModels
             {
                 DocumentQueue.Clear();
                 NotifyOfPropertyChange(() => InfoMessage);
-                // SaveDocuments is started without being awaited. ConfigureAwait does not wait for
-                // it either, so the message box is shown while the save is still running.
-                SaveDocuments().ConfigureAwait(false);
+                // SaveDocuments is started without being awaited, so the message box is shown while the save is still running.
+                SaveDocuments(SaveFormat.SearchablePdf);
 
                 int intUE_DOCSCANNER_DLG_OCR_WARNING = 946;
                 string UE_DOCSCANNER_DLG_OCR_WARNING = "Es wurde kein OCR-fähiges Originaldokument gefunden.\r\n\r\nDas eingescannte "+
@@ -435,7 +434,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
             DocumentQueue.Clear();
             NotifyOfPropertyChange(() => InfoMessage);
-            SaveDocuments().ConfigureAwait(false);
+            SaveDocuments(SaveFormat.SearchablePdf);
         }
 
         /// <summary>
@@ -458,7 +457,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
             {
                 DocumentQueue.Clear();
                 NotifyOfPropertyChange(() => InfoMessage);
-                SaveDocuments().ConfigureAwait(false);
+                SaveDocuments(SaveFormat.Tiff);
 
                 int intUE_DOCSCANNER_DLG_USERCONTROL_UORIGINAL_BREVURL_WARNING_8 = 761;
                 string UE_DOCSCANNER_DLG_USERCONTROL_UORIGINAL_BREVURL_WARNING_8 = "Das Original Qualeto-Dokument liegt im TIFF-Format vor. "+
@@ -498,7 +497,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
             {
                 DocumentQueue.Clear();
                 NotifyOfPropertyChange(() => InfoMessage);
-                SaveDocuments().ConfigureAwait(false);
+                SaveDocuments(SaveFormat.Tiff);
 
                 int intUE_DOCSCANNER_DLG_USERCONTROL_UORIGINAL_BREVURL_WARNING_10 = 763;
                 string UE_DOCSCANNER_DLG_USERCONTROL_UORIGINAL_BREVURL_WARNING_10 = "Das Original Qualeto-Dokument liegt im TIFF-Format "+
@@ -523,7 +522,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
             DocumentQueue.Clear();
             NotifyOfPropertyChange(() => InfoMessage);
-            SaveDocuments().ConfigureAwait(false);
+            SaveDocuments(SaveFormat.Docx);
         }
 
         /// <summary>
@@ -546,7 +545,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
             {
                 DocumentQueue.Clear();
                 NotifyOfPropertyChange(() => InfoMessage);
-                SaveDocuments().ConfigureAwait(false);
+                SaveDocuments(SaveFormat.Tiff);
 
                 int intUE_DOCSCANNER_DLG_USERCONTROL_UORIGINAL_BREVURL_WARNING_9 = 762;
                 string UE_DOCSCANNER_DLG_USERCONTROL_UORIGINAL_BREVURL_WARNING_9 = "Das Original Qualeto-Dokument liegt im TIFF-Format "+
@@ -571,7 +570,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
             DocumentQueue.Clear();
             NotifyOfPropertyChange(() => InfoMessage);
-            SaveDocuments().ConfigureAwait(false);
+            SaveDocuments(SaveFormat.Xlsx);
         }
 
         /// <summary>
@@ -873,7 +872,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
             string fileName = String.Empty;
 
             if (SelectedQualetoProfile != null)
-                fileName = PathUnlocked(SelectedQualetoProfile.Directory) ? _lastPath : SelectedQualetoProfile.Directory;
+                fileName = PathUnlocked(SelectedQualetoProfile.CompositionDefaultFolder) ? _lastPath : SelectedQualetoProfile.CompositionDefaultFolder;
 
             var saveFileDialog = new RadSaveFileDialog
             {
@@ -960,7 +959,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
             string fileName = string.Empty;
 
             if (SelectedQualetoProfile != null)
-                fileName = PathUnlocked(SelectedQualetoProfile.Directory) ? _lastPath : SelectedQualetoProfile.Directory;
+                fileName = PathUnlocked(SelectedQualetoProfile.CompositionDefaultFolder) ? _lastPath : SelectedQualetoProfile.CompositionDefaultFolder;
 
             var saveFileDialog = new RadSaveFileDialog
             {
@@ -1063,7 +1062,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
         {
             // The profile is chosen by the exact name "Standard" using an ordinal comparison. With
             // no such profile, the selection becomes null.
-            SelectedQualetoIndexProfile = _profilesSettings.QualetoTreeProfiles.FirstOrDefault(x => string.Equals(x.Name, "Standard"));
+            SelectedQualetoIndexProfile = _profilesSettings.QualetoProfiles.FirstOrDefault(x => string.Equals(x.ProfileName, "Standard"));
         }
     }
 }
