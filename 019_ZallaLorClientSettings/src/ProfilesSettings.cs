@@ -47,6 +47,11 @@ namespace ZallaLor.Client.Settings
                     profileSetting.ImagesPerPage = XElementBase.GetValue<int>(profile, "imagesperpage", 0);
                     profileSetting.AutocutMultipageGif = XElementBase.GetValue(profile, "autocutgif", false);
                     profileSetting.FileFormat = XElementBase.GetValue(profile, "fileformat");
+                    profileSetting.LayoutFileName = XElementBase.GetValue(profile, "layoutfilename");
+                    profileSetting.LoadLayout = XElementBase.GetValue(profile, "loadlayout", false);
+                    profileSetting.SaveLayoutOnExit = XElementBase.GetValue(profile, "savelayoutonexit", false);
+                    profileSetting.AudioVideoFolder = XElementBase.GetValue(profile, "audiovideofolder");
+                    profileSetting.AudioVideoIndexes = XElementBase.GetValue(profile, "audiovideoindexes");
                     
                     profilesSetting.Add(profileSetting);
             }
@@ -104,7 +109,12 @@ namespace ZallaLor.Client.Settings
                     new XElement("imagequality", profile.ImageQuality),
                     new XElement("imagesperpage", profile.ImagesPerPage),
                     new XElement("fileformat", profile.FileFormat),
-                    new XElement("autocutgif", profile.AutocutMultipageGif)));
+                    new XElement("autocutgif", profile.AutocutMultipageGif),
+                    new XElement("layoutfilename", profile.LayoutFileName),
+                    new XElement("loadlayout", profile.LoadLayout),
+                    new XElement("savelayoutonexit", profile.SaveLayoutOnExit),
+                    new XElement("audiovideofolder", profile.AudioVideoFolder),
+                    new XElement("audiovideoindexes", profile.AudioVideoIndexes)));
             }
         }
        

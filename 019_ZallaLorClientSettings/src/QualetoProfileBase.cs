@@ -36,6 +36,26 @@ namespace ZallaLor.Client.Settings
         public string LayoutFileName { get; set; }
 
         /// <summary>
+        /// Gets or sets a flag that indicates if the profile's layout is loaded with the profile.
+        /// </summary>
+        public bool LoadLayout { get; set; }
+
+        /// <summary>
+        /// Gets or sets a flag that indicates if the layout is saved to the profile's layout file on exit.
+        /// </summary>
+        public bool SaveLayoutOnExit { get; set; }
+
+        /// <summary>
+        /// Gets or sets the folder of the profile's audio/video recordings.
+        /// </summary>
+        public string AudioVideoFolder { get; set; }
+
+        /// <summary>
+        /// Gets or sets the indexes of the profile's audio/video recordings.
+        /// </summary>
+        public string AudioVideoIndexes { get; set; }
+
+        /// <summary>
         /// The file format name of a TIFF profile, the format of the default profile.
         /// </summary>
         public const string TiffFileFormat = "Tiff";

@@ -18,7 +18,8 @@ namespace ZallaLor.Client.UserControls.Tests
             var sources = new (Type, object)[]
             {
                 (typeof(Resources), null), (typeof(Strings), null),
-                (typeof(Language), Language.Instance), (typeof(LanguageWindowsCommon), LanguageWindowsCommon.Instance)
+                (typeof(Language), Language.Instance), (typeof(LanguageWindowsCommon), LanguageWindowsCommon.Instance),
+                (typeof(SharedLocalization), null), (typeof(Helpers.AppLang), null)
             };
             var missing = new List<string>();
             foreach (var (type, instance) in sources)

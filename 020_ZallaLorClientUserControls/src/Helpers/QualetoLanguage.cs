@@ -24,7 +24,7 @@ namespace ZallaLor.Client.UserControls.Helpers
             {
                 Language = language;
 
-                using (var writer = new StreamWriter(FileSystemLocations.GetDataFolder()))
+                using (var writer = new StreamWriter(ZallaLor.Client.Common.Constants.QualetoLanguageSettingFileName))
                     writer.WriteLine(language);
             }
             catch (Exception)
@@ -42,9 +42,8 @@ namespace ZallaLor.Client.UserControls.Helpers
 
             try
             {
-                // The whole file text is taken as the language, including any trailing newline
-                // written by SetLanguage.
-                Language = File.ReadAllText(FileSystemLocations.GetDataFolder());
+                // The file text is taken as the language, without the line end SetLanguage writes.
+                Language = File.ReadAllText(ZallaLor.Client.Common.Constants.QualetoLanguageSettingFileName).Trim();
             }
             catch (Exception)
             {

@@ -6,6 +6,8 @@ using System.Windows.Input;
 using System.Windows.Media;
 
 using ZallaLor.Client.UserControls.Common;
+using ZallaLor.Client.Ui.Common.ViewModels;
+using Languages = ZallaLor.Client.UserControls.Properties.Resources;
 
 using Telerik.Windows.Controls;
 
@@ -57,7 +59,7 @@ namespace ZallaLor.Client.UserControls.Helpers
         /// A new brush is built from the theme colour on every read, so it reflects the current
         /// theme.
         /// </summary>
-        public static SolidColorBrush ThemeColor => new SolidColorBrush(QualetoOptions.GetThemeColor());
+        public static SolidColorBrush ThemeColor => new SolidColorBrush(QualetoTheme.GetColor());
 
         public string ProfileDisplayName
         {
@@ -108,6 +110,12 @@ namespace ZallaLor.Client.UserControls.Helpers
             }
         }
 
+        // The layout and recording options the profiles settings page keeps per profile.
+        public bool WhenLoadLayout { get; set; }
+        public bool WhenSaveLayout { get; set; }
+        public string AudioVideoFolder { get; set; }
+        public string AudioVideoIndexes { get; set; }
+
         /// <summary>
         /// True only when the option is set.
         /// </summary>
@@ -119,7 +127,7 @@ namespace ZallaLor.Client.UserControls.Helpers
             {
                 // Any failure while showing the message is swallowed, so this command never throws
                 // into the UI.
-                MessageBoxes.ShowMessage(Application.Current.MainWindow, LayoutFileName, string.Format(Languages.DefaultUiPerProfileTitle, LayoutFileName));
+                SafeExecuter.ShowMessageBox(LayoutFileName, string.Format(Languages.DefaultUiPerProfileTitle, LayoutFileName), Application.Current.MainWindow, null);
             }
             catch
             {
@@ -151,14 +159,14 @@ namespace ZallaLor.Client.UserControls.Helpers
         }
 
         public string DefaultCompositionLocation { get { return Languages.DefaultCompositionLocation; } }
-        public string FolderOrShareCaption => Languages.FolderOrShare;
-        public string DefaultThumbnailSizeCaption => Languages.ThumbnailSize;
+        public string FolderOrShareCaption => Languages.FolderOrShareCaption;
+        public string DefaultThumbnailSizeCaption => Languages.DefaultThumbnailSizeCaption;
         public string SmallThumbnails { get { return Languages.SmallThumbnails; } }
         public string MediumThumbnails { get { return Languages.MediumThumbnails; } }
         public string LargeThumbnails { get { return Languages.LargeThumbnails; } }
         public string XLargeThumbnails { get { return Languages.XLargeThumbnails; } }
         public string LoadDocumentsIntoCompositionCaption => Languages.LoadDocumentsIntoCompositionCaption;
-        public string ResetUiCaption => Languages.ResetUiCaption;
+        public string ResetUiCaption => Languages.ResetUi;
 
         private static void DialogDirectoryRequesting(object sender, Telerik.Windows.Controls.FileDialogs.DirectoryRequestingEventArgs e)
         {

@@ -45,6 +45,24 @@ namespace ZallaLor.Client.UserControls
             });
         }
 
+        /// <summary>
+        /// Asks for a line of text over the owner's window; the answer goes to the callback unless the prompt is
+        /// cancelled.
+        /// </summary>
+        public static void ShowInputPrompt(string caption, string label, string defaultValue, Action<string> onResult, DependencyObject owner, string okText, string cancelText)
+        {
+            OnUiThread(() => Telerik.Windows.Controls.RadWindow.Prompt(new Telerik.Windows.Controls.DialogParameters
+            {
+                Header = caption,
+                Content = label,
+                DefaultPromptResultValue = defaultValue,
+                OkButtonContent = okText,
+                CancelButtonContent = cancelText,
+                Owner = owner == null ? null : Window.GetWindow(owner),
+                Closed = (s, e) => { if (e.DialogResult == true) onResult(e.PromptResult); }
+            }));
+        }
+
         private static void OnUiThread(Action action)
         {
             var dispatcher = Application.Current?.Dispatcher;

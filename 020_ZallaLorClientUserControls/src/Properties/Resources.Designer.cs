@@ -1157,6 +1157,12 @@ namespace ZallaLor.Client.UserControls.Properties {
             }
         }
         
+        public static string DefaultUiPerProfileTitle {
+            get {
+                return ResourceManager.GetString("DefaultUiPerProfileTitle", resourceCulture);
+            }
+        }
+        
         public static string EnterProfileName {
             get {
                 return ResourceManager.GetString("EnterProfileName", resourceCulture);

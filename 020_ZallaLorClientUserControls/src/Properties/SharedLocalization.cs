@@ -17,5 +17,6 @@ namespace ZallaLor.Client.UserControls
         public static string Yes => Language.Get();
         public static string No => Language.Get();
         public static string Cancel => Language.Get();
+        public static string Ok => Language.Get();
     }
 }

@@ -2,10 +2,8 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows.Input;
-using Qualeto.Diagnostics.Logging;
 using Caliburn.Micro;
 using ZallaLor.Client.Common;
-using ZallaLor.Client.Common.Extensions;
 using ZallaLor.Client.Settings;
 using ZallaLor.Client.Settings.Interfaces;
 using ZallaLor.Client.Ui.Common.Command;
@@ -116,7 +114,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
 		private void ShowCreatePrompt()
 		{
-			MessageBoxModel.ShowFreeTextPrompt(CreateCaption, CreateLabel, string.Empty, CreateNewProfile, View);
+			SafeExecuter.ShowInputPrompt(CreateCaption, CreateLabel, string.Empty, CreateNewProfile, View, SharedLocalization.Ok, SharedLocalization.Cancel);
 		}
 
 		private void CreateNewProfile(string result)
@@ -129,21 +127,21 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
 			if (string.IsNullOrEmpty(NewProfileName))
 			{
-				MessageBoxModel.Info(CreateCaption, ProfileNameMustBeSpecified, null);
+				SafeExecuter.ShowMessageBox(CreateCaption, ProfileNameMustBeSpecified, null, null);
 				return;
 			}
 
 			// Names are compared exactly, so profiles differing only in letter case count as
 			// distinct.
-			if (QualetoProfiles.FirstOrDefault(x => x.Name == NewProfileName) == null)
+			if (QualetoProfiles.FirstOrDefault(x => x.ProfileName == NewProfileName) == null)
 			{
-				QualetoProfiles.Add(new QualetoProfile { Name = NewProfileName, AudioVideoFolder = NewProfileName, LayoutFilePath = CreateLayoutFileName(NewProfileName) });
+				QualetoProfiles.Add(new QualetoProfile { ProfileName = NewProfileName, AudioVideoFolder = NewProfileName, LayoutFileName = CreateLayoutFileName(NewProfileName) });
 				// Cleared only after a successful add. On a duplicate the rejected name stays in
 				// NewProfileName.
 				NewProfileName = string.Empty;
 			}
 			else
-				MessageBoxModel.Info(CreateCaption, ProfileAlreadyExists, null);
+				SafeExecuter.ShowMessageBox(CreateCaption, ProfileAlreadyExists, null, null);
 		}
 
 		private string CreateLayoutFileName(string profileName)
@@ -177,13 +175,13 @@ namespace ZallaLor.Client.UserControls.ViewModels
 				return;
 
 			// The default profile can never be deleted.
-			if (SelectedProfile.Name == AppConstants.DefaultProfileName)
+			if (SelectedProfile.ProfileName == AppConstants.DefaultProfileName)
 				return;
 
 			// The layout file is removed from disk before the profile leaves the list. The
 			// deletion is not persisted until Save runs.
-			if (System.IO.File.Exists(SelectedProfile.LayoutFilePath))
-				System.IO.File.Delete(SelectedProfile.LayoutFilePath);
+			if (System.IO.File.Exists(SelectedProfile.LayoutFileName))
+				System.IO.File.Delete(SelectedProfile.LayoutFileName);
 
 			QualetoProfiles.Remove(SelectedProfile);
 		}
@@ -232,25 +230,27 @@ namespace ZallaLor.Client.UserControls.ViewModels
 			if (_profilesSettings.QualetoProfiles == null)
 				_profilesSettings.QualetoProfiles = new ObservableCollection<QualetoProfileBase>();
 
-			// The stored list is rebuilt from scratch, so profiles removed on screen disappear
-			// from the settings. Note the field name changes: WhenLoadLayout and WhenSaveLayout
+			// The stored list is rebuilt, so profiles removed on screen disappear from the
+			// settings; a profile kept keeps the members this page does not show (image quality,
+			// file format...). Note the field name changes: WhenLoadLayout and WhenSaveLayout
 			// map to LoadLayout and SaveLayoutOnExit.
+			var storedProfiles = _profilesSettings.QualetoProfiles.ToList();
 			_profilesSettings.QualetoProfiles.Clear();
 			// ReSharper disable once InconsistentlySynchronizedField
 			foreach (var qualetoProfile in QualetoProfiles)
 			{
-				_profilesSettings.QualetoProfiles.Add(new QualetoProfileBase
-				{
-					Name = qualetoProfile.Name,
-					LayoutFilePath = qualetoProfile.LayoutFilePath,
-					LoadLayout = qualetoProfile.WhenLoadLayout,
-					SaveLayoutOnExit = qualetoProfile.WhenSaveLayout,
-					AudioVideoFolder = qualetoProfile.AudioVideoFolder,
-					AudioVideoIndexes = qualetoProfile.AudioVideoIndexes
-				});
+				var profileBase = storedProfiles.FirstOrDefault(p => p.ProfileName == qualetoProfile.ProfileName) ?? new QualetoProfileBase();
+				profileBase.ProfileName = qualetoProfile.ProfileName;
+				profileBase.LayoutFileName = qualetoProfile.LayoutFileName;
+				profileBase.LoadLayout = qualetoProfile.WhenLoadLayout;
+				profileBase.SaveLayoutOnExit = qualetoProfile.WhenSaveLayout;
+				profileBase.AudioVideoFolder = qualetoProfile.AudioVideoFolder;
+				profileBase.AudioVideoIndexes = qualetoProfile.AudioVideoIndexes;
+				_profilesSettings.QualetoProfiles.Add(profileBase);
 			}
 
-			_profilesSettingsPersistence.Save(_profilesSettings);
+			_profilesSettings.Save();
+			_profilesSettingsPersistence.Persist(_profilesSettings);
 		}
 
 		protected override void Initialise()
@@ -267,8 +267,8 @@ namespace ZallaLor.Client.UserControls.ViewModels
 			{
 				QualetoProfiles.Add(new QualetoProfile
 				{
-					Name = profile.Name,
-					LayoutFilePath = profile.LayoutFilePath,
+					ProfileName = profile.ProfileName,
+					LayoutFileName = profile.LayoutFileName,
 					WhenLoadLayout = profile.LoadLayout,
 					WhenSaveLayout = profile.SaveLayoutOnExit,
 					AudioVideoFolder = profile.AudioVideoFolder,
@@ -354,5 +354,14 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
 		public string ChangeLanguage
 		{ get { return AppLang.profile_settings_ChangeLanguage; } }
+
+		public string CreateLabel
+		{ get { return AppLang.profile_settings_CreateLabel; } }
+
+		public string ProfileNameMustBeSpecified
+		{ get { return AppLang.profile_settings_ProfileNameMustBeSpecified; } }
+
+		public string ProfileAlreadyExists
+		{ get { return AppLang.profile_settings_ProfileAlreadyExists; } }
 	}
 }
