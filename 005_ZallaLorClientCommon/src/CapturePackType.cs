@@ -44,5 +44,17 @@ namespace ZallaLor.Client.Common
         /// A local single-user pack (the pack 020's ApplicationProperties reports)
         /// </summary>
         LocalSingleUserAxis,
+
+        // The installation types 020's Info page tells apart besides Standalone and Concurrent.
+
+        /// <summary>
+        /// A client of a ZallaLor server
+        /// </summary>
+        ZALLALOR,
+
+        /// <summary>
+        /// A third-party (jack) installation that updates from its local server
+        /// </summary>
+        ThirdParty,
     }
 }

@@ -32,5 +32,9 @@ namespace ZallaLor.WebService.Json.Dto
 
         // The server's licensed edition name (the client compares it with "Free Edition")
         public string Edition { get; set; }
+
+        // The address of the product authorization (update) service the server names; the client asks it for the
+        // latest version
+        public string ProductAuthorization { get; set; }
     }
 }

@@ -24,6 +24,11 @@ namespace ZallaLor.Client.Settings
         /// Defines the node containing the server address for the client.
         /// </summary>
         public const string ServerAddressNode = "serveraddress";
+
+        /// <summary>
+        /// Defines the node telling whether the client uses the concurrent-licence server.
+        /// </summary>
+        public const string UseAsJackNode = "useasjack";
         #endregion
 
         #region Constructors
@@ -43,6 +48,7 @@ namespace ZallaLor.Client.Settings
 
             // The literal name must stay equal to ServerAddressNode, which Save writes.
             ServerAddress = GetXMLValue<string>("serveraddress");
+            UseAsJack = GetXMLValue<bool>(UseAsJackNode);
         }
 
         /// <summary>
@@ -63,6 +69,7 @@ namespace ZallaLor.Client.Settings
 
             Version = Constants.InfoSettings.CurrentVersion;
             ServerAddress = infoSettings.ServerAddress;
+            UseAsJack = infoSettings.UseAsJack;
         }
 
         /// <summary>
@@ -90,6 +97,7 @@ namespace ZallaLor.Client.Settings
 
             // The address is written as is. An empty or null value is not checked here.
             Set(ServerAddressNode, ServerAddress);
+            Set(UseAsJackNode, UseAsJack);
         }
         #endregion
 
@@ -98,6 +106,11 @@ namespace ZallaLor.Client.Settings
         /// Get or set the server address.
         /// </summary>
         public string ServerAddress { get; set; }
+
+        /// <summary>
+        /// Get or set whether the client uses the concurrent-licence server.
+        /// </summary>
+        public bool UseAsJack { get; set; }
         #endregion
     }
 }

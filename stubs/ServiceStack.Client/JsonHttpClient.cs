@@ -1,7 +1,8 @@
 // Stand-in for ServiceStack.JsonHttpClient (ServiceStack's client is not served).
 // Here it sends request DTOs to ServiceStack's predefined routes /json/reply/<TypeName> through HttpClient
 // (GET with the DTO as query string, POST with the DTO as JSON), keeps cookies between calls, and reads
-// JSON replies with the served ServiceStack.Text; an error status becomes a WebServiceException.
+// JSON replies with the served ServiceStack.Text; an error status becomes a WebServiceException. Timeout, when set,
+// bounds each call (HttpClient's 100 seconds while unset); without a base address only absolute URLs can be called.
 using System;
 using System.Net;
 using System.Net.Http;
@@ -11,7 +12,7 @@ using ServiceStack.Text;
 
 namespace ServiceStack
 {
-    public class JsonHttpClient : IDisposable
+    public class JsonHttpClient : IRestClientAsync, IDisposable
     {
         private HttpClient _httpClient;
 
@@ -27,12 +28,23 @@ namespace ServiceStack
 
         public Action<HttpRequestMessage> RequestFilter { get; set; }
 
+        public TimeSpan? Timeout { get; set; }
+
         public HttpClient GetHttpClient()
         {
             if (_httpClient == null)
             {
                 var handler = new HttpClientHandler { CookieContainer = CookieContainer, UseCookies = true };
-                _httpClient = new HttpClient(handler) { BaseAddress = new Uri(BaseUri.TrimEnd('/') + "/") };
+                _httpClient = new HttpClient(handler);
+                if (!string.IsNullOrEmpty(BaseUri))
+                {
+                    _httpClient.BaseAddress = new Uri(BaseUri.TrimEnd('/') + "/");
+                }
+            }
+
+            if (Timeout.HasValue && _httpClient.Timeout != Timeout.Value)
+            {
+                _httpClient.Timeout = Timeout.Value;
             }
 
             return _httpClient;

@@ -51,9 +51,14 @@ namespace Telerik.Windows.Controls
     {
     }
 
-    // Shows BusyContent over the content while IsBusy is set.
+    // Shows BusyContent over the content while IsBusy is set (once DisplayAfter has passed, when it is set).
     public class RadBusyIndicator : ContentControl
     {
+        public static readonly DependencyProperty DisplayAfterProperty = DependencyProperty.Register(
+            nameof(DisplayAfter), typeof(System.TimeSpan), typeof(RadBusyIndicator), new PropertyMetadata(System.TimeSpan.Zero));
+
+        private System.Windows.Threading.DispatcherTimer _displayTimer;
+
         public static readonly DependencyProperty IsBusyProperty = DependencyProperty.Register(
             nameof(IsBusy), typeof(bool), typeof(RadBusyIndicator), new PropertyMetadata(false, OnBusyChanged));
 
@@ -88,6 +93,12 @@ namespace Telerik.Windows.Controls
             set => SetValue(BusyContentProperty, value);
         }
 
+        public System.TimeSpan DisplayAfter
+        {
+            get => (System.TimeSpan)GetValue(DisplayAfterProperty);
+            set => SetValue(DisplayAfterProperty, value);
+        }
+
         public override void OnApplyTemplate()
         {
             base.OnApplyTemplate();
@@ -101,7 +112,22 @@ namespace Telerik.Windows.Controls
         {
             var indicator = (RadBusyIndicator)d;
             var busy = (bool)e.NewValue;
-            indicator._busyPresenter.Visibility = busy ? Visibility.Visible : Visibility.Collapsed;
+            indicator._displayTimer?.Stop();
+            if (busy && indicator.DisplayAfter > System.TimeSpan.Zero)
+            {
+                indicator._displayTimer = new System.Windows.Threading.DispatcherTimer { Interval = indicator.DisplayAfter };
+                indicator._displayTimer.Tick += (s, a) =>
+                {
+                    indicator._displayTimer.Stop();
+                    indicator._busyPresenter.Visibility = indicator.IsBusy ? Visibility.Visible : Visibility.Collapsed;
+                };
+                indicator._displayTimer.Start();
+            }
+            else
+            {
+                indicator._busyPresenter.Visibility = busy ? Visibility.Visible : Visibility.Collapsed;
+            }
+
             if (indicator.VisualChildrenCount > 0 && indicator.GetVisualChild(0) is Grid grid && grid.Children.Count > 0)
             {
                 grid.Children[0].IsEnabled = !busy;

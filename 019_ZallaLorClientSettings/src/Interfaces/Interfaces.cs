@@ -162,6 +162,12 @@ public interface IExpressionStore : ISettings, ISavable, IVersion
 public interface IInfoSettings : ISettings, ISavable, IVersion
 {
     string ServerAddress { get; set; }
+
+    /// <summary>
+    /// Whether the client takes its licence from the concurrent-licence server (the Info page's concurrent
+    /// installation).
+    /// </summary>
+    bool UseAsJack { get; set; }
 }
 
 /// <summary>

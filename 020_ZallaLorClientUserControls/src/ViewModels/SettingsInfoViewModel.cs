@@ -14,7 +14,6 @@ using ZallaLor.Client.Networking.Interfaces;
 using ZallaLor.Client.Settings.Interfaces;
 using ZallaLor.Client.UserControls.Interfaces;
 using ZallaLor.LicensePortal;
-using ZallaLor.SystemTypes.Helper;
 using System.Reflection;
 using System.IO;
 using System.Windows.Interactivity;
@@ -23,7 +22,7 @@ using Qualeto.Settings;
 using Qualeto.Types;
 using ZallaLor.WebService.Json.Dto;
 using ServiceStack;
-using ZallaLor.Client.Common.Enumerations;
+using Qualeto.CSCommon;
 using Qualeto.CSCommon.Interfaces;
 using Ubunye.Licensing.Types;
 using Qualeto.CSCommon.Licensing;
@@ -45,7 +44,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
         private readonly IPersistence<IInfoSettings> _infoSettingsPersistence;
 
-        private static readonly Logger Logger = LoggerFactory.Create();
+        private static readonly Logger Logger = LogManager.GetCurrentClassLogger();
         private static string _salt;
 
         /// <summary>
@@ -195,7 +194,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
             }
         }
 
-        public License License => _license;
+        public License License => _qualetoLicense?.License;
 
         private License _license;
 
@@ -217,8 +216,8 @@ namespace ZallaLor.Client.UserControls.ViewModels
         {
             _infoSettings.UseAsJack = IsConcurrentInstallation;
 
-            InternalSettingsHandler.Save(_infoSettings);
-            _infoSettingsPersistence.Save(_infoSettings);
+            _infoSettings.Save();
+            _infoSettingsPersistence.Persist(_infoSettings);
         }
 
         #region QUALETO
@@ -242,10 +241,10 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
             if (updateIdentity != null)
             {
-                if (updateIdentity.Value && InstallationTypeExtensions.GetInstallationType(_infoSettings) == CapturePackType.StandAlone && TestSettings())
+                if (updateIdentity.Value && InstallationTypeExtensions.GetInstallationType(_infoSettings) == CapturePackType.Standalone && TestSettings())
                     IsConcurrentInstallation = true;
             }
-            else if (InstallationTypeExtensions.GetInstallationType(_infoSettings) == CapturePackType.StandAlone && TestSettings())
+            else if (InstallationTypeExtensions.GetInstallationType(_infoSettings) == CapturePackType.Standalone && TestSettings())
                 IsConcurrentInstallation = true;
 
             ServerAddress = WebServiceHelper.GetWebServiceString(_infoSettings);
@@ -266,11 +265,11 @@ namespace ZallaLor.Client.UserControls.ViewModels
         {
             switch (InstallationTypeExtensions.GetInstallationType(_infoSettings))
             {
-                case CapturePackType.StandAlone:
+                case CapturePackType.Standalone:
                     InstallationType = "Stand-Alone Installation";
                     break;
 
-                case CapturePackType.CaptureClient:
+                case CapturePackType.Concurrent:
                 case CapturePackType.ZALLALOR:
                     InstallationType = "Capture Client Installation";
                     break;
@@ -294,7 +293,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
             {
                 IsBusy = true;
 
-                var releaseNote = await LocalWebHelper.GetSoftwareUpdateInformationAsync(appVersion);
+                var releaseNote = await PortalApi.GetSoftwareUpdateInformationAsync(appVersion);
 
                 // Null-conditional access leaves the date and notes null when no release note is
                 // returned.
@@ -329,7 +328,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
             {
                 Ubunye.Licensing.Types.SoftwareUpdateInformation response = null;
 
-                response = await LocalWebHelper.GetSoftwareUpdateInformationAsync(null);
+                response = await PortalApi.GetSoftwareUpdateInformationAsync(null);
 
                 // A missing response or empty install info is treated as a connection failure and
                 // shown through the general catch.
@@ -353,22 +352,22 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
                 // Set to true first and only withdrawn for the ZALLALOR type when the server
                 // cannot be reached, so the dialog still opens but reports no update.
-                _checkUpdateScreen.IsUpdateAvailable = true;
+                _checkUpdateScreen.AllowDownload = true;
 
                 if (InstallationTypeExtensions.GetInstallationType(_infoSettings) == CapturePackType.ZALLALOR)
                 {
                     // Server info is fetched only when not yet cached, to avoid a second round
                     // trip on repeated checks.
-                    if (_webService.ServerInfo == null)
-                        await _webService.GetInfoFromWebServiceAsync(false);
+                    if (_webService.ServerInformation == null)
+                        await _webService.CheckWebServiceIsRunning(false);
 
-                    if (!LocalWebHelper.IsConnected(_webService.ServerInfo))
+                    if (!_webService.IsFormConnected)
                     {
-                        _checkUpdateScreen.IsUpdateAvailable = false;
+                        _checkUpdateScreen.AllowDownload = false;
                     }
                 }
 
-                _checkUpdateScreen.SoftwareUpdateResponse = response;
+                _checkUpdateScreen.UpdateInformation = response;
 
                 _windowManager.ShowDialog(_checkUpdateScreen);
             }
@@ -412,11 +411,11 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
                 switch (InstallationTypeExtensions.GetInstallationType(_infoSettings))
                 {
-                    case CapturePackType.StandAlone:
+                    case CapturePackType.Standalone:
                         throw new Exception(
                             Application.Current?.MainWindow.FindResource("IDS_Message_WebserviceFailed").ToString());
 
-                    case CapturePackType.CaptureClient:
+                    case CapturePackType.Concurrent:
                     case CapturePackType.ZALLALOR:
                         throw new Exception(
                             Application.Current?.MainWindow.FindResource("IDS_Message_WebserviceFailed").ToString());
@@ -429,13 +428,13 @@ namespace ZallaLor.Client.UserControls.ViewModels
                         break;
                 }
 
-                if (string.IsNullOrEmpty(softwareUpdateResponse?.InstallInfo))
+                if (string.IsNullOrEmpty(softwareUpdateResponse?.Url))
                     throw new Exception(Application.Current.MainWindow.FindResource("IDS_Message_ConnectionFailed")
                         .ToString());
 
                 // Unlike CheckForUpdate, IsBusy is not cleared here before the message box; the
                 // finally block clears it after the box closes.
-                if (!CheckVersion(softwareUpdateResponse.SoftwareVersion))
+                if (!CheckVersion(softwareUpdateResponse.DesktopVersion))
                 {
                     ScannerMessageBox.Show(Application.Current.MainWindow,
                         Application.Current.MainWindow?.FindResource("IDS_Client_Is_Updated")?.ToString());
@@ -445,7 +444,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
                 IsBusy = false;
 
-                _updateAvailableScreen.SoftwareUpdateResponse = softwareUpdateResponse;
+                _updateAvailableScreen.UpdateInformation = softwareUpdateResponse;
 
                 _windowManager.ShowDialog(_updateAvailableScreen);
             }
@@ -481,10 +480,10 @@ namespace ZallaLor.Client.UserControls.ViewModels
         /// </summary>
         private async Task<JsonCapturePackUpdateResponse> UpdateLocalServerAsync(IRestClientAsync client)
         {
-            if (_webService.ServerInfo == null)
-                await _webService.GetInfoFromWebServiceAsync(false);
+            if (_webService.ServerInformation == null)
+                await _webService.CheckWebServiceIsRunning(false);
 
-            if (!LocalWebHelper.IsConnected(_webService.ServerInfo))
+            if (!_webService.IsFormConnected)
             {
                 ScannerMessageBox.Show(Application.Current.MainWindow,
                     Application.Current.MainWindow?.FindResource("IDS_No_Update_Available").ToString());
@@ -492,7 +491,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
             }
 
             // An empty authorization is a hard failure, because the request URL is built from it.
-            string authToken = _webService.ServerInfo.ReadProductAuthorization();
+            string authToken = _webService.ServerInformation.ReadProductAuthorization();
             if (string.IsNullOrEmpty(authToken))
                 throw new Exception(
                     Application.Current.MainWindow.FindResource("IDS_Message_NoProductAuthorization")
@@ -511,7 +510,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
         private static bool CheckVersion(string version)
         {
             Version remoteVersion = Version.Parse(version);
-            Version localVersion = VersionHelper.GetAssemblyVersion();
+            Version localVersion = Helpers.ApplicationVersion.ProductVersion;
             int compareValue = remoteVersion.CompareTo(localVersion);
 
             return compareValue > 0;
@@ -577,11 +576,11 @@ namespace ZallaLor.Client.UserControls.ViewModels
         public bool IsStandAloneInstallation
         {
             get => InstallationTypeExtensions.GetInstallationType(_infoSettings) ==
-                   CapturePackType.StandAlone;
+                   CapturePackType.Standalone;
             set
             {
                 if (value)
-                    InstallationTypeExtensions.SetInstallationType(CapturePackType.StandAlone);
+                    InstallationTypeExtensions.SetInstallationType(CapturePackType.Standalone);
 
                 NotifyOfPropertyChange(() => IsZallaLorInstallation);
                 NotifyOfPropertyChange(() => IsStandAloneInstallation);
@@ -607,11 +606,11 @@ namespace ZallaLor.Client.UserControls.ViewModels
         public bool IsConcurrentInstallation
         {
             get => InstallationTypeExtensions.GetInstallationType(_infoSettings) ==
-                   CapturePackType.CaptureClient;
+                   CapturePackType.Concurrent;
             set
             {
                 if (value)
-                    InstallationTypeExtensions.SetInstallationType(CapturePackType.CaptureClient);
+                    InstallationTypeExtensions.SetInstallationType(CapturePackType.Concurrent);
 
                 NotifyOfPropertyChange(() => IsZallaLorInstallation);
                 NotifyOfPropertyChange(() => IsStandAloneInstallation);
