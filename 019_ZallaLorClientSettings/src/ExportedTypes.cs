@@ -23,10 +23,79 @@ namespace ZallaLor.Client.Settings
     /// </summary>
     public class QualetoTemplateBase
     {
+        public QualetoTemplateBase()
+        {
+        }
+
+        /// <summary>
+        /// A copy of the template (none: an empty template), for a settings page that sets the members it shows on top.
+        /// </summary>
+        public QualetoTemplateBase(QualetoTemplateBase template)
+        {
+            foreach (var property in typeof(QualetoTemplateBase).GetProperties())
+            {
+                if (template != null && property.CanWrite)
+                    property.SetValue(this, property.GetValue(template));
+            }
+        }
+
         /// <summary>
         /// Get or set if the original scanned file should also be uploaded together with the composite file(s)
         /// </summary>
         public bool UploadOriginalFile { get; set; }
+
+        /// <summary>
+        /// The output of the Qualeto templates settings page: all pages converted to PDF, the file-name mask and page
+        /// number prefix, the output folders, and whether the network destination asks for its credentials.
+        /// </summary>
+        public bool ConvertAllToPdf { get; set; }
+        public string OutputMask { get; set; }
+        public string AppendPageNumberWithPrefix { get; set; }
+        public string OutputDirectories { get; set; }
+        public bool IsAuthenticationEnabled { get; set; }
+        public bool FolderBrowserHasChanged { get; set; }
+
+        /// <summary>
+        /// The Qualeto user and the user's inbox the PDF and XML files are saved in.
+        /// </summary>
+        public string QualetoUserId { get; set; }
+        public string QualetoPassword { get; set; }
+        public bool SavePdfInUserInbox { get; set; }
+        public bool SaveXmlInUserInbox { get; set; }
+
+        /// <summary>
+        /// Whether the files of the template are uploaded in the background (per upload target).
+        /// </summary>
+        public bool UploadInBackgroundFileAr { get; set; }
+        public bool UploadInBackgroundFilePacs { get; set; }
+        public bool UploadInBackgroundFileLau { get; set; }
+
+        /// <summary>
+        /// The quest values and workflow ids the template sets, and when (on validated and saved, only on saved, only on
+        /// the first scan).
+        /// </summary>
+        public string QuestSelectedValue { get; set; }
+        public string SavedValue { get; set; }
+        public string ValidatedValue { get; set; }
+        public bool UseQuestOnValidatedAndSaved { get; set; }
+        public bool UseQuestOnlyOnSaved { get; set; }
+        public bool UseQuestOnlyOnFirstScan { get; set; }
+        public bool UseWorkflowIdOnValidatedAndSaved { get; set; }
+        public bool UseWorkflowIdOnlyOnSaved { get; set; }
+        public bool UseWorkflowIdOnlyOnFirstScan { get; set; }
+        public bool UseLastResponseOnValidatedAndSave { get; set; }
+        public bool UseWorkflowId1 { get; set; }
+        public bool UseWorkflowId2 { get; set; }
+        public bool UseWorkflowId3 { get; set; }
+        public bool UseWorkflowId4 { get; set; }
+        public string WorkflowId1Name { get; set; }
+        public string WorkflowId2Name { get; set; }
+        public string WorkflowId3Name { get; set; }
+        public string WorkflowId4Name { get; set; }
+        public string WorkflowId1QuestValue { get; set; }
+        public string WorkflowId2QuestValue { get; set; }
+        public string WorkflowId3QuestValue { get; set; }
+        public string WorkflowId4QuestValue { get; set; }
 
         /// <summary>
         /// Get or set name of template.
@@ -152,7 +221,7 @@ namespace ZallaLor.Client.Settings
         /// <summary>
         /// Gets or sets the username and password for the file system server with permissions to the <see cref="FileSystemDefaultFolder"/>
         /// </summary>
-        public NetworkCredential FileSystemCredential { get; set; }
+        public NetworkCredential FileSystemCredential { get; set; } = new NetworkCredential();
 
         /// <summary>
         /// Gets or sets an action that describes how ZallaLor will proceed in the case of an existing file name.

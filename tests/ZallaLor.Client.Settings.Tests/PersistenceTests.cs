@@ -133,10 +133,11 @@ namespace ZallaLor.Client.Settings.Tests
         {
             var profiles = new PersistProfilesSettings();
             var profilesSettings = profiles.GetInstance();
-            profilesSettings.QualetoProfiles.Add(new QualetoProfileBase { ProfileName = "Letters", ImagesPerPage = 2, AutocutMultipageGif = true, FileFormat = "Pdf" });
+            profilesSettings.QualetoProfiles.Add(new QualetoProfileBase { ProfileName = "Letters", ImagesPerPage = 2, AutocutMultipageGif = true, FileFormat = "Pdf", LayoutFileName = "Letters.config", LoadLayout = true });
             var letters = Reload(profiles, profilesSettings).QualetoProfiles.Single(p => p.ProfileName == "Letters");
             Assert.Equal(2, letters.ImagesPerPage);
             Assert.True(letters.AutocutMultipageGif);
+            Assert.Equal(new object[] { "Letters.config", true, false }, new object[] { letters.LayoutFileName, letters.LoadLayout, letters.SaveLayoutOnExit });
 
             var store = new PersistExpressionStore();
             var expressions = store.GetInstance();

@@ -5,7 +5,10 @@ public enum CompositionUpload
     Save,
     DontSave,
     AlwaysAsk,
-    CompositionAndQuestionnaire
+    CompositionAndQuestionnaire,
+    // The upload of a template's composition in the background, image by image or batch by batch.
+    xImageByXImage,
+    xBatchByxBatch
 }
 
 /// <summary>

@@ -13,6 +13,7 @@ using ZallaLor.Client.Settings.Enums;
 using ZallaLor.Client.Settings.Interfaces;
 using ZallaLor.Client.UserControls.Helpers;
 using ZallaLor.Client.UserControls.Interfaces;
+using ZallaLor.Client.Ui.Common.ViewModels;
 
 namespace ZallaLor.Client.UserControls.ViewModels
 {
@@ -26,9 +27,9 @@ namespace ZallaLor.Client.UserControls.ViewModels
         private readonly ICommand _deleteTemplateCommand;
         private readonly IQualetoTemplatesSettings _qualetoTemplatesSettings;
         private readonly IPersistence<IQualetoTemplatesSettings> _qualetoTemplatesSettingsPersistence;
-        private IObservableCollection<QualetoTemplate> _qualetoTemplates;
+        private IObservableCollection<QualetoTemplateBase> _qualetoTemplates;
         private string _newTemplateName;
-        private QualetoTemplate _selectedTemplate;
+        private QualetoTemplateBase _selectedTemplate;
         private bool _uploadInBackground;
         private bool _braravikLowPerformance;
         private bool _braravikMediumPerformance;
@@ -39,7 +40,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
         public ICommand DeleteTemplateCommand { get { return _deleteTemplateCommand; } }
 
         public SettingsQualetoTemplatesViewModel() { }
-        public static SolidColorBrush ThemeColor { get { return new SolidColorBrush(ColorsAndFonts.ThemeColor); } }
+        public static SolidColorBrush ThemeColor { get { return new SolidColorBrush(QualetoTheme.GetColor()); } }
 
         public SettingsQualetoTemplatesViewModel(IEventAggregator eventAggregator, IQualetoTemplatesSettings qualetoTemplatesSettings, IPersistence<IQualetoTemplatesSettings> qualetoTemplatesSettingsPersistence)
             : base(eventAggregator)
@@ -50,7 +51,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
             _deleteTemplateCommand = new RelayCommand(DeleteTemplate);
         }
 
-        public IObservableCollection<QualetoTemplate> QualetoTemplates
+        public IObservableCollection<QualetoTemplateBase> QualetoTemplates
         {
             get { return _qualetoTemplates; }
             private set
@@ -81,7 +82,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
             // The collection may still be null if this runs before Initialise.
             if (QualetoTemplates == null)
             {
-                QualetoTemplates = new BindableCollection<QualetoTemplate>();
+                QualetoTemplates = new BindableCollection<QualetoTemplateBase>();
             }
 
             if (string.IsNullOrEmpty(NewTemplateName))
@@ -92,20 +93,20 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
             // Duplicates are matched by Id with case-sensitive comparison, so "A" and "a" are
             // treated as different templates.
-            if (QualetoTemplates.FirstOrDefault(x => x.Id == NewTemplateName) == null)
+            if (QualetoTemplates.FirstOrDefault(x => x.TemplateName == NewTemplateName) == null)
             {
                 var templates = QualetoTemplates;
-                var templateToAdd = new QualetoTemplate();
-                templateToAdd.Name = NewTemplateName;
-                templateToAdd.Id = NewTemplateName;
+                var templateToAdd = new QualetoTemplateBase();
+                templateToAdd.TemplateDisplayName = NewTemplateName;
+                templateToAdd.TemplateName = NewTemplateName;
                 templateToAdd.ConvertAllToPdf = true;
-                templateToAdd.SaveFormat = SaveFormat.PDF;
+                templateToAdd.OutputSaveFormat = SaveFormat.Pdf;
                 // The upload composition of a new template follows the screen's background-upload
                 // switch at the moment of creation.
                 templateToAdd.CompositionUpload = UploadInBackground ? CompositionUpload.xImageByXImage : CompositionUpload.xBatchByxBatch;
                 templateToAdd.OutputMask = SharedLocalization.SpecifyOutputMask;
                 templateToAdd.AppendPageNumberWithPrefix = TwainHelpers.AppendPageNumberWithPrefixDefault;
-                templateToAdd.FileExistsAction = FileExistsAction.AppendNumber;
+                templateToAdd.FileExistsAction = FileExistsAction.SaveWithIndex;
                 templates.Add(templateToAdd);
                 NewTemplateName = string.Empty;
             }
@@ -123,7 +124,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
             }
 
             // The default network destination template can never be deleted from this screen.
-            if (SelectedTemplate.Id == SynchedDefaultTemplate.NetworkDestinationDefault)
+            if (SelectedTemplate.TemplateName == QualetoTemplatesSettings.DefaultTemplateName)
             {
                 return;
             }
@@ -142,8 +143,8 @@ namespace ZallaLor.Client.UserControls.ViewModels
         }
 
         /// <summary>
-        /// Rebuilds the stored list from scratch: clearing first means templates removed on screen
-        /// disappear from the saved settings.
+        /// Rebuilds the stored list: clearing first means templates removed on screen disappear
+        /// from the saved settings; a template kept keeps what the page does not show.
         /// </summary>
         protected override void Save()
         {
@@ -152,29 +153,29 @@ namespace ZallaLor.Client.UserControls.ViewModels
                 _qualetoTemplatesSettings.QualetoTemplates = new ObservableCollection<QualetoTemplateBase>();
             }
 
+            var storedTemplates = _qualetoTemplatesSettings.QualetoTemplates.ToList();
             _qualetoTemplatesSettings.QualetoTemplates.Clear();
 
             // Throws if Save runs before Initialise has created QualetoTemplates.
             foreach (var qualetoTemplate in QualetoTemplates)
             {
                 _qualetoTemplatesSettings.QualetoTemplates.Add(
-                    new QualetoTemplateBase()
+                    new QualetoTemplateBase(storedTemplates.FirstOrDefault(t => t.TemplateName == qualetoTemplate.TemplateName))
                     {
                         ConvertAllToPdf = qualetoTemplate.ConvertAllToPdf,
-                        Id = qualetoTemplate.Id,
+                        TemplateName = qualetoTemplate.TemplateName,
                         OutputMask = string.IsNullOrEmpty(qualetoTemplate.OutputMask) ? SharedLocalization.SpecifyOutputMask : qualetoTemplate.OutputMask,
-                        Name = qualetoTemplate.Name,
+                        TemplateDisplayName = qualetoTemplate.TemplateDisplayName,
                         OutputDirectories = qualetoTemplate.OutputDirectories,
                         QuestSelectedValue = qualetoTemplate.QuestSelectedValue,
                         SavedValue = qualetoTemplate.SavedValue,
                         ValidatedValue = qualetoTemplate.ValidatedValue,
-                        Password = qualetoTemplate.Password,
-                        Username = qualetoTemplate.Username,
-                        SaveFormat = qualetoTemplate.SaveFormat,
+                        FileSystemCredential = qualetoTemplate.FileSystemCredential,
+                        OutputSaveFormat = qualetoTemplate.OutputSaveFormat,
                         FileExistsAction = qualetoTemplate.FileExistsAction,
                         CompositionUpload = qualetoTemplate.CompositionUpload,
                         IsAuthenticationEnabled = qualetoTemplate.IsAuthenticationEnabled,
-                        Folder = qualetoTemplate.Folder,
+                        FileSystemDefaultFolder = qualetoTemplate.FileSystemDefaultFolder,
                         QualetoUserId = qualetoTemplate.QualetoUserId,
                         QualetoPassword = qualetoTemplate.QualetoPassword,
                         SavePdfInUserInbox = qualetoTemplate.SavePdfInUserInbox,
@@ -203,15 +204,15 @@ namespace ZallaLor.Client.UserControls.ViewModels
                     });
             }
 
-            // The level is stored as the enum cast of the int kept by the radio-button properties.
+            // The level is stored as the int kept by the radio-button properties.
             _qualetoTemplatesSettings.UploadInBackground = UploadInBackground;
-            _qualetoTemplatesSettings.BraravikEnginePerformance = (BraravikEnginePerformance)BraravikEnginePerformance;
+            _qualetoTemplatesSettings.BraravikEnginePerformance = BraravikEnginePerformance;
 
-            // The hash is set after all fields are copied so it covers the final values.
-            SettingsHelpers.SetHashForSettings(_qualetoTemplatesSettings);
+            // The settings' XML is written after all fields are copied so it covers the final values.
+            PersistHelper.SaveAboutUserSettings(_qualetoTemplatesSettings);
 
             // Without a persistence object the settings object is updated in memory only.
-            _qualetoTemplatesSettingsPersistence?.Save(_qualetoTemplatesSettings);
+            _qualetoTemplatesSettingsPersistence?.Persist(_qualetoTemplatesSettings);
         }
 
         #endregion
@@ -226,7 +227,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
         {
             if (QualetoTemplates == null)
             {
-                QualetoTemplates = new BindableCollection<QualetoTemplate>();
+                QualetoTemplates = new BindableCollection<QualetoTemplateBase>();
             }
 
             // With no stored templates, UploadInBackground and the performance level keep their
@@ -243,22 +244,21 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
             foreach (var qualetoTemplate in _qualetoTemplatesSettings.QualetoTemplates)
             {
-                var tempTemplate = new QualetoTemplate();
+                var tempTemplate = new QualetoTemplateBase();
                 tempTemplate.ConvertAllToPdf = qualetoTemplate.ConvertAllToPdf;
-                tempTemplate.Id = qualetoTemplate.Id;
-                tempTemplate.Name = qualetoTemplate.Name;
+                tempTemplate.TemplateName = qualetoTemplate.TemplateName;
+                tempTemplate.TemplateDisplayName = qualetoTemplate.TemplateDisplayName;
                 tempTemplate.OutputDirectories = qualetoTemplate.OutputDirectories;
                 tempTemplate.OutputMask = string.IsNullOrEmpty(qualetoTemplate.OutputMask) ? SharedLocalization.SpecifyOutputMask : qualetoTemplate.OutputMask;
                 tempTemplate.QuestSelectedValue = qualetoTemplate.QuestSelectedValue;
                 tempTemplate.SavedValue = qualetoTemplate.SavedValue;
                 tempTemplate.ValidatedValue = qualetoTemplate.ValidatedValue;
-                tempTemplate.Password = qualetoTemplate.Password;
-                tempTemplate.Username = qualetoTemplate.Username;
-                tempTemplate.SaveFormat = qualetoTemplate.SaveFormat;
+                tempTemplate.FileSystemCredential = qualetoTemplate.FileSystemCredential;
+                tempTemplate.OutputSaveFormat = qualetoTemplate.OutputSaveFormat;
                 tempTemplate.FileExistsAction = qualetoTemplate.FileExistsAction;
                 tempTemplate.CompositionUpload = qualetoTemplate.CompositionUpload;
                 tempTemplate.IsAuthenticationEnabled = qualetoTemplate.IsAuthenticationEnabled;
-                tempTemplate.Folder = qualetoTemplate.Folder;
+                tempTemplate.FileSystemDefaultFolder = qualetoTemplate.FileSystemDefaultFolder;
 
                 tempTemplate.QualetoUserId = qualetoTemplate.QualetoUserId;
                 tempTemplate.QualetoPassword = qualetoTemplate.QualetoPassword;
@@ -311,7 +311,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
             }
         }
 
-        public QualetoTemplate SelectedTemplate
+        public QualetoTemplateBase SelectedTemplate
         {
             get { return _selectedTemplate; }
             set
