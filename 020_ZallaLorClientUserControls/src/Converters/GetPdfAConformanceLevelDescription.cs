@@ -26,34 +26,32 @@ namespace ZallaLor.Client.UserControls.Converters
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             // Maps conformance levels to combo box captions. ConvertBack must stay the exact
-            // reverse of this mapping, or a selection will not survive a round trip.
+            // reverse of this mapping, or a selection will not survive a round trip. The engine
+            // (007) has no PDF/A-4, so the PDF/A-4 caption has no level.
             if (value is PdfAConformanceLevel)
             {
                 var level = (PdfAConformanceLevel)value;
 
                 switch (level)
                 {
-                    // None shares its caption with the fallback, so a level that is unknown or not
-                    // an enum shows up the same way as None.
-                    case PdfAConformanceLevel.None:
+                    // PDF/A-1a shares its caption with the fallback, so None (no PDF/A) and a level
+                    // that is unknown or not an enum show up the same way as PDF/A-1a.
+                    case PdfAConformanceLevel.PdfA1A:
                         return Resources.ComboItemPdfA1A;
 
-                    case PdfAConformanceLevel.B:
+                    case PdfAConformanceLevel.PdfA1B:
                         return Resources.ComboItemPdfA1B;
 
-                    case PdfAConformanceLevel.U:
+                    case PdfAConformanceLevel.PdfA3U:
                         return Resources.ComboItemPdfA3U;
 
-                    case PdfAConformanceLevel.A:
+                    case PdfAConformanceLevel.PdfA2A:
                         return Resources.ComboItemPdfA2A;
-
-                    case PdfAConformanceLevel.L:
-                        return Resources.ComboItemPdfA4L;
                 }
             }
 
             // Values that are not a PdfAConformanceLevel, and levels without a case, get the same
-            // caption as None.
+            // caption as PDF/A-1a.
             return Resources.ComboItemPdfA1A;
         }
 
@@ -77,23 +75,19 @@ namespace ZallaLor.Client.UserControls.Converters
                 // methods.
                 if (strValue == Resources.ComboItemPdfA1A)
                 {
-                    return PdfAConformanceLevel.None;
+                    return PdfAConformanceLevel.PdfA1A;
                 }
                 else if (strValue == Resources.ComboItemPdfA1B)
                 {
-                    return PdfAConformanceLevel.B;
+                    return PdfAConformanceLevel.PdfA1B;
                 }
                 else if (strValue == Resources.ComboItemPdfA3U)
                 {
-                    return PdfAConformanceLevel.U;
+                    return PdfAConformanceLevel.PdfA3U;
                 }
                 else if (strValue == Resources.ComboItemPdfA2A)
                 {
-                    return PdfAConformanceLevel.A;
-                }
-                else if (strValue == Resources.ComboItemPdfA4L)
-                {
-                    return PdfAConformanceLevel.L;
+                    return PdfAConformanceLevel.PdfA2A;
                 }
             }
 

@@ -172,6 +172,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                         ValidatedValue = qualetoTemplate.ValidatedValue,
                         FileSystemCredential = qualetoTemplate.FileSystemCredential,
                         OutputSaveFormat = qualetoTemplate.OutputSaveFormat,
+                        OutputPdfAConformanceLevel = qualetoTemplate.OutputPdfAConformanceLevel,
                         FileExistsAction = qualetoTemplate.FileExistsAction,
                         CompositionUpload = qualetoTemplate.CompositionUpload,
                         IsAuthenticationEnabled = qualetoTemplate.IsAuthenticationEnabled,
@@ -255,6 +256,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                 tempTemplate.ValidatedValue = qualetoTemplate.ValidatedValue;
                 tempTemplate.FileSystemCredential = qualetoTemplate.FileSystemCredential;
                 tempTemplate.OutputSaveFormat = qualetoTemplate.OutputSaveFormat;
+                tempTemplate.OutputPdfAConformanceLevel = qualetoTemplate.OutputPdfAConformanceLevel;
                 tempTemplate.FileExistsAction = qualetoTemplate.FileExistsAction;
                 tempTemplate.CompositionUpload = qualetoTemplate.CompositionUpload;
                 tempTemplate.IsAuthenticationEnabled = qualetoTemplate.IsAuthenticationEnabled;
