@@ -129,12 +129,12 @@ namespace ZallaLor.Client.UserControls.ViewModels
         private void OnDocumentsChanged(object sender,
             NotifyCollectionChangedEventArgs e)
         {
-            OnCompositionThumbnailsCollectionChanged(e, false);
+            SelectedThumbnailsOnCollectionChanged(e, false);
         }
 
         private void OnCompositionThumbnailsChanged(object sender,
             NotifyCollectionChangedEventArgs e) =>
-            OnCompositionThumbnailsCollectionChanged(e, true);
+            SelectedThumbnailsOnCollectionChanged(e, true);
 
         /// <summary>
         /// The finished task is not inspected here, so the upload is treated as finished whatever

@@ -109,9 +109,9 @@ namespace ZallaLor.Client.UserControls.ViewModels
                 }
                 else
                 {
-                    // The one-tick delay lets the drop finish before OpenComparePage runs back on
+                    // The one-tick delay lets the drop finish before UpdateComparePage runs back on
                     // the UI context.
-                    await Task.Delay(1).ContinueWith(t => OpenComparePage(), TaskScheduler.FromCurrentSynchronizationContext());
+                    await Task.Delay(1).ContinueWith(t => UpdateComparePage(), TaskScheduler.FromCurrentSynchronizationContext());
                 }
             }
         }
@@ -160,7 +160,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
             croppedImage.Save(filePath);
 
             var document = new Document(filePath, _eventAggregator, _thumbnailScale);
-            await OpenCompareViewAsync(document.ToThumbnailViewModels());
+            await OpenCompareViewAsync(document.Thumbnails);
 
             // The bitmap is only disposed after the compare view has been awaited.
             croppedImage?.Dispose();

@@ -144,7 +144,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                         {
                             // With no separator left, all remaining pages go to this file in list
                             // order, without the page-index sort.
-                            await SaveCompositionsToFileAsync(fileName, thumbnails, saveFormat, imgProcessing);
+                            await SaveCompositionThumbnailsAsync(fileName, thumbnails, saveFormat, imgProcessing);
                             break;
                         }
 
@@ -153,7 +153,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                         var filePages = thumbnails.Take(index).OrderBy(t => SplitterPageReader.GetPageIndex(t)).ToList();
                         // index + 1 also removes the separator, so the next name starts after it.
                         thumbnails.RemoveRange(0, index + 1);
-                        await SaveCompositionsToFileAsync(fileName, filePages, saveFormat, imgProcessing);
+                        await SaveCompositionThumbnailsAsync(fileName, filePages, saveFormat, imgProcessing);
                     }
 
                     IsSaving = false;
@@ -193,14 +193,14 @@ namespace ZallaLor.Client.UserControls.ViewModels
                     var separator = thumbnails.FirstOrDefault(t => ThumbnailStateReader.GetState(t) == ThumbnailState.Separator);
                     if (separator == null)
                     {
-                        await SaveCompositionsToFileAsync(fileName, thumbnails, saveFormat, imgProcessing);
+                        await SaveCompositionThumbnailsAsync(fileName, thumbnails, saveFormat, imgProcessing);
                         break;
                     }
 
                     var index = thumbnails.IndexOf(separator);
                     var filePages = thumbnails.Take(index).OrderBy(t => SplitterPageReader.GetPageIndex(t)).ToList();
                     thumbnails.RemoveRange(0, index + 1);
-                    await SaveCompositionsToFileAsync(fileName, filePages, saveFormat, imgProcessing);
+                    await SaveCompositionThumbnailsAsync(fileName, filePages, saveFormat, imgProcessing);
                 }
 
                 if (saveFormat != SaveFormat.Pdf || saveFormat != SaveFormat.None)

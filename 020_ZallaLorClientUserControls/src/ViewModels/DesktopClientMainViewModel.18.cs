@@ -106,14 +106,14 @@ namespace ZallaLor.Client.UserControls.ViewModels
                     {
                         // The original is disposed once ApplyThumbnailChanges has produced the
                         // bitmap that is used from here on.
-                        using (var original = await LoadPageBitmapAsync(thumbnail.Document.FileName, thumbnail.PageIndex, true))
+                        using (var original = await LoadPageBitmapAsync(thumbnail.Document.FileName, thumbnail.PageNumber, true))
                         {
                             bitmap = ApplyThumbnailChanges(original, thumbnail);
                         }
                     }
                     else
                     {
-                        bitmap = await LoadPageBitmapAsync(thumbnail.Document.FileName, thumbnail.PageIndex, true);
+                        bitmap = await LoadPageBitmapAsync(thumbnail.Document.FileName, thumbnail.PageNumber, true);
                     }
 
                     // The size is recorded before rotation, so a later blank page takes the
@@ -302,7 +302,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
         private async void SaveDocuments(SaveFormat saveFormat)
         {
             // Saving is refused while any document is still uploading.
-            if (Documents.Any(d => d.UploadStatus == UploadStatus.Loading))
+            if (Documents.Any(d => d.Status == DocumentUploadState.Uploading))
             {
                 MessageBoxNotify.Error(ApplicationTitle, DocumentsUploadingText, string.Empty, null);
                 return;
@@ -314,7 +314,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
             IsSaving = true;
 
             var documents = Documents.ToList();
-            var outPutFile = GetOutputFileName(saveFormat);
+            var outPutFile = GetFileName(saveFormat);
             // Without an output file name nothing is saved, and the busy flag is cleared before
             // returning.
             if (outPutFile == null)
@@ -333,7 +333,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
             {
                 // Saving runs off the UI thread. The lock is released after it completes on this
                 // path.
-                await Task.Run(() => SaveDocumentsAsync(documents, outPutFile, saveFormat));
+                await Task.Run(() => ProcessSaveFile(documents, outPutFile, saveFormat));
                 Semaphore.Release();
             }
 

@@ -3,13 +3,28 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
+using System.Drawing;
+using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Data;
+using System.Windows.Media;
 using Caliburn.Micro;
+using Qualeto.CSCommon.Licensing;
 using Telerik.Windows.Controls;
+using ZallaLor.Client.Common;
 using ZallaLor.Client.Settings;
+using ZallaLor.Client.Settings.Enums;
+using ZallaLor.Client.Settings.Interfaces;
+using ZallaLor.Client.UserControls.Events;
 using ZallaLor.Client.UserControls.Helpers;
+using ZallaLor.Client.UserControls.Interfaces;
+using ZallaLor.Client.UserControls.ViewModels.Toolbox;
+using ZallaLor.Ui.Common.Virtualization.Providers.Tools;
+using ZallaLor.Ui.Common.Types;
+using License = Norvedor.Licensing.Types.License;
+using LicenseDataSource = Norvedor.Licensing.Types.LicenseDataSource;
 
 namespace ZallaLor.Client.UserControls.ViewModels
 {
@@ -50,10 +65,10 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
         // The document and output lines of the status bar (tabs 6 and 7: name and page count of the documents).
         private void SetDocumentInfo(ICollection<Document> documents) =>
-            _eventAggregator.PublishOnUIThread(new Events.StatusBarUpdateEvent((int)StatusbarSection.DocumentName, Properties.Resources.Documents, documents.Count.ToString()));
+            _eventAggregator.PublishOnUIThread(new StatusBarUpdateEvent((int)StatusbarSection.DocumentName, Properties.Resources.Documents, documents.Count.ToString()));
 
         private void SetOutputInfo(ICollection<Document> documents) =>
-            _eventAggregator.PublishOnUIThread(new Events.StatusBarUpdateEvent((int)StatusbarSection.PageCount, DesktopClientMainPage.StatusBarPages, documents.Sum(d => d.Thumbnails.Count).ToString()));
+            _eventAggregator.PublishOnUIThread(new StatusBarUpdateEvent((int)StatusbarSection.PageCount, DesktopClientMainPage.StatusBarPages, documents.Sum(d => d.Thumbnails.Count).ToString()));
 
         // The panes are docked in the layout the user saved last, else in the default one.
         private void SetupDockingInfo()
@@ -94,7 +109,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
             if (thumbnails == null)
                 return;
             UpdateMainCompositionToolbox();
-            _eventAggregator.PublishOnUIThread(new Events.StatusBarUpdateEvent((int)StatusbarSection.PageCount, DesktopClientMainPage.StatusBarPages,
+            _eventAggregator.PublishOnUIThread(new StatusBarUpdateEvent((int)StatusbarSection.PageCount, DesktopClientMainPage.StatusBarPages,
                 $"{thumbnails.Count}/{CompositionThumbnails?.Count ?? 0}"));
         }
 
@@ -208,5 +223,327 @@ namespace ZallaLor.Client.UserControls.ViewModels
         private int _activePageNumber;
         public object SelectedImage { get => _selectedImage; set => Set(ref _selectedImage, value); }
         public int ActivePageNumber { get => _activePageNumber; set => Set(ref _activePageNumber, value); }
+        // The web server is asked (connecting when needed); its answer carries the licence: valid only when the server
+        // says it is licensed, the serial being the server's product authorization. No answer gives no licence.
+        private async Task<License> LoginToWebService()
+        {
+            if (_webService == null)
+                return null;
+            await _webService.CheckWebServiceIsRunning();
+            var info = _webService.ServerInformation;
+            if (info == null)
+                return null;
+            return new License
+            {
+                SerialNumber = info.ProductAuthorization,
+                LicenseStatus = _webService.HasValidLicense() ? Norvedor.Licensing.Types.LicenseStatus.Valid : Norvedor.Licensing.Types.LicenseStatus.Invalid,
+                LicenseDataSource = new LicenseDataSource { SourceStringName = info.Edition, SourceStringDetails = info.ServerVersion }
+            };
+        }
+
+        public LicensePropertiesItem LicenseProperties { get; private set; }
+
+        // The rights the thumbnail panes ask: both follow a valid licence.
+        private (bool Downloadable, bool ExportCompositionAllowed) UserRights =>
+            (_licenseStatus == Norvedor.Licensing.Types.LicenseStatus.Valid, _licenseStatus == Norvedor.Licensing.Types.LicenseStatus.Valid);
+
+        // The kind of licence in use: a concurrent one is logged out when the window closes.
+        private enum LicenseType { Local, Concurrent }
+        private sealed class LicenseDetails
+        {
+            public LicenseType LicenseType;
+            public bool IsApi;
+            public bool IsLight;
+        }
+        private LicenseDetails LicenseInfo => _qualetoLicense == null ? null
+            : new LicenseDetails { LicenseType = _qualetoLicense is ConcurrentLicense ? LicenseType.Concurrent : LicenseType.Local, IsLight = LicenseTypeDto?.ProEnabled == false };
+
+        // Dropped or copied composition pages go in at the given place, numbered on from there.
+        private Task AddNewThumbnail(IList<CompositionThumbnailViewModel> thumbnails, int index)
+        {
+            foreach (var thumbnail in thumbnails)
+                CompositionThumbnails.Insert(index++, thumbnail);
+            RenumberCompositionThumbnails();
+            UpdateMainCompositionToolbox();
+            return Task.CompletedTask;
+        }
+
+        // .11: the screen capture. The screen is taken when the capture area shows; its drag is in device-independent
+        // units, DpiScale turns them into the screen's pixels.
+        private Visibility _cropAreaVisibility = Visibility.Hidden;
+        public Visibility CropAreaVisibility
+        {
+            get => _cropAreaVisibility;
+            set
+            {
+                if (value == Visibility.Visible)
+                    _screenshot = CaptureScreen();
+                Set(ref _cropAreaVisibility, value);
+            }
+        }
+
+        private Bitmap _screenshot;
+        private Bitmap Screenshot => _screenshot ??= CaptureScreen();
+
+        private static Bitmap CaptureScreen()
+        {
+            var bounds = System.Windows.Forms.Screen.PrimaryScreen.Bounds;
+            var bitmap = new Bitmap(bounds.Width, bounds.Height, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+            using (var graphics = Graphics.FromImage(bitmap))
+                graphics.CopyFromScreen(bounds.Location, System.Drawing.Point.Empty, bounds.Size);
+            return bitmap;
+        }
+
+        private double DpiScale => GetView() is Visual view ? 1 / VisualTreeHelper.GetDpi(view).DpiScaleX : 1;
+
+        // Documents the profile opens in the viewer: listed, the first selected and shown.
+        private async Task OpenDocumentViewerAsync(IEnumerable<Document> documents)
+        {
+            foreach (var document in documents.Where(d => !Documents.Contains(d)))
+                Documents.Add(document);
+            SelectedDocument = documents.FirstOrDefault();
+            if (SelectedDocument?.Thumbnails.FirstOrDefault() is { } first)
+                await LoadPreviewImage(first);
+        }
+
+        // Dropped or captured pages in the compare window: the first page beside it processed with the selected
+        // composition page's settings.
+        private async Task OpenCompareViewAsync(IEnumerable<ThumbnailViewModelBase> thumbnails)
+        {
+            var first = thumbnails.FirstOrDefault();
+            if (first?.Document == null || IoC.Get<ICompareScreen>() is not CompareViewModel comparePage)
+                return;
+            var page = await first.Document.GetBitmapImageAsync(first.PageNumber);
+            comparePage.SourceBitmap = page;
+            comparePage.ResultBitmap = SelectedThumbnail != null ? DoProcessing(new Bitmap(page), SelectedThumbnail) : new Bitmap(page);
+            _windowManager.ShowWindow(comparePage, null, null);
+        }
+
+        // A dropped folder: every file in it (and below) becomes a document, the excluded directories and
+        // extensions of the input settings left out.
+        private void AddDirectory(string folder)
+        {
+            foreach (var file in Directory.EnumerateFiles(folder, "*", SearchOption.AllDirectories))
+            {
+                if (_inputSettings.ExcludedExtensions?.Contains(Path.GetExtension(file)) == true
+                    || _inputSettings.ExcludedDirectories?.Any(d => file.StartsWith(d, StringComparison.OrdinalIgnoreCase)) == true)
+                    continue;
+                Documents.Add(_documentManager.AddDocument(file, FileSource.Dropped, true, _thumbnailScale));
+            }
+        }
+
+        // Upload state of the composition the upload screen shows.
+        private ProgressState _progress, _uploadProgress;
+        private bool _isUploadError, _isProcessing, _uploadingDocument;
+        public ProgressState Progress { get => _progress; set => Set(ref _progress, value); }
+        public ProgressState UploadProgress { get => _uploadProgress; set => Set(ref _uploadProgress, value); }
+        public bool IsUploadError { get => _isUploadError; set => Set(ref _isUploadError, value); }
+        public bool IsProcessing { get => _isProcessing; set => Set(ref _isProcessing, value); }
+        public bool UploadingDocument { get => _uploadingDocument; set => Set(ref _uploadingDocument, value); }
+
+        // The upload task ended (whatever its outcome): the state is read again and the pages come back to the list.
+        private void UploadFinished()
+        {
+            RefreshUploadState();
+            RefreshThumbnails();
+            IsProcessing = false;
+        }
+
+        // The thumbnail size slider (columns); the tiles' sizes follow it.
+        private int _numberColumnsSliderValue = 1;
+        public int NumberColumnsSliderValue
+        {
+            get => _numberColumnsSliderValue;
+            set
+            {
+                Set(ref _numberColumnsSliderValue, value);
+                NotifyOfPropertyChange(() => ThumbnailHeight);
+                NotifyOfPropertyChange(() => ThumbnailWidth);
+            }
+        }
+
+        public int PageCount => SelectedDocument?.PageCount ?? 0;
+
+        // .19: the tool the page selection leaves: none selected extracts (the selection box), one selected moves its controls.
+        private void ActivateExtractionTool() => ActiveToolbox = ToolboxType.Select;
+
+        private void ActivateMoveTool()
+        {
+            ActiveToolbox = ToolboxType.Select;
+            SelectionBoxVisibility = Visibility.Hidden;
+        }
+
+        private void AddThumbnailViewModel(Document document)
+        {
+            if (!Documents.Contains(document))
+                Documents.Add(document);
+        }
+
+        // A scan merged into the document open: its pages follow the selected document's in the composition.
+        private Task AppendScanToDocument(List<Document> documents) => DropComposition(documents);
+
+        private Task ExportAsync(SaveFormat saveFormat)
+        {
+            SaveDocuments(saveFormat);
+            return Task.CompletedTask;
+        }
+
+        // The scan profile in use and whether the scan was its last page (a single scan always is).
+        private string ActiveScanProfile => SelectedProfile?.ProfileName;
+        private bool CheckIfLastPage(string profile) => !_isScanning;
+
+        // A finished scan goes to the server when the profile uploads its metadata.
+        private async Task AddToUploadManager(string profile, bool isLastPage, int count)
+        {
+            if (isLastPage && SelectedProfile?.UploadMetadata == true)
+                await _eventAggregator.PublishOnUIThreadAsync(new SendToServerEvent(new(), new(), new(), new(), new(), UploadOption.AllDocuments, null));
+        }
+
+        // Scanning or processing stopped: the busy state ends and the list shows what is there.
+        private void OnImageProcessingCompleted()
+        {
+            IsBusy = false;
+            NotifyOfPropertyChange(() => Documents);
+        }
+
+        private void UpdateThumbnailProperties(ThumbnailViewModelBase thumbnail)
+        {
+            NotifyOfPropertyChange(() => PageCount);
+            NotifyOfPropertyChange(() => PageVisible);
+            UpdateMainCompositionToolbox();
+        }
+
+        private void RefreshStatusBar(int pageNumber) =>
+            _eventAggregator.PublishOnUIThread(new StatusBarUpdateEvent((int)StatusbarSection.PageCount, DesktopClientMainPage.StatusBarPages, $"{pageNumber}/{PageCount}"));
+        // .6: the status bar follows the selected document; the view refreshes its pages; the load bar shows a page's progress.
+        private static void UpdateScreenSettings(DesktopClientMainViewModel vm, int pageNumber)
+        {
+            vm.SetStatusBarPageCount(Path.GetFileName(vm.SelectedDocument?.Path), vm.PageCount);
+            if (pageNumber > 0)
+                vm.RefreshStatusBar(pageNumber);
+        }
+
+        private static void RefreshProvider(DesktopClientMainViewModel vm) => vm.NotifyOfPropertyChange(() => vm.Thumbnails);
+
+        private void UpdateLoadBar(double progress)
+        {
+            IsInProgress = progress < 100;
+            ProgressMessage = $"{progress:0}%";
+        }
+
+        // .7: once the preview settles, its bitmap is taken and the selected page's tile shows it.
+        private Bitmap PreviewBitmap { get; set; }
+
+        private void CreatePreviewBitmap(Bitmap source)
+        {
+            PreviewBitmap?.Dispose();
+            PreviewBitmap = new Bitmap(source);
+        }
+
+        private void CreateThumbnailBitmap(Bitmap preview)
+        {
+            if (SelectedThumbnail != null && preview != null)
+                SelectedThumbnail.Thumbnail = preview.ToBitmapImageSource();
+        }
+
+        private bool _previewImageIsEnabled, _hasQuestionGroup;
+        private Visibility _tempPreview = Visibility.Hidden;
+        private int _numberOfPages;
+        public bool PreviewImageIsEnabled { get => _previewImageIsEnabled; set => Set(ref _previewImageIsEnabled, value); }
+        public Visibility TempPreview { get => _tempPreview; set => Set(ref _tempPreview, value); }
+        public int NumberOfPages { get => _numberOfPages; set => Set(ref _numberOfPages, value); }
+        public bool HasQuestionGroup { get => _hasQuestionGroup; set => Set(ref _hasQuestionGroup, value); }
+
+        private void UpdateSelectedAllThumbnails() => NotifyOfPropertyChange(() => SelectedThumbnails);
+
+        // A processing toggle changed: the composition toolbar shows the new state.
+        private void UpdateForAl() => UpdateMainCompositionToolbox();
+
+        // The composition changed from the given page on: numbered anew and shown.
+        private void UpdateCompositionDocument(int fromPage)
+        {
+            RenumberCompositionThumbnails();
+            NotifyCompositionThumbnailsChanged();
+        }
+
+        // .5: a screen the upload or questions open, shown in its own window.
+        private void NavigateToSource(object screen) => _windowManager.ShowWindow(screen, null, null);
+
+        // The documents being saved are the queue the save paths fill.
+        private List<Document> DocumentToSave => DocumentQueue;
+
+        // A profile's folder that is not set or not there is not used: the last folder chosen is offered instead.
+        private static bool PathUnlocked(string folder) => string.IsNullOrEmpty(folder) || !Directory.Exists(folder);
+
+        private static string FS_SaveFailed => Properties.Resources.NoAccess;
+        private static string FS_FileExists => Properties.Resources.FileExistsSaveWithIndex;
+
+        private QualetoProfileBase SelectedQualetoIndexProfile { get => SelectedQualetoProfile; set => SelectedQualetoProfile = value; }
+
+        // .18: the save texts, the busy text of the composition, the temp folder the files are written into.
+        private string BusyContent { get => IsCompositionBusyContent; set => IsCompositionBusyContent = value; }
+        private static string SavingTiffText => Properties.Resources.SavingComposition;
+        private static string SavingDocumentText => Properties.Resources.SavingComposition;
+        private static string SavingPageText => Properties.Resources.SavingPage;
+        private static string ApplicationTitle => Properties.Resources.ApplicationTitle;
+        private static string DocumentsUploadingText => Properties.Resources.DocUploadingAlert;
+        private static string TempFolderPath => ZallaLorPaths.Instance.TempClientFolder;
+
+        private bool _isComposing;
+        public bool IsComposing { get => _isComposing; set => Set(ref _isComposing, value); }
+
+        // A page read again from its document, and the page's processing and annotations applied to it.
+        private Task<Bitmap> LoadPageBitmapAsync(string fileName, int pageNumber, bool original) =>
+            Documents.First(d => d.FileName == fileName).GetBitmapImageAsync(pageNumber);
+
+        private static Bitmap ApplyThumbnailChanges(Bitmap original, CompositionThumbnailViewModel thumbnail) => DoProcessing(new Bitmap(original), thumbnail);
+
+        private static Bitmap DrawToolboxItems(Bitmap page, IEnumerable<IToolboxItem> items, bool isEdited, bool isSameExtension) =>
+            isEdited ? ApplyImageAnnotations(page, items, false, false) : page;
+
+        // Saving waits for the camera to close and for a save in progress.
+        private async Task<bool> CanSaveAsync() => await CheckCameraAsync() && !IsSaving;
+
+        // Templates that upload in the background send what is saved instead of only keeping it.
+        private static bool TemplatesUploadRequired(IQualetoTemplatesSettings settings) => settings.UploadInBackground;
+
+        private async Task ComposeFilesAsync(IList<string> fileNames, SaveFormat saveFormat, bool imgProcessing)
+        {
+            try
+            {
+                await SaveFilesAsync(fileNames, saveFormat, imgProcessing);
+            }
+            finally
+            {
+                IsComposing = false;
+            }
+        }
+
+        // Composed (or saved) in the background, then sent; the save lock taken by the caller is let go here.
+        private async Task UploadCompositionAsync(IList<string> fileNames, SaveFormat saveFormat, bool imgProcessing)
+        {
+            try
+            {
+                await SaveFilesAsync(fileNames, saveFormat, imgProcessing);
+                await _eventAggregator.PublishOnUIThreadAsync(new SendToServerEvent(new(), new(), new(), new(), new(), UploadOption.ComposedDocument, null));
+            }
+            finally
+            {
+                Semaphore.Release();
+            }
+        }
+
+        private async Task StartSaveAsync(List<Document> documents, string outPutFile, SaveFormat saveFormat)
+        {
+            try
+            {
+                await ProcessSaveFile(documents, outPutFile, saveFormat);
+                await _eventAggregator.PublishOnUIThreadAsync(new SendToServerEvent(new(), new(), new(), new(), new(), UploadOption.AllDocuments, null));
+            }
+            finally
+            {
+                Semaphore.Release();
+            }
+        }
     }
 }
