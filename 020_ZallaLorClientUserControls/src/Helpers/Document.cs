@@ -1,5 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
 using System.Linq;
 using System.Runtime.Caching;
 using System.Threading;
@@ -7,6 +10,7 @@ using System.Threading.Tasks;
 using System.Windows.Media;
 using Caliburn.Micro;
 using NLog;
+using ZallaLor.Client.UserControls.Interfaces;
 using ZallaLor.Client.UserControls.ViewModels;
 using ZallaLor.Ui.Common.Types;
 using ZallaLor.Ui.Common.Virtualization.Providers;
@@ -195,6 +199,120 @@ namespace ZallaLor.Client.UserControls.Helpers
         {
             IImageSourceReadProvider provider = cache ? ImageCacheProvider : ThumbStoreProvider;
             return provider.GetImageSourceAsync(DesktopClientMainViewModel._configure, pageNumber);
+        }
+
+        /// <summary>The label of a document that came in and is not yet uploaded.</summary>
+        public const string StatusIncoming = "Incoming";
+
+        /// <summary>Still being read: it has its pages' store but no page yet.</summary>
+        public DocumentState State => ImageStoreProvider != null && PageCount == 0 ? DocumentState.Pending : DocumentState.Loaded;
+
+        /// <summary>The upload state as the workspace counts it, read from UploadState.</summary>
+        public DocumentUploadState Status
+        {
+            get
+            {
+                switch (UploadState)
+                {
+                    case ProgressState.Busy:
+                    case ProgressState.InProgress:
+                    case ProgressState.Running:
+                    case ProgressState.Processing:
+                        return DocumentUploadState.Uploading;
+                    case ProgressState.Done:
+                    case ProgressState.Success:
+                    case ProgressState.Completed:
+                    case ProgressState.UploadSuccessful:
+                    case ProgressState.UploadDone:
+                        return DocumentUploadState.Uploaded;
+                    default:
+                        return DocumentUploadState.Toupload;
+                }
+            }
+        }
+
+        /// <summary>Where the document came from: a file, or pages of the composition saved as one.</summary>
+        public DocumentSource DocumentSource { get; set; }
+
+        // How an export (Word, Excel, text) reads the document.
+        public bool IsAsync { get; set; } = true;
+        public bool UsePageNumbers { get; set; } = true;
+
+        /// <summary>The annotations (signature, stamp, mask, ...) standing on the document.</summary>
+        public List<IToolboxItem> AnnotationsToolboxCollection { get; } = new List<IToolboxItem>();
+
+        public string OriginalExtension => System.IO.Path.GetExtension(Path);
+
+        /// <summary>The first page as a bitmap (the caller owns it).</summary>
+        public Bitmap ImageBitmap => GetBitmapImageAsync(1).GetAwaiter().GetResult();
+
+        private (bool IsPdf, Stream File)? _loadedDocumentInformation;
+
+        /// <summary>Whether the file is a PDF, and its content read into memory once (rewind it after use).</summary>
+        public (bool IsPdf, Stream File) LoadedDocumentInformation =>
+            _loadedDocumentInformation ??= (string.Equals(OriginalExtension, ".pdf", StringComparison.OrdinalIgnoreCase), new MemoryStream(File.ReadAllBytes(Path)));
+
+        /// <summary>Writes the image as targetPath\fileName+extension (in the format the extension names), with its metadata beside it.</summary>
+        public Task UploadEditedSaveImage(string fileName, string extension, string targetPath, Bitmap image, object metadata, bool edited)
+        {
+            var target = System.IO.Path.Combine(targetPath, fileName + extension);
+            image.Save(target, ImageFormatOf(extension));
+            return WriteMetadataAsync(target, metadata);
+        }
+
+        /// <summary>Writes the file content as targetPath\fileName+extension, with its metadata beside it.</summary>
+        public async Task UploadEditedSaveImage(string fileName, string extension, string targetPath, Stream file, object metadata, bool edited)
+        {
+            var target = System.IO.Path.Combine(targetPath, fileName + extension);
+            using (var output = File.Create(target))
+                await file.CopyToAsync(output);
+            file.Position = 0;
+            await WriteMetadataAsync(target, metadata);
+        }
+
+        private static ImageFormat ImageFormatOf(string extension)
+        {
+            switch (extension.ToLowerInvariant())
+            {
+                case ".jpg":
+                case ".jpeg": return ImageFormat.Jpeg;
+                case ".png": return ImageFormat.Png;
+                case ".bmp": return ImageFormat.Bmp;
+                case ".gif": return ImageFormat.Gif;
+                default: return ImageFormat.Tiff;
+            }
+        }
+
+        // The metadata as JSON in <file>.json; none is written when there is none.
+        private static Task WriteMetadataAsync(string target, object metadata)
+        {
+            if (metadata == null)
+                return Task.CompletedTask;
+            using (var writer = File.CreateText(target + ".json"))
+                ServiceStack.Text.JsonSerializer.SerializeToWriter(metadata, metadata.GetType(), writer);
+            return Task.CompletedTask;
+        }
+
+        /// <summary>Turns every page thumbnail by angle degrees counter-clockwise.</summary>
+        public void RotateAllThumbnails(int angle)
+        {
+            TransformThumbnails(new RotateTransform(-angle));
+        }
+
+        /// <summary>Mirrors every page thumbnail: "vertical" top to bottom, otherwise left to right.</summary>
+        public void FlipAllThumbnails(string attribute)
+        {
+            TransformThumbnails(string.Equals(attribute, "vertical", StringComparison.OrdinalIgnoreCase) ? new ScaleTransform(1, -1) : new ScaleTransform(-1, 1));
+        }
+
+        private void TransformThumbnails(System.Windows.Media.Transform transform)
+        {
+            foreach (var page in Thumbnails.Where(t => t.Thumbnail is System.Windows.Media.Imaging.BitmapSource))
+            {
+                var turned = new System.Windows.Media.Imaging.TransformedBitmap((System.Windows.Media.Imaging.BitmapSource)page.Thumbnail, transform);
+                turned.Freeze();
+                page.Thumbnail = turned;
+            }
         }
 
         public void Dispose()

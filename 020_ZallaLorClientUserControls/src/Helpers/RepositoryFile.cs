@@ -37,4 +37,11 @@ public class RepositoryFile(IEventAggregator eventAggregator, string fileName, F
     {
         IsMetadataFile = state;
     }
+
+    public bool Exists => System.IO.File.Exists(fileName);
+
+    public DocumentUploadState Status =>
+        !Exists ? DocumentUploadState.DeletedFromDevice
+        : IsMetadataFile ? DocumentUploadState.Skipped
+        : MustBeUploaded ? DocumentUploadState.Toupload : DocumentUploadState.Imported;
 }

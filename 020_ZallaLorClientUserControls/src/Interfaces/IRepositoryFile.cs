@@ -18,5 +18,11 @@ namespace ZallaLor.Client.UserControls.Interfaces
         bool IsMetadataFile { get; }
 
         void SetIsMetadataFile(bool state);
+
+        /// <summary>Whether the file is still on disk.</summary>
+        bool Exists { get; }
+
+        /// <summary>Where the file stands: gone from disk, a metadata file (skipped), to upload or just imported.</summary>
+        DocumentUploadState Status { get; }
     }
 }

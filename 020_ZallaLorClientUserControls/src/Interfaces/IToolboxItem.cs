@@ -22,5 +22,27 @@ namespace ZallaLor.Client.UserControls.Interfaces
         double ActualScaleFactor { get; set; }
         float ImageHeight { get; set; }
         float ImageWidth { get; set; }
+
+        // Where the item was drawn: canvas points less the image's offset, at ScaleFactor, on a preview of
+        // ControlWidth x ControlHeight pixels zoomed by CompositionZoom; the scroll offsets it was drawn at.
+        double StartControlXPos { get; set; }
+        double StartControlYPos { get; set; }
+        double EndControlXPos { get; set; }
+        double EndControlYPos { get; set; }
+        float ControlWidth { get; set; }
+        float ControlHeight { get; set; }
+        double CompositionZoom { get; set; }
+        double XPositionView { get; set; }
+        double YPositionView { get; set; }
+        double Left { get; }
+        double Top { get; }
+        double Right { get; }
+        double Bottom { get; }
+        double Width { get; }
+        double RotationAngle { get; set; }
+        double Opacity { get; set; }
+
+        /// <summary>The drawn area on an image of imageWidth x imageHeight pixels.</summary>
+        (double top, double left, double width, double height) GetAnnotationGraphicLocation(int imageWidth, int imageHeight);
     }
 }

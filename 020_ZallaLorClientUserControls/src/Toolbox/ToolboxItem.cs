@@ -117,7 +117,37 @@ namespace ZallaLor.Client.UserControls.Toolbox
             }
         }
 
+        public double StartControlXPos { get; set; }
+        public double StartControlYPos { get; set; }
+        public double EndControlXPos { get; set; }
+        public double EndControlYPos { get; set; }
+        public float ControlWidth { get; set; }
+        public float ControlHeight { get; set; }
+        public double CompositionZoom { get; set; }
+        public double XPositionView { get; set; }
+        public double YPositionView { get; set; }
+        public double Left => System.Math.Min(StartControlXPos, EndControlXPos);
+        public double Top => System.Math.Min(StartControlYPos, EndControlYPos);
+        public double Right => System.Math.Max(StartControlXPos, EndControlXPos);
+        public double Bottom => System.Math.Max(StartControlYPos, EndControlYPos);
+        public double Width => Right - Left;
+        public double RotationAngle { get; set; }
+        public double Opacity { get; set; } = 1;
+
         #endregion
+
+        /// <summary>
+        /// The drawn area taken back to preview pixels (through ScaleFactor), then to the image's own size
+        /// (through the preview size it was drawn on), kept inside the image.
+        /// </summary>
+        public (double top, double left, double width, double height) GetAnnotationGraphicLocation(int imageWidth, int imageHeight)
+        {
+            var scale = ScaleFactor > 0 ? ScaleFactor : 1;
+            double sx = ControlWidth > 0 ? imageWidth / ControlWidth : 1, sy = ControlHeight > 0 ? imageHeight / ControlHeight : 1;
+            var left = System.Math.Max(0, Left / scale * sx);
+            var top = System.Math.Max(0, Top / scale * sy);
+            return (top, left, System.Math.Min(Width / scale * sx, imageWidth - left), System.Math.Min((Bottom - Top) / scale * sy, imageHeight - top));
+        }
 
         public event PropertyChangedEventHandler PropertyChanged;
 

@@ -9,6 +9,7 @@ using ZallaLor.Client.UserControls.Interfaces;
 using ZallaLor.Client.Settings;
 using ZallaLor.Ui.Common.Types;
 using ServiceStack;
+using Qualeto.ConcurrentLicense;
 
 namespace ZallaLor.Client.UserControls.ViewModels
 {
@@ -51,7 +52,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                 // Documents still marked Uploading when the batch ends are shown as Paused rather
                 // than failed.
                 message.Documents?.Where(o => o.Status == DocumentUploadState.Uploading)
-                    .Each(d => d.UploadProgress = ProgressState.Paused);
+                    .Each(d => d.UploadState = ProgressState.Paused);
 
                 RefreshUploadQueue();
                 // Detaching stops this view model from receiving further updates from the finished
@@ -157,11 +158,11 @@ namespace ZallaLor.Client.UserControls.ViewModels
                 return;
             }
 
-            // The authentication screen's session id is preferred; the stored concurrent session
-            // id is used when it is null or empty.
-            await ConcurrentLicenseClient.LogoutAsync(!string.IsNullOrEmpty(_authenticationScreen.SessionId)
-                ? _authenticationScreen.SessionId
-                : _concurrentSessionSettings.SessionId);
+            // The licence server logs out by user name: the authentication screen's is preferred;
+            // the stored concurrent session's is used when it is null or empty.
+            await ConcurrentLicenseApi.LogoutAsync(!string.IsNullOrEmpty(_authenticationScreen.UserName)
+                ? _authenticationScreen.UserName
+                : _concurrentSessionSettings.Username);
         }
 
         public async void Handle(FileRepositoryFileEvent message)
@@ -174,7 +175,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                 case FileRepositoryFileEvent.FileEventType.Added:
                     if (message.RepositoryFile.Exists && message.RepositoryFile.Status != DocumentUploadState.Skipped)
                     {
-                        var document = _documentManager.GetDocument(message.RepositoryFile.Path, _thumbnailScale);
+                        var document = _documentManager.GetDocument(message.RepositoryFile.FileName, _thumbnailScale);
 
                         // A document without a thumbnail is not listed yet; the early return also
                         // skips the metadata update and the documents count event below.
@@ -194,7 +195,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                     break;
                 case FileRepositoryFileEvent.FileEventType.Removed:
                 {
-                    var document = Documents.SingleOrDefault(x => x.Path == message.RepositoryFile.Path);
+                    var document = Documents.SingleOrDefault(x => x.Path == message.RepositoryFile.FileName);
 
                     if (document != null)
                     {
@@ -222,7 +223,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
                 if (CurrentProfile != null && CurrentProfile.UploadMetadata)
                 {
-                    var document = Documents.SingleOrDefault(x => x.Path == message.RepositoryFile.Path);
+                    var document = Documents.SingleOrDefault(x => x.Path == message.RepositoryFile.FileName);
                     var documents = new ObservableCollection<Document>();
 
                     // A file not found in the list leads to an empty collection being passed on.

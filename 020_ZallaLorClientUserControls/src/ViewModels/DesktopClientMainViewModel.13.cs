@@ -136,13 +136,13 @@ namespace ZallaLor.Client.UserControls.ViewModels
                                 : Documents;
                             // The documents are marked InProgress before the branch, so both the
                             // background and the foreground path start with them in that state.
-                            documents.Each(d => d.ProgressState = ProgressState.InProgress);
+                            documents.Each(d => d.UploadState = ProgressState.InProgress);
 
                             if (_qualetoTemplatesSettings.UploadInBackground)
                             {
-                                var metadata = new Dictionary<string, string>();
+                                var metadata = new ZallaLor.WebService.Json.Dto.JsonMetadataUploadRequest();
                                 // Metadata is only collected for web server destinations. Every
-                                // other destination gets an empty dictionary.
+                                // other destination gets an empty request.
                                 if (ClientSettings.UseWebServer)
                                 {
                                     metadata = GetMetadata(message);
@@ -170,7 +170,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                                 // The documents enumerable may be a live selection, so it is read
                                 // again whenever it is enumerated.
                                 Task.Run(() => UploadDocumentsInBackground(message, documents, metadata, imgProcessing));
-                                ClearAfterBackgroundUpload();
+                                ClearPaneForUploadInBackground();
                                 break;
                             }
 
@@ -186,7 +186,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                             // Only documents still marked InProgress are set to Completed. Any
                             // state that the send step set on a document, such as a failure, is
                             // kept.
-                            documents.Where(o => o.ProgressState == ProgressState.InProgress)
+                            documents.Where(o => o.UploadState == ProgressState.InProgress)
                                      .Each(d => d.ProgressState = ProgressState.Completed);
                             break;
                         }
@@ -213,7 +213,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                                         throw new ArgumentOutOfRangeException();
                                 }
 
-                                var metadata = new Dictionary<string, string>();
+                                var metadata = new ZallaLor.WebService.Json.Dto.JsonMetadataUploadRequest();
                                 if (ClientSettings.UseWebServer)
                                 {
                                     metadata = GetMetadata(message);
@@ -261,17 +261,17 @@ namespace ZallaLor.Client.UserControls.ViewModels
                                     string.Format(StringResources.GetString(38219), _documentsUploadingCount, Resources.Documents,
                                                   _compositionUploadingCount, Resources.Compositions)));
                                 // The thumbnails are copied into a list before the background task
-                                // starts. ClearAfterBackgroundUpload runs right after Task.Run and
+                                // starts. ClearPaneForUploadInBackground runs right after Task.Run and
                                 // may change CompositionThumbnails while the task is still reading
                                 // them.
                                 var compositionThumbnailsList = CompositionThumbnails.ToList();
-                                Task.Run(() => UploadCompositionInBackground(message, fileNames, metadata, token, compositionThumbnailsList));
-                                ClearAfterBackgroundUpload();
+                                Task.Run(() => UploadCompositionInBackground(ClientSettings.SaveFormat, imgProcessing, message, compositionThumbnailsList, metadata, SelectedQualetoTemplate, fileNames, _uploadScreen as UploadDocumentsViewModel));
+                                ClearPaneForUploadInBackground();
                                 break;
                             }
 
                             await Semaphore.WaitAsync();
-                            await UploadComposedDocuments(message, imgProcessing);
+                            await UploadComposedDocuments(message, imgProcessing, SelectedQualetoTemplate, GetMetadata(message), _documentManager, OutputSettingsCache[0], CompositionThumbnails.ToList(), GetCompositionFileNamesUpload(false, ClientSettings.SaveFormat), Guid.NewGuid());
                             Semaphore.Release();
                             _uploadScreen.Complete();
                             await _uploadScreen.WaitForCloseAsync();
@@ -281,7 +281,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                         case UploadOption.AllAndComposedDocuments:
                         default:
                         {
-                            ((IEnumerable<Document>)Documents).Each(d => d.ProgressState = ProgressState.InProgress);
+                            ((IEnumerable<Document>)Documents).Each(d => d.UploadState = ProgressState.InProgress);
 
                             if (_qualetoTemplatesSettings.UploadInBackground)
                             {
@@ -301,7 +301,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                                         throw new ArgumentOutOfRangeException();
                                 }
 
-                                var metadata = new Dictionary<string, string>();
+                                var metadata = new ZallaLor.WebService.Json.Dto.JsonMetadataUploadRequest();
                                 if (ClientSettings.UseWebServer)
                                 {
                                     metadata = GetMetadata(message);
@@ -344,11 +344,11 @@ namespace ZallaLor.Client.UserControls.ViewModels
                                     string.Format(StringResources.GetString(38219), _documentsUploadingCount, Resources.Documents,
                                                   _compositionUploadingCount, Resources.Compositions)));
                                 // The list is copied before the task starts, for the same reason:
-                                // ClearAfterBackgroundUpload runs at once while the background
+                                // ClearPaneForUploadInBackground runs at once while the background
                                 // upload is still going.
                                 var compositionThumbnailsList = CompositionThumbnails.ToList();
                                 Task.Run(() => UploadDocumentsAndCompositionInBackground(message, fileNames, metadata, token, compositionThumbnailsList));
-                                ClearAfterBackgroundUpload();
+                                ClearPaneForUploadInBackground();
                                 break;
                             }
 
@@ -356,13 +356,13 @@ namespace ZallaLor.Client.UserControls.ViewModels
                             // while holding the one semaphore, so no other foreground upload can
                             // interleave with them.
                             await Semaphore.WaitAsync();
-                            await UploadComposedDocuments(message, imgProcessing);
+                            await UploadComposedDocuments(message, imgProcessing, SelectedQualetoTemplate, GetMetadata(message), _documentManager, OutputSettingsCache[0], CompositionThumbnails.ToList(), GetCompositionFileNamesUpload(false, ClientSettings.SaveFormat), Guid.NewGuid());
                             await SendDocuments(message, Documents, imgProcessing);
                             Semaphore.Release();
                             _uploadScreen.Complete();
                             await _uploadScreen.WaitForCloseAsync();
                             RefreshAfterUpload();
-                            ((IEnumerable<Document>)Documents).Where(o => o.ProgressState == ProgressState.InProgress)
+                            ((IEnumerable<Document>)Documents).Where(o => o.UploadState == ProgressState.InProgress)
                                                               .Each(d => d.ProgressState = ProgressState.Completed);
                             break;
                         }

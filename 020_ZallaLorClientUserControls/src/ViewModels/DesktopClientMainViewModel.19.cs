@@ -43,14 +43,14 @@ namespace ZallaLor.Client.UserControls.ViewModels
             // tool or preview changes for it.
             if (isComposition && e.NewItems != null)
             {
-                var document = ((CompositionThumbnailViewModel)e.NewItems[0]).Cargo;
+                var document = ((CompositionThumbnailViewModel)e.NewItems[0]).Document;
                 if (document == null || document.DocType == DocType.Separator)
                     return;
             }
 
             if (!isComposition && e.NewItems != null)
             {
-                var document = ((ThumbnailViewModel)e.NewItems[0]).Cargo;
+                var document = ((ThumbnailViewModel)e.NewItems[0]).Document;
                 if (document == null || document.DocType == DocType.Separator)
                     return;
             }
@@ -259,7 +259,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
                     // SingleOrDefault yields null when no document was created from this file. It
                     // throws if several documents share the file name.
-                    var document = this._documentManager.Documents.SingleOrDefault(dc => dc.FullFileName == fileName);
+                    var document = this._documentManager.Documents.SingleOrDefault(dc => dc.Path == fileName);
                     this._documentManager.RemoveDocument(document);
                     this.Documents.Remove(document);
                 }
@@ -309,9 +309,9 @@ namespace ZallaLor.Client.UserControls.ViewModels
             // With several compositions selected, the last one in the selection list is previewed.
             CompositionThumbnailViewModel last = this.SelectedCompositionThumbnailViewModels.LastOrDefault();
 
-            if (last?.ThumbnailDocument != null)
+            if (last?.Document != null)
             {
-                using (System.Drawing.Bitmap bitmap = await new Thumbnails(last.Cargo).GetPresentationImageSource(last.PageNumber, false))
+                using (System.Drawing.Bitmap bitmap = await last.Document.GetBitmapImageAsync(last.PageNumber))
                 using (System.Drawing.Bitmap edited = bitmap.ApplyThumbnailEdits(last))
                 {
                     // The edited bitmap is copied into a new 32bpp ARGB bitmap so the preview has

@@ -54,15 +54,15 @@ namespace ZallaLor.Client.UserControls.ViewModels
                 // height does not match the current scale, where height is 11 units per scale
                 // step. At scale 4 the expected height is 44, so an image 55 high (scale 5) is
                 // rescaled.
-                if (vm.LoadState == ThumbnailLoadState.Empty && vm.Image.Height / 11 != _thumbnailScale)
+                if (vm.LoadState == ThumbnailLoadState.Empty && vm.Document != null)
                 {
-                    vm.Image.RefreshThumbnailScale(_thumbnailScale);
+                    vm.Document.ReloadThumbnails(_thumbnailScale);
                 }
 
                 // Each thumbnail is rebuilt at 47 units of width per scale step, so scale 4 gives
                 // 188. The index counts up from 1 in collection order, so the view models are
                 // renumbered on every reload.
-                var newVm = new CompositionThumbnailViewModel(vm.Image, vm.Page, 47 * _thumbnailScale, _eventAggregator, initX++)
+                var newVm = new CompositionThumbnailViewModel(vm.Document, vm.PageNumber, 47 * _thumbnailScale, _eventAggregator, initX++)
                 {
                     IsLoading = false,
                     LoadState = vm.LoadState,
@@ -704,7 +704,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                     filestoRemove.Add(document.FileName);
                     if (document != null)
                     {
-                        document.ClearDocument();
+                        document.Dispose();
                     }
 
                 }
@@ -715,7 +715,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
             }
             // The manager is cleared only after the per-document cleanup and the file removal have
             // run.
-            _documentManager.ClearDocuments();
+            _documentManager.Clear();
 
             ClearSearchIndex();
 

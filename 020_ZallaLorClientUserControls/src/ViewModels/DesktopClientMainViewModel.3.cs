@@ -76,16 +76,16 @@ namespace ZallaLor.Client.UserControls.ViewModels
         /// </summary>
         private void DeleteHotFolderDocuments(IEnumerable<string> documentsPath)
         {
-            if (_inputSettings?.HotFolderSettings is null)
+            if (_inputSettings?.HotFolders is null)
             {
                 return;
             }
 
-            foreach (HotFolderBase hotFolder in _inputSettings.HotFolderSettings)
+            foreach (HotFolderBase hotFolder in _inputSettings.HotFolders)
             {
-                if (hotFolder.Enabled && hotFolder.AutoDelete && documentsPath != null)
+                if (hotFolder.IsEnabled && hotFolder.DeleteDocumentFromHotFolderWhenRemoved && documentsPath != null)
                 {
-                    foreach (var path in documentsPath.Where(path => Regex.IsMatch(path, Regex.Escape(hotFolder.DocumentPath))))
+                    foreach (var path in documentsPath.Where(path => Regex.IsMatch(path, Regex.Escape(hotFolder.AutoLoadFolder))))
                     {
                         try
                         {
@@ -206,7 +206,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                 //add tiff file to documents
                 if (this.Documents.Any(x => x.Path == tempPath) == false)
                 {
-                    Document document = Document.Create(tempPath);
+                    Document document = new Document(tempPath, _eventAggregator, _thumbnailScale);
                     this.Documents.Add(document);
                 }
             }
@@ -333,7 +333,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
         /// </summary>
         private void UpdateMainCompositionToolbox()
         {
-            _eventAggregator.PublishOnUIThread(new UpdateMainCompositionToolboxEvent(CanSelectAllPages, CanDeselectAllPages, CanInsertSplitter, CanInsertBlankPage, CanInsertDocument, CanRotatePagesCcw, CanRotatePagesCw, CanFlipPages, CanDeletePages, CanUndoDeletePages, CanClearComposition, CanCptStampBackgroundCommand, CanCptStampCommand, CanCptSignatureCommand, CanCptHeaderCommand, CanCptFooterCommand, CanCptBarcodeCommand, CanCptRepeaterCommand, CanCptBlankCommand, CanSaveComposition));
+            _eventAggregator.PublishOnUIThread(new UpdateCompositionToolboxEvent(CanSaveCompositionDocument, CanSaveComposition, CanInsertSplitterPage, CanInsertBlankPage, CanDeleteBlankPages, CanRotatePagesCw, CanRotatePagesCcw, CanFlipPages, CanDeletePages, CanUndoDeletePages, CanClearComposition, CanCrop, IsBinarization, IsOrientation, IsDeskew, IsDenoise, IsSmoothing, IsInvertText, IsDotRemoval, IsLineRemoval));
         }
 
         /// <summary>
@@ -360,7 +360,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
         {
             PerformBulkOperation(() =>
                                  {
-                                     foreach (var viewModel in CompositionThumbnails.Where(t => t.IsChecked).ToList())
+                                     foreach (var viewModel in CompositionThumbnails.Where(t => t.IsSelected).ToList())
                                      {
                                          if (viewModel.CompositionType == CompositionType.Splitter)
                                          {
@@ -382,9 +382,9 @@ namespace ZallaLor.Client.UserControls.ViewModels
         /// </summary>
         public async void UndoDeletePages()
         {
-            foreach (var thumb in CompositionThumbnails.Where(t => t.IsChecked && t.CompositionType == CompositionType.Deleted).ToList())
+            foreach (var thumb in CompositionThumbnails.Where(t => t.IsSelected && t.CompositionType == CompositionType.Deleted).ToList())
             {
-                thumb.CompositionType = CompositionType.Heavy;
+                thumb.UndoDelete();
             }
 
             RenumberCompositionThumbnails();
@@ -402,7 +402,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
             IsInProgress = true;
             try
             {
-                var pages = CompositionThumbnails.Where(p => p.CompositionType != CompositionType.Deleted).Where(t => t.IsChecked).ToList();
+                var pages = CompositionThumbnails.Where(p => p.CompositionType != CompositionType.Deleted).Where(t => t.IsSelected).ToList();
                 int total = pages.Count;
                 int cnt = 1;
                 foreach (var thumbnail in pages)

@@ -11,6 +11,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Caliburn.Micro;
+using ZallaLor.PdfToolkit;
 using NLog;
 using Saraff.Twain;
 using ZallaLor.Client.Common;
@@ -70,7 +71,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
             var currentIndex = CompositionThumbnails.IndexOf(thumbnail);
             var newIndex = currentIndex + 1;
             // The thumbnail height scales from a base of 47, so a scale of 2 gives 94.
-            var newThumbnail = new CompositionThumbnailViewModel(null, newIndex + 1, 47 * _thumbnailScale, _eventAggregator, thumbnail.OriginalFileNames)
+            var newThumbnail = new CompositionThumbnailViewModel(null, newIndex + 1, 47 * _thumbnailScale, _eventAggregator, newIndex + 1)
             {
                 IsBlank = true,
                 CompositionType = compositionType,
@@ -90,7 +91,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
             {
                 // Only pages added as Page_to_add are considered, and among them only blank ones
                 // are removed. The snapshot lets Remove run safely inside the loop.
-                var toBeDeleted = CompositionThumbnails.ToList().Where(p => p.CompositionType == CompositionType.Page_to_add).ToList();
+                var toBeDeleted = CompositionThumbnails.ToList().Where(p => p.CompositionType == CompositionType.InsertedBlankPage).ToList();
                 var totalCount = toBeDeleted.Count();
                 var i = 1;
 
@@ -218,13 +219,13 @@ namespace ZallaLor.Client.UserControls.ViewModels
                 //Create repository template
                 List<RepositoryFile> templateFiles = new List<RepositoryFile>();
 
-                var uploadScreen = new UploadDocumentsViewModel(documents,
-                   SelectedQualetoTemplate, metadata, _documentManager, outputSettings, templateFiles);
+                var uploadScreen = new UploadDocumentsViewModel(_eventAggregator, _webService);
+                documents.ForEach(d => uploadScreen.AddDocument(d, metadata));
 
                 // PASS #2 uploading
                 if (message.TriggerUploadAfterSettings )
                 {
-                    await uploadScreen.Upload();
+                    await uploadScreen.StartUploadAsync(SelectedQualetoTemplate, outputSettings, _documentManager, documents);
                 }
                 else
                 {
@@ -232,7 +233,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                     // activity. ConfigureAwait(false) lets the code that follows continue off the
                     // UI thread, which includes the folder dialog.
                     await ConnectorProvider.GetInstance().UploadFilesActivity.StartConversationAsync().ConfigureAwait(false);
-                    await ConnectorProvider.GetInstance().UploadFilesActivity.ShowFilesAsync(documents.Select(d => d.FilePath).ToList(), metadata.TemplateQuestions, SelectedQualetoTemplate, templateFiles).ConfigureAwait(false);
+                    await ConnectorProvider.GetInstance().UploadFilesActivity.ShowFilesAsync(documents.Select(d => d.Path).ToList(), metadata.TemplateQuestions, SelectedQualetoTemplate, templateFiles).ConfigureAwait(false);
 
                     using (WinForms.FolderBrowserDialog folderBrowserDialog = new WinForms.FolderBrowserDialog())
                     {
@@ -250,7 +251,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                                     // setting.
                                     document.ModifyDocument(imgProcessing);
 
-                                    string fileName = System.IO.Path.GetFileNameWithoutExtension(document.FilePath);
+                                    string fileName = System.IO.Path.GetFileNameWithoutExtension(document.Path);
                                     string extension = document.OriginalExtension;
                                     string targetPath = folderBrowserDialog.SelectedPath;
 
@@ -258,7 +259,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                                     System.Drawing.Bitmap image = document.ImageBitmap;
                                     // Only the first annotation supplies metadata, but all
                                     // annotations are drawn for PDFs.
-                                    ZallaLor.Client.UserControls.Annotations.IAnnotation annotation = document.AnnotationsToolboxCollection?.FirstOrDefault();
+                                    IToolboxItem annotation = document.AnnotationsToolboxCollection?.FirstOrDefault();
                                     if (annotation != null)
                                     {
                                         if (!isPdf)
@@ -268,7 +269,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                                                 extension,
                                                 targetPath,
                                                 image,
-                                                annotation.GetJsonMetadata(SelectedQualetoTemplate?.JsonTemplateName, _webService.SessionId, uploadScreen.TimeStamp),
+                                                annotation.GetJsonMetadata(SelectedQualetoTemplate?.TemplateName, _webService.Session.SessionId, uploadScreen.TimeStamp),
                                                 true
                                             );
                                         }
@@ -294,7 +295,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                                                         ".jpg",
                                                         targetPath,
                                                         image,
-                                                        annotation.GetJsonMetadata(SelectedQualetoTemplate?.JsonTemplateName, _webService.SessionId, uploadScreen.TimeStamp),
+                                                        annotation.GetJsonMetadata(SelectedQualetoTemplate?.TemplateName, _webService.Session.SessionId, uploadScreen.TimeStamp),
                                                         false
                                                     );
                                                 }
@@ -302,7 +303,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
                                             // Save original pdf
 
-                                            var originalMetadata = await new ConnectorMetadataGeneration(uploadScreen.TimeStamp, templateFiles,_webService.SessionId, _documentManager.Id).GetMetadata(SelectedQualetoTemplate?.JsonTemplateName, null, null, 0);
+                                            var originalMetadata = await new ConnectorMetadataGeneration(uploadScreen.TimeStamp, templateFiles,_webService.Session.SessionId, _documentManager.Id).GetMetadata(SelectedQualetoTemplate?.TemplateName, null, null, 0);
 
                                             await document.UploadEditedSaveImage(
                                                 fileName,
@@ -333,7 +334,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                                         else
                                         {
                                             // Save original pdf
-                                            metadata = await new ConnectorMetadataGeneration(uploadScreen.TimeStamp, templateFiles, _webService.SessionId, _documentManager.Id).GetMetadata(SelectedQualetoTemplate?.JsonTemplateName, null, null, 0);
+                                            metadata = await new ConnectorMetadataGeneration(uploadScreen.TimeStamp, templateFiles, _webService.Session.SessionId, _documentManager.Id).GetMetadata(SelectedQualetoTemplate?.TemplateName, null, null, 0);
 
                                             await document.UploadEditedSaveImage(
                                                 fileName,
@@ -397,7 +398,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                 {
                     if (Debugger.IsAttached || SessionManager.CurrentSession.SessionVm.HasAccess(Permissions.Sign))
                     {
-                        if (ComposeScreenViewModel.OutputSettingsSource[0].ImageProcessingEnabled)
+                        if (OutputSettingsCache[0].ImageProcessingEnabled)
                         {
                             throw new ApplicationException("Electronic signature support disabled when image processing is enabled");
                         }
@@ -509,7 +510,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                 {
                     if (Debugger.IsAttached || SessionManager.CurrentSession.SessionVm.HasAccess(Permissions.Sign))
                     {
-                        if (ComposeScreenViewModel.OutputSettingsSource[0].ImageProcessingEnabled)
+                        if (OutputSettingsCache[0].ImageProcessingEnabled)
                         {
                             throw new ApplicationException("Electronic signature support disabled when image processing is enabled");
                         }
@@ -547,7 +548,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
 
 
-                            if (ComposeScreenViewModel.OutputSettingsSource[0].ImageProcessingEnabled)
+                            if (OutputSettingsCache[0].ImageProcessingEnabled)
                             {
                                 FileStream fileStream = new FileStream(DocumentPath, FileMode.Open, FileAccess.Read, FileShare.Read, 4096, FileOptions.DeleteOnClose);
                                 string fileNameWithExt = Path.GetFileName(DocumentPath);
@@ -560,8 +561,8 @@ namespace ZallaLor.Client.UserControls.ViewModels
                                 var TargetPathForRestDocs = Path.Combine(folderBrowserDialog.SelectedPath, @"ZallaLorScans", Path.GetFileNameWithoutExtension(DocumentPath));
                                 foreach (Document document in Documents) {
 
-                                    string fileName =   System.IO.Path.GetFileNameWithoutExtension(document.FilePath);
-                                    string FilePath = document.FilePath;
+                                    string fileName =   System.IO.Path.GetFileNameWithoutExtension(document.Path);
+                                    string FilePath = document.Path;
                                     FileStream fileStreamDocs = new FileStream(FilePath, FileMode.Open, FileAccess.Read, FileShare.Read);
                                     await Task.Run(() => SaveDocumentStreamToFile(fileStreamDocs, TargetPathForRestDocs, fileName));
 
@@ -595,8 +596,8 @@ namespace ZallaLor.Client.UserControls.ViewModels
                                 foreach (Document document in Documents)
                                 {
 
-                                    string fileName = System.IO.Path.GetFileNameWithoutExtension(document.FilePath);
-                                    string FilePath = document.FilePath;
+                                    string fileName = System.IO.Path.GetFileNameWithoutExtension(document.Path);
+                                    string FilePath = document.Path;
                                     FileStream fileStreamDocs = new FileStream(FilePath, FileMode.Open, FileAccess.Read, FileShare.Read);
                                     await Task.Run(() => SaveDocumentStreamToFile(fileStreamDocs, TargetPathForRestDocs, fileName));
 
@@ -767,7 +768,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
             string SelectedTemplateName = "Default";
             if (SelectedQualetoTemplate != null)
             {
-                SelectedTemplateName = SelectedQualetoTemplate.JsonTemplateName;
+                SelectedTemplateName = SelectedQualetoTemplate.TemplateName;
             }
 
             var SelectedGroupsName = OutputSettingsCache[0].GroupType.ToString();
@@ -794,17 +795,17 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
             if (metadata.Files != null)
             {
-                for (int i = 0; i < metadata.Files.Count; i++)
+                for (int i = 0; i < metadata.Files.Length; i++)
                 {
                     // File entries use keys like "0_Filename" and "1_Filename", indexed from zero
                     // in the order of metadata.Files.
-                    templateQuestions.Add("" + i + "_Filename", metadata.Files[i].Item1);
+                    templateQuestions.Add("" + i + "_Filename", metadata.Files[i].FileName);
                 }
             }
 
             // Composition mode 0 is the only mode that merges answers from the loaded config
             // files.
-            if (((int)ComposeScreenViewModel.ConfigurationService.Settings.OutputSettings.CompositionMode) == 0)
+            if (((int)OutputSettingsCache[0].CompositionMode) == 0)
             {
                 AddMetadataFromFiles(templateQuestions);
             }
@@ -812,7 +813,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
             // The request is rebuilt so that the final question set, with session id and token, is
             // the one sent. The earlier GetMetadata result only supplies the category, department,
             // timestamp, pid and status.
-            metadata = new JsonMetadataUploadRequest(metadata.Category, _webService.SessionId, metadata.Department, metadata.TimeStamp, metadata.ClientPid, metadata.DocumentStatus, templateQuestions, _webService.Token);
+            metadata = new JsonMetadataUploadRequest(metadata.Category, _webService.Session.SessionId, metadata.Department, metadata.TimeStamp, metadata.ClientPid, metadata.DocumentStatus, templateQuestions, _webService.Session.Token);
 
             metadata.TemplateQuestions.Remove("LastLoadedTemplateFile");
             var outputsettings = OutputSettingsCache[0];
@@ -820,8 +821,9 @@ namespace ZallaLor.Client.UserControls.ViewModels
             // runs only when that comparison holds.
             if ((outputsettings.UploadingMethod & UploadingMethod.MethodUpload) == UploadingMethod.MethodWatch)
             {
-                UploadDocumentsViewModel uploadScreen = new UploadDocumentsViewModel(documents, null, metadata, _documentManager, outputsettings);
-                await uploadScreen.Upload();
+                UploadDocumentsViewModel uploadScreen = new UploadDocumentsViewModel(_eventAggregator, _webService);
+                documents.Each(d => uploadScreen.AddDocument(d, metadata));
+                await uploadScreen.StartUploadAsync(null, outputsettings, _documentManager, documents.ToList());
                 await uploadScreen.ExportDocuments();
             }
         }
@@ -1070,13 +1072,8 @@ namespace ZallaLor.Client.UserControls.ViewModels
                 return false;
             }
 
-            // Only the temp file name is passed on. The target file name and the thumbnails are
-            // not used to build the save model.
-            var viewModel = new ComposeImageSaveToFolderModel(tmpFileName, saveFormat, imageProcessing,true);
-
-
-            viewModel.SaveComposition();
-            return true;
+            // The pages are rendered and written through the engine (RenderPagesAsync).
+            return await RenderPagesAsync(tmpFileName, fileName, thumbnails, saveFormat, imageProcessing);
         }
 
         #endregion
@@ -1169,7 +1166,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
                     case AnnotationControlViewModel annotation:
 
-                        returndBmp = BitmapHelpers.PerformDrawingAnnotation(returndBmp, annotation.Text, annotation.FontColor, annotation.FontSizeEm, annotation.Color, new Rectangle((int)left, (int)top, (int)width, (int)height), item.RotationAngle, item.Opacity);
+                        returndBmp = BitmapHelpers.PerformDrawingAnnotation(returndBmp, annotation.TextContent, annotation.FontColor, annotation.FontSizeEm, annotation.Color, new Rectangle((int)left, (int)top, (int)width, (int)height), item.RotationAngle, item.Opacity);
 
                         break;
 

@@ -126,7 +126,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
             // remote integration with displayed signature fields. If any one of these is false, it
             // stays visible.
             _uploadScreen2.AuthinticationVisibility =
-                (Settings.AppSettings.IsOnline
+                (AppSettings.IsOnline
                 && Settings.Partner.RemoteIntegration
                 && Settings.Partner.SignatureRadio
                 && Settings.Partner.SignatureFieldsDisplayed)
@@ -142,7 +142,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
             // The upload starts right away only when background processing is off. When it is on,
             // this method does nothing more.
             if (Settings.ProcessInBackground == false)
-                await UploadCompositionInBackground(saveFormat, imageProcessing, message, CompositionThumbnails, metadata, SelectedQualetoTemplate, fileNames.ToList(), _uploadScreen2);
+                await UploadCompositionInBackground(saveFormat, imageProcessing, message, CompositionThumbnails.ToList(), metadata, SelectedQualetoTemplate, fileNames.ToList(), _uploadScreen2);
             #endregion upload
         }
 
@@ -182,7 +182,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
             // Only rotated thumbnails are written here. The i-th rotated thumbnail goes to
             // fileNames[i], so there must be at least as many names as rotated thumbnails or the
             // index goes out of range.
-            var query = CompositionThumbnails.Where(ctvm => ctvm.Rotate.HasValue && ctvm.Rotate != 0);
+            var query = CompositionThumbnails.Where(ctvm => ctvm.Rotation != 0);
 
             if (query.Any())
             {
@@ -217,7 +217,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
             // This is the same rotated-only filter, but the target path comes from DocumentToSave
             // by position, not from fileNames. DocumentToSave needs at least as many entries as
             // there are rotated thumbnails.
-            var query = CompositionThumbnails.Where(ctvm => ctvm.Rotate.HasValue && ctvm.Rotate != 0);
+            var query = CompositionThumbnails.Where(ctvm => ctvm.Rotation != 0);
             if (query.Any())
             {
                 var i = 0;
@@ -247,7 +247,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
             SelectAnswerDocument(true);
 
             if (SelectedAidocumentTab == AidocumentTabs.AITAB_SINGLE)
-                NavigateToSource(new AnswerViewerViewModel());
+                NavigateToSource(IoC.Get<IQuestionsScreen>());
         }
 
         /// <summary>
@@ -616,7 +616,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
             // This forces the global background flag on, which overrides any value an earlier
             // upload event set.
             Settings.ProcessInBackground = true;
-            await ProcessSaveCompositionInBackground(fileNames, saveFormat, imgProcessing, CompositionThumbnails);
+            await ProcessSaveCompositionInBackground(fileNames, saveFormat, imgProcessing, CompositionThumbnails.ToList());
         }
 
         /// <summary>

@@ -421,13 +421,13 @@ namespace ZallaLor.Client.UserControls.ViewModels
                 string documentName = null;
                 if (_selectedDocument != null)
                 {
-                    documentName = _selectedDocument.GetDocumentName();
+                    documentName = _selectedDocument.FileName;
                 }
 
                 var pageCount = 0;
                 if (_selectedDocument != null)
                 {
-                    pageCount = _selectedDocument.Pages;
+                    pageCount = _selectedDocument.PageCount;
                 }
 
                 SetStatusBarPageCount(documentName, pageCount);
@@ -533,7 +533,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                 _thumbnailScale = value;
                 // The scale is pushed to the document and to the services before the bindings are
                 // notified, so the views read sizes that are already updated.
-                SelectedDocument?.SetThumbnailScale(_thumbnailScale);
+                SelectedDocument?.ReloadThumbnails(_thumbnailScale);
                 ThumbnailScaleHelper.UpdateServicesScale(this);
                 NotifyOfPropertyChange(() => ThumbnailScale);
                 NotifyOfPropertyChange(() => ThumbnailWidth);

@@ -60,7 +60,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
                 // Undo is offered only while at least one thumbnail is still in the Deleted state.
                 // Deleted pages stay in the collection until undone or cleared.
-                return _compositionThumbnails.Any(c => c.State == CompositionThumbnailViewModel.CompositionThumbnailState.Deleted);
+                return _compositionThumbnails.Any(c => c.State == ThumbnailState.Deleted);
             }
         }
 
@@ -220,7 +220,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
                     // An item in the Edited state also refuses a splitter. Any other state allows
                     // it.
-                    return selected.State != CompositionThumbnailViewModel.CompositionThumbnailState.Edited;
+                    return selected.State != ThumbnailState.Edited;
                 }
 
                 // With no item having CanChangeZoom, or more than one, the action is allowed as

@@ -99,7 +99,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 				{
 					DocumentProcessor processor = new DocumentProcessor();
 					processor.Config = DesktopClientMainViewModel._configure;
-					processor.AddInputFile(doc.OriginalFilePath, string.Empty, false);
+					processor.AddInputFile(doc.Path, string.Empty, false);
 
 					switch (SelectedFormat)
 					{
@@ -107,7 +107,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 							// The output shares the original's path with only the extension
 							// swapped, e.g. C:\scan\a.tif becomes C:\scan\a.pdf; a source that is
 							// already a .pdf therefore gets the same path.
-							string sPdfFileName = Path.ChangeExtension(doc.OriginalFilePath, ".pdf");
+							string sPdfFileName = Path.ChangeExtension(doc.Path, ".pdf");
 							// The save runs on a pool thread so the UI thread stays responsive
 							// during conversion.
 							if (await Task.Run(() => processor.Save(sPdfFileName)))
@@ -120,7 +120,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 							}
 							break;
 						case SaveFormat.Pdf:
-							string pdfFileName = Path.ChangeExtension(doc.OriginalFilePath, ".pdf");
+							string pdfFileName = Path.ChangeExtension(doc.Path, ".pdf");
 							if (await Task.Run(() => processor.Save(pdfFileName)))
 							{
 								DocumentsToRemove.Add(new Document(pdfFileName));
@@ -131,7 +131,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 							}
 							break;
 						case SaveFormat.Docx:
-							string docxFileName = Path.ChangeExtension(doc.OriginalFilePath, ".docx");
+							string docxFileName = Path.ChangeExtension(doc.Path, ".docx");
 							if (await Task.Run(() => processor.Save(docxFileName)))
 							{
 								DocumentsToRemove.Add(new Document(docxFileName));
@@ -142,7 +142,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 							}
 							break;
 						case SaveFormat.Xlsx:
-							string xlsxFileName = Path.ChangeExtension(doc.OriginalFilePath, ".xlsx");
+							string xlsxFileName = Path.ChangeExtension(doc.Path, ".xlsx");
 							if (await Task.Run(() => processor.Save(xlsxFileName)))
 							{
 								DocumentsToRemove.Add(new Document(xlsxFileName));
@@ -195,16 +195,16 @@ namespace ZallaLor.Client.UserControls.ViewModels
 				}
 				else
 				{
-					await _eventAggregator.PublishOnUIThreadAsync(new AddTaskbarEvent(true, new DocumentTaskbarItem(doc.OriginalFilePath)));
+					await _eventAggregator.PublishOnUIThreadAsync(new AddTaskbarEvent(true, new DocumentTaskbarItem(doc.Path)));
 
 					DocumentProcessor processor = new DocumentProcessor();
 					processor.Config = DesktopClientMainViewModel._configure;
-					processor.AddInputFile(doc.OriginalFilePath, string.Empty, false);
+					processor.AddInputFile(doc.Path, string.Empty, false);
 
 					switch (SelectedFormat)
 					{
 						case SaveFormat.SearchablePdf:
-							string sPdfFileName = Path.ChangeExtension(doc.OriginalFilePath, ".pdf");
+							string sPdfFileName = Path.ChangeExtension(doc.Path, ".pdf");
 							if (await Task.Run(() => processor.Save(sPdfFileName)))
 							{
 								DocumentsToRemove.Add(new Document(sPdfFileName));
@@ -215,7 +215,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 							}
 							break;
 						case SaveFormat.Pdf:
-							string pdfFileName = Path.ChangeExtension(doc.OriginalFilePath, ".pdf");
+							string pdfFileName = Path.ChangeExtension(doc.Path, ".pdf");
 							if (await Task.Run(() => processor.Save(pdfFileName)))
 							{
 								DocumentsToRemove.Add(new Document(pdfFileName));
@@ -226,7 +226,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 							}
 							break;
 						case SaveFormat.Docx:
-							string docxFileName = Path.ChangeExtension(doc.OriginalFilePath, ".docx");
+							string docxFileName = Path.ChangeExtension(doc.Path, ".docx");
 							if (await Task.Run(() => processor.Save(docxFileName)))
 							{
 								DocumentsToRemove.Add(new Document(docxFileName));
@@ -237,7 +237,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 							}
 							break;
 						case SaveFormat.Xlsx:
-							string xlsxFileName = Path.ChangeExtension(doc.OriginalFilePath, ".xlsx");
+							string xlsxFileName = Path.ChangeExtension(doc.Path, ".xlsx");
 							if (await Task.Run(() => processor.Save(xlsxFileName)))
 							{
 								DocumentsToRemove.Add(new Document(xlsxFileName));
@@ -261,7 +261,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
 			// Published before the hand-off, and skipped entirely when a save fails or the format
 			// is unlisted, since those paths return first.
-			await _eventAggregator.PublishOnUIThreadAsync(new UploadFinishedEvent(false));
+			await _eventAggregator.PublishOnUIThreadAsync(new UploadFinishedEvent(null, isCompositionFailed: false));
 
 			if (DocumentsToRemove.Count() > 0)
 			{

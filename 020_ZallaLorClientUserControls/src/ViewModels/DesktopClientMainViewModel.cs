@@ -228,7 +228,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
             _webService = webService;
             _inputSettings = inputSettings;
             _qualetoTemplatesSettings = qualetoTemplatesSettings;
-            QualetoTemplates = new ObservableCollection<QualetoTemplateBase>(_qualetoTemplatesSettings.GetItems());
+            QualetoTemplates = new ObservableCollection<QualetoTemplateBase>(_qualetoTemplatesSettings.QualetoTemplates);
             _profilesSettings = profilesSettings;
 
             _qualetoLicense = qualetoLicense;
@@ -419,17 +419,13 @@ namespace ZallaLor.Client.UserControls.ViewModels
             }
         }
         /// <summary>
-        /// The selected document is captured before the await, so a selection change while the
-        /// screen opens does not change which document is compared.
+        /// The compare window (ICompareScreen) shows the selected item beside its processed image.
         /// </summary>
         public async void OpenCompareView(object obj)
         {
             try
             {
-                var doc = SelectedDocument;
-
-                var screen = (ComparisonViewerViewModel)await _eventAggregator.RequestAsync(typeof(List<ClientOutput>), new ShowScreenMessage(ScreenType.ComparisonViewer));
-                screen.LoadDocumentComparison(doc);
+                UpdateComparePage();
             }
             catch (Exception)
             {
@@ -602,7 +598,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
             // If templates exist, the first settings page shown is Inputs. If none exist, General
             // is shown so that setup can begin. The layout reset is published after the
             // navigation.
-            if (_qualetoTemplatesSettings.GetItems().Any())
+            if (_qualetoTemplatesSettings.QualetoTemplates.Any())
             {
                 await _eventAggregator.PublishOnUIThreadAsync(new NavigateToSettingsEvent(SettingsType.Inputs));
             }
@@ -845,7 +841,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                 // Page 2". If no document contains the thumbnail, the page caption is used alone.
                 if (Documents.FirstOrDefault(x => x.Thumbnails.Contains(_lastPreviewImageVm)) is { } doc)
                 {
-                    PreviewCaption = $"{doc.Name} - {_lastPreviewImageVm.Caption}";
+                    PreviewCaption = $"{doc.FileName} - {_lastPreviewImageVm.Caption}";
                 }
                 else
                 {
@@ -911,7 +907,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                 // The selected page is cloned so it keeps its composition metadata. Its image,
                 // rotation, signing flags and edit display are then reset to those of a plain
                 // blank page.
-                var thumbnail = thumbnailVM.Clone();
+                var thumbnail = thumbnailVM.Copy();
 
                 thumbnail.RawData = imageStream.ToByteArray();
                 thumbnail.CompositionAction = CompositionActionType.Insert;

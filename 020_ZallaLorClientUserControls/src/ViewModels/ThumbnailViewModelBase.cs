@@ -1,4 +1,6 @@
 using System;
+using System.Drawing.Imaging;
+using System.IO;
 using System.Windows;
 using System.Windows.Media;
 using Caliburn.Micro;
@@ -32,6 +34,8 @@ namespace ZallaLor.Client.UserControls.ViewModels
 		private bool _isSelected;
 		private ImageSource _thumbnail;
 		private int _pageNumber;
+		private string _caption;
+		private byte[] _rawData;
 
 		/// <summary>Used for design time data.</summary>
 		public ThumbnailViewModelBase()
@@ -125,6 +129,57 @@ namespace ZallaLor.Client.UserControls.ViewModels
 				NotifyOfPropertyChange(() => PageNumber);
 			}
 		}
+
+		/// <summary>Defaults to the document's file name.</summary>
+		public string Caption
+		{
+			get { return _caption ?? Document?.FileName; }
+			set
+			{
+				_caption = value;
+				NotifyOfPropertyChange(() => Caption);
+			}
+		}
+
+		/// <summary>
+		/// The page image as encoded bytes: set for pages made in the workspace (a blank page), else read
+		/// once from the document's page.
+		/// </summary>
+		public byte[] RawData
+		{
+			get { return _rawData ??= ReadPageData(); }
+			set { _rawData = value; }
+		}
+
+		private byte[] ReadPageData()
+		{
+			if (_document == null)
+				return null;
+			using (var bitmap = _document.GetBitmapImageAsync(PageNumber).GetAwaiter().GetResult())
+			using (var stream = new MemoryStream())
+			{
+				if (bitmap == null)
+					return null;
+				bitmap.Save(stream, ImageFormat.Png);
+				return stream.ToArray();
+			}
+		}
+
+		/// <summary>The pending composition step of the page (null: none).</summary>
+		public virtual CompositionActionType? CompositionAction { get; set; }
+
+		/// <summary>The page as a new composition page (a copy, so the source stays in its own list).</summary>
+		public virtual CompositionThumbnailViewModel Copy()
+		{
+			return new CompositionThumbnailViewModel(Document, PageNumber, (int)IntHeight, EventAggregator, PageNumber) { Caption = _caption, Thumbnail = Thumbnail };
+		}
+
+		// Where the page came from and what it holds; carried over when the composition is rebuilt.
+		public bool IsStateMashine { get; set; }
+		public bool IsScanning { get; set; }
+		public bool IsShipment { get; set; }
+		public bool IsSignature { get; set; }
+		public System.Drawing.Bitmap OriginalImage { get; set; }
 
 		public double Height
 		{

@@ -37,7 +37,7 @@ namespace ZallaLor.Client.UserControls.ViewModels.Toolbox
             IsDeletable = IsToolboxAvailable;
             _deleteCommand = new DelegateCommand(SetDeleted);
 
-            ForegroundColor = Color.FromRgb(73, 72, 167);
+            ForegroundColor = System.Windows.Media.Color.FromRgb(73, 72, 167);
         }
 
         #endregion
@@ -113,6 +113,13 @@ namespace ZallaLor.Client.UserControls.ViewModels.Toolbox
         {
             get { return (IsStrikethrough) ? ForegroundColor : Colors.Transparent; }
         }
+
+        // The note as the page drawing (GDI+) takes it: its text colour, size and background (the view's is clear).
+        public System.Drawing.Color FontColor => System.Drawing.Color.FromArgb(ForegroundColor.A, ForegroundColor.R, ForegroundColor.G, ForegroundColor.B);
+
+        public float FontSizeEm { get; set; } = 12;
+
+        public System.Drawing.Color Color => System.Drawing.Color.Transparent;
 
         public string DeleteCaption
         {

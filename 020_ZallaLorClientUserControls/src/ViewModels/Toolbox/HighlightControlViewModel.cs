@@ -31,7 +31,7 @@ namespace ZallaLor.Client.UserControls.ViewModels.Toolbox
             IsDeletable = IsToolboxAvailable;
             _deleteCommand = new DelegateCommand(SetDeleted);
 
-            HighlightColor = Color.FromRgb(255, 255, 0);
+            HighlightColor = System.Windows.Media.Color.FromRgb(255, 255, 0);
         }
 
         #endregion
@@ -45,6 +45,9 @@ namespace ZallaLor.Client.UserControls.ViewModels.Toolbox
                 OnPropertyChanged(nameof(HighlightColor));
             }
         }
+
+        /// <summary>The highlight colour as the page drawing (GDI+) takes it.</summary>
+        public System.Drawing.Color Color => System.Drawing.Color.FromArgb(HighlightColor.A, HighlightColor.R, HighlightColor.G, HighlightColor.B);
 
         public ICommand DeleteCommand => _deleteCommand;
     }
