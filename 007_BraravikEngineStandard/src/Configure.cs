@@ -33,6 +33,16 @@ namespace Braravik.Engine.Standard
         /// </summary>
         public string TempFolder { get; set; } = Path.Combine(Path.GetTempPath(), "BraravikEngine");
 
+        /// <summary>
+        /// Name of the client's template these settings were set from.
+        /// </summary>
+        public string NameOfTemplate { get; set; }
+
+        /// <summary>
+        /// White-transparency of the masks as the client sets it (it sets 0 with each template's masks).
+        /// </summary>
+        public int WhiteTransparent { get; set; }
+
         public Configure()
         {
             // default(OcrLanguage) is the enum's zero value. Its data file must exist, or

@@ -49,10 +49,57 @@ namespace ZallaLor.WebService.Json.Dto
 
         public IDictionary<string, string> GlobalQuestions { get; set; }
 
+        public IDictionary<string, string> MenuTemplateQuestions { get; set; }
+
+        // The session the upload is sent under
+        public string SessionId { get; set; }
+
+        public string OperatorName { get; set; }
+
+        public string Category { get; set; }
+
+        public string Department { get; set; }
+
+        public string TimeStamp { get; set; }
+
+        public string ClientPid { get; set; }
+
+        public string DocumentStatus { get; set; }
+
+        // The files sent with the upload
+        public JsonMetadataFileInfo[] Files { get; set; }
+
+        // Key, group and sequence the document is filed under, and those of the document it links to
+        public string Key { get; set; }
+
+        public string Group { get; set; }
+
+        public string Sequence { get; set; }
+
+        public string LinkKey { get; set; }
+
+        public string LinkGroup { get; set; }
+
+        public string LinkSequence { get; set; }
+
         public JsonMetadataUploadRequest()
         {
             this.TemplateQuestions = new Dictionary<string, string>();
             this.GlobalQuestions = new Dictionary<string, string>();
+            this.MenuTemplateQuestions = new Dictionary<string, string>();
+        }
+
+        public JsonMetadataUploadRequest(string category, string sessionId, string department, string timeStamp, string clientPid, string documentStatus, IDictionary<string, string> templateQuestions, string token)
+            : this()
+        {
+            this.Category = category;
+            this.SessionId = sessionId;
+            this.Department = department;
+            this.TimeStamp = timeStamp;
+            this.ClientPid = clientPid;
+            this.DocumentStatus = documentStatus;
+            this.TemplateQuestions = templateQuestions;
+            this.Token = token;
         }
 
         public JsonMetadataUploadRequest(JsonMetadataUploadRequest instance)

@@ -34,6 +34,10 @@ namespace ZallaLor.Client.Settings
         /// Defines the node string for the password.
         /// </summary>
         public const string PasswordNode = "password";
+
+        public const string UrlNode = "url";
+
+        public const string LicenseHolderObjectIdNode = "licenseholderobjectid";
         #endregion
 
         #region Constructors
@@ -69,6 +73,8 @@ namespace ZallaLor.Client.Settings
             // writes.
             Username = GetXMLValue<string>("username");
             Password = GetXMLValue<string>("password");
+            Url = GetXMLValue<string>(UrlNode);
+            LicenseHolderObjectId = GetXMLValue<string>(LicenseHolderObjectIdNode);
         }
 
         /// <summary>
@@ -87,6 +93,8 @@ namespace ZallaLor.Client.Settings
             Version = Constants.ConcurrentSessionSettings.CurrentVersion;
             Username = concurrentSessionSettings.Username;
             Password = concurrentSessionSettings.Password;
+            Url = concurrentSessionSettings.Url;
+            LicenseHolderObjectId = concurrentSessionSettings.LicenseHolderObjectId;
         }
         #endregion
 
@@ -107,6 +115,24 @@ namespace ZallaLor.Client.Settings
             // The password is written as it is held in the property. No Crypto step is applied in
             // this class.
             Set(PasswordNode, Password);
+            Set(UrlNode, Url);
+            Set(LicenseHolderObjectIdNode, LicenseHolderObjectId);
+        }
+
+        /// <summary>
+        /// The concurrent-licence server with the stored login; null while no server URL is stored.
+        /// </summary>
+        public ConcurrentLicenseServer GetServer()
+        {
+            return string.IsNullOrEmpty(Url) ? null : new ConcurrentLicenseServer { Url = Url, UserName = Username, Password = Password };
+        }
+
+        /// <summary>
+        /// The stored session's licence holder; null while none is stored.
+        /// </summary>
+        public ConcurrentLicenseSession GetCurrentSession()
+        {
+            return string.IsNullOrEmpty(LicenseHolderObjectId) ? null : new ConcurrentLicenseSession { LicenseHolderObjectId = LicenseHolderObjectId };
         }
         #endregion
 
@@ -118,9 +144,36 @@ namespace ZallaLor.Client.Settings
         public string Username { get; set; }
 
         /// <summary>
+        /// Gets or sets the URL of the concurrent-licence server and the licence holder the session logs in for.
+        /// </summary>
+        public string Url { get; set; }
+
+        public string LicenseHolderObjectId { get; set; }
+
+        /// <summary>
         /// Gets or sets the password for the concurrent session.
         /// </summary>
         public string Password { get; set; }
         #endregion
+    }
+
+    /// <summary>
+    /// A concurrent-licence server and the login for it, as the concurrent session settings store them.
+    /// </summary>
+    public class ConcurrentLicenseServer
+    {
+        public string Url { get; set; }
+
+        public string UserName { get; set; }
+
+        public string Password { get; set; }
+    }
+
+    /// <summary>
+    /// The current concurrent session: the licence holder it is for.
+    /// </summary>
+    public class ConcurrentLicenseSession
+    {
+        public string LicenseHolderObjectId { get; set; }
     }
 }

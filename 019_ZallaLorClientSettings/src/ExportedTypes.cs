@@ -288,6 +288,53 @@ namespace ZallaLor.Client.Settings
         /// Gets the color of the highlighting information
         /// </summary>
         public Color HighlightColor { get; set; }
+
+        /// <summary>
+        /// Gets or sets if the template can be used; image processing runs only for an enabled template
+        /// </summary>
+        public bool IsEnabled { get; set; } = true;
+
+        /// <summary>
+        /// Gets or sets if the cloud server reports the template as offline
+        /// </summary>
+        public bool IsOffline { get; set; }
+
+        /// <summary>
+        /// Gets or sets if the template is public; documents sent with a public template are removed afterwards
+        /// </summary>
+        public bool IsPublic { get; set; }
+
+        /// <summary>
+        /// Gets or sets if the template is a pro template (the workspace then follows the web service)
+        /// </summary>
+        public bool IsPro { get; set; }
+
+        /// <summary>
+        /// Gets or sets the number of pages a document of the template has
+        /// </summary>
+        public int NumberOfPages { get; set; }
+
+        /// <summary>
+        /// Gets or sets the colour the masks are drawn in
+        /// </summary>
+        public Color ObfuscationColor { get; set; }
+
+        /// <summary>
+        /// Gets or sets if masking is enabled, and the image processing feature (a value of ImageProcessingFeatures) it runs as
+        /// </summary>
+        public bool ObfuscationMaskIsEnabled { get; set; }
+        public int ObfuscationMaskMode { get; set; }
+
+        /// <summary>
+        /// Gets or sets if highlighting is enabled
+        /// </summary>
+        public bool HighlightsIsEnabled { get; set; }
+
+        /// <summary>
+        /// Gets or sets the database and its index field the upload's file names are formed from
+        /// </summary>
+        public string UploadDbName { get; set; }
+        public string UploadTableIndexField { get; set; }
     }
 
     /// <summary>
@@ -324,6 +371,16 @@ namespace ZallaLor.Client.Settings
         /// Gets or sets the performance of the Braravik Conversion Engine
         /// </summary>
         public int BraravikEnginePerformance { get; set; }
+
+        /// <summary>
+        /// Gets or sets the number of worker threads of the engine's document processor
+        /// </summary>
+        public int NoOfThreads { get; set; } = 1;
+
+        /// <summary>
+        /// Gets or sets a flag that indicates if the screen of the documents uploading in the background is shown
+        /// </summary>
+        public bool ShowDocumentsUploadingScreen { get; set; }
 
         /// <summary>
         /// Gets the default template name in zallalor to preserve consistency.

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using Braravik.Engine.Standard.Models;
 using System.Xml.Linq;
 using ZallaLor.Common;
 using ZallaLor.Client.Common;
@@ -111,6 +113,11 @@ namespace ZallaLor.Client.Settings
         /// Get or set whether the client uses the concurrent-licence server.
         /// </summary>
         public bool UseAsJack { get; set; }
+
+        public IEnumerable<string> GetOcrProfiles()
+        {
+            return Enum.GetNames(typeof(OcrLanguage));
+        }
         #endregion
     }
 }

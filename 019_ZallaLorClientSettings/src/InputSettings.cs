@@ -82,6 +82,7 @@ namespace ZallaLor.Client.Settings
             // Not "excludedextensions": that name is a hot folder's child, which the lookup would find too.
             ExcludedExtensions = Element("excludedscanextensions")?.Split(';');
             InputMethodIsCamera = GetValue("inputmethodiscamera", false);
+            ClearCompositionAfterSave = GetValue("clearcompositionaftersave", false);
             LastFileOpenLocation = Element("lastfileopenlocation");
             TargetFolder = Element("targetfolder");
             MultiPageScanningLegacySources = Element("multipagescanninglegacy");
@@ -135,6 +136,7 @@ namespace ZallaLor.Client.Settings
             ExcludedDirectories = inputSettings.ExcludedDirectories;
             ExcludedExtensions = inputSettings.ExcludedExtensions;
             InputMethodIsCamera = inputSettings.InputMethodIsCamera;
+            ClearCompositionAfterSave = inputSettings.ClearCompositionAfterSave;
             LastFileOpenLocation = inputSettings.LastFileOpenLocation;
             TargetFolder = inputSettings.TargetFolder;
             MultiPageScanningLegacySources = inputSettings.MultiPageScanningLegacySources;
@@ -205,6 +207,7 @@ namespace ZallaLor.Client.Settings
             Set("excludeddirectories", ExcludedDirectories == null ? null : string.Join(";", ExcludedDirectories));
             Set("excludedscanextensions", ExcludedExtensions == null ? null : string.Join(";", ExcludedExtensions));
             Set("inputmethodiscamera", InputMethodIsCamera);
+            Set("clearcompositionaftersave", ClearCompositionAfterSave);
             Set("lastfileopenlocation", LastFileOpenLocation);
             Set("targetfolder", TargetFolder);
             Set("multipagescanninglegacy", MultiPageScanningLegacySources);
@@ -233,6 +236,7 @@ namespace ZallaLor.Client.Settings
         public string[] ExcludedDirectories { get; set; }
         public string[] ExcludedExtensions { get; set; }
         public bool InputMethodIsCamera { get; set; }
+        public bool ClearCompositionAfterSave { get; set; }
         public string LastFileOpenLocation { get; set; }
         public string TargetFolder { get; set; }
         public string MultiPageScanningLegacySources { get; set; }

@@ -84,5 +84,30 @@ namespace ZallaLor.Client.Settings
         /// Gets or sets the file format of the profile.
         /// </summary>
         public string FileFormat { get; set; }
+
+        /// <summary>
+        /// Gets or sets a flag that indicates if captured documents are opened in the document viewer.
+        /// </summary>
+        public bool OpenInDocumentViewer { get; set; }
+
+        /// <summary>
+        /// Gets or sets a flag that indicates if a document's metadata is uploaded when it comes into the repository.
+        /// </summary>
+        public bool UploadMetadata { get; set; }
+
+        /// <summary>
+        /// Gets or sets a flag that indicates if the profile asks its questions as a group.
+        /// </summary>
+        public bool QuestionGroup { get; set; }
+
+        /// <summary>
+        /// Gets or sets a flag that indicates if the documents pane is hidden.
+        /// </summary>
+        public bool HideDocumentPane { get; set; }
+
+        /// <summary>
+        /// Gets or sets the page of the layout shown for the profile.
+        /// </summary>
+        public string CurrentPivotPage { get; set; }
     }
 }

@@ -2,6 +2,7 @@ using Qualeto.Connectors;
 using ZallaLor.Client.Common;
 using ZallaLor.Client.Settings.Enums;
 using ZallaLor.SystemTypes.Interfaces;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Security;
 using System.Windows.Media;
@@ -29,6 +30,13 @@ public interface IQualetoTemplatesSettings : ISettings, ISavable, IVersion
     /// here.
     /// </summary>
     int BraravikEnginePerformance { get; set; }
+
+    /// <summary>
+    /// Worker threads the engine's document processor runs with.
+    /// </summary>
+    int NoOfThreads { get; set; }
+
+    bool ShowDocumentsUploadingScreen { get; set; }
 }
 
 /// <summary>
@@ -143,6 +151,14 @@ public interface IConcurrentSessionSettings : ISettings, ISavable, IVersion
     string Username { get; set; }
 
     string Password { get; set; }
+
+    string Url { get; set; }
+
+    string LicenseHolderObjectId { get; set; }
+
+    ConcurrentLicenseServer? GetServer();
+
+    ConcurrentLicenseSession? GetCurrentSession();
 }
 
 public interface IExpressionItem
@@ -168,6 +184,11 @@ public interface IInfoSettings : ISettings, ISavable, IVersion
     /// installation).
     /// </summary>
     bool UseAsJack { get; set; }
+
+    /// <summary>
+    /// Names of the OCR languages the engine knows.
+    /// </summary>
+    IEnumerable<string> GetOcrProfiles();
 }
 
 /// <summary>
@@ -220,6 +241,11 @@ public interface IInputSettings : ISettings, ISavable, IVersion
     string[]? ExcludedExtensions { get; set; }
 
     bool InputMethodIsCamera { get; set; }
+
+    /// <summary>
+    /// True to empty the composition once it is saved.
+    /// </summary>
+    bool ClearCompositionAfterSave { get; set; }
 
     string? LastFileOpenLocation { get; set; }
 

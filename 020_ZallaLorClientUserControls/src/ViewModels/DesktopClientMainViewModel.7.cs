@@ -122,19 +122,19 @@ namespace ZallaLor.Client.UserControls.ViewModels {
                 if (value != null)
                     if (WorkingMode == QualetoWorkingModeEnum.DataConnector || WorkingMode == QualetoWorkingModeEnum.WebConnector) {
                         if (value.IsOffline) {
-                            MessageBox.Show(UserControlsLanguage.Instance.Template_is_Offline_according_to_the_Cloud_Server_To_select_it_Go_Online_again);
+                            MessageBox.Show(Language.Instance.Template_is_Offline_according_to_the_Cloud_Server_To_select_it_Go_Online_again);
                             return;
                         }
                     }
 
                 _selectedQualetoTemplate = value;
 
-                _qualetoTemplatesSettings.SelectedQualetoTemplate = SelectedQualetoTemplate;
+                _qualetoTemplatesSettings.SelectedTemplate = SelectedQualetoTemplate;
 
                 if (value != null) {
-                    _selectedTemplateName = _selectedQualetoTemplate.Name;
+                    _selectedTemplateName = _selectedQualetoTemplate.TemplateName;
 
-                    _configure.NameOfTemplate = value.Name;
+                    _configure.NameOfTemplate = value.TemplateName;
                 }
 
                 NotifyOfPropertyChange(() => SelectedQualetoTemplate);
@@ -204,9 +204,9 @@ namespace ZallaLor.Client.UserControls.ViewModels {
 
             // A template with no mask list yields an empty mask string, so any masks from a
             // previous template are cleared rather than kept.
-            allMasks.AddRange(SelectedQualetoTemplate?.Masks?.Select(mask => mask.KeyWord) ?? Array.Empty<string>());
+            allMasks.AddRange(SelectedQualetoTemplate?.MaskExpressionItems?.Select(mask => mask.Content) ?? Array.Empty<string>());
 
-            _configure.ObfusticationMask = allMasks.GetStringBuilder();
+            _configure.SetMaskedFilter(allMasks.ToArray());
 
             // Packs the template colour as 0xRRGGBB, e.g. R=255, G=128, B=0 gives 0xFF8000
             // (16744448); alpha is dropped.
@@ -214,13 +214,13 @@ namespace ZallaLor.Client.UserControls.ViewModels {
             tr |= SelectedQualetoTemplate.ObfuscationColor.G << 8;
             tr |= SelectedQualetoTemplate.ObfuscationColor.B;
 
-            _configure.ObfusticationColor = tr;
+            _configure.SetMaskColor(tr);
 
             var allHighlights = new ArrayOfString();
 
-            allHighlights.AddRange(SelectedQualetoTemplate?.Highlights?.Select(highlight => highlight.KeyWord) ?? Array.Empty<string>());
+            allHighlights.AddRange(SelectedQualetoTemplate?.HighlightExpressionItems?.Select(highlight => highlight.Content) ?? Array.Empty<string>());
 
-            _configure.SearchTextHighlighting = allHighlights.GetStringBuilder();
+            _configure.SetHighlightFilter(allHighlights.ToArray());
         }
 
         private void SetImageProcessingFeatures() {
@@ -233,10 +233,10 @@ namespace ZallaLor.Client.UserControls.ViewModels {
             if (SelectedQualetoTemplate.ObfuscationMaskIsEnabled &&
                 !SelectedQualetoTemplate.HighlightsIsEnabled &&
                 SelectedQualetoTemplate.ObfuscationMaskMode > 0) {
-                _configure.ImageProcessingFeatures =
-                    new ImageProcessingFeatures[] { (ImageProcessingFeatures)SelectedQualetoTemplate.ObfuscationMaskMode };
+                _configure.SetImageProcessFeatures(
+                    new ImageProcessingFeatures[] { (ImageProcessingFeatures)SelectedQualetoTemplate.ObfuscationMaskMode });
             } else {
-                _configure.ImageProcessingFeatures = Array.Empty<ImageProcessingFeatures>();
+                _configure.SetImageProcessFeatures(Array.Empty<ImageProcessingFeatures>());
             }
         }
 
@@ -249,10 +249,10 @@ namespace ZallaLor.Client.UserControls.ViewModels {
                 // logged and shown, the previous OCR language stays in the configuration, yet the
                 // name is still stored and notified.
                 try {
-                    _configure.OcrLanguage = new[] { (Braravik.Engine.Standard.Models.OcrLanguage)Enum.Parse(typeof(Braravik.Engine.Standard.Models.OcrLanguage), _selectedOcrLanguage) };
+                    _configure.SetOcrLanguages(new[] { (Braravik.Engine.Standard.Models.OcrLanguage)Enum.Parse(typeof(Braravik.Engine.Standard.Models.OcrLanguage), _selectedOcrLanguage) });
                 } catch (Exception ex) {
                     Logger.Error(ex.ProcessException());
-                    MessageBox.Show(ex.ProcessException() + Environment.NewLine + UserControlsLanguage.Instance.Please_install_the_language_from_the_ProgramData_OCR4_Folder, "Info", MessageBoxButton.OK);
+                    MessageBox.Show(ex.ProcessException() + Environment.NewLine + Language.Instance.Please_install_the_language_from_the_ProgramData_OCR4_Folder, "Info", MessageBoxButton.OK);
                 }
 
                 NotifyOfPropertyChange(() => SelectedOcrLanguage);

@@ -18,7 +18,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
         // The manager adds the picked files to the repository, whose events list them here.
         private async Task OpenFileAsync()
         {
-            await _documentManager.OpenDocumentAsync(_inputSettings.LastDirectory, _thumbnailScale);
+            await _documentManager.OpenDocumentAsync(_inputSettings.LastFileOpenLocation, _thumbnailScale);
         }
 
         // The window the dialogs belong to.

@@ -1,12 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Security.Cryptography.X509Certificates;
 using System.Threading.Tasks;
 using Microsoft.Identity.Client;
 using ZallaLor.Client.Networking.Interfaces;
+using ZallaLor.Client.Settings;
 using ZallaLor.Client.Settings.Interfaces;
 using ZallaLor.Common;
 using ZallaLor.WebService.Json.Dto;
@@ -38,6 +40,26 @@ namespace ZallaLor.Client.Networking
         public bool IsPro => string.Compare(ServerInformation?.Edition, "Free Edition", StringComparison.InvariantCultureIgnoreCase) == 0;
 
         public bool IsFormConnected => ServerInformation != null;
+
+        private bool _isLicensed;
+        private string _connectedAt;
+
+        public string DocumentStatus { get; set; }
+
+        public IDictionary<string, string> TemplateQuestions { get; } = new Dictionary<string, string>();
+
+        /// <summary>
+        /// The server's session id (its ss-id cookie), the cloud sign-in token, the user and when the client connected.
+        /// </summary>
+        public WebServiceSession Session => new WebServiceSession
+        {
+            SessionId = _client?.CookieContainer.GetCookies(new System.Uri(Uri))["ss-id"]?.Value,
+            Token = B2CHelpers.Token,
+            OperatorName = Username,
+            TimeStamp = _connectedAt
+        };
+
+        public bool HasValidLicense() => _isLicensed;
 
         /// <summary>
         /// The service's own clients; Close drops the connections they hold open (the next call connects anew).
@@ -189,6 +211,51 @@ namespace ZallaLor.Client.Networking
             }
 
             ServerInformation = response;
+            _isLicensed = await IsClientLicensedAsync();
+        }
+
+        private async Task<bool> IsClientLicensedAsync()
+        {
+            try
+            {
+                var response = await Client.GetAsync<JsonVpdLicensedResponse>(new JsonVpdLicensedRequest { ClientHostName = Dns.GetHostName() });
+                return response.IsLicensed;
+            }
+            catch (WebServiceException)
+            {
+                return false;
+            }
+        }
+
+        public async Task ResetSettingsChanged(bool isFailedLogin)
+        {
+            _client = null;
+            ServerInformation = null;
+            _isLicensed = false;
+            await CheckWebServiceIsRunning(isFailedLogin);
+        }
+
+        public async Task<bool> TestMetaData(IEnumerable<IDictionary<string, string>> metadata)
+        {
+            await CheckWebServiceIsRunning();
+            foreach (var answers in metadata ?? new IDictionary<string, string>[0])
+            {
+                foreach (var answer in answers)
+                {
+                    TemplateQuestions[answer.Key] = answer.Value;
+                }
+            }
+
+            return IsFormConnected;
+        }
+
+        public async Task TestTemplate(QualetoTemplateBase template)
+        {
+            var infos = await GetTemplateInfosAsync();
+            if (!string.IsNullOrEmpty(template?.InstanceGUID) && !(infos.TemplateInfos ?? new JsonTemplateInfo[0]).Any(info => string.Equals(info.Guid, template.InstanceGUID, StringComparison.OrdinalIgnoreCase)))
+            {
+                throw new Exception(string.Format(Resources.Resources.TemplateNotOnServer, template.TemplateName));
+            }
         }
 
         private async Task CheckForUserBasedLicense()
@@ -481,6 +548,7 @@ namespace ZallaLor.Client.Networking
 
         private void OnClientConnected()
         {
+            _connectedAt = DateTime.Now.ToString("yyyyMMddHHmmss");
             ClientConnected?.Invoke(this);
         }
 

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using ZallaLor.Client.Settings;
 using ZallaLor.WebService.Json.Dto;
 
 namespace ZallaLor.Client.Networking.Interfaces
@@ -30,6 +31,41 @@ namespace ZallaLor.Client.Networking.Interfaces
         /// The folder the last browse listed; null before any.
         /// </summary>
         JsonBrowseResponse CurrentFolder { get; }
+
+        /// <summary>
+        /// The session uploads are sent under.
+        /// </summary>
+        WebServiceSession Session { get; }
+
+        /// <summary>
+        /// Status uploaded documents are given; null or empty leaves the client's own.
+        /// </summary>
+        string DocumentStatus { get; set; }
+
+        /// <summary>
+        /// The template answers last tested with TestMetaData.
+        /// </summary>
+        IDictionary<string, string> TemplateQuestions { get; }
+
+        /// <summary>
+        /// True when the server reported this client's host as licensed on connecting.
+        /// </summary>
+        bool HasValidLicense();
+
+        /// <summary>
+        /// Drops the connection and the server's information (its settings changed) and connects again.
+        /// </summary>
+        Task ResetSettingsChanged(bool isFailedLogin);
+
+        /// <summary>
+        /// Connects (throws when the server can't be reached) and keeps the given template answers.
+        /// </summary>
+        Task<bool> TestMetaData(IEnumerable<IDictionary<string, string>> metadata);
+
+        /// <summary>
+        /// Connects and checks that the template's server template (its InstanceGUID, when it names one) exists there.
+        /// </summary>
+        Task TestTemplate(QualetoTemplateBase template);
 
         /// <summary>
         /// The connection to the server, closed on exit.

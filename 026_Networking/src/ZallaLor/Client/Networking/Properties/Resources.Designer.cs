@@ -270,5 +270,16 @@ namespace ZallaLor.Client.Networking.Properties
                 return ResourceManager.GetString("WebServiceTooOld", resourceCulture);
             }
         }
+
+        /// <summary>
+        /// Looks up a localized string.
+        /// </summary>
+        public static string TemplateNotOnServer
+        {
+            get
+            {
+                return ResourceManager.GetString("TemplateNotOnServer", resourceCulture);
+            }
+        }
     }
 }
