@@ -7,7 +7,6 @@ using Qualeto.Connectors;
 using ZallaLor.Client.Settings.Interfaces;
 using ZallaLor.Client.UserControls.ViewModels.Connectors;
 using Telerik.Windows.DragDrop;
-using Telerik.Windows.DragDrop.Behaviors;
 
 namespace ZallaLor.Client.UserControls.Views;
 

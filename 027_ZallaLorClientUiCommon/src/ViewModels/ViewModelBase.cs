@@ -88,6 +88,14 @@ namespace ZallaLor.Client.Ui.Common.ViewModels
         /// <summary>
         ///     Raises PropertyChanged for a property computed from others (e.g. a visibility).
         /// </summary>
+        /// <summary>
+        /// Raises PropertyChanged for the property the expression names, e.g. () => Name.
+        /// </summary>
+        protected void OnPropertyChanged<T>(Expression<Func<T>> expression)
+        {
+            OnPropertyChanged(GetPropertyName(expression));
+        }
+
         protected void RaisePropertyChanged(string propertyName)
         {
             OnPropertyChanged(propertyName);

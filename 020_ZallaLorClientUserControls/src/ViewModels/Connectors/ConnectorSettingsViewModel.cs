@@ -4,11 +4,11 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows.Input;
 using Qualeto.Connectors;
-using Qualeto.CSCommon;
 using Qualeto.Types;
 using ZallaLor.Client.Settings.Classes;
 using ZallaLor.Client.Settings.Interfaces;
 using ZallaLor.Client.Ui.Common;
+using ZallaLor.Client.Ui.Common.ViewModels;
 
 namespace ZallaLor.Client.UserControls.ViewModels.Connectors
 {
@@ -32,44 +32,45 @@ namespace ZallaLor.Client.UserControls.ViewModels.Connectors
 
         public ConnectorSettingsViewModel(IOutputSettings outputSettings) : base(null)
         {
-            _connectors = outputSettings.GetConnectors();
-            _connectorsContainer = outputSettings.GetConnectorsContainer();
+            _connectors = outputSettings.Connectors;
+            _connectorsContainer = outputSettings.ConnectorsContainer;
             _outputSettings = outputSettings;
 
             _availableConnectors = new ObservableCollection<IQualetoConnectorWrapper>();
 
             //Initialize all modules within the OutputSetting
-            if (_outputSettings?.GetConnectors() != null)
+            if (_outputSettings?.Connectors != null)
             {
                 if (_connectorsToExecute == null)
                 {
                     _connectorsToExecute = new ThreadSafeObservableCollection<ConnectorToExecuteViewModel>();
                 }
 
-                if (_outputSettings.GetConnectors() != null)
+                if (_outputSettings.Connectors != null)
                 {
-                    _outputSettings.SetConnectors(outputSettings.GetOutputSettings().Connectors);
-                    _outputSettings.GetConnectors().OutputSettings = outputSettings.GetOutputSettings();
+                    _outputSettings.Connectors = outputSettings.Connectors;
+                    _outputSettings.Connectors.RootElement = outputSettings.RootElement;
                 }
 
-                foreach (var connector in _outputSettings.GetConnectors().GetConnectorsOrderFromExecute())
+                foreach (var connector in GetConnectorsOrderFromExecute(_outputSettings.Connectors) ?? Enumerable.Empty<IConnector>())
                 {
                     // Each saved connector is copied into a new XmlConnector. Initialize is called
                     // before IsEnabled, ContinueOnError and Properties are copied across, so it
                     // cannot overwrite those saved values.
                     XmlConnector conn = new XmlConnector();
                     conn.Name = connector.Name;
-                    conn.Caption = connector.Caption;
-                    conn.Description = connector.Description;
-                    conn.ID = connector.ID;
-                    conn.Initialize();
-                    conn.IsEnabled = connector.IsEnabled;
+                    conn.InstanceName = connector.InstanceName;
+                    conn.Guid = connector.Guid;
+                    conn.InstanceGuid = connector.InstanceGuid;
+                    conn.ConnectorVersion = connector.ConnectorVersion;
+                    conn.IsExceptionHandler = connector.IsExceptionHandler;
+                    conn.Status = connector.Status;
                     conn.ContinueOnError = connector.ContinueOnError;
-                    conn.Properties = connector.Properties;
+                    conn.Settings = connector.Settings;
 
-                    var readedConector = _connectorsContainer?.GetConnector(conn.Name);
+                    var readedConector = _connectorsContainer?.GetWrapper(conn.Name);
                     if (readedConector != null)
-                        AddConnector(_outputSettings.GetConnectors(), conn, readedConector);
+                        AddConnector(_outputSettings.Connectors, conn, readedConector);
                 }
             }
 
@@ -84,7 +85,7 @@ namespace ZallaLor.Client.UserControls.ViewModels.Connectors
         private void ExpandSettings(object obj)
         {
             foreach (var connectorToExecuteViewModel in ConnectorsToExecute)
-                connectorToExecuteViewModel.IsExpanded = true;
+                connectorToExecuteViewModel.ExpanderAction(true);
 
             IsExpandedAll = true;
             IsCollapsed = false;
@@ -113,7 +114,7 @@ namespace ZallaLor.Client.UserControls.ViewModels.Connectors
         private void CollapseSettings(object obj)
         {
             foreach (var connectorToExecuteViewModel in ConnectorsToExecute)
-                connectorToExecuteViewModel.IsExpanded = false;
+                connectorToExecuteViewModel.ExpanderAction(false);
 
             IsExpandedAll = false;
             IsCollapsed = true;
@@ -122,9 +123,9 @@ namespace ZallaLor.Client.UserControls.ViewModels.Connectors
         private void LoadAvailableConnectors()
         {
             Qualeto.Connectors.QualetoConnectorWrapper documentStorageConnector = null;
-            if (_connectorsContainer.AvailableConnectors == null)
+            if (_connectorsContainer.Connectors == null)
                 return;
-            foreach (var connector in _connectorsContainer.AvailableConnectors.Select(con => con.Value))
+            foreach (var connector in _connectorsContainer.Connectors.Select(con => con.Value))
             {
                 // The DocumentStorage connector is held back in the loop and then inserted at
                 // index 0, so it always comes first among the available connectors. Every other
@@ -143,43 +144,57 @@ namespace ZallaLor.Client.UserControls.ViewModels.Connectors
             AddConnectors();
             var conn = new XmlConnector
             {
-                Name = connectorWrapper.GetName(),
-                Caption = connectorWrapper.GetInfo().Caption,
-                Description = connectorWrapper.GetInfo().Description,
-                ID = Guid.NewGuid().ToString(StringResources.GetString(41000))
+                Name = connectorWrapper.Guid,
+                Guid = connectorWrapper.Guid,
+                ConnectorVersion = connectorWrapper.Connector?.Version,
+                InstanceGuid = Guid.NewGuid().ToString(StringResources.GetString(41000))
             };
 
             try
             {
-                conn.Initialize();
-                conn.IsEnabled = true;
+                conn.Status = true;
 
                 // The second argument is one more than the number of steps already in the list
                 // with the same name, ignoring case. For example, with two "Email" steps present
                 // the new one is given 3.
-                _connectorsContainer.InitConnector(conn.Name, ConnectorsToExecute.Count(con => string.Compare(con.Connector.Name, conn.Name, StringComparison.CurrentCultureIgnoreCase) == 0) + 1);
+                _connectorsContainer.InstanceAdded(conn.Name, ConnectorsToExecute.Count(con => string.Compare(con.Connector.Name, conn.Name, StringComparison.CurrentCultureIgnoreCase) == 0) + 1);
                 // The connector is registered in the output settings before the view model is
                 // created, so a failure inside the try can still undo an empty set in the catch
                 // block.
-                _outputSettings.GetConnectors().AddConnector(conn);
-                AddConnector(_outputSettings.GetConnectors(), conn, connectorWrapper);
+                _outputSettings.Connectors.AddConnector(conn);
+                AddConnector(_outputSettings.Connectors, conn, connectorWrapper);
             }
             catch (Exception)
             {
                 // On a failed add, a connector set that has no steps at all is set back to null,
                 // so the set created by AddConnectors is not left behind empty. The original
                 // exception is rethrown in every case.
-                if (_outputSettings.GetConnectors()?.GetConnectorsOrderFromExecute() == null)
+                if (GetConnectorsOrderFromExecute(_outputSettings.Connectors) == null)
                 {
                     throw;
                 }
 
-                if (!_outputSettings.GetConnectors().GetConnectorsOrderFromExecute().Any())
+                if (!GetConnectorsOrderFromExecute(_outputSettings.Connectors).Any())
                 {
-                    _outputSettings.SetConnectors(null);
+                    _outputSettings.Connectors = null;
                 }
                 throw;
             }
+        }
+
+        /// <summary>
+        /// Shows a step of the set: its view model joins the list (the moves, removal and exception-handler changes
+        /// of the step come back here), then the move buttons and the continue-on-error state follow the new list.
+        /// </summary>
+        private void AddConnector(IConnectors connectors, IConnector connector, IQualetoConnectorWrapper connectorWrapper)
+        {
+            var step = new ConnectorToExecuteViewModel(connectors, connector, connectorWrapper, _connectorsContainer);
+            step.Removed += ConnectorRemoved;
+            step.Moved += ConnectorMoved;
+            step.IsExceptionHandlerChanged += IsExceptionHandlerChanged;
+            _connectorsToExecute.Add(step);
+            SetMoveFlags();
+            SetContinueOnErrorState();
         }
 
         /// <summary>
@@ -191,11 +206,10 @@ namespace ZallaLor.Client.UserControls.ViewModels.Connectors
             if (_outputSettings == null)
                 return;
 
-            if (_outputSettings.GetConnectors() != null)
+            if (_outputSettings.Connectors != null)
                 return;
-            _outputSettings.SetConnectors(new Qualeto.CSCommon.Connectors());
-            _connectors = _outputSettings.GetConnectors();
-            _outputSettings.GetConnectors().Initialize();
+            _outputSettings.Connectors = new XmlConnectors(_outputSettings.RootElement ?? new System.Xml.Linq.XElement(XmlConnectors.RootNode));
+            _connectors = _outputSettings.Connectors;
         }
 
         public ObservableCollection<IQualetoConnectorWrapper> AvailableConnectors => _availableConnectors;
@@ -219,7 +233,7 @@ namespace ZallaLor.Client.UserControls.ViewModels.Connectors
                 // SaveMetadata needs a connector set to be written to, so one is created first if
                 // it does not exist yet.
                 AddConnectors();
-                _connectors.SaveMetadata = value;
+                _connectors.StoreMetadata = value;
             }
         }
 
@@ -229,27 +243,27 @@ namespace ZallaLor.Client.UserControls.ViewModels.Connectors
             try
             {
                 _outputSettings = outputSettings ?? throw new ArgumentNullException("outputSettings");
-                _connectors = outputSettings.GetConnectors();
+                _connectors = outputSettings.Connectors;
 
                 _connectorsToExecute.Clear();
                 // The list was cleared just above, so a template that has no connectors leaves an
                 // empty list; finally still runs the continue-on-error pass.
-                if (_outputSettings.GetConnectors()?.GetConnectorsOrderFromExecute() == null)
+                if (GetConnectorsOrderFromExecute(_outputSettings.Connectors) == null)
                     return;
-                foreach (var connector in _outputSettings.GetConnectors().GetConnectorsOrderFromExecute())
+                foreach (var connector in GetConnectorsOrderFromExecute(_outputSettings.Connectors))
                 {
-                    var availableConnector = _connectorsContainer.GetConnector(connector.Name);
+                    var availableConnector = _connectorsContainer.GetWrapper(connector.Name);
                     if (availableConnector == null)
                     {
                         // A step whose name the container does not know is switched off in the
                         // template and gets no view model, so it never shows in the list.
-                        connector.IsEnabled = false;
+                        connector.Status = false;
                         continue;
                     }
 
                     //Update the avaliable connector
-                    connector.Caption = availableConnector.GetInfo().Caption;
-                    AddConnector(outputSettings.GetConnectors(), connector, availableConnector);
+                    connector.ConnectorVersion = availableConnector.Connector?.Version;
+                    AddConnector(outputSettings.Connectors, connector, availableConnector);
                 }
             }
             finally
@@ -276,16 +290,24 @@ namespace ZallaLor.Client.UserControls.ViewModels.Connectors
             // ContinueOnError = false with the option turned off. With no validator in the list
             // nothing changes.
             ConnectorToExecuteViewModel validator = null;
-            foreach (var c in ConnectorsToExecute.Where(c => c.IsDocumentValidator))
+            foreach (var c in ConnectorsToExecute.Where(c => c.IsExceptionHandler))
             {
-                c.IsContinueOnErrorSet = true;
+                c.ContinueEnabled = true;
                 validator = c;
             }
 
             if (validator == null)
                 return;
             validator.ContinueOnError = false;
-            validator.IsContinueOnErrorSet = false;
+            validator.ContinueEnabled = false;
+        }
+
+        /// <summary>
+        /// The connectors of the set in the order they run (null for no set, or a set whose last connector was removed).
+        /// </summary>
+        private static IEnumerable<IConnector> GetConnectorsOrderFromExecute(IConnectors connectors)
+        {
+            return connectors?.Connectors;
         }
 
         private void IsExceptionHandlerChanged(object sender, EventArgs obj)
@@ -295,7 +317,7 @@ namespace ZallaLor.Client.UserControls.ViewModels.Connectors
 
         private void ConnectorRemoved(ConnectorListBoxEventArgs args)
         {
-            var connectorListBoxItem = args.GetSelectedConnector();
+            var connectorListBoxItem = args.ConnectorToExecuteViewModel;
             RemoveConnectorListBoxItem(connectorListBoxItem.Connector);
             SetContinueOnErrorState();
         }
@@ -306,9 +328,9 @@ namespace ZallaLor.Client.UserControls.ViewModels.Connectors
             if (conn == null)
                 return;
             _connectorsToExecute.Remove(conn);
-            _outputSettings.GetConnectors().RemoveConnector(conn.Connector);
-            if (_connectors.GetXmlConnectors() != null)
-                _outputSettings.SetXmlConnectors(_connectors.GetXmlConnectors());
+            _outputSettings.Connectors.RemoveConnector(conn.Connector);
+            if (_connectors.RootElement != null)
+                _outputSettings.RootElement = _connectors.RootElement;
             SetMoveFlags();
         }
 
@@ -316,34 +338,34 @@ namespace ZallaLor.Client.UserControls.ViewModels.Connectors
         {
             foreach (ConnectorToExecuteViewModel c in _connectorsToExecute)
             {
-                c.IsMoveUpVisible = true;
-                c.IsMoveDownVisible = true;
+                c.MoveUpEnabled = true;
+                c.MoveDownEnabled = true;
             }
             // With a single step both buttons are hidden. With more than one, only the first
             // step's Up button and the last step's Down button are hidden. With an empty list
             // every button stays cleared, since there is nothing to show.
             if (_connectorsToExecute.Count == 1)
             {
-                _connectorsToExecute[0].IsMoveUpVisible = false;
-                _connectorsToExecute[0].IsMoveDownVisible = false;
+                _connectorsToExecute[0].MoveUpEnabled = false;
+                _connectorsToExecute[0].MoveDownEnabled = false;
             }
             else
             {
                 if (_connectorsToExecute.Count > 1)
                 {
-                    _connectorsToExecute[0].IsMoveUpVisible = false;
-                    _connectorsToExecute[_connectorsToExecute.Count - 1].IsMoveDownVisible = false;
+                    _connectorsToExecute[0].MoveUpEnabled = false;
+                    _connectorsToExecute[_connectorsToExecute.Count - 1].MoveDownEnabled = false;
                 }
             }
         }
 
         private void ConnectorMoved(ConnectorMoveListBoxItemEventArgs args)
         {
-            var connector = args.GetSelectedConnector();
+            var connector = args.ConnectorToExecuteViewModel;
             if (connector == null)
                 return;
             int index = _connectorsToExecute.IndexOf(connector);
-            switch (args.GetMoveDirection())
+            switch (args.Direction)
             {
                 case MoveDirection.Down:
                     {
@@ -371,8 +393,8 @@ namespace ZallaLor.Client.UserControls.ViewModels.Connectors
             // The flags are read after SetMoveFlags has run, so the caller gets the button
             // visibility for the item's new position, such as no Up button once it reaches index
             // 0.
-            args.SetUpFlag(connector.IsMoveUpVisible);
-            args.SetDownFlag(connector.IsMoveDownVisible);
+            args.MoveUpEnabled = connector.MoveUpEnabled;
+            args.MoveDownEnabled = connector.MoveDownEnabled;
         }
     }
 }

@@ -1,8 +1,9 @@
 using Qualeto.Connectors;
 using NLog;
-using ZallaLor.Client.Resources;
+using Caliburn.Micro;
+using ZallaLor.Client.UserControls.Events;
 using ZallaLor.Client.Ui.Common;
-using ZallaLor.Client.Common.Enums;
+using ZallaLor.Client.Ui.Common.ViewModels;
 using System;
 using System.Linq;
 using System.Windows.Input;
@@ -109,7 +110,7 @@ namespace ZallaLor.Client.UserControls.ViewModels.Connectors
 			// Counts connectors of the same type sharing this instance name; the card itself is
 			// included in that count, and setup proceeds only when the count equals the embedded
 			// value.
-			return _connectors.Where((IConnector c) => c.Name == Connector.Name)
+			return _connectors.Connectors.Where((IConnector c) => c.Name == Connector.Name)
 				.Count((IConnector x) => x.InstanceName == Connector.InstanceName) == EmbeddedData.GetInt(4);
 		}
 
@@ -126,7 +127,7 @@ namespace ZallaLor.Client.UserControls.ViewModels.Connectors
 				}
 				// Marked dirty before Setup runs, so the workflow counts as changed even if Setup
 				// then throws.
-				MainViewModel.Instance.IsDirty = true;
+				IoC.Get<IEventAggregator>().PublishOnCurrentThread(new UpdateManageSettingsDialogTitle(true));
 				// Settings round-trip: load into the DLL, let Setup edit them, then copy the
 				// result back and refresh the description.
 				ConnectorDll.Connector.Settings = Connector.Settings;
@@ -135,7 +136,7 @@ namespace ZallaLor.Client.UserControls.ViewModels.Connectors
 				SettingsDescription = ConnectorDll.Connector.SettingsDescription;
 				// Also writes the new settings to the matching entry in the shared collection,
 				// found by Identifier, in case it is a different object from Connector.
-				IConnector nextConnector = _connectors.FirstOrDefault(x => x.Identifier == Connector.Identifier);
+				IConnector nextConnector = _connectors.Connectors.FirstOrDefault(x => x.InstanceGuid == Connector.InstanceGuid);
 				if (nextConnector != null)
 				{
 					nextConnector.Settings = ConnectorDll.Connector.Settings;
@@ -190,7 +191,7 @@ namespace ZallaLor.Client.UserControls.ViewModels.Connectors
 		{
 			get
 			{
-				return (Connector.Enabled ?? true);
+				return (Connector.Status ?? true);
 			}
 			set
 			{
@@ -200,7 +201,7 @@ namespace ZallaLor.Client.UserControls.ViewModels.Connectors
 				{
 					return;
 				}
-				Connector.Enabled = value;
+				Connector.Status = value;
 				RaisePropertyChanged(StringResources.GetString(41019));
 				RaisePropertyChanged(StringResources.GetString(41037));
 			}
@@ -216,7 +217,7 @@ namespace ZallaLor.Client.UserControls.ViewModels.Connectors
 			{
 				// First throws when no connector has this Identifier, so the null check below
 				// never takes effect.
-				IConnector connector = _connectors.First(x => x.Identifier == Connector.Identifier);
+				IConnector connector = _connectors.Connectors.First(x => x.InstanceGuid == Connector.InstanceGuid);
 				if (connector != null)
 				{
 					connector.InstanceName = value;
@@ -314,7 +315,7 @@ namespace ZallaLor.Client.UserControls.ViewModels.Connectors
 		{
 			get
 			{
-				return ConnectorDll.Connector.Name;
+				return ConnectorDll.Connector.Description;
 			}
 		}
 
@@ -322,7 +323,7 @@ namespace ZallaLor.Client.UserControls.ViewModels.Connectors
 		{
 			get
 			{
-				return ImageHelper.ByteToBitmap(ConnectorDll.Image);
+				return ConnectorDll.Resource?.ActiveIcon;
 			}
 		}
 
