@@ -1,6 +1,6 @@
 // Stand-in for Telerik UI for WPF's docking: RadDocking lays its split containers out on a DockPanel
 // (left/right/top/bottom by InitialPosition) with the DocumentHost filling the rest; pane groups are
-// tab controls and panes their tabs.
+// tab controls and panes their tabs. A layout save hands each element's handlers the file and its values (ElementLayoutSaving).
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -29,6 +29,11 @@ namespace Telerik.Windows.Controls
             get => GetValue(DocumentHostProperty);
             set => SetValue(DocumentHostProperty, value);
         }
+
+        // Raised for each element while a layout is saved; handlers may add values to the element's AppData.
+        public event System.EventHandler<LayoutSerializationEventArgs> ElementLayoutSaving;
+
+        protected virtual void OnElementLayoutSaving(LayoutSerializationEventArgs e) => ElementLayoutSaving?.Invoke(this, e);
 
         public System.Collections.Generic.IEnumerable<RadPane> Panes =>
             Children.OfType<RadSplitContainer>().SelectMany(container => container.Items.OfType<RadPaneGroup>())
@@ -60,6 +65,24 @@ namespace Telerik.Windows.Controls
                 }));
             }
         }
+    }
+
+    // What a layout save hands its handlers: the layout file being written and the element's own values.
+    public class LayoutSerializationEventArgs : System.EventArgs
+    {
+        public LayoutSerializationEventArgs(string layoutFilePath)
+        {
+            LayoutFilePath = layoutFilePath;
+        }
+
+        public string LayoutFilePath { get; }
+
+        public LayoutAppData AppData { get; } = new LayoutAppData();
+    }
+
+    public class LayoutAppData : System.Collections.Generic.Dictionary<string, string>
+    {
+        public void SetValue(string key, string value) => this[key] = value;
     }
 
     public class RadSplitContainer : ItemsControl

@@ -84,12 +84,12 @@ namespace ZallaLor.Client.UserControls.ViewModels
                         _compositionUploadedCount += 1;
                     }
 
-                    if (message.Compositions.Contains(_compositionThumbnailsUploading.Value))
+                    if (message.Compositions.Contains(_compositionThumbnailsUploading.TokenGuid))
                     {
                         UploadProgress = ProgressState.Paused;
                     }
                 }
-                else if (message.Compositions.Contains(_compositionThumbnailsUploading.Value))
+                else if (message.Compositions.Contains(_compositionThumbnailsUploading.TokenGuid))
                 {
                     UploadProgress = ProgressState.Error;
                     IsUploadError = true;
@@ -175,7 +175,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                 case FileRepositoryFileEvent.FileEventType.Added:
                     if (message.RepositoryFile.Exists && message.RepositoryFile.Status != DocumentUploadState.Skipped)
                     {
-                        var document = _documentManager.GetDocument(message.RepositoryFile.FileName, _thumbnailScale);
+                        var document = _documentManager.AddDocument(message.RepositoryFile.FileName, _thumbnailScale);
 
                         // A document without a thumbnail is not listed yet; the early return also
                         // skips the metadata update and the documents count event below.

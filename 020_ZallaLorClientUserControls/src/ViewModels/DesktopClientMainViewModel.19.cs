@@ -212,14 +212,14 @@ namespace ZallaLor.Client.UserControls.ViewModels
                         // thumbnail.
                         if (this.DocumentManager.CanMerge)
                         {
-                            var documents = new List<Document> { this._documentManager.FromFile(fileName, FileSource.Scan, true, this._thumbnailScale) };
+                            var documents = new List<Document> { this._documentManager.AddDocument(fileName, FileSource.Scan, true, this._thumbnailScale) };
 
                             this.AddThumbnailViewModel(documents[0]);
                             await this.AppendScanToDocument(documents);
                         }
                         else
                         {
-                            this.AddThumbnailViewModel(this._documentManager.FromFile(fileName, FileSource.Scan, true, this._thumbnailScale));
+                            this.AddThumbnailViewModel(this._documentManager.AddDocument(fileName, FileSource.Scan, true, this._thumbnailScale));
                         }
                     }
 
@@ -312,7 +312,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
             if (last?.Document != null)
             {
                 using (System.Drawing.Bitmap bitmap = await last.Document.GetBitmapImageAsync(last.PageNumber))
-                using (System.Drawing.Bitmap edited = bitmap.ApplyThumbnailEdits(last))
+                using (System.Drawing.Bitmap edited = bitmap.RotateFlipImage(last.Rotation, last.FlipX))
                 {
                     // The edited bitmap is copied into a new 32bpp ARGB bitmap so the preview has
                     // a uniform pixel format and does not depend on the source bitmaps, which are

@@ -214,7 +214,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
         {
             foreach (var file in Directory.GetFiles(path, "*.*", SearchOption.TopDirectoryOnly))
             {
-                _documentManager.DoLoadExistingDocument(file, FileSource.Dropped, true, _thumbnailScale);
+                _documentManager.AddDocument(file, FileSource.Dropped, true, _thumbnailScale);
             }
         }
 
@@ -376,11 +376,11 @@ namespace ZallaLor.Client.UserControls.ViewModels
                     folderWatcher.Dispose();
                 }
                 var item = _folderWatchers[0] as FolderWatcher;
-                if (item != null && item.Watcher != null)
+                if (item != null && item.FileSystemWatcher != null)
                 {
                     item.Dispose();
-                    item.Watcher?.Dispose();
-                    item.Watcher = null;
+                    item.FileSystemWatcher?.Dispose();
+                    item.FileSystemWatcher = null;
                 }
 
             }
@@ -416,7 +416,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                 // nothing.
                 if (!isEnabled || string.IsNullOrWhiteSpace(autoLoadFolder))
                 {
-                    if (folderWatcher.Watcher != null)
+                    if (folderWatcher.FileSystemWatcher != null)
                     {
                         folderWatcher.Dispose();
                     }
@@ -438,7 +438,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                 {
                     filter = "*.*";
                 }
-                folderWatcher.StartWatcher(autoLoadFolder, filter, loadExistingDocuments);
+                folderWatcher.StartWatching(autoLoadFolder, filter, loadExistingDocuments);
             }
             catch (Exception ex)
             {
@@ -462,9 +462,9 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
         private bool CheckCloudRegistration()
         {
-            // A cloud key is required only for the Start capture pack. Every other pack passes
+            // A cloud key is required only for the Cloud capture pack. Every other pack passes
             // straight away.
-            if (SystemManager.Instance.CurrentCapturePack != CapturePackType.Start)
+            if (SystemManager.Instance.CurrentCapturePack != CapturePackType.Cloud)
             {
                 return true;
             }
@@ -559,7 +559,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                     catch
                     { }
 
-                    Scan.Instance.CancelScanning();
+                    if (_twain != null) _twain.Cancel = true;
                     CameraScan.CleanUpDevice();
                     _fileRepository.CleanTemporaryFiles();
 

@@ -600,7 +600,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
         {
             PerformBulkOperation(() =>
             {
-                foreach (var viewModel in CompositionThumbnails.Where(t => t.IsChecked).ToList())
+                foreach (var viewModel in CompositionThumbnails.Where(t => t.IsSelected).ToList())
                 {
                     CreateCompositionThumbnailViewModel(viewModel, CompositionType.InsertedBlankPage);
                 }

@@ -909,7 +909,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                 // blank page.
                 var thumbnail = thumbnailVM.Copy();
 
-                thumbnail.RawData = imageStream.ToByteArray();
+                thumbnail.RawData = imageStream.ToArray();
                 thumbnail.CompositionAction = CompositionActionType.Insert;
                 thumbnail.Rotation = 0;
                 thumbnail.Sign = false;
@@ -948,7 +948,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
         /// </summary>
         private void UndoDeletePagesCommandExecute(object obj)
         {
-            CompositionThumbnails.Restore();
+            foreach (var page in CompositionThumbnails.Where(p => p.IsDeleted).ToList()) page.UndoDelete();
             ThumbnailsTrash.Clear();
         }
 
