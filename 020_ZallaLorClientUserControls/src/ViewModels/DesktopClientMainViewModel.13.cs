@@ -124,7 +124,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                     {
                         _uploadScreen = IoC.Get<IUploadDocumentsScreen>();
                     }
-                    _uploadScreen.Reset();
+                    _uploadScreen.Clear();
 
                     switch (message.UploadOption)
                     {
@@ -180,14 +180,14 @@ namespace ZallaLor.Client.UserControls.ViewModels
                             await Semaphore.WaitAsync();
                             await SendDocuments(message, documents, imgProcessing);
                             Semaphore.Release();
-                            _uploadScreen.Complete();
+                            _uploadScreen.UploadFinished();
                             await _uploadScreen.WaitForCloseAsync();
                             RefreshAfterUpload();
                             // Only documents still marked InProgress are set to Completed. Any
                             // state that the send step set on a document, such as a failure, is
                             // kept.
                             documents.Where(o => o.UploadState == ProgressState.InProgress)
-                                     .Each(d => d.ProgressState = ProgressState.Completed);
+                                     .Each(d => d.UploadState = ProgressState.Completed);
                             break;
                         }
                         case UploadOption.ComposedDocument:
@@ -273,7 +273,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                             await Semaphore.WaitAsync();
                             await UploadComposedDocuments(message, imgProcessing, SelectedQualetoTemplate, GetMetadata(message), _documentManager, OutputSettingsCache[0], CompositionThumbnails.ToList(), GetCompositionFileNamesUpload(false, ClientSettings.SaveFormat), Guid.NewGuid());
                             Semaphore.Release();
-                            _uploadScreen.Complete();
+                            _uploadScreen.UploadFinished();
                             await _uploadScreen.WaitForCloseAsync();
                             RefreshAfterUpload();
                             break;
@@ -359,11 +359,11 @@ namespace ZallaLor.Client.UserControls.ViewModels
                             await UploadComposedDocuments(message, imgProcessing, SelectedQualetoTemplate, GetMetadata(message), _documentManager, OutputSettingsCache[0], CompositionThumbnails.ToList(), GetCompositionFileNamesUpload(false, ClientSettings.SaveFormat), Guid.NewGuid());
                             await SendDocuments(message, Documents, imgProcessing);
                             Semaphore.Release();
-                            _uploadScreen.Complete();
+                            _uploadScreen.UploadFinished();
                             await _uploadScreen.WaitForCloseAsync();
                             RefreshAfterUpload();
                             ((IEnumerable<Document>)Documents).Where(o => o.UploadState == ProgressState.InProgress)
-                                                              .Each(d => d.ProgressState = ProgressState.Completed);
+                                                              .Each(d => d.UploadState = ProgressState.Completed);
                             break;
                         }
                     }

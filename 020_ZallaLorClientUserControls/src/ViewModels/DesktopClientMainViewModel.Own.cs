@@ -6,6 +6,7 @@ using System.ComponentModel;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Data;
@@ -22,6 +23,7 @@ using ZallaLor.Client.UserControls.Helpers;
 using ZallaLor.Client.UserControls.Interfaces;
 using ZallaLor.Client.UserControls.ViewModels.Toolbox;
 using ZallaLor.Ui.Common.Virtualization.Providers.Tools;
+using ZallaLor.WebService.Json.Dto;
 using ZallaLor.Ui.Common.Types;
 using License = Norvedor.Licensing.Types.License;
 using LicenseDataSource = Norvedor.Licensing.Types.LicenseDataSource;
@@ -31,6 +33,12 @@ namespace ZallaLor.Client.UserControls.ViewModels
     // The class's own members the pieces read and none holds, written from their callers.
     public partial class DesktopClientMainViewModel
     {
+        // The tool panel of the active tool; each tool button starts it anew.
+        public ToolboxViewModel ToolboxViewModel { get; private set; }
+        private static ToolboxViewModel GetNewToolboxViewModel() => new();
+        private static ToolboxViewModel GetNewUploadToolboxViewModel() => new();
+        private static ToolboxViewModel GetNewDocumentPanelAnnotationToolboxViewModel() => new();
+
         // The docking the constructor makes; the view's MainDock replaces it once loaded (OnViewLoaded).
         public RadDocking Dock { get; private set; }
 
@@ -136,11 +144,11 @@ namespace ZallaLor.Client.UserControls.ViewModels
         }
 
         // Captured signature/stamp/initials data of the page shown ("yes" when the page holds data), and the camera's image.
-        private object _stampSource, _signatureSource, _initialsSource, _camSource;
-        public object StampSource { get => _stampSource; set => Set(ref _stampSource, value); }
-        public object SignatureSource { get => _signatureSource; set => Set(ref _signatureSource, value); }
-        public object InitialsSource { get => _initialsSource; set => Set(ref _initialsSource, value); }
-        public object CamSource { get => _camSource; set => Set(ref _camSource, value); }
+        private dynamic _stampSource, _signatureSource, _initialsSource, _camSource;
+        public dynamic StampSource { get => _stampSource; set { _stampSource = value; NotifyOfPropertyChange(); } }
+        public dynamic SignatureSource { get => _signatureSource; set { _signatureSource = value; NotifyOfPropertyChange(); } }
+        public dynamic InitialsSource { get => _initialsSource; set { _initialsSource = value; NotifyOfPropertyChange(); } }
+        public dynamic CamSource { get => _camSource; set { _camSource = value; NotifyOfPropertyChange(); } }
 
         private string _tempImageWidth, _tempImageHeight;
         public string TempImageWidth { get => _tempImageWidth; set => Set(ref _tempImageWidth, value); }
@@ -544,6 +552,157 @@ namespace ZallaLor.Client.UserControls.ViewModels
             {
                 Semaphore.Release();
             }
+        }
+        // .4: the composition's busy state and texts, set on the UI thread.
+
+        private static void CallOnDispatcherThread(Action action) => action.OnUIThread();
+        private void UiThreadSetCompositeStatus(CompositeStatus status) => CallOnDispatcherThread(() => IsCompositionBusy = status == CompositeStatus.Busy);
+        private void UiThreadClearComposeStatus() => CallOnDispatcherThread(() =>
+        {
+            IsCompositionBusy = false;
+            IsCompositionBusyContent = null;
+        });
+        private void UiThreadDisableComposeScreen(bool enabled) => CallOnDispatcherThread(() => IsCompositionBusy = !enabled);
+        private void UiThreadEnableComposeScreen(bool enabled) => CallOnDispatcherThread(() => IsCompositionBusy = !enabled);
+        private void UiThreadSetThumbnailButtonText(string text) => CallOnDispatcherThread(() => IsCompositionBusyContent = text);
+        private void UiThreadSetDocumentView(Document document) => CallOnDispatcherThread(() => SelectedDocument = document);
+        private void UiThreadClearTwainDocumentToolbox() => CallOnDispatcherThread(() => ResetToolbox(null));
+
+        // A page counts as changed once controls stand on it.
+        private Task<bool> UiThreadIsThumbnailDirty() => Task.FromResult(CompositionThumbnails?.Any(CompositionThumbnailEditState.IsEdited) == true);
+        private Task UiThreadClearThumbnails() => ((Action)(() => CompositionThumbnails?.Clear())).OnUIThreadAsync();
+
+        // Deleted pages come back, numbered in order.
+        private void UiThreadRevertThumbnails() => CallOnDispatcherThread(() =>
+        {
+            foreach (var thumbnail in CompositionThumbnails)
+                thumbnail.UndoDelete();
+            RenumberCompositionThumbnails();
+        });
+
+        // The composition is built again from the documents' pages, or written again in the format last composed.
+        private Task ComposeImages() => DropComposition(Documents);
+        private SaveFormat _currentlyComposedSaveFormat = SaveFormat.Pdf;
+        private Task ApplyComposition(object timeStamp, bool reload, SaveFormat saveFormat) => SaveComposition(saveFormat);
+
+        // Pages last saved as a composition, and the places deleted pages had (dropped with them).
+        private BindableCollection<CompositionThumbnailViewModel> OpenedThumbnails { get; set; }
+        private List<int> UndoPositions { get; set; }
+
+        // Streams written to files: the file itself, or a file of the given name in a folder.
+        private static void SaveFileStreamToFile(Stream stream, string path)
+        {
+            using (stream)
+            using (var file = File.Create(path))
+                stream.CopyTo(file);
+        }
+
+        private static void SaveDocumentStreamToFile(Stream stream, string folder, string fileName)
+        {
+            Directory.CreateDirectory(folder);
+            SaveFileStreamToFile(stream, Path.Combine(folder, fileName));
+        }
+
+        private List<Stream> GetComposedFileStream(string fileName) => new ComposeImageSaveToFolderModel(fileName, CompositionThumbnails.ToList()).ComposeStream();
+
+        // A composed stream ready to go out: kept as a file in the client's temp folder, its state on the status bar.
+        private void PublishReadyToQmlEvent(Stream stream, UploadMessageState state)
+        {
+            var folder = Path.Combine(TempFolderPath, _documentManager.Id.ToString());
+            Directory.CreateDirectory(folder);
+            using (var file = File.Create(Path.Combine(folder, Guid.NewGuid().ToString())))
+                stream.CopyTo(file);
+            _eventAggregator.PublishOnUIThread(new StatusBarUpdateEvent((int)StatusbarSection.Uploading, Properties.Resources.UploadStatusTitle, state.ToString()));
+        }
+
+        private void PublishOutputFormatMessage(string format) =>
+            _eventAggregator.PublishOnUIThread(new StatusBarUpdateEvent((int)StatusbarSection.Uploaded, Properties.Resources.UploadStatusTitle, format));
+
+        // The number of annotation controls of each composition page goes with the metadata ("<page>_Annotations").
+        private void AddAnnotationsToMetadata(IDictionary<string, string> questions)
+        {
+            var page = 1;
+            foreach (var thumbnail in CompositionThumbnails)
+            {
+                if (thumbnail.Children.Count > 0)
+                    questions[$"{page}_Annotations"] = thumbnail.Children.Count.ToString();
+                page++;
+            }
+        }
+
+        // .12: an image the processing event names, processed with the selected page's settings into a new file.
+        private async Task<string> ProcessImageAsync(string path)
+        {
+            if (SelectedThumbnail == null || !File.Exists(path))
+                return path;
+            var updatedPath = Path.Combine(Path.GetDirectoryName(path), Path.GetFileNameWithoutExtension(path) + "_processed" + Path.GetExtension(path));
+            await Task.Run(() =>
+            {
+                using var image = ImageIOQualeto.LoadNewImage(path, false);
+                using var processed = DoProcessing(image, SelectedThumbnail);
+                processed.Save(updatedPath);
+            });
+            return updatedPath;
+        }
+
+        private void RefreshSelectedDocument() => NotifyOfPropertyChange(() => SelectedDocument);
+        private void RefreshUploadQueue() => NotifyOfPropertyChange(() => Documents);
+        private BindableCollection<Document> DocumentsCollection => Documents;
+
+        // Imported documents of a profile that uploads its metadata are sent with it.
+        private async Task UpdateDocumentsConfigurationAsync(IEnumerable<Document> documents)
+        {
+            foreach (var document in documents.Where(d => !SelectedDocuments.Contains(d)))
+                SelectedDocuments.Add(document);
+            await _eventAggregator.PublishOnUIThreadAsync(new SendToServerEvent(new(), new(), new(), new(), new(), UploadOption.SelectedDocuments, null));
+        }
+
+        // .13: the upload paths of Handle(SendToServerEvent) on the upload methods of .4.
+        private Visibility _scanProgressVisibility = Visibility.Hidden;
+        public Visibility ScanProgressVisibility { get => _scanProgressVisibility; set => Set(ref _scanProgressVisibility, value); }
+
+        private const int ThumbnailSize = ThumbnailViewModelBase.ThumbnailHeight;
+        private static string SaveCompositionQuestion => Properties.Resources.SaveComposition;
+
+        // A composition page whose document goes with this upload.
+        private bool IsPartOfUpload(CompositionThumbnailViewModel thumbnail, SendToServerEvent message) =>
+            (message.UploadOption == UploadOption.SelectedDocuments ? SelectedDocuments : Documents).Contains(thumbnail.Document);
+
+        private Task SendDocuments(SendToServerEvent message, IEnumerable<Document> documents, bool imgProcessing) =>
+            UploadAllDocuments(message, documents.ToList(), imgProcessing, SelectedQualetoTemplate, GetMetadata(message), _documentManager, OutputSettingsCache[0]);
+
+        private Task UploadDocumentsInBackground(SendToServerEvent message, IEnumerable<Document> documents, JsonMetadataUploadRequest metadata, bool imgProcessing) =>
+            UploadAllOrSelectedInBackground(message, documents.ToList(), imgProcessing, SelectedQualetoTemplate, metadata, _uploadScreen as UploadDocumentsViewModel);
+
+        private Task UploadDocumentsAndCompositionInBackground(SendToServerEvent message, IList<string> fileNames, JsonMetadataUploadRequest metadata,
+            CancellationTokenSource token, List<CompositionThumbnailViewModel> thumbnails) =>
+            UploadAllAndComposedDocuments(message, Documents.ToList(), SelectedQualetoTemplate?.ImageProcessingEnabled == true, SelectedQualetoTemplate, metadata,
+                _documentManager, OutputSettingsCache[0], thumbnails, fileNames, Guid.NewGuid());
+
+        // The composition files an upload sends, named for the profile (written when saving is asked).
+        private IList<string> SaveCompositionFiles(bool saveDocument, SaveFormat saveFormat, List<CompositionThumbnailViewModel> thumbnails,
+            ClientSettingsValues settings, QualetoProfileBase profile) =>
+            GetCompositionFileNamesUploadInBackground(saveDocument, saveFormat, thumbnails, SelectedQualetoTemplate, profile);
+
+        // The list and the toolbar show what is left after an upload.
+        private void RefreshAfterUpload()
+        {
+            NotifyOfPropertyChange(() => Documents);
+            UpdateMainCompositionToolbox();
+        }
+
+        // Composition uploads waiting or running, each with its token; a new one replaces them unless the mode queues it.
+        private QueueMode CompositionQueueMode { get; set; } = QueueMode.AddToQueue;
+        private readonly List<(IList<string> FileNames, CancellationTokenSource Token)> CompositionUploads = new();
+
+        private void PrepareCompositionUpload(IList<string> fileNames, CancellationTokenSource token)
+        {
+            if (CompositionQueueMode != QueueMode.AddToQueue)
+            {
+                CompositionUploads.ForEach(upload => upload.Token.Cancel());
+                CompositionUploads.Clear();
+            }
+            CompositionUploads.Add((fileNames, token));
         }
     }
 }

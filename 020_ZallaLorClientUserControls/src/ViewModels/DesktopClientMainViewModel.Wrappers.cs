@@ -123,6 +123,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
         private static class MessageBoxNotify
         {
             public static void Error(string caption, Exception exception, string details, object owner) => SafeExecuter.ShowMessageBox(caption, exception, owner, null);
+            public static void Error(string caption, string message, string details, object owner) => SafeExecuter.ShowMessageBox(caption, message, owner, null);
         }
         private static class LogUtility
         {
