@@ -68,6 +68,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
             switch (BuildSystem.CapturePackType)
             {
                 case CapturePackType.Desktop:
+                case CapturePackType.DesktopClient:
                     UserName = _userSessionSettings.Username;
                     if (_userSessionSettings.Password != null)
                         Password = _userSessionSettings.Password.Copy();
@@ -121,6 +122,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                 switch (BuildSystem.CapturePackType)
                 {
                     case CapturePackType.Desktop:
+                    case CapturePackType.DesktopClient:
                         _userSessionSettings.Username = UserName;
                         // With no password typed, an empty SecureString is stored so the saved
                         // Remote password is never left null.
