@@ -43,5 +43,11 @@ namespace ZallaLor.Client.UserControls.Events
         public bool IsCompositionFailed => isCompositionFailed;
 
         public System.Guid TokenGuid => tokenGuid;
+
+        /// <summary>The compositions (by token) this upload finished.</summary>
+        public List<System.Guid> Compositions => new List<System.Guid> { tokenGuid };
+
+        /// <summary>No composition failed and every document arrived.</summary>
+        public bool Successful => !isCompositionFailed && (documents == null || documents.TrueForAll(d => d.Status == DocumentUploadState.Uploaded));
     }
 }

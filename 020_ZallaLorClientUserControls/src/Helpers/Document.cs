@@ -234,6 +234,8 @@ namespace ZallaLor.Client.UserControls.Helpers
         /// <summary>Where the document came from: a file, or pages of the composition saved as one.</summary>
         public DocumentSource DocumentSource { get; set; }
 
+        public DocType DocType { get; set; }
+
         // How an export (Word, Excel, text) reads the document.
         public bool IsAsync { get; set; } = true;
         public bool UsePageNumbers { get; set; } = true;

@@ -9,6 +9,7 @@ using Caliburn.Micro;
 using ZallaLor.Client.Networking.Interfaces;
 using ZallaLor.Client.UserControls.Events;
 using ZallaLor.Client.UserControls.Interfaces;
+using ZallaLor.Client.UserControls.ViewModels;
 using ZallaLor.WebService.Json.Dto;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.FileDialogs;
@@ -122,6 +123,67 @@ namespace ZallaLor.Client.UserControls.Helpers
         public BindableCollection<Document> Documents
         {
             get { return _documents; }
+        }
+
+        /// <summary>Marks when this manager's session of documents and compositions began.</summary>
+        public string TimeStamp { get; } = DateTime.Now.ToString("yyyyMMddHHmmss");
+
+        public Guid Id { get; } = Guid.NewGuid();
+
+        /// <summary>Whether documents taken in as they are (AddExistingDocument) are to be uploaded.</summary>
+        public bool LoadExisting { get; set; }
+
+        /// <summary>The composition pages last saved as one file.</summary>
+        public List<CompositionThumbnailViewModel> OpenComposition { get; } = new List<CompositionThumbnailViewModel>();
+
+        private readonly List<string> _tempFiles = new List<string>();
+
+        /// <summary>A document already read (dragged from elsewhere) joins the list and the repository.</summary>
+        public void AddExistingDocument(Document document)
+        {
+            if (!_documents.Contains(document))
+                _documents.Add(document);
+            _fileRepository.Add(document.Path, FileSource.Dropped, LoadExisting);
+        }
+
+        /// <summary>Deletes the document's file when this client made it (scanned, spooled, devised), as Clear does.</summary>
+        public void TryDeleteNewDocuments(Document document)
+        {
+            var source = _fileRepository[document.Path]?.Source;
+            if (source != FileSource.Scanned && source != FileSource.SpooledImport && source != FileSource.Devised)
+                return;
+            try
+            {
+                File.Delete(document.Path);
+            }
+            catch
+            {
+            }
+        }
+
+        /// <summary>A new temporary file name of the type; DeleteTmpData deletes it.</summary>
+        public string CreateTempFileName(FileType fileType)
+        {
+            var fileName = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + "." + fileType.ToString().ToLowerInvariant());
+            _tempFiles.Add(fileName);
+            return fileName;
+        }
+
+        /// <summary>Deletes the temporary files made here and forgets the composition saved last.</summary>
+        public void DeleteTmpData()
+        {
+            foreach (var fileName in _tempFiles)
+            {
+                try
+                {
+                    File.Delete(fileName);
+                }
+                catch
+                {
+                }
+            }
+            _tempFiles.Clear();
+            OpenComposition.Clear();
         }
 
         private async Task<RadOpenFileDialog> GetOpenFileDialog(bool serverEnabled = false)

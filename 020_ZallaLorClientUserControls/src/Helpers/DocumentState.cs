@@ -24,4 +24,20 @@ namespace ZallaLor.Client.UserControls.Helpers
         Skipped,
         DeletedFromDevice,
     }
+
+    /// <summary>A document, or one that stands as a separator between documents.</summary>
+    public enum DocType
+    {
+        Document,
+        Separator,
+    }
+
+    /// <summary>The kind of a temporary file; its name is the file's extension.</summary>
+    public enum FileType
+    {
+        Tiff,
+        Pdf,
+        Jpg,
+        Png,
+    }
 }

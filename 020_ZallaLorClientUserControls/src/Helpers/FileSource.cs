@@ -22,6 +22,7 @@ namespace ZallaLor.Client.UserControls.Helpers
         Scanned,
         SpooledImport,
         Devised,
-        FileWatcher
+        FileWatcher,
+        Camera
     }
 }

@@ -34,5 +34,11 @@ namespace ZallaLor.Client.UserControls.Interfaces
         Task StartUploadAsync(QualetoTemplateBase qualetoTemplate, IOutputSettings outputSettings, DocumentManager documentManager, List<Document> documents, bool isOnlyDoc = true);
 
         void GenerateFileNames();
+
+        /// <summary>Shows the overall result once no upload is queued or running.</summary>
+        void UploadFinished();
+
+        /// <summary>Ends when the screen is closed (at once when it is not shown).</summary>
+        Task WaitForCloseAsync();
     }
 }

@@ -40,6 +40,40 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
         public string FilePath { get => _filePath; set => _filePath = value; }
 
+        // How the capture is taken: as from a flatbed, which side of the page.
+        public bool ScannerFlatBedMode { get; set; }
+        public int ScanSide { get; set; }
+
+        public bool IsClosed { get; set; }
+
+        /// <summary>Set when the view closes: whether a picture was taken.</summary>
+        public bool? DialogResult { get; set; }
+
+        /// <summary>Whether the picture taken is handed on; once the view has closed nothing more comes.</summary>
+        public bool ImageHasBeenSent { get; set; }
+
+        /// <summary>Forgets the picture taken last, so the next capture starts empty.</summary>
+        public void RemoveEmbeddedBarcodeTaggingDocument()
+        {
+            FilePath = null;
+            ImageHasBeenSent = false;
+        }
+
+        /// <summary>Lets go of the camera.</summary>
+        public void CleanUpDevice()
+        {
+            SelectedSource = null;
+        }
+
+        protected override void OnDeactivate(bool close)
+        {
+            base.OnDeactivate(close);
+            if (!close)
+                return;
+            DialogResult = !string.IsNullOrEmpty(FilePath);
+            ImageHasBeenSent = true;
+        }
+
         public MediaFoundationDeviceInfo SelectedSource
         {
             get => _selectedSource;

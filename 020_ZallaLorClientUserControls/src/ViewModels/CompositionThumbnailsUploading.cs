@@ -51,6 +51,9 @@ namespace ZallaLor.Client.UserControls.ViewModels
         /// </summary>
         public List<CompositionThumbnailViewModel> CompositionThumbnailsList { get; set; } = new List<CompositionThumbnailViewModel>();
 
+        /// <summary>Whether a composition upload is being tracked (it has pages).</summary>
+        public bool HasValue => CompositionThumbnailsList.Count > 0;
+
         public ProgressState UploadState { get; set; }
 
         public QualetoTemplateBase SelectedQualetoTemplate { get; set; }

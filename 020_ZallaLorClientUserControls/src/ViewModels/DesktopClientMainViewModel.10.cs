@@ -148,14 +148,14 @@ namespace ZallaLor.Client.UserControls.ViewModels
         private void RefreshUploadState()
         {
             // Progress is recomputed from the uploading collection as a whole on each call.
-            Progress = _compositionThumbnailsUploading.CompositionThumbnails.GetProgressState();
+            Progress = _compositionThumbnailsUploading.CompositionThumbnailsList.GetProgressState();
         }
 
         private void RefreshThumbnails()
         {
             // Appends without clearing, so calling this twice for the same uploading items adds
             // them to the list twice.
-            CompositionThumbnails.AddRange(_compositionThumbnailsUploading.CompositionThumbnails);
+            CompositionThumbnails.AddRange(_compositionThumbnailsUploading.CompositionThumbnailsList);
         }
 
         #endregion commands - event handling

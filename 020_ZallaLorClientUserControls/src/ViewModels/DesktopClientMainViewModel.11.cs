@@ -20,7 +20,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
         private async void OnCameraViewDeactivated()
         {
             // Nothing is created when the camera produced no image or no profile is active.
-            if (string.IsNullOrEmpty(_cameraViewModel.LastImagePath) || CurrentProfile == null)
+            if (string.IsNullOrEmpty(_cameraViewModel.FilePath) || CurrentProfile == null)
             {
                 return;
             }
@@ -30,13 +30,13 @@ namespace ZallaLor.Client.UserControls.ViewModels
                 // The viewer takes a list, so the single camera document is wrapped and also made
                 // the selection.
                 var documents = new List<Document>();
-                documents.Add(_documentManager.CreateDocumentFromImageFile(_cameraViewModel.LastImagePath, FileSource.Camera, true, _thumbnailScale));
+                documents.Add(_documentManager.AddDocument(_cameraViewModel.FilePath, FileSource.Camera, true, _thumbnailScale));
                 SelectedDocument = documents[0];
                 await OpenDocumentViewerAsync(documents);
             }
             else
             {
-                SelectedDocument = _documentManager.CreateDocumentFromImageFile(_cameraViewModel.LastImagePath, FileSource.Camera, true, _thumbnailScale);
+                SelectedDocument = _documentManager.AddDocument(_cameraViewModel.FilePath, FileSource.Camera, true, _thumbnailScale);
             }
         }
 
@@ -194,7 +194,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                     }
                     else
                     {
-                        Documents.Add(_documentManager.CreateDocumentFromImageFile(file, FileSource.Dropped, true, _thumbnailScale));
+                        Documents.Add(_documentManager.AddDocument(file, FileSource.Dropped, true, _thumbnailScale));
                     }
                 }
             }

@@ -143,7 +143,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                 var toolboxItems = thumbnail.ToolboxItems.ToList();
                 var isSameExtension = thumbnail.Document == null
                     ? (bool?)null
-                    : string.Equals(thumbnail.Document.Extension, "<unreadable>");
+                    : string.Equals(thumbnail.Document.OriginalExtension, "<unreadable>");
 
                 // DrawToolboxItems may return a different bitmap, so the result replaces page and
                 // that bitmap is the one disposed after AddPage. When there is no document, the

@@ -297,12 +297,12 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
         public List<CompositionThumbnailViewModel> CompositionThumbnailsUploadingList
         {
-            get => _compositionThumbnailsUploading.ImagesToUpload;
+            get => _compositionThumbnailsUploading.CompositionThumbnailsList;
             set
             {
                 // This property raises no change notification for itself; only the derived
                 // CompositionUploadingInBackground flag is refreshed.
-                _compositionThumbnailsUploading.ImagesToUpload = value;
+                _compositionThumbnailsUploading.CompositionThumbnailsList = value;
                 //just tell the poor binder we might be affect this one
                 NotifyOfPropertyChange(() => CompositionUploadingInBackground);
             }
@@ -310,10 +310,10 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
         public ProgressState CompositionUploadingState
         {
-            get => _compositionThumbnailsUploading.CurrentState;
+            get => _compositionThumbnailsUploading.UploadState;
             set
             {
-                _compositionThumbnailsUploading.CurrentState = value;
+                _compositionThumbnailsUploading.UploadState = value;
                 NotifyOfPropertyChange();
                 NotifyOfPropertyChange(() => CompositionUploadingCanRevert); ;
             }
@@ -328,10 +328,10 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
         public bool CompositionUploadingCanRetry
         {
-            get => _compositionThumbnailsUploading.ProgressCanRetry;
+            get => _compositionThumbnailsUploading.CanRetry;
             set
             {
-                _compositionThumbnailsUploading.ProgressCanRetry = value;
+                _compositionThumbnailsUploading.CanRetry = value;
                 NotifyOfPropertyChange();
             }
         }
@@ -510,8 +510,8 @@ namespace ZallaLor.Client.UserControls.ViewModels
         private void ClearStatusbarUploadStatus()
         {
             // Both messages are published in this order on the UI thread.
-            _eventAggregator.PublishOnUIThread(new ImageProcessingEvent(StatusbarMessage.WaitingForOperation));
-            _eventAggregator.PublishOnUIThread(new ImageProcessingEvent(StatusbarMessage.NoItemsForUploading));
+            _eventAggregator.PublishOnUIThread(new StatusBarUpdateEvent((int)StatusbarSection.Uploading, Properties.Resources.UploadStatusTitle, StatusbarMessage.WaitingForOperation));
+            _eventAggregator.PublishOnUIThread(new StatusBarUpdateEvent((int)StatusbarSection.Uploaded, Properties.Resources.UploadStatusTitle, StatusbarMessage.NoItemsForUploading));
         }
 
         private void SetStatusBarPageCount(string documentName, int pageCount)

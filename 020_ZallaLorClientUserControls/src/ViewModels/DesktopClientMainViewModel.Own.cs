@@ -130,16 +130,24 @@ namespace ZallaLor.Client.UserControls.ViewModels
             Refresh();
         }
 
-        // The user's layout is written when the workspace closes.
+        // Each pane a layout save writes is tagged (LayoutSavingCommandExecute); the user's layout is written when the
+        // workspace closes, unless the profile keeps its layout.
         private void SubscribeToLayoutSerialization()
         {
+            if (_dock != null)
+            {
+                _dock.ElementLayoutSaving -= OnElementLayoutSaving;
+                _dock.ElementLayoutSaving += OnElementLayoutSaving;
+            }
             Deactivated -= SaveLayoutOnClose;
             Deactivated += SaveLayoutOnClose;
         }
 
+        private void OnElementLayoutSaving(object sender, LayoutSerializationEventArgs e) => LayoutSavingCommandExecute(e);
+
         private void SaveLayoutOnClose(object sender, DeactivationEventArgs e)
         {
-            if (e.WasClosed)
+            if (e.WasClosed && SelectedProfile?.SaveLayoutOnExit != false)
                 SaveLayout(GetLayoutPath());
         }
 
@@ -703,6 +711,104 @@ namespace ZallaLor.Client.UserControls.ViewModels
                 CompositionUploads.Clear();
             }
             CompositionUploads.Add((fileNames, token));
+        }
+        // .2: the selected pages; the image filters (the engine's operations by number and name) of a group.
+        private BindableCollection<ThumbnailViewModel> SelectedImages => SelectedThumbnails;
+
+        private static List<(int TypeInt, string TypeName)> ImageProcessingFilter(string group = null) =>
+            Enum.GetValues(typeof(ImageOperation)).Cast<ImageOperation>().Select(o => ((int)o, o.ToString())).ToList();
+
+        // The cleared documents leave the queue of documents waiting to be saved.
+        private void ClearSearchIndex()
+        {
+            DocumentQueue.Clear();
+            NotifyOfPropertyChange(() => InfoMessage);
+        }
+
+        // .4: the composition's pages are written with the manager's composition list.
+        private void SaveCompositionThumbnails() => DocumentManager.SaveCompositionThumbnailsXml(CompositionThumbnails, _documentManager.TimeStamp);
+
+        // .5: the composition files an upload of existing documents sends, in the template's output format.
+        private IList<string> GetExistingCompositionFileNames(SendToServerEvent message) =>
+            GetCompositionFileNamesUpload(false, ConvertOutputType(SelectedQualetoTemplate));
+
+        private IList<string> GetExistingCompositionFileNamesInBackground(SendToServerEvent message, QualetoTemplateBase template, QualetoProfileBase profile) =>
+            GetCompositionFileNamesUploadInBackground(false, ConvertOutputType(template), CompositionThumbnails.ToList(), template, profile);
+
+        // Templates of a healthcare upload write into a database table (its name and index field).
+        private static bool IsHealthcareMode(QualetoTemplateBase template) => !string.IsNullOrEmpty(template?.UploadDbName);
+
+        private static SaveFormat ConvertOutputType(QualetoTemplateBase template) => template?.OutputSaveFormat ?? SaveFormat.Pdf;
+
+        // Answers waiting to be sent together, the answer document shown and the answers tab.
+        private readonly List<string> SendBatchAnswers = new();
+        private void SelectAnswerDocument(bool first) => SelectedDocument = first ? Documents.FirstOrDefault() : Documents.LastOrDefault();
+        private AidocumentTabs SelectedAidocumentTab { get; set; } = AidocumentTabs.AITAB_SINGLE;
+
+        // .7: the connector mode the client works in; none is set here, so templates are never refused as offline.
+        private QualetoWorkingModeEnum? WorkingMode { get; set; }
+
+        // .15: the templates the user's files hold; the questions screen shows once its questions are loaded.
+        private IEnumerable<QualetoTemplateBase> _userFilesForDefaultTemplate => _qualetoTemplatesSettings.QualetoTemplates;
+
+        private void FinishQuestions()
+        {
+            NotifyOfPropertyChange(() => Questions);
+            NotifyOfPropertyChange(() => QuestionsCaption);
+        }
+
+        // .19: after the composition is cleared, nothing is selected and the tiles take their size again.
+        private void ResetCompositionLayout()
+        {
+            SelectedCompositionThumbnails.Clear();
+            SelectedThumbnail = null;
+            NotifyOfPropertyChange(() => ThumbnailWidth);
+            NotifyOfPropertyChange(() => ThumbnailHeight);
+        }
+
+        // D.cs: the scanner shortcuts of the input settings.
+        public object TwainShortcuts { get; private set; }
+
+        // The view's preview button and key: the selected page beside its processed image (the compare window).
+        public void ImageProcessingPreview() => UpdateComparePage();
+        public void ImageProcessingPreview_KeyDown(object sender) => UpdateComparePage();
+
+        // SendToService*: the upload screen's queue ends; sent documents leave the workspace when the template deletes
+        // uploaded documents; converted documents are queued in place of their originals.
+        private static void FinishUploadViewModel(IUploadDocumentsScreen screen) => screen.UploadFinished();
+
+        private static DocumentManager CreateDocumentDiagnosticsFor(DocumentManager documentManager) => documentManager;
+
+        private Task RemoveDocuments(IUploadDocumentsScreen screen, QualetoTemplateBase template, IOutputSettings outputSettings,
+            DocumentManager documentManager, List<Document> documents, bool onlyDocuments)
+        {
+            if (template?.AutomaticallyDeleteUploadedDocuments != true)
+                return Task.CompletedTask;
+            foreach (var document in documents.ToList())
+            {
+                documentManager.RemoveDocument(document);
+                Documents.Remove(document);
+            }
+            if (!onlyDocuments)
+                CompositionThumbnails?.Clear();
+            return Task.CompletedTask;
+        }
+
+        private static async Task RemoveUploadItem(List<Document> documents, SendToServerEvent message, QualetoTemplateBase template,
+            JsonMetadataUploadRequest metadata, UploadDocumentsViewModel uploadScreen)
+        {
+            foreach (var document in documents)
+                uploadScreen.AddDocument(document, metadata);
+            await uploadScreen.StartUploadAsync();
+        }
+
+        private async Task RemoveCompositionUploadItem(List<Document> documents, SendToServerEvent message)
+        {
+            _uploadScreen ??= IoC.Get<IUploadDocumentsScreen>();
+            var metadata = GetMetadata(message);
+            foreach (var document in documents)
+                _uploadScreen.AddDocument(document, metadata);
+            await _uploadScreen.StartUploadAsync();
         }
     }
 }

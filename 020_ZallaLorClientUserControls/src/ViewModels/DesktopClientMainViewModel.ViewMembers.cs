@@ -32,7 +32,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
         // The view hands on the scale the image editor shows the page at.
         public void OnAspectRatioChanged(double scale) => PreviewZoomScale = scale;
 
-        public void AddDocument(string path) => Documents.Add(_documentManager.CreateDocumentFromImageFile(path, FileSource.Open, true, _thumbnailScale));
+        public void AddDocument(string path) => Documents.Add(_documentManager.AddDocument(path, FileSource.Open, true, _thumbnailScale));
 
         // Keyboard shortcuts: the tools as the ribbon buttons pick them; a control added by key is placed by the next drag.
         public bool CanAddControl => CompositionThumbnail != null;

@@ -208,6 +208,22 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
         }
 
+        private TaskCompletionSource<bool> _closed = new TaskCompletionSource<bool>();
+
+        public Task WaitForCloseAsync()
+        {
+            return IsActive ? _closed.Task : Task.CompletedTask;
+        }
+
+        protected override void OnDeactivate(bool close)
+        {
+            base.OnDeactivate(close);
+            if (!close)
+                return;
+            _closed.TrySetResult(true);
+            _closed = new TaskCompletionSource<bool>();
+        }
+
         public async Task StartUploadAsync()
         {
             // Clears a cancel left over from an earlier close request, so a new run starts its
