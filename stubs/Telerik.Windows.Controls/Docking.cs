@@ -4,6 +4,7 @@
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Xml.Linq;
 
 namespace Telerik.Windows.Controls
 {
@@ -34,6 +35,42 @@ namespace Telerik.Windows.Controls
         public event System.EventHandler<LayoutSerializationEventArgs> ElementLayoutSaving;
 
         protected virtual void OnElementLayoutSaving(LayoutSerializationEventArgs e) => ElementLayoutSaving?.Invoke(this, e);
+
+        // Writes the layout as XML: each split container's side, and in it each pane's name and visibility. Each pane
+        // raises ElementLayoutSaving first (with the file written, when the stream is a file); the values its handlers
+        // add are kept with the pane.
+        public void SaveLayout(System.IO.Stream stream)
+        {
+            var path = (stream as System.IO.FileStream)?.Name;
+            var root = new XElement("RadDocking");
+            foreach (var container in Children.OfType<RadSplitContainer>())
+            {
+                var containerElement = new XElement("RadSplitContainer", new XAttribute("InitialPosition", container.InitialPosition));
+                foreach (var pane in container.Items.OfType<RadPaneGroup>().SelectMany(group => group.Items.OfType<RadPane>()))
+                {
+                    var args = new LayoutSerializationEventArgs(path);
+                    OnElementLayoutSaving(args);
+                    containerElement.Add(new XElement("RadPane", new XAttribute("Name", pane.Name), new XAttribute("IsHidden", pane.Visibility != Visibility.Visible),
+                        args.AppData.Select(value => new XElement("Value", new XAttribute("Key", value.Key), value.Value))));
+                }
+                root.Add(containerElement);
+            }
+            root.Save(stream);
+        }
+
+        // Reads a layout SaveLayout wrote: the containers take their sides again (in order), the panes their visibility (by name).
+        public void LoadLayout(System.IO.Stream stream)
+        {
+            var root = XElement.Load(stream);
+            foreach (var pair in root.Elements("RadSplitContainer").Zip(Children.OfType<RadSplitContainer>(), (element, container) => (element, container)))
+                pair.container.InitialPosition = (DockState)System.Enum.Parse(typeof(DockState), (string)pair.element.Attribute("InitialPosition"));
+            foreach (var paneElement in root.Descendants("RadPane"))
+            {
+                var pane = Panes.FirstOrDefault(p => p.Name == (string)paneElement.Attribute("Name"));
+                if (pane != null)
+                    pane.Visibility = (bool)paneElement.Attribute("IsHidden") ? Visibility.Collapsed : Visibility.Visible;
+            }
+        }
 
         public System.Collections.Generic.IEnumerable<RadPane> Panes =>
             Children.OfType<RadSplitContainer>().SelectMany(container => container.Items.OfType<RadPaneGroup>())

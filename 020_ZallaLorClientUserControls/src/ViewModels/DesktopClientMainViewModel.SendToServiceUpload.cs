@@ -40,7 +40,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 			// and the document part.
 			await Semaphore.WaitAsync();
 
-			await SendCompositionDocumentsToOutput(
+			await UploadCompositionInBackground(
 				ConvertOutputType(SelectedQualetoTemplate),
 				imgProcessing,
 				message,
