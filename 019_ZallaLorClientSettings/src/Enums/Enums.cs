@@ -51,6 +51,15 @@ public enum SaveFormat
     None
 }
 
+/// <summary>
+/// How the output settings have documents uploaded: from a watched folder, or by the upload screen.
+/// </summary>
+public enum UploadingMethod
+{
+    MethodWatch,
+    MethodUpload
+}
+
 public enum UploadOption
 {
     AllDocuments,

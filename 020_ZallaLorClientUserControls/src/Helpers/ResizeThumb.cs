@@ -111,10 +111,10 @@ namespace ZallaLor.Client.UserControls.Helpers
                         {
                             if (userControl.DataContext is IToolboxItem toolboxItem)
                             {
-                                toolboxItem.X1Position = (int)Canvas.GetLeft(userControl) - horizontalOffset;
-                                toolboxItem.Y1Position = (int)Canvas.GetTop(userControl) - verticalOffset;
-                                toolboxItem.X2Position = (int)(Canvas.GetLeft(userControl) + userControl.ActualWidth) - horizontalOffset;
-                                toolboxItem.Y2Position = (int)(Canvas.GetTop(userControl) + userControl.ActualHeight) - verticalOffset;  
+                                toolboxItem.StartX = (int)Canvas.GetLeft(userControl) - horizontalOffset;
+                                toolboxItem.StartY = (int)Canvas.GetTop(userControl) - verticalOffset;
+                                toolboxItem.EndX = (int)(Canvas.GetLeft(userControl) + userControl.ActualWidth) - horizontalOffset;
+                                toolboxItem.EndY = (int)(Canvas.GetTop(userControl) + userControl.ActualHeight) - verticalOffset;  
                             }
                         }
                     }

@@ -52,6 +52,27 @@ namespace ZallaLor.Client.UserControls.ViewModels
         {
             public static Bitmap ApplyImageProcessingFeatures(Bitmap image, CompositionThumbnailViewModel thumbnail) => DoProcessing(image, thumbnail);
             public static Bitmap CreateThumbnail(Image source, double width, double height) => new Bitmap(source, (int)width, (int)height);
+
+            // The compare window's processed side: the page inverted when its rendering is inverted, its contrast
+            // raised when asked; a page whose resolution is not set is shown at 96 dpi.
+            public static Bitmap InvertAndOrApplyHighContrastForImageEditor(Bitmap image, bool inverted, bool highContrast, bool isDpiSet)
+            {
+                float scale = (highContrast ? 1.5f : 1f) * (inverted ? -1f : 1f), offset = (inverted ? 1f : 0f) + (highContrast ? -0.25f * (inverted ? -1 : 1) : 0f);
+                var result = new Bitmap(image.Width, image.Height, PixelFormat.Format32bppArgb);
+                result.SetResolution(isDpiSet ? image.HorizontalResolution : 96, isDpiSet ? image.VerticalResolution : 96);
+                using var graphics = Graphics.FromImage(result);
+                using var attributes = new ImageAttributes();
+                attributes.SetColorMatrix(new ColorMatrix(new[]
+                {
+                    new[] { scale, 0, 0, 0, 0 },
+                    new[] { 0, scale, 0, 0, 0 },
+                    new[] { 0, 0, scale, 0, 0 },
+                    new[] { 0f, 0, 0, 1, 0 },
+                    new[] { offset, offset, offset, 0, 1 }
+                }));
+                graphics.DrawImage(image, new Rectangle(0, 0, image.Width, image.Height), 0, 0, image.Width, image.Height, GraphicsUnit.Pixel, attributes);
+                return result;
+            }
         }
 
         // A page image read into memory, so its file stays free.
@@ -67,7 +88,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
         private static class FileHelpers { public static void DeleteFile(string path) => File.Delete(path); }
 
         // Thumbnails and the composition.
-        private static class ThumbnailPageReader { public static Document GetDocument(ThumbnailViewModelBase t) => t.Document; }
+        private static class ThumbnailPageReader { public static Document GetDocument(ThumbnailViewModelBase t) => t.Document; public static Document GetPage(ThumbnailViewModelBase t) => t.Document; }
         private static class ThumbnailDocumentReader { public static Document GetDocument(ThumbnailViewModelBase t) => t.Document; }
         private static class CompositionDocumentReader { public static Document GetDocument(CompositionThumbnailViewModel t) => t.Document; }
         private static class CompositionThumbnailDocumentReader { public static Document GetDocument(CompositionThumbnailViewModel t) => t.Document; }
