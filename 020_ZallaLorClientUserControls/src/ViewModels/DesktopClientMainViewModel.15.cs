@@ -22,6 +22,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                     SettingsUpdater.UpdateSettings(SettingsReader.GetSettingsValue(InfoSettingsSource.GetInfoSettings(_infoSettings)));
 
                 LoginResponse responseResult;
+                var attempts = 0;
 
                 if (string.IsNullOrEmpty(ConcurrentSessionAccessor.GetConcurrentSessionSettings(_concurrentSessionSettings))
                     || string.IsNullOrEmpty(ConcurrentSessionChecker.GetConcurrentSessionId(_concurrentSessionSettings)))
@@ -32,10 +33,9 @@ namespace ZallaLor.Client.UserControls.ViewModels
                     {
                         responseResult = await LoginTaskFactory.StartLogin(LoginRequestBuilder.BuildLoginRequest(_authenticationScreen.UserName, PasswordConverter.ConvertPassword(_authenticationScreen.Password)));
 
-                        // Retries until a response is non-null and successful. The only other ways
-                        // out are a failed validation or an empty password; there is no retry
-                        // limit.
-                        while (responseResult == null || !LoginResponseChecker.IsSuccessful(responseResult))
+                        // Retries until a response is non-null and successful, at most MaxLoginAttempts
+                        // times in all. The other ways out are a failed validation or an empty password.
+                        while ((responseResult == null || !LoginResponseChecker.IsSuccessful(responseResult)) && attempts++ < MaxLoginAttempts)
                         {
                             if (responseResult != null)
                                 Logger2.LogError("Login Error", ExceptionFormatter.FormatException(responseResult), null, null);
@@ -51,7 +51,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                             responseResult = await LoginTaskFactory.StartLogin(LoginRequestBuilder.BuildLoginRequest(_authenticationScreen.UserName, PasswordConverter.ConvertPassword(_authenticationScreen.Password)));
                         }
 
-                        return true;
+                        return responseResult != null && LoginResponseChecker.IsSuccessful(responseResult);
                     }
 
                     // Reached when a concurrent session value is missing and the login screen has
@@ -66,7 +66,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
                     responseResult = await LoginTaskFactory.StartLogin(LoginRequestBuilder.BuildLoginRequest(_authenticationScreen.UserName, PasswordConverter.ConvertPassword(_authenticationScreen.Password)));
 
-                    while (responseResult == null || !LoginResponseChecker.IsSuccessful(responseResult))
+                    while ((responseResult == null || !LoginResponseChecker.IsSuccessful(responseResult)) && attempts++ < MaxLoginAttempts)
                     {
                         if (responseResult != null)
                             Logger2.LogError("Login Error", ExceptionFormatter.FormatException(responseResult), null, null);
@@ -79,7 +79,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                         responseResult = await LoginTaskFactory.StartLogin(LoginRequestBuilder.BuildLoginRequest(_authenticationScreen.UserName, PasswordConverter.ConvertPassword(_authenticationScreen.Password)));
                     }
 
-                    return true;
+                    return responseResult != null && LoginResponseChecker.IsSuccessful(responseResult);
                 }
 
                 // With a stored concurrent session, login uses the session settings and session id
@@ -92,7 +92,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                 else
                     responseResult = await LoginTaskFactory.StartLogin(LoginRequestBuilder.BuildLoginRequest(_authenticationScreen.UserName, PasswordConverter.ConvertPassword(_authenticationScreen.Password)));
 
-                while (responseResult == null || !LoginResponseChecker.IsSuccessful(responseResult))
+                while ((responseResult == null || !LoginResponseChecker.IsSuccessful(responseResult)) && attempts++ < MaxLoginAttempts)
                 {
                     if (responseResult != null)
                         Logger2.LogError("Login Error", ExceptionFormatter.FormatException(responseResult), null, null);
@@ -107,7 +107,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                     responseResult = await LoginTaskFactory.StartLogin(LoginRequestBuilder.BuildLoginRequest(_authenticationScreen.UserName, PasswordConverter.ConvertPassword(_authenticationScreen.Password)));
                 }
 
-                return true;
+                return responseResult != null && LoginResponseChecker.IsSuccessful(responseResult);
             }
             finally
             {
@@ -166,7 +166,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
             LoadDock(GetLayoutPath());
             SaveLayout(GetLayoutPath());
             DocumentManagerBinder2.BindDocumentManager(_documentManager, view as UserControl);
-            _dock = helpers.FindName("Dock") as Telerik.Windows.Controls.RadDocking;
+            _dock = helpers.FindName("MainDock") as Telerik.Windows.Controls.RadDocking;
 
             // Writes a default layout only when no layout file exists at the layout path.
             if (!System.IO.File.Exists(ExecutionContextProvider.GetLayoutPath()))
