@@ -2,7 +2,9 @@ using System;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Xml.Linq;
+using System.Threading.Tasks;
 using ZallaLor.Client.Settings.Interfaces;
+using ZallaLor.Client.Settings.Persistence;
 using ZallaLor.Common;
 using Guid = System.Guid;
 using ZallaLor.SystemTypes.Interfaces;
@@ -237,6 +239,12 @@ namespace ZallaLor.Client.Settings
         public string[] ExcludedExtensions { get; set; }
         public bool InputMethodIsCamera { get; set; }
         public bool ClearCompositionAfterSave { get; set; }
+
+        public Task<IInputSettings> ReadSettings()
+        {
+            var persistence = new PersistInputSettings();
+            return Task.Run(() => persistence.Exists ? persistence.GetInstance() : this);
+        }
         public string LastFileOpenLocation { get; set; }
         public string TargetFolder { get; set; }
         public string MultiPageScanningLegacySources { get; set; }

@@ -100,6 +100,10 @@ namespace ZallaLor.Client.Settings
         public IConnectors Connectors { get; set; }
         public global::Qualeto.Connectors.IConnectorsContainer ConnectorsContainer { get; set; }
         public string LastTemplateGuid { get; set; }
+        public int LastTemplateSelected { get; set; }
+        public string GroupType { get; set; }
+        public int CompositionMode { get; set; }
+        public Enums.UploadingMethod UploadingMethod { get; set; }
         
         /// <summary>
         /// Takes the server settings and the connectors from the user's output settings file

@@ -5,6 +5,7 @@ using ZallaLor.SystemTypes.Interfaces;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Security;
+using System.Threading.Tasks;
 using System.Windows.Media;
 using System.Xml.Linq;
 
@@ -247,6 +248,11 @@ public interface IInputSettings : ISettings, ISavable, IVersion
     /// </summary>
     bool ClearCompositionAfterSave { get; set; }
 
+    /// <summary>
+    /// The input settings as they are stored now (these when none are stored).
+    /// </summary>
+    Task<IInputSettings> ReadSettings();
+
     string? LastFileOpenLocation { get; set; }
 
     /// <summary>
@@ -291,6 +297,18 @@ public interface IOutputSettings : ISettings, ISavable, IVersion
     /// Raw XML root, letting connector data be read or written without a typed model.
     /// </summary>
     XElement? RootElement { get; set; }
+
+    /// <summary>
+    /// What an upload of documents records and how it runs: the index of the template last chosen, the group of
+    /// templates, the composition mode (0 merges the answers of the loaded files) and the uploading method.
+    /// </summary>
+    int LastTemplateSelected { get; set; }
+
+    string? GroupType { get; set; }
+
+    int CompositionMode { get; set; }
+
+    UploadingMethod UploadingMethod { get; set; }
 }
 
 /// <summary>

@@ -200,7 +200,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                         // before anything is uploaded.
                         if (Debugger.IsAttached || SessionManager.CurrentSession.SessionVm.HasAccess(Permissions.Sign))
                         {
-                            if (OutputSettingsCache[0].ImageProcessingEnabled)
+                            if (SelectedQualetoTemplate?.ImageProcessingEnabled == true)
                             {
                                 throw new ApplicationException("Electronic signature support disabled when image processing is enabled");
                             }
@@ -398,7 +398,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                 {
                     if (Debugger.IsAttached || SessionManager.CurrentSession.SessionVm.HasAccess(Permissions.Sign))
                     {
-                        if (OutputSettingsCache[0].ImageProcessingEnabled)
+                        if (SelectedQualetoTemplate?.ImageProcessingEnabled == true)
                         {
                             throw new ApplicationException("Electronic signature support disabled when image processing is enabled");
                         }
@@ -420,7 +420,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
                 if (message.TriggerUploadAfterSettings)
                 {
-                    await uploadScreen.Upload();
+                    await uploadScreen.StartUploadAsync();
                 }
                 else
                 {
@@ -440,7 +440,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                             var targetPath = Path.Combine(folderBrowserDialog.SelectedPath, @"ZallaLorScans", Path.GetFileNameWithoutExtension(DocumentPath));
                             Directory.CreateDirectory(targetPath);
 
-                            if (OutputSettingsCache[0].ImageProcessingEnabled)
+                            if (SelectedQualetoTemplate?.ImageProcessingEnabled == true)
                             {
                                 // DeleteOnClose removes the temp PDF once it is copied, so the
                                 // save can happen only once.
@@ -510,7 +510,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                 {
                     if (Debugger.IsAttached || SessionManager.CurrentSession.SessionVm.HasAccess(Permissions.Sign))
                     {
-                        if (OutputSettingsCache[0].ImageProcessingEnabled)
+                        if (SelectedQualetoTemplate?.ImageProcessingEnabled == true)
                         {
                             throw new ApplicationException("Electronic signature support disabled when image processing is enabled");
                         }
@@ -530,7 +530,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
                 if (message.TriggerUploadAfterSettings)
                 {
-                    await uploadScreen.Upload();
+                    await uploadScreen.StartUploadAsync();
                 }
                 else
                 {
@@ -548,7 +548,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
 
 
-                            if (OutputSettingsCache[0].ImageProcessingEnabled)
+                            if (SelectedQualetoTemplate?.ImageProcessingEnabled == true)
                             {
                                 FileStream fileStream = new FileStream(DocumentPath, FileMode.Open, FileAccess.Read, FileShare.Read, 4096, FileOptions.DeleteOnClose);
                                 string fileNameWithExt = Path.GetFileName(DocumentPath);
@@ -681,7 +681,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                 {
                     case "RenmeNex":
                         // Upload Documents
-                        await UploadDocument(tmpFilename, ".pdf", metadata, SelectedQualetoTemplate);
+                        await _webService.UploadAsync(Path.Combine(Path.GetTempPath(), tmpFilename), metadata, null);
 
                         // composition export done by timer
                         break;
@@ -689,7 +689,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                     case "File":
                         // The composed file name is relative to the temp folder.
                         uploadFileName = Path.Combine(Path.GetTempPath(), tmpFilename);
-                        if (OutputSettingsCache[0].ImageProcessingEnabled)
+                        if (SelectedQualetoTemplate?.ImageProcessingEnabled == true)
                         {
                             FileStream upload = new FileStream(uploadFileName, FileMode.Open, FileAccess.Read, FileShare.Read, 4096, FileOptions.DeleteOnClose);
                             await Task.Run(() => PublishReadyToQmlEvent(upload, UploadMessageState.UploadSucceed)); // send ready message to QML
@@ -716,7 +716,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
                     case "Image":
                         uploadFileName = Path.Combine(Path.GetTempPath(), tmpFilename);
-                        if (OutputSettingsCache[0].ImageProcessingEnabled)
+                        if (SelectedQualetoTemplate?.ImageProcessingEnabled == true)
                         {
                             FileStream upload = new FileStream(uploadFileName, FileMode.Open, FileAccess.Read, FileShare.Read, 4096, FileOptions.DeleteOnClose); // this will not upload more then once
                             await Task.Run(() => PublishReadyToQmlEvent(upload, UploadMessageState.UploadSucceed));
@@ -763,7 +763,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
             var templateQuestions = new Dictionary<string, string>();
             _webService.TemplateQuestions.Clear();
 
-            QualetoTemplateBase SelectedQualetoTemplate = OutputSettingsCache[0].SelectedQualetoTemplate;
+            QualetoTemplateBase SelectedQualetoTemplate = _qualetoTemplatesSettings.SelectedTemplate;
             var lastSelectedTemplate = (int)OutputSettingsCache[0].LastTemplateSelected;
             string SelectedTemplateName = "Default";
             if (SelectedQualetoTemplate != null)
@@ -822,7 +822,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
             if ((outputsettings.UploadingMethod & UploadingMethod.MethodUpload) == UploadingMethod.MethodWatch)
             {
                 UploadDocumentsViewModel uploadScreen = new UploadDocumentsViewModel(_eventAggregator, _webService);
-                documents.Each(d => uploadScreen.AddDocument(d, metadata));
+                foreach (var d in documents) uploadScreen.AddDocument(d, metadata);
                 await uploadScreen.StartUploadAsync(null, outputsettings, _documentManager, documents.ToList());
                 await uploadScreen.ExportDocuments();
             }
@@ -855,19 +855,19 @@ namespace ZallaLor.Client.UserControls.ViewModels
         {
             Dictionary<string, string> connectorMetadata = new Dictionary<string, string>();
 
-            if (message.ConnectorMetadata == null)
+            if (message.ConnectorQuestions == null)
             {
                 // With no connector metadata, an empty dictionary is returned, but the connector
                 // name still comes from the collection. FirstOrDefault on an empty collection
                 // gives a default pair whose Value is null.
-                return (connectorMetadata, message.ConnectorMetadataCollection.FirstOrDefault().Value);
+                return (connectorMetadata, message.DVFolderConnectorQuestions.FirstOrDefault().Value);
             }
 
-            foreach (var kvp in message.ConnectorMetadata)
+            foreach (var kvp in message.ConnectorQuestions)
             {
                 connectorMetadata.Add(kvp.Key, kvp.Value);
             }
-            return (connectorMetadata, message.ConnectorMetadataCollection.FirstOrDefault().Value);
+            return (connectorMetadata, message.DVFolderConnectorQuestions.FirstOrDefault().Value);
         }
 
         private JsonMetadataUploadRequest GetMetadata(SendToServerEvent message)
@@ -906,7 +906,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
             // dictionary.
             AddAnnotationsToMetadata(metadata.TemplateQuestions);
 
-            foreach (var kvp in message.MenuTemplateQuestions)
+            foreach (var kvp in message.GlobalQuestions)
             {
                 if (metadata.MenuTemplateQuestions.ContainsKey(kvp.Key))
                 {
@@ -926,9 +926,9 @@ namespace ZallaLor.Client.UserControls.ViewModels
         /// <param name="templateQuestions"></param>
         private void AddMetadataFromFiles(IDictionary<string, string> templateQuestions)
         {
-            foreach (var selectedTemplateFile in _fileRepository.Files.Where(f => f.IsLoaded))
+            foreach (var selectedTemplateFile in _fileRepository.Files.Where(f => f.IsMetadataFile))
             {
-                AddMetadataFromFile(templateQuestions, selectedTemplateFile.FilePath);
+                AddMetadataFromFile(templateQuestions, selectedTemplateFile.FileName);
             }
         }
 
