@@ -36,6 +36,7 @@ namespace ZallaLor.Client.Settings
             // lose saved values.
             this.HideOpenButton = GetValue("hideopernbutton", false);
             this.AutoSelectedLastTemplate = GetValue("autoselectedlasttemplate", true);
+            this.ShowLoggedInAs = GetValue(ShowLoggedInAsNode, false);
             this.LastTemplateGuid = Element(nameof(LastTemplateGuid));
             // From here RootElement names the "connectors" child, not the settings root, which
             // base.RootElement still refers to.
@@ -61,6 +62,7 @@ namespace ZallaLor.Client.Settings
             this.SvUseSsl = outputSettings.SvUseSsl;
             this.HideOpenButton = outputSettings.HideOpenButton;
             this.AutoSelectedLastTemplate = outputSettings.AutoSelectedLastTemplate;
+            this.ShowLoggedInAs = outputSettings.ShowLoggedInAs;
             this.LastTemplateGuid = outputSettings.LastTemplateGuid;
             this.RootElement = outputSettings.RootElement;
             this.ConnectorsContainer = new ConnectorsContainer();
@@ -84,6 +86,7 @@ namespace ZallaLor.Client.Settings
             Set<bool>(SvUseSslNode, this.SvUseSsl);
             Set<bool>(HideOpenButtonNode, this.HideOpenButton);
             Set<bool>("autoselectedlasttemplate", this.AutoSelectedLastTemplate);
+            Set<bool>(ShowLoggedInAsNode, this.ShowLoggedInAs);
 			Set<string>(nameof(LastTemplateGuid), this.LastTemplateGuid);
             // Puts the connectors element back under the root, since clearing the root above
             // detached it.
@@ -96,6 +99,7 @@ namespace ZallaLor.Client.Settings
         public bool SvUseSsl { get; set; }
         public bool HideOpenButton { get; set; }
         public bool AutoSelectedLastTemplate { get; set; }
+        public bool ShowLoggedInAs { get; set; }
         public XElement RootElement { get; set; }
         public IConnectors Connectors { get; set; }
         public global::Qualeto.Connectors.IConnectorsContainer ConnectorsContainer { get; set; }
@@ -120,6 +124,7 @@ namespace ZallaLor.Client.Settings
             this.SvUseSsl = userSettings.SvUseSsl;
             this.HideOpenButton = userSettings.HideOpenButton;
             this.AutoSelectedLastTemplate = userSettings.AutoSelectedLastTemplate;
+            this.ShowLoggedInAs = userSettings.ShowLoggedInAs;
             this.LastTemplateGuid = userSettings.LastTemplateGuid;
             this.RootElement = userSettings.RootElement;
             this.Connectors = userSettings.Connectors;
@@ -176,5 +181,6 @@ namespace ZallaLor.Client.Settings
         public const string SvConnectionTimeoutNode = "svconnectiontimeout";
         public const string SvUseSslNode = "svusessl";
         public const string HideOpenButtonNode = "hideopernbutton";
+        public const string ShowLoggedInAsNode = "showloggedinas";
     }
 }

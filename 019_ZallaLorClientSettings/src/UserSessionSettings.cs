@@ -21,6 +21,7 @@ namespace ZallaLor.Client.Settings
             Version = CurrentVersion;
             
             Username = userSessionSettings.Username;
+            DisplayName = userSessionSettings.DisplayName;
  
             // The password is copied so the new instance does not share the source's SecureString;
             // a null password throws here.
@@ -45,6 +46,7 @@ namespace ZallaLor.Client.Settings
             Version = CurrentVersion;
 
             Username = Element(UsernameNode);
+            DisplayName = Element(DisplayNameNode);
 
             Password = new SecureString();
 
@@ -65,12 +67,14 @@ namespace ZallaLor.Client.Settings
             this.RootElement?.RemoveNodes();
 
             Set<string>(UsernameNode, this.Username);
+            Set<string>(DisplayNameNode, this.DisplayName);
             // The password goes out as plain text only briefly and is encrypted again before it is
             // written.
             Set<string>(PasswordNode, _crypto.ToSecureString(Crypto.CreateString(Password), "aes"));
         }
         
         public string Username { get; set; }
+        public string DisplayName { get; set; }
         public System.Security.SecureString Password { get; set; }
 
         private readonly Crypto _crypto;
@@ -78,6 +82,7 @@ namespace ZallaLor.Client.Settings
         public const string CurrentVersion = "1.0";
         public const string RootNode = "usersessionsettings";
         public const string UsernameNode = "username";
+        public const string DisplayNameNode = "displayname";
         public const string PasswordNode = "password";
     }
 }

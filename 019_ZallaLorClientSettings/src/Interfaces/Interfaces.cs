@@ -289,6 +289,11 @@ public interface IOutputSettings : ISettings, ISavable, IVersion
 
     bool AutoSelectedLastTemplate { get; set; }
 
+    /// <summary>
+    /// Whether the client shows whom it is logged in as.
+    /// </summary>
+    bool ShowLoggedInAs { get; set; }
+
     IConnectors? Connectors { get; set; }
 
     IConnectorsContainer? ConnectorsContainer { get; set; }
@@ -431,4 +436,9 @@ public interface IUserSessionSettings : ISettings, ISavable, IVersion
     /// Null means no password has been captured for the session.
     /// </summary>
     SecureString? Password { get; set; }
+
+    /// <summary>
+    /// The saved user's name as shown to the user.
+    /// </summary>
+    string? DisplayName { get; set; }
 }

@@ -23,6 +23,13 @@ namespace ZallaLor.Client.UserControls.Localization
             public static string ScanProfile => Language.Get();
         }
 
+        public static class Window
+        {
+            public static string TabConnectors => Language.Get();
+            public static string TabConnections => Language.Get();
+            public static string TabConnectorsSettings => Language.Get();
+        }
+
         public static class Options
         {
             public static class Input

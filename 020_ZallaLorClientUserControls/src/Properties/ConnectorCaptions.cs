@@ -42,3 +42,19 @@ namespace ZallaLor.Client.UserControls
         public static string ContinueOnErrorTooltip => Language.Get();
     }
 }
+
+namespace ZallaLor.Client.UserControls.ViewModels.Connectors.Connections
+{
+    /// <summary>
+    /// The connection screens' texts, read by their resource names from Properties/Resources.resx.
+    /// </summary>
+    internal static class Resources
+    {
+        public static System.Resources.ResourceManager RESOURCE_MANAGER => Properties.Resources.ResourceManager;
+
+        public static string GetCsString(this System.Resources.ResourceManager manager, string name)
+        {
+            return manager.GetString(name, Properties.Resources.Culture);
+        }
+    }
+}

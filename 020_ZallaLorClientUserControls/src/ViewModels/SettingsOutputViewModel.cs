@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Security;
@@ -19,15 +20,15 @@ using Qualeto.Settings.Sql;
 using Qualeto.Types;
 using Caliburn.Micro;
 using ZallaLor.Client.Settings.Interfaces;
-using ZallaLor.Client.Settings.Output;
+using ZallaLor.Client.Common;
+using ZallaLor.Client.Ui.Common;
+using ZallaLor.Client.UserControls.Properties;
 using ZallaLor.Client.UserControls.Interfaces;
-using ZallaLor.Client.UserControls.Models;
 using ZallaLor.Client.UserControls.Views;
 using ZallaLor.Elevation;
 using ZallaLor.SystemTypes;
 using ZallaLor.SystemTypes.Interfaces;
 using ZallaLor.Ui.Common;
-using Telerik.Windows.Controls.Navigation;
 
 namespace ZallaLor.Client.UserControls.ViewModels
 {
@@ -52,6 +53,21 @@ namespace ZallaLor.Client.UserControls.ViewModels
         }
 
         /// <summary>
+        /// The constructor 025's container calls: the output and session settings with their persistence, and the
+        /// login dialog that asks for the credentials to elevate with.
+        /// </summary>
+        public SettingsOutputViewModel(IEventAggregator eventAggregator, IOutputSettings outputSettings, IPersistence<IOutputSettings> outputSettingsPersistence, IUserSessionSettings userSessionSettings, IPersistence<IUserSessionSettings> userSessionPersistence, IAuthenticationScreen authenticationScreen) : base(eventAggregator)
+        {
+            _outputSettings = outputSettings ?? throw new ArgumentNullException(nameof(outputSettings));
+            _outputSettingsPersistence = outputSettingsPersistence;
+            _userSessionSettings = userSessionSettings ?? throw new ArgumentNullException(nameof(userSessionSettings));
+            _userSessionPersistence = userSessionPersistence;
+            _authenticationScreen = authenticationScreen;
+            _initializeConnectors = new DelegateCommand(LoadConnectorComponents);
+            _checkZallaLorVisibility = new DelegateCommand(RefreshSvInstallation);
+        }
+
+        /// <summary>
         /// Gets whether this instance is an SV installation.
         /// </summary>
         /// <value>
@@ -59,7 +75,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
         /// </value>
         public bool IsSvInstallation
         {
-            get { return VersionInformation.Instance.VisibilityType == VisibilityType.ZallaLor; }
+            get { return CapturePackType == CapturePackType.LocalServer; }
         }
 
         /// <summary>
@@ -94,7 +110,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                 return;
             }
 
-            Controller = new ConnectorController();
+            Controller = _outputSettings.ConnectorsContainer;
             // Connector folders are found next to the running executable, not next to this
             // assembly.
             string s = Process.GetCurrentProcess().MainModule.FileName;
@@ -106,16 +122,17 @@ namespace ZallaLor.Client.UserControls.ViewModels
                 _connectorsPath = Path.Combine(assemblyFolder, "Connectors");
             }
 
-            Connectors = Controller.LoadConnectors(OutputPluginSettings(_outputSettings), _connectorsPath, ProductInformation.Company);
+            Controller.LoadConnectors(_connectorsPath, CultureInfo.CurrentUICulture.Name);
+            Connectors = _outputSettings.Connectors;
             CreateControl(_outputSettings);
 
             // The false argument is passed through to SqlConnectorConnections unchanged; what it
             // means is set by that type.
-            SqlConnectorConnections instanceNameConnectorConnections = new SqlConnectorConnections(Connectors.Connectors.OfType<IQualetoConnections>(), false);
+            SqlConnectorConnections instanceNameConnectorConnections = new SqlConnectorConnections(Controller.Connectors.Values.Select(w => w.Connector).OfType<IQualetoConnections>(), false);
             CreateConnectionControl(_outputSettings, instanceNameConnectorConnections);
 
-            SvUserName = _outputSettings.SvUserName;
-            SvPassword = _outputSettings.SvPassword;
+            SvUserName = _userSessionSettings.Username;
+            SvPassword = _userSessionSettings.Password;
 
             _loaded = true;
 
@@ -132,7 +149,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
         private void CreateConnectionControl(IOutputSettings outputSettings, IConnectorConnections connections)
         {
-            _connectionContent = new InstanceNameConnectorSettingsControl(OutputPluginSettings(outputSettings), connections);
+            _connectionContent = new InstanceNameConnectorSettingsControl(connections);
             ConnectionContent = _connectionContent;
         }
 
@@ -214,18 +231,18 @@ namespace ZallaLor.Client.UserControls.ViewModels
             try
             {
                 // Returns without changes when the user cancels the authentication dialog.
-                if (!_authenticationScreen.ShowModal(true))
+                if (!_authenticationScreen.ShowLogin(true))
                 {
                     return;
                 }
 
                 // Credentials from the dialog go to the settings factory; when it fails, the
                 // screen stays locked and can still be elevated.
-                if (!SettingsPersistenceFactory.SaveSettings(_authenticationScreen.UserName, _authenticationScreen.Password, _authenticationScreen.UserDomain))
+                if (!SettingsPersistenceFactory.SaveSettings(_authenticationScreen.UserName, _authenticationScreen.Password, _authenticationScreen.Domain))
                 {
-                    MessageBox.Show(Application.Current.MainWindow,
+                    SafeExecuter.ShowMessageBox(null,
                                     Resources.ScreenManager_ErrorLoadingSettings,
-                                    null,
+                                    Application.Current.MainWindow,
                                     null);
                     return;
                 }
@@ -240,7 +257,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
             catch (Exception ex)
             {
                 Logger.Error(ex);
-                MessageBox.Show(Application.Current.MainWindow, ex.ToString(), null, null);
+                SafeExecuter.ShowMessageBox(null, ex.ToString(), Application.Current.MainWindow, null);
             }
         }
 
@@ -261,7 +278,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
         /// </summary>
         private bool InstanceNamesAreValid(IConnectors _connectors)
         {
-            return _connectors.Connectors.Where(c => c.AllowMultipleInstances ?? false)
+            return _connectors.Connectors
                               .GroupBy(c => new ValueTuple<string, string>(c.Name, c.InstanceName))
                               .Where(g => g.Count() > 1)
                               .Select(g => g.Key)
@@ -290,18 +307,18 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
             _outputSettings.HideOpenButton = HideOpenButton;
             _outputSettings.ShowLoggedInAs = ShowLoggedInAs;
-            _outputSettings.AutomaticallySelectLastTemplate = AutomaticallySelectLastTemplate;
-            _outputSettings.ServerAddress = SvServerAddress;
-            _outputSettings.ServerPort = SvServerPort;
-            _outputSettings.UseSsl = SvUseSsl;
+            _outputSettings.AutoSelectedLastTemplate = AutomaticallySelectLastTemplate;
+            _outputSettings.SvServerAddress = SvServerAddress;
+            _outputSettings.SvServerPort = SvServerPort;
+            _outputSettings.SvUseSsl = SvUseSsl;
             _outputSettings.Save();
 
-            _userSessionSettings.SavedUserName = SavedUserName;
+            _userSessionSettings.Username = SavedUserName;
             _userSessionSettings.DisplayName = DisplayName;
             _userSessionSettings.Save();
             // Session settings are always written by this process, even after elevation, because
             // only the output settings are passed to the helper.
-            _userSessionPersistence?.WriteSettings(_userSessionSettings);
+            _userSessionPersistence?.Persist(_userSessionSettings);
 
 
             // Once elevated, output settings reach disk only through the helper process, and
@@ -313,7 +330,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
             }
             // The null-conditional call skips the write when no persistence is set, so no error is
             // raised in that case.
-            _outputSettingsPersistence?.WriteSettings(_outputSettings);
+            _outputSettingsPersistence?.Persist(_outputSettings);
         }
 
         private void DoSave()
@@ -322,11 +339,11 @@ namespace ZallaLor.Client.UserControls.ViewModels
             {
                 string hideOpenButton = _outputSettings.HideOpenButton ? "true" : "false";
                 string showLoggedInAs = _outputSettings.ShowLoggedInAs ? "true" : "false";
-                string automaticallySelectLastTemplate = _outputSettings.AutomaticallySelectLastTemplate ? "true" : "false";
+                string automaticallySelectLastTemplate = _outputSettings.AutoSelectedLastTemplate ? "true" : "false";
                 string svServerAddress = _outputSettings.SvServerAddress;
                 // The SecureString is turned into a managed plain string here, and that copy stays
                 // in memory until it is collected.
-                string plainSvPassword = SecureStringConverter.ToPlainString(_outputSettings.SvPassword);
+                string plainSvPassword = ToPlainString(_userSessionSettings.Password);
                 // The password is Base64 encoded so quotes, spaces or slashes in it cannot break
                 // the command line; the value can be decoded back to plain text.
                 string base64SvPassword = Base64Encode(plainSvPassword);
@@ -339,7 +356,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                     StartInfo = new ProcessStartInfo()
                     {
                         FileName = "ZallaLor.Elevation.exe",
-                        Arguments = string.Format("/ServerAddress=\"{0}\" /ServerPort={1} /SvUseSsl={2} /HideOpenButton={3} /ShowLoggedInAs={4} /AutoSelectLastTemplate={5} /SvServerAddress=\"{6}\" /SvPassword={7}", EscapeArgument(_outputSettings.ServerAddress), _outputSettings.ServerPort, _outputSettings.UseSsl, hideOpenButton, showLoggedInAs, automaticallySelectLastTemplate, EscapeArgument(svServerAddress), base64SvPassword),
+                        Arguments = string.Format("/ServerAddress=\"{0}\" /ServerPort={1} /SvUseSsl={2} /HideOpenButton={3} /ShowLoggedInAs={4} /AutoSelectLastTemplate={5} /SvServerAddress=\"{6}\" /SvPassword={7}", EscapeArgument(_outputSettings.SvServerAddress), _outputSettings.SvServerPort, _outputSettings.SvUseSsl, hideOpenButton, showLoggedInAs, automaticallySelectLastTemplate, EscapeArgument(svServerAddress), base64SvPassword),
                         UseShellExecute = true
                     }
                 };
@@ -364,15 +381,15 @@ namespace ZallaLor.Client.UserControls.ViewModels
                     return;
                 }
 
-                MessageBox.Show(Application.Current.MainWindow,
+                SafeExecuter.ShowMessageBox(null,
                                 Resources.ErrorSavingSettings,
-                                null,
+                                Application.Current.MainWindow,
                                 null);
             }
             catch (Exception ex)
             {
                 Logger.Error(ex);
-                MessageBox.Show(Application.Current.MainWindow, ex.ToString(), null, null);
+                SafeExecuter.ShowMessageBox(null, ex.ToString(), Application.Current.MainWindow, null);
             }
         }
 
@@ -415,10 +432,10 @@ namespace ZallaLor.Client.UserControls.ViewModels
         public void ClearSavedUserName()
         {
             // The clear action runs only when the user answers yes.
-            QualetoQuestion.ShowYesNo(
-                ProductInformation.ProductName,
+            SafeExecuter.ShowQuestion(
+                Resources.ApplicationTitle,
                 Resources.ClearSavedUser,
-                new Action(LogOutSpecific));
+                new Action(LogOutSpecific), null, SafeExecuter.QuestionOptions, null, null);
         }
 
         /// <summary>
@@ -428,16 +445,16 @@ namespace ZallaLor.Client.UserControls.ViewModels
         {
             // Copies persisted values into the screen properties; setters with an equality check
             // skip the refresh when the value is unchanged.
-            SavedUserName = _userSessionSettings.SavedUserName;
+            SavedUserName = _userSessionSettings.Username;
             DisplayName = _userSessionSettings.DisplayName;
-            SvServerAddress = _outputSettings.ServerAddress;
-            SvServerPort = _outputSettings.ServerPort;
-            SvUseSsl = _outputSettings.UseSsl;
+            SvServerAddress = _outputSettings.SvServerAddress;
+            SvServerPort = _outputSettings.SvServerPort;
+            SvUseSsl = _outputSettings.SvUseSsl;
             HideOpenButton = _outputSettings.HideOpenButton;
             ShowLoggedInAs = _outputSettings.ShowLoggedInAs;
-            AutomaticallySelectLastTemplate = _outputSettings.AutomaticallySelectLastTemplate;
-            SvUserName = _outputSettings.SvUserName;
-            SvPassword = _outputSettings.SvPassword;
+            AutomaticallySelectLastTemplate = _outputSettings.AutoSelectedLastTemplate;
+            SvUserName = _userSessionSettings.Username;
+            SvPassword = _userSessionSettings.Password;
         }
 
         private ContentControl _content;
@@ -660,7 +677,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
         {
             // Reads the stored session value, not the edited SavedUserName, so it changes only
             // after a save or LogOutSpecific.
-            get { return string.IsNullOrWhiteSpace(_userSessionSettings?.SavedUserName) == false; }
+            get { return string.IsNullOrWhiteSpace(_userSessionSettings?.Username) == false; }
         }
 
         /// <summary>
@@ -734,17 +751,17 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
         public string ConnectorsCaption
         {
-            get { return Window.TabConnectors; }
+            get { return Localization.Resources.Window.TabConnectors; }
         }
 
         public string ConnectionsCaption
         {
-            get { return Window.TabConnections; }
+            get { return Localization.Resources.Window.TabConnections; }
         }
 
         public string ConnectorsSettingsCaption
         {
-            get { return Window.TabConnectorsSettings; }
+            get { return Localization.Resources.Window.TabConnectorsSettings; }
         }
 
         private string _connectorsPath;
@@ -764,6 +781,20 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
         private static readonly NLog.Logger Logger = NLog.LogManager.GetCurrentClassLogger();
 
+        /// <summary>
+        /// The connectors container the components are loaded through while LoadConnectorComponents runs.
+        /// </summary>
+        private IConnectorsContainer Controller { get; set; }
+
+        /// <summary>
+        /// The secure string's characters as a managed string (empty for none), for the elevation helper's
+        /// command line.
+        /// </summary>
+        private static string ToPlainString(SecureString value)
+        {
+            return value == null ? string.Empty : new System.Net.NetworkCredential(string.Empty, value).Password;
+        }
+
         private void RefreshSvInstallation(object o)
         {
             NotifyOfPropertyChange(() => IsSvInstallation);
@@ -775,10 +806,10 @@ namespace ZallaLor.Client.UserControls.ViewModels
             {
                 // Clears the stored values and writes them at once without waiting for Save; this
                 // persistence is not null-checked here, unlike in Save.
-                _userSessionSettings.SavedUserName = null;
+                _userSessionSettings.Username = null;
                 _userSessionSettings.DisplayName = null;
                 _userSessionSettings.Save();
-                _userSessionPersistence.WriteSettings(_userSessionSettings);
+                _userSessionPersistence.Persist(_userSessionSettings);
                 // Updating the property after the write also refreshes CanClearSavedUserName.
                 SavedUserName = null;
                 NotifyOfPropertyChange(() => CanLogOut);
@@ -786,7 +817,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
             catch (Exception ex)
             {
                 Logger.Error(ex);
-                MessageBox.Show(Application.Current.MainWindow, ex.ToString(), null, null);
+                SafeExecuter.ShowMessageBox(null, ex.ToString(), Application.Current.MainWindow, null);
             }
         }
     }
