@@ -476,11 +476,12 @@ namespace ZallaLor.Client.UserControls.ViewModels
                 thumbnail.IsSelected = true;
                 SelectedThumbnails.Add(thumbnail);
 
-                UpdateLoadBar(e.ImageEvent.Progress);
+                // The page's share of the pages its document reports (a scanned page is the last one so far).
+                UpdateLoadBar(e.PageNumber * 100.0 / Math.Max(e.PageNumber, _selectedDocument?.ImageCacheProvider?.PageCount ?? 0));
 
                 FileRepositoryService.SetNetworkFolderFileName(this,
                     Path.Combine(Path.GetTempPath(), ResourceType.FileRepositoryScanFile.ToStringValue(),
-                        Path.GetFileName(thumbnail.ImageCacheProvider.FileName)));
+                        Path.GetFileName(thumbnail.Document.Path)));
 
                 UpdateScreenSettings(this, e.PageNumber);
             }
