@@ -303,11 +303,9 @@ namespace ZallaLor.Client.UserControls.ViewModels
                 return;
             }
 
-            // The whole composition is saved as one document built from a snapshot of the current
+            // The whole composition is saved as one document from a snapshot of the current
             // thumbnails.
-            var document = new Document(CompositionThumbnails.ToList(), "Sammensatt dokumenter");
-
-            await ProcessSaveFile(new List<Document> { document }, outPutFile, saveFormat);
+            await SaveCompositionThumbnailsAsync(outPutFile, CompositionThumbnails.ToList(), saveFormat, SelectedQualetoTemplate?.ImageProcessingEnabled == true);
         }
 
         private async Task ProcessSaveFile(List<Document> documents, string outPutFile, SaveFormat saveFormat)

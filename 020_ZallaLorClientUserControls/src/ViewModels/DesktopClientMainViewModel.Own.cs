@@ -769,8 +769,8 @@ namespace ZallaLor.Client.UserControls.ViewModels
             NotifyOfPropertyChange(() => ThumbnailHeight);
         }
 
-        // D.cs: the scanner shortcuts of the input settings.
-        public object TwainShortcuts { get; private set; }
+        // D.cs: the input settings as last stored, whose scan profiles the scan shortcuts offer.
+        public IInputSettings TwainShortcuts { get; private set; }
 
         // The view's preview button and key: the selected page beside its processed image (the compare window).
         public void ImageProcessingPreview() => UpdateComparePage();
