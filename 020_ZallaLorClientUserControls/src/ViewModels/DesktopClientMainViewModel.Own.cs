@@ -123,10 +123,10 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
         public bool ThumbnailViewLoaded { get; private set; }
 
-        // The pane captions and buttons follow the licence and the output settings once the view is there.
+        // Once the view is there, the documents pane follows the profile and every binding is read again.
         private void ConfigureScreenElements()
         {
-            HideDocumentPane = _qualetoTemplatesSettings.QualetoTemplates.Any() ? Visibility.Visible : Visibility.Collapsed;
+            HideDocumentPane = SelectedQualetoProfile?.HideDocumentPane == true ? Visibility.Collapsed : Visibility.Visible;
             Refresh();
         }
 
@@ -239,13 +239,22 @@ namespace ZallaLor.Client.UserControls.ViewModels
         private int _activePageNumber;
         public object SelectedImage { get => _selectedImage; set => Set(ref _selectedImage, value); }
         public int ActivePageNumber { get => _activePageNumber; set => Set(ref _activePageNumber, value); }
+
         // The web server is asked (connecting when needed); its answer carries the licence: valid only when the server
         // says it is licensed, the serial being the server's product authorization. No answer gives no licence.
         private async Task<License> LoginToWebService()
         {
             if (_webService == null)
                 return null;
-            await _webService.CheckWebServiceIsRunning();
+            try
+            {
+                await _webService.CheckWebServiceIsRunning();
+            }
+            catch (Exception e)
+            {
+                Logger.Error(e);
+                return null;
+            }
             var info = _webService.ServerInformation;
             if (info == null)
                 return null;
@@ -395,7 +404,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                 Documents.Add(document);
         }
 
-        // A scan merged into the document open: its pages follow the selected document's in the composition.
+        // A scan that can be merged: its pages join the composition after the pages there.
         private Task AppendScanToDocument(List<Document> documents) => DropComposition(documents);
 
         private Task ExportAsync(SaveFormat saveFormat)
@@ -431,6 +440,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
         private void RefreshStatusBar(int pageNumber) =>
             _eventAggregator.PublishOnUIThread(new StatusBarUpdateEvent((int)StatusbarSection.PageCount, DesktopClientMainPage.StatusBarPages, $"{pageNumber}/{PageCount}"));
+
         // .6: the status bar follows the selected document; the view refreshes its pages; the load bar shows a page's progress.
         private static void UpdateScreenSettings(DesktopClientMainViewModel vm, int pageNumber)
         {
@@ -525,6 +535,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
         private async Task ComposeFilesAsync(IList<string> fileNames, SaveFormat saveFormat, bool imgProcessing)
         {
+            _currentlyComposedSaveFormat = saveFormat;
             try
             {
                 await SaveFilesAsync(fileNames, saveFormat, imgProcessing);
@@ -538,6 +549,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
         // Composed (or saved) in the background, then sent; the save lock taken by the caller is let go here.
         private async Task UploadCompositionAsync(IList<string> fileNames, SaveFormat saveFormat, bool imgProcessing)
         {
+            _currentlyComposedSaveFormat = saveFormat;
             try
             {
                 await SaveFilesAsync(fileNames, saveFormat, imgProcessing);
@@ -561,8 +573,8 @@ namespace ZallaLor.Client.UserControls.ViewModels
                 Semaphore.Release();
             }
         }
-        // .4: the composition's busy state and texts, set on the UI thread.
 
+        // .4: the composition's busy state and texts, set on the UI thread.
         private static void CallOnDispatcherThread(Action action) => action.OnUIThread();
         private void UiThreadSetCompositeStatus(CompositeStatus status) => CallOnDispatcherThread(() => IsCompositionBusy = status == CompositeStatus.Busy);
         private void UiThreadClearComposeStatus() => CallOnDispatcherThread(() =>
@@ -712,6 +724,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
             }
             CompositionUploads.Add((fileNames, token));
         }
+
         // .2: the selected pages; the image filters (the engine's operations by number and name) of a group.
         private BindableCollection<ThumbnailViewModel> SelectedImages => SelectedThumbnails;
 
