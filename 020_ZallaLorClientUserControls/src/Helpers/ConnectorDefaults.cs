@@ -1,7 +1,6 @@
 using Qualeto.Connector;
 using Qualeto.Connector.RenmeNex;
 using Qualeto.CSCommon;
-using Qualeto.Question;
 
 namespace ZallaLor.Client.UserControls.Helpers
 {
@@ -19,9 +18,9 @@ namespace ZallaLor.Client.UserControls.Helpers
             if (connector == null)
                 return;
 
-            connector.ConnectorActive(StatusDefault);
-            connector.ContinueOnError(IsExceptionHandlerDefault);
-            connector.RunQuestionsOnFailure(ContinueOnErrorDefault);
+            connector.Status = StatusDefault;
+            connector.IsExceptionHandler = IsExceptionHandlerDefault;
+            connector.ContinueOnError = ContinueOnErrorDefault;
         }
 
         /// <summary>
@@ -32,9 +31,9 @@ namespace ZallaLor.Client.UserControls.Helpers
             if (connector == null)
                 return;
 
-            SetProperty(connector.Status(), () => connector.ConnectorActive(StatusDefault));
-            SetProperty(connector.ContinueOnError(), () => connector.ContinueOnError(IsExceptionHandlerDefault));
-            SetProperty(connector.RunQuestionsOnFailure(), () => connector.RunQuestionsOnFailure(ContinueOnErrorDefault));
+            SetProperty(connector.Status, () => connector.Status = StatusDefault);
+            SetProperty(connector.IsExceptionHandler, () => connector.IsExceptionHandler = IsExceptionHandlerDefault);
+            SetProperty(connector.ContinueOnError, () => connector.ContinueOnError = ContinueOnErrorDefault);
         }
     }
 }

@@ -25,14 +25,14 @@ namespace ZallaLor.Client.UserControls.Helpers
             connectors.StoreMetadata = StoreMetadataDefault;
 
             // A null connector list is allowed; StoreMetadata is still set before returning.
-            if (connectors.Connector == null)
+            if (connectors.Connectors == null)
             {
                 return;
             }
 
-            foreach (var connector in connectors.Connector)
+            foreach (var connector in connectors.Connectors)
             {
-                connector.SetDefaults();
+                ConnectorDefaults.SetDefaults(connector);
             }
         }
 
@@ -47,14 +47,14 @@ namespace ZallaLor.Client.UserControls.Helpers
             // missing before the setter runs.
             SetProperty(connectors.StoreMetadata, () => connectors.StoreMetadata = StoreMetadataDefault);
 
-            if (connectors.Connector == null)
+            if (connectors.Connectors == null)
             {
                 return;
             }
 
-            foreach (var connector in connectors.Connector)
+            foreach (var connector in connectors.Connectors)
             {
-                connector.SetMissingValuesToDefaults();
+                ConnectorDefaults.SetMissingValuesToDefaults(connector);
             }
         }
 
