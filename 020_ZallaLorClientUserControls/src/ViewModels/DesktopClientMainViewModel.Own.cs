@@ -826,5 +826,24 @@ namespace ZallaLor.Client.UserControls.ViewModels
                 _uploadScreen.AddDocument(document, metadata);
             await _uploadScreen.StartUploadAsync();
         }
+        // D.cs: the captured signature, initials and stamp are looked for at start and then every second, so one captured
+        // elsewhere shows once its file is there (LoadSignatures reads only what it does not hold yet).
+        private sealed class SignatureWatch
+        {
+            private readonly DesktopClientMainViewModel _owner;
+            private System.Windows.Threading.DispatcherTimer _timer;
+
+            public SignatureWatch(DesktopClientMainViewModel owner) => _owner = owner;
+
+            public void Init()
+            {
+                _owner.LoadSignatures();
+                _timer ??= new System.Windows.Threading.DispatcherTimer(TimeSpan.FromSeconds(1), System.Windows.Threading.DispatcherPriority.Background,
+                    (sender, e) => _owner.LoadSignatures(), System.Windows.Threading.Dispatcher.CurrentDispatcher);
+            }
+        }
+
+        private SignatureWatch _signatureTimer;
+        private SignatureWatch SignatureTimer => _signatureTimer ??= new SignatureWatch(this);
     }
 }
