@@ -18,6 +18,14 @@ namespace ZallaLor.Client.UserControls.Events
 
         public bool IsBarcode => isBarcode;
 
+        /// <summary>The image file the control names; Callback puts the processed file's path back into it.</summary>
+        public string Url => textBox.Text;
+
+        public void Callback(string path)
+        {
+            textBox.Text = path;
+        }
+
         /// <summary>
         /// isBarcode defaults to false, so callers that omit it get the plain text case.
         /// </summary>

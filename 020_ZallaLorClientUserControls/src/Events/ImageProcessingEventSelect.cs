@@ -18,6 +18,14 @@ namespace ZallaLor.Client.UserControls.Events
 
         public bool IsBarcode => isBarcode;
 
+        /// <summary>The image file the control names; Callback puts the processed file's path back into it.</summary>
+        public string Url => comboBox.Text;
+
+        public void Callback(string path)
+        {
+            comboBox.Text = path;
+        }
+
         /// <summary>
         /// isBarcode defaults to false, matching ImageProcessingEvent.
         /// </summary>

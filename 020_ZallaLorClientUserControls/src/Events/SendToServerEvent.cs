@@ -30,6 +30,17 @@ namespace ZallaLor.Client.UserControls.Events
 
         public FileSystemInfo FileSystemInfo;
 
+        // What the sender asks of the upload beyond the answers: start it at once (after the settings), clear the
+        // composition once sent, run it in the background, the name of the composed file (unique unless set), the
+        // destination chosen ("RenmeNex" or "File"), the files sent, and a step given the upload screen before it starts.
+        public bool TriggerUploadAfterSettings { get; set; }
+        public bool ClearCompositionAfterSending { get; set; }
+        public bool? ProcessInBackground { get; set; } = false;
+        public string ComposedFileName { get; set; } = System.Guid.NewGuid().ToString("N");
+        public string SelectedRadioButton { get; set; }
+        public List<string> FileNames { get; set; }
+        public System.Func<ViewModels.UploadDocumentsViewModel, System.Threading.Tasks.Task> Callback { get; set; } = screen => System.Threading.Tasks.Task.CompletedTask;
+
 
         #endregion
 

@@ -138,6 +138,33 @@ namespace ZallaLor.Client.UserControls.Helpers
 
         private readonly List<string> _tempFiles = new List<string>();
 
+        /// <summary>Whether there are documents a new scan can be appended to.</summary>
+        public bool CanMerge => _documents.Count > 0;
+
+        /// <summary>The pages no longer count as saved in the composition.</summary>
+        public void ClearCurrentlyComposedState(IEnumerable<CompositionThumbnailViewModel> thumbnails)
+        {
+            foreach (var thumbnail in thumbnails ?? Enumerable.Empty<CompositionThumbnailViewModel>())
+                OpenComposition.Remove(thumbnail);
+        }
+
+        /// <summary>
+        /// Writes the composition's pages (document, page, kind, turn, mirror, caption) to Composition_[timeStamp].xml in
+        /// the temporary folder, so the composition can be read back.
+        /// </summary>
+        public void SaveCompositionThumbnailsXml(IEnumerable<CompositionThumbnailViewModel> thumbnails, string timeStamp)
+        {
+            var pages = new System.Xml.Linq.XElement("Composition", new System.Xml.Linq.XAttribute("TimeStamp", timeStamp),
+                thumbnails.Select(t => new System.Xml.Linq.XElement("Page",
+                    new System.Xml.Linq.XAttribute("Document", t.Document?.Path ?? string.Empty),
+                    new System.Xml.Linq.XAttribute("PageNumber", t.PageNumber),
+                    new System.Xml.Linq.XAttribute("Type", t.CompositionType),
+                    new System.Xml.Linq.XAttribute("Rotation", t.Rotation),
+                    new System.Xml.Linq.XAttribute("FlipX", t.FlipX),
+                    new System.Xml.Linq.XAttribute("Caption", t.Caption ?? string.Empty))));
+            pages.Save(Path.Combine(Path.GetTempPath(), "Composition_" + timeStamp + ".xml"));
+        }
+
         /// <summary>A document already read (dragged from elsewhere) joins the list and the repository.</summary>
         public void AddExistingDocument(Document document)
         {

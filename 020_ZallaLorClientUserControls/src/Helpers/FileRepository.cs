@@ -93,6 +93,24 @@ public class FileRepository : IFileRepository, IDisposable
         _eventAggregator.PublishOnUIThread(new FileRepositoryClearedEvent());
     }
 
+    public void CleanTemporaryFiles()
+    {
+        foreach (var f in _files.Where(f => !f.MustBeUploaded && IsMadeHere(f)).ToList())
+        {
+            try
+            {
+                File.Delete(f.FileName);
+            }
+            catch
+            {
+            }
+            Remove(f.FileName);
+        }
+    }
+
+    private static bool IsMadeHere(IRepositoryFile f) =>
+        f.Source == FileSource.Scanned || f.Source == FileSource.SpooledImport || f.Source == FileSource.Devised || f.Source == FileSource.Camera;
+
     protected void Dispose(bool disposing)
     {
         if (!disposing)

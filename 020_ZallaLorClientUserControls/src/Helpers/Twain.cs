@@ -104,8 +104,22 @@ namespace ZallaLor.Client.UserControls.Helpers
             this.Cancel = !this.IntScanDocument(scanProfile);
         }
 
+        /// <summary>Set when the last scan found no scanner to open.</summary>
+        public bool HasDeviceError { get; private set; }
+
+        /// <summary>Scans with the profile and writes the pages scanned into fileName (TIFF).</summary>
+        public void StartTwain(string fileName, string scanProfile)
+        {
+            this.Cancel = !this.IntScanDocument(scanProfile);
+            if (DocumentProcessor.PageCount > 0)
+                DocumentProcessor.SaveTiff(fileName, string.Empty, false, 100);
+        }
+
+        public bool IsScanned(string fileName) => File.Exists(fileName) && new FileInfo(fileName).Length > 0;
+
         private bool IntScanDocument(string scanProfile)
         {
+            HasDeviceError = false;
             DocumentProcessor = new DocumentProcessor();
             DocumentProcessor.Config = DesktopClientMainViewModel._configure;
             // The Twain32 instance is created against the configured target folder under the
@@ -119,6 +133,7 @@ namespace ZallaLor.Client.UserControls.Helpers
                 }
                 catch (InvalidOperationException)
                 {
+                    HasDeviceError = true;
                     ShowNoScannerFound();
                     _eventAggregator.PublishOnUIThreadAsync(new GuiAccessEvent(false));
                     _eventAggregator.PublishOnUIThreadAsync(new ScanStateChangedEvent(ScanStateChangedEvent.ScanState.Stopped));

@@ -19,5 +19,8 @@ namespace ZallaLor.Client.UserControls.Interfaces
         /// By default clearing also deletes the files on disk; pass false to keep them.
         /// </summary>
         void Clear(bool deleteOnDisk = true);
+
+        /// <summary>Deletes from disk, and drops, the files this client made that are not to be uploaded.</summary>
+        void CleanTemporaryFiles();
     }
 }

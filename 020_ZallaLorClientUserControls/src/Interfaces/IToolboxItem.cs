@@ -44,5 +44,8 @@ namespace ZallaLor.Client.UserControls.Interfaces
 
         /// <summary>The drawn area on an image of imageWidth x imageHeight pixels.</summary>
         (double top, double left, double width, double height) GetAnnotationGraphicLocation(int imageWidth, int imageHeight);
+
+        /// <summary>The metadata a file carrying the annotation is sent with: the session, the template and the annotation.</summary>
+        ZallaLor.WebService.Json.Dto.JsonMetadataUploadRequest GetJsonMetadata(string templateName, string sessionId, string timeStamp);
     }
 }

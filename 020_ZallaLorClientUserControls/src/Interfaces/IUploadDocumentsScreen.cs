@@ -38,6 +38,9 @@ namespace ZallaLor.Client.UserControls.Interfaces
         /// <summary>Shows the overall result once no upload is queued or running.</summary>
         void UploadFinished();
 
+        /// <summary>Lists the files for upload.</summary>
+        void LoadDocuments(string[] paths);
+
         /// <summary>Ends when the screen is closed (at once when it is not shown).</summary>
         Task WaitForCloseAsync();
     }

@@ -257,5 +257,41 @@ namespace ZallaLor.Client.UserControls {
                 return ResourceManager.GetString("messageLoadDocumentFailed", Culture);
             }
         }
+
+        public static string Documents {
+            get {
+                return ResourceManager.GetString("Documents", Culture);
+            }
+        }
+
+        public static string UploadingTitle {
+            get {
+                return ResourceManager.GetString("UploadingTitle", Culture);
+            }
+        }
+
+        public static string UploadedTitle {
+            get {
+                return ResourceManager.GetString("UploadedTitle", Culture);
+            }
+        }
+
+        public static string CompositionsUploading {
+            get {
+                return ResourceManager.GetString("CompositionsUploading", Culture);
+            }
+        }
+
+        public static string CompositionsUploaded {
+            get {
+                return ResourceManager.GetString("CompositionsUploaded", Culture);
+            }
+        }
+
+        public static string ErrorTitle {
+            get {
+                return ResourceManager.GetString("ErrorTitle", Culture);
+            }
+        }
     }
 }

@@ -149,6 +149,15 @@ namespace ZallaLor.Client.UserControls.Toolbox
             return (top, left, System.Math.Min(Width / scale * sx, imageWidth - left), System.Math.Min((Bottom - Top) / scale * sy, imageHeight - top));
         }
 
+        public ZallaLor.WebService.Json.Dto.JsonMetadataUploadRequest GetJsonMetadata(string templateName, string sessionId, string timeStamp)
+        {
+            var metadata = new ZallaLor.WebService.Json.Dto.JsonMetadataUploadRequest { SessionId = sessionId, TimeStamp = timeStamp };
+            metadata.TemplateQuestions["TemplateName"] = templateName;
+            metadata.TemplateQuestions["Annotation"] = GetType().Name;
+            metadata.TemplateQuestions["Area"] = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0},{1},{2},{3}", Left, Top, Right, Bottom);
+            return metadata;
+        }
+
         public event PropertyChangedEventHandler PropertyChanged;
 
         protected virtual void OnPropertyChanged([CallerMemberName] string propertyName = null)

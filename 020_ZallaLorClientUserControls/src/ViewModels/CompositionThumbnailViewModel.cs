@@ -321,6 +321,10 @@ namespace ZallaLor.Client.UserControls.ViewModels
         public CompositionStatus Status { get; set; }
 
         // What the page is and holds; carried over when the composition is rebuilt.
+        public bool Sign { get; set; }
+        public bool Initial { get; set; }
+        public bool IsShowingEdits { get; set; }
+        public int ImageAddSource { get; set; }
         public bool IsLoading { get; set; }
         public bool CreativeMode { get; set; }
         public bool DisableCreativeMode { get; set; }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Caliburn.Micro;
 using ZallaLor.Client.Settings;
 using ZallaLor.Client.Settings.Interfaces;
@@ -69,5 +70,16 @@ namespace ZallaLor.Client.UserControls.ViewModels
         public IList<string> FileNames { get; set; }
 
         public DocumentManager DocumentManager { get; set; }
+    }
+
+    public static class CompositionThumbnailsProgress
+    {
+        /// <summary>The upload progress of the pages: done once every page is sent, running while one is being sent.</summary>
+        public static ProgressState GetProgressState(this IList<CompositionThumbnailViewModel> pages)
+        {
+            if (pages.Count > 0 && pages.All(p => p.Status == CompositionStatus.Sent))
+                return ProgressState.UploadDone;
+            return pages.Any(p => p.Status == CompositionStatus.Sending) ? ProgressState.InProgress : ProgressState.NotStarted;
+        }
     }
 }

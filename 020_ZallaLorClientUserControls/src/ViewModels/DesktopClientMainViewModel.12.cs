@@ -181,7 +181,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                         // skips the metadata update and the documents count event below.
                         if (document.DocumentQualityThumbnail == null)
                         {
-                            _fileRepository.GenerateThumbnail(document.Name);
+                            _fileRepository.GenerateThumbnail(document.FileName);
                             return;
                         }
 

@@ -69,7 +69,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
                 if (SelectedItem is CompositionThumbnailViewModel view)
                 {
-                    compareState.image = await LinearProcessingHelper.GenerateEditableImage(ImageSourceHelper.GetImageSource(view.Composition), ThumbnailSettingsReader.GetSettings(SelectedItem), true);
+                    compareState.image = await LinearProcessingHelper.GenerateEditableImage(ImageSourceHelper.GetImageSource(view.Document), ThumbnailSettingsReader.GetSettings(SelectedItem), true);
                 }
                 else
                 {
@@ -82,7 +82,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
                 if (SelectedItem is CompositionThumbnailViewModel documentItem && documentItem.Document != null)
                 {
-                    isDpiSet = DocumentValueComparer.Matches(DocumentWrapperFactory.Create(documentItem.Composition), StringResources.GetString(38266));
+                    isDpiSet = DocumentValueComparer.Matches(DocumentWrapperFactory.Create(documentItem.Document), StringResources.GetString(38266));
                 }
 
                 // Only compositions get a processed side. For other items, modified stays null and
@@ -90,7 +90,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                 if (SelectedItem is CompositionThumbnailViewModel compositionThumbnail)
                 {
                     compareState.modified = ImageHelper.InvertAndOrApplyHighContrastForImageEditor(
-                        BitmapHandlerFactory.Create(await LinearProcessingHelper.GenerateEditableImage(ImageSourceHelper.GetImageSource(compositionThumbnail.Composition), ThumbnailSettingsReader.GetSettings(SelectedItem), true), compositionThumbnail),
+                        BitmapHandlerFactory.Create(await LinearProcessingHelper.GenerateEditableImage(ImageSourceHelper.GetImageSource(compositionThumbnail.Document), ThumbnailSettingsReader.GetSettings(SelectedItem), true), compositionThumbnail),
                         RenderingHelper.GetRendering(compositionThumbnail.Rendering), true, isDpiSet);
                 }
                 else

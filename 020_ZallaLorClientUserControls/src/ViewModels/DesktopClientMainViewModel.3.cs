@@ -409,7 +409,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                 {
                     ProgressMessage = string.Format(Resources.CurrentItemOfTotalProcessed, cnt++, total);
 
-                    if (thumbnail.HighQualityCompositionViewModel != null)
+                    if (thumbnail.Document != null)
                     {
                         if (cumulative)
                         {

@@ -226,7 +226,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                     var document = DocumentToSave[i];
                     // The content format comes from imageProcessing alone: JPEG when true and TIFF
                     // otherwise. It does not depend on the extension of document.FilePath.
-                    compositionThumbnailViewModel.Image.Save(document.FilePath, imageProcessing ? ImageFormat.Jpeg : ImageFormat.Tiff);
+                    compositionThumbnailViewModel.Image.Save(document.Path, imageProcessing ? ImageFormat.Jpeg : ImageFormat.Tiff);
                     i++;
                 }
             }
@@ -907,7 +907,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
             // When the chosen path is already queued in DocumentToSave, a numbered name is made so
             // the queued file is not overwritten.
-            if (DocumentToSave.Any(p => p.FilePath == saveFileDialog.FileName))
+            if (DocumentToSave.Any(p => p.Path == saveFileDialog.FileName))
             {
                 int position = 1;
                 string fileNameShort = Path.GetFileNameWithoutExtension(saveFileDialog.FileName);

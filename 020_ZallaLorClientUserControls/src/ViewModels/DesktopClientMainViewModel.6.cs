@@ -390,7 +390,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                 }
 
                 _selectedDocument = value;
-                _selectedDocument?.ClearFileList();
+                _selectedDocument?.ClearSelection();
 
                 if (_selectedDocument != null)
                 {

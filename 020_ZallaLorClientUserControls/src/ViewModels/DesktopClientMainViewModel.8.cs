@@ -2,6 +2,7 @@ using Caliburn.Micro;
 using ZallaLor.Client.Common;
 using ZallaLor.Client.Ui.Common;
 using ZallaLor.Client.UserControls.Events;
+using ZallaLor.Client.UserControls.Helpers;
 using ZallaLor.Client.UserControls.Interfaces;
 using System.Drawing;
 

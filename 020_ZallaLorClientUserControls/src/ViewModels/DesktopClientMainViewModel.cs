@@ -916,7 +916,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                 thumbnail.Initial = false;
                 thumbnail.IsShowingEdits = false;
                 // The caption uses the clone's Id.
-                thumbnail.Caption = string.Format(Constants.BlankPageCaptionTemplate, thumbnail.Id);
+                thumbnail.Caption = string.Format(Constants.BlankPageCaptionTemplate, thumbnail.DisplayPageNumber);
 
                 CompositionThumbnails.Insert(CompositionThumbnails.IndexOf(thumbnailVM), thumbnail);
             }
@@ -1000,11 +1000,11 @@ namespace ZallaLor.Client.UserControls.ViewModels
             LogUtility.Info( $"Before HandleDroppedCompositionThumbnails {startTime}");
             var actualThumbs = thumbnails
                 .Cast<ThumbnailViewModel>()
-                .Where(x => x.IsDataLoaded)
-                .OrderBy(x => x.SyncId)
+                .Where(x => x.Thumbnail != null)
+                .OrderBy(x => x.PageNumber)
                 .Select(x =>
                 {
-                    var compThumb = new CompositionThumbnailViewModel(x);
+                    var compThumb = x.Copy();
 
                     compThumb.Caption += Common.Constants.Copy;
 

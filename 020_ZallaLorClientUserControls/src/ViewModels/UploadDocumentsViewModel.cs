@@ -208,6 +208,47 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
         }
 
+        /// <summary>Marks when this upload screen began.</summary>
+        public string TimeStamp { get; } = DateTime.Now.ToString("yyyyMMddHHmmss");
+
+        /// <summary>The names the composed files are sent under.</summary>
+        public List<string> FileNames { get; set; }
+
+        private System.Windows.Visibility _authinticationVisibility;
+
+        /// <summary>Whether the screen shows its sign-in area.</summary>
+        public System.Windows.Visibility AuthinticationVisibility
+        {
+            get { return _authinticationVisibility; }
+            set
+            {
+                _authinticationVisibility = value;
+                NotifyOfPropertyChange(() => AuthinticationVisibility);
+            }
+        }
+
+        /// <summary>Sends the composition saved as fileNames: each file is listed and uploaded with the metadata.</summary>
+        public Task UploadAsync(SendToServerEvent message, IEnumerable<CompositionThumbnailViewModel> compositionThumbnails, List<string> fileNames, JsonMetadataUploadRequest metadata)
+        {
+            foreach (var fileName in fileNames)
+                AddDocument(new Document(fileName, _eventAggregator, 1), metadata);
+            return StartUploadAsync();
+        }
+
+        public void LoadDocuments(string[] paths)
+        {
+            foreach (var path in paths)
+                AddDocument(new Document(path, _eventAggregator, 1), new JsonMetadataUploadRequest());
+        }
+
+        /// <summary>Sends the documents with the metadata.</summary>
+        public Task UploadAsync(SendToServerEvent message, IEnumerable<Document> documents, IList<string> fileNames, JsonMetadataUploadRequest metadata)
+        {
+            foreach (var document in documents)
+                AddDocument(document, metadata);
+            return StartUploadAsync();
+        }
+
         private TaskCompletionSource<bool> _closed = new TaskCompletionSource<bool>();
 
         public Task WaitForCloseAsync()
