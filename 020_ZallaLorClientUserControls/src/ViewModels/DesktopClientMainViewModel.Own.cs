@@ -845,5 +845,14 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
         private SignatureWatch _signatureTimer;
         private SignatureWatch SignatureTimer => _signatureTimer ??= new SignatureWatch(this);
+        // D.cs: a thumbnail's recorded edits are applied to its image, which becomes its data; its history is then done.
+        private static Task MergeHistoryImagesWithCurrentImageAsync(ThumbnailViewModel thumbnail) => Task.Run(() =>
+        {
+            using var stream = new MemoryStream(thumbnail.RawData);
+            using var image = new Bitmap(stream);
+            using var merged = thumbnail.ActionHistory.Apply(image);
+            thumbnail.RawData = merged.GetBytes();
+            thumbnail.ActionHistory.Clear();
+        });
     }
 }
