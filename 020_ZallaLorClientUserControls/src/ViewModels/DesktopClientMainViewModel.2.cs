@@ -670,9 +670,9 @@ namespace ZallaLor.Client.UserControls.ViewModels
             });
         }
 
-        public void Handle(RemoveUploadItemEvent message)
+        public void Handle(RemoveUploadEvent message)
         {
-            _uploadScreen.RemoveDocument(message.FileName);
+            _uploadScreen.RemoveDocument(message.FullName);
         }
 
         private void CleanupDocumentComposition(Document document)

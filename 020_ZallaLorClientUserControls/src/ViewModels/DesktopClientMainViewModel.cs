@@ -46,7 +46,7 @@ using UIElement = System.Windows.UIElement;
 
 namespace ZallaLor.Client.UserControls.ViewModels
 {
-    public partial class DesktopClientMainViewModel : Screen, IDesktopClientMainScreen, IHandle<ToolbarButtonEvent>, IHandle<WindowClosedEvent>, IHandle<ResetScreenLayoutEvent>, IHandle<FileRepositoryFileEvent>, IHandle<ScanStateChangedEvent>, IHandle<SendToServerEvent>, IHandle<DeletePageEvent>, IHandle<RemoveUploadItemEvent>, IHandle<UndoDeletePageEvent>, IHandle<UploadFinishedEvent>, IHandle<UploadInBackgroundFinishedEvent>, IHandle<SettingsUpdatedEvent>, IHandle<ImageSelected>, IHandle<Events.ImageProcessingEvent>, IHandle<NavigateToSettingsEvent>, IHandle<SignatureAddedEvent>, IHandle<Events.ImageProcessingEventSelect>, IHandle<EditCompositionEvent>
+    public partial class DesktopClientMainViewModel : Screen, IDesktopClientMainScreen, IHandle<ToolbarButtonEvent>, IHandle<WindowClosedEvent>, IHandle<ResetScreenLayoutEvent>, IHandle<FileRepositoryFileEvent>, IHandle<ScanStateChangedEvent>, IHandle<SendToServerEvent>, IHandle<DeletePageEvent>, IHandle<RemoveUploadEvent>, IHandle<UndoDeletePageEvent>, IHandle<UploadFinishedEvent>, IHandle<UploadInBackgroundFinishedEvent>, IHandle<SettingsUpdatedEvent>, IHandle<ImageSelected>, IHandle<Events.ImageProcessingEvent>, IHandle<NavigateToSettingsEvent>, IHandle<SignatureAddedEvent>, IHandle<Events.ImageProcessingEventSelect>, IHandle<EditCompositionEvent>
     {
         private readonly List<IFolderWatcher> _folderWatchers = new();
         private RadDocking _dock;
