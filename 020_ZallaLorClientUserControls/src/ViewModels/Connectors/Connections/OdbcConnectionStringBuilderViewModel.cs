@@ -1,3 +1,4 @@
+using ZallaLor.Client.Ui.Common.ViewModels;
 using ZallaLor.Client.Ui.Common;
 using System.Collections.ObjectModel;
 using System;
@@ -33,7 +34,7 @@ namespace ZallaLor.Client.UserControls.ViewModels.Connectors.Connections
     {
       _connectionString = connectionString;
       DataSources = new ObservableCollection<string>();
-      ReloadDataSourcesCommand = new ZallaLor.Client.Ui.Common.simpleCommand<object>(ReloadDataSources,
+      ReloadDataSourcesCommand = new ZallaLor.Client.Ui.Common.DelegateCommand(ReloadDataSources,
         x => true);
       ConnectionString = null;
       // The baseline hash is taken before any data sources are loaded, so it is the hash of the
@@ -62,12 +63,12 @@ namespace ZallaLor.Client.UserControls.ViewModels.Connectors.Connections
 
     private void GetUserNamePassword()
     {
-      if (_connectionString?.ToString() == null)
+      if (_connectionString?.ConnectionString == null)
       {
         return;
       }
 
-      foreach (var part in _connectionString.ToString().Split(';'))
+      foreach (var part in _connectionString.ConnectionString.Split(';'))
       {
         // Matching is by substring, so any part containing "uid" or "pwd" anywhere, key or value,
         // is read as the user name or password.
@@ -100,7 +101,7 @@ namespace ZallaLor.Client.UserControls.ViewModels.Connectors.Connections
       LoadDataSources();
       // Data sources must be loaded before the string is re-applied, because selecting a DSN looks
       // up its index in DataSources.
-      ConnectionString = _connectionString?.ToString();
+      ConnectionString = _connectionString?.ConnectionString;
     }
 
     /// <summary>
@@ -112,7 +113,7 @@ namespace ZallaLor.Client.UserControls.ViewModels.Connectors.Connections
       int environmentHandle = 0;
 
       // Allocate the ODBC environment and save handle.
-      if (NativeMethods.SQLAllocEnv(ref environmentHandle) == -1)
+      if (OdbcWrapper.SQLAllocEnv(ref environmentHandle) == -1)
         return;
 
       // Declare buffers for result :
@@ -122,7 +123,7 @@ namespace ZallaLor.Client.UserControls.ViewModels.Connectors.Connections
       int attributesLength = 0;
 
       //Call the driver manager to return the DataSources in a specific order - first set.
-      int retcode = NativeMethods.SQLDataSources(environmentHandle, 2 /* SQL_FETCH_FIRST */, driverDescription,
+      int retcode = OdbcWrapper.SQLDataSources(environmentHandle, 2 /* SQL_FETCH_FIRST */, driverDescription,
         driverDescription.Capacity, ref descriptionLength, driverAttributes, driverAttributes.Capacity, ref attributesLength);
 
       // The driver manager returns 0 for success; any other code, including "no more data", ends
@@ -132,7 +133,7 @@ namespace ZallaLor.Client.UserControls.ViewModels.Connectors.Connections
         DataSources.Add(driverDescription.ToString());
 
         //grab the next data source in the list...
-        retcode = NativeMethods.SQLDataSources(environmentHandle, 1 /* SQL_FETCH_NEXT */, driverDescription,
+        retcode = OdbcWrapper.SQLDataSources(environmentHandle, 1 /* SQL_FETCH_NEXT */, driverDescription,
           driverDescription.Capacity, ref descriptionLength, driverAttributes, driverAttributes.Capacity, ref attributesLength);
       }
     }
@@ -154,7 +155,7 @@ namespace ZallaLor.Client.UserControls.ViewModels.Connectors.Connections
     /// <returns> Always true. </returns>
     public bool Save()
     {
-      _connectionString?.SetConnectionString(ConnectionString);
+      if (_connectionString != null) _connectionString.ConnectionString = ConnectionString;
 
       return true;
     }
