@@ -295,6 +295,18 @@ namespace ZallaLor.Client.UserControls.Helpers
             return Task.CompletedTask;
         }
 
+        /// <summary>The page written as an image file in the temporary folder, for its thumbnail (Clean deletes it).</summary>
+        public async Task<HighQualityPages> OpenPageFromPdfAsync(int pageNumber, bool original)
+        {
+            var fileName = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.IO.Path.GetRandomFileName() + ".png");
+            using (var page = await GetBitmapImageAsync(pageNumber))
+                page.Save(fileName, ImageFormat.Png);
+            return new HighQualityPages(new[] { fileName });
+        }
+
+        /// <summary>The first page's thumbnail, once the document has a page.</summary>
+        public ThumbnailViewModel DocumentQualityThumbnail => Thumbnails.FirstOrDefault();
+
         /// <summary>Turns every page thumbnail by angle degrees counter-clockwise.</summary>
         public void RotateAllThumbnails(int angle)
         {

@@ -57,7 +57,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                 RefreshUploadQueue();
                 // Detaching stops this view model from receiving further updates from the finished
                 // session.
-                message.Session.Detach(this);
+                message.EventAggregator.Unsubscribe(this);
                 if (message.Documents != null)
                 {
                     // Every document in the batch leaves the uploading count whatever its outcome,
@@ -77,7 +77,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
                 // An unreachable server pauses the upload; a reachable server that still failed
                 // sets the error state instead.
-                if (!message.ServerAvailable)
+                if (!IsConnected)
                 {
                     if (!_compositionThumbnailsUploading.HasValue)
                     {
@@ -117,7 +117,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
                 // SingleOrDefault throws if two documents share a path; null means the document is
                 // no longer held, so nothing is stored.
-                document = dm.Documents.SingleOrDefault(x => x.Path == message.Document.Path);
+                document = dm.Documents.SingleOrDefault(x => x.Path == message.ViewModel.FullName);
 
                 if (document != null)
                 {
@@ -129,7 +129,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                         {
                             if (_fileRepository != null)
                             {
-                                _fileRepository.AddFile(dm.GetDocument(document), message.Document.Type.GetEnumDescription());
+                                _fileRepository.Add(document.Path, FileSource.File, false);
                             }
                         });
                     }

@@ -91,7 +91,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                 {
                     compareState.modified = ImageHelper.InvertAndOrApplyHighContrastForImageEditor(
                         BitmapHandlerFactory.Create(await LinearProcessingHelper.GenerateEditableImage(ImageSourceHelper.GetImageSource(compositionThumbnail.Document), ThumbnailSettingsReader.GetSettings(SelectedItem), true), compositionThumbnail),
-                        RenderingHelper.GetRendering(compositionThumbnail.Rendering), true, isDpiSet);
+                        RenderingHelper.GetRendering(compositionThumbnail.InvertText), true, isDpiSet);
                 }
                 else
                 {

@@ -164,9 +164,8 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
                 foreach (var image in remove.Thumbnails)
                 {
-                    Thumbnails.Add(new ThumbnailViewModel
+                    Thumbnails.Add(new ThumbnailViewModel(document, originalDocumentPageNumber, ThumbnailViewModel.InitialSize * _thumbnailScale, _eventAggregator)
                     {
-                        Document = document,
                         DisplayPageNumber = displayPageNumber,
                         ThumbnailPath = image,
                         OriginalDocumentPageNumber = originalDocumentPageNumber

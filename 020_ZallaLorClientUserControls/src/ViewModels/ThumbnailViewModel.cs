@@ -26,5 +26,30 @@ namespace ZallaLor.Client.UserControls.ViewModels
             : base(document, pageNumber, thumbnailHeight, eventAggregator)
         {
         }
+
+        public int DisplayPageNumber { get; set; }
+
+        public int OriginalDocumentPageNumber { get; set; }
+
+        private string _thumbnailPath;
+
+        /// <summary>The image file the thumbnail is read from; it is read at once, so the file may go afterwards.</summary>
+        public string ThumbnailPath
+        {
+            get { return _thumbnailPath; }
+            set
+            {
+                _thumbnailPath = value;
+                var image = new System.Windows.Media.Imaging.BitmapImage();
+                image.BeginInit();
+                image.CacheOption = System.Windows.Media.Imaging.BitmapCacheOption.OnLoad;
+                image.DecodePixelHeight = Size;
+                image.UriSource = new System.Uri(value);
+                image.EndInit();
+                image.Freeze();
+                Thumbnail = image;
+                IsBusy = false;
+            }
+        }
     }
 }

@@ -235,6 +235,14 @@ namespace ZallaLor.Client.UserControls.ViewModels
             return StartUploadAsync();
         }
 
+        /// <summary>Made ready for the upload the event asks: emptied, and given the files it names.</summary>
+        public Task Handle(SendToServerEvent message)
+        {
+            Clear();
+            FileNames = message.FileNames ?? FileNames;
+            return Task.CompletedTask;
+        }
+
         public void LoadDocuments(string[] paths)
         {
             foreach (var path in paths)
