@@ -125,6 +125,7 @@ namespace ZallaLor.Client.Desktop
             ConfigureSettings<PersistExpressionStore, IExpressionStore>(builder);
             ConfigureSettings<PersistInfoSettings, IInfoSettings>(builder);
             ConfigureSettings<PersistConcurrentSessionSettings, IConcurrentSessionSettings>(builder);
+            ConfigureSettings<PersistCapturePackSettings, ICapturePackSettings>(builder);
 
             ConfigureNetworkedComponents(builder);
 
@@ -170,7 +171,7 @@ namespace ZallaLor.Client.Desktop
             builder.RegisterType<EditListQuestionViewModel>().As<IEditListQuestionScreen>();
 
             builder.RegisterType<SettingsUploadViewModel>().As<IUploadSettingsScreen>();
-            builder.RegisterType<UploadDocumentsViewModel>().As<IUploadDocumentsScreen>();
+            builder.RegisterType<UploadDocumentsViewModel>().As<IUploadDocumentsScreen>().AsSelf();
             builder.RegisterType<SettingsInputViewModel>().As<IInputSettingsScreen>();
             builder.RegisterType<SettingsOutputViewModel>().As<IOutputSettingsScreen>();
             builder.RegisterType<SettingsQualetoTemplatesViewModel>().As<IQualetoTemplatesSettingsScreen>();
