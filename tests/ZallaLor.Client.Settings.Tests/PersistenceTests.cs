@@ -34,6 +34,7 @@ namespace ZallaLor.Client.Settings.Tests
             settings.SvUseSsl = false;
             settings.HideOpenButton = true;
             settings.AutoSelectedLastTemplate = false;
+            settings.ShowLoggedInAs = true;
 
             var loaded = Reload(persistence, settings);
 
@@ -43,6 +44,7 @@ namespace ZallaLor.Client.Settings.Tests
             Assert.False(loaded.SvUseSsl);
             Assert.True(loaded.HideOpenButton);
             Assert.False(loaded.AutoSelectedLastTemplate);
+            Assert.True(loaded.ShowLoggedInAs);
         }
 
         [Fact]
@@ -88,6 +90,7 @@ namespace ZallaLor.Client.Settings.Tests
             var persistence = new PersistUserSessionSettings();
             var settings = persistence.GetInstance();
             settings.Username = "operator";
+            settings.DisplayName = "The Operator";
             settings.Password = new SecureString();
             foreach (var c in "pa55-word")
             {
@@ -97,6 +100,7 @@ namespace ZallaLor.Client.Settings.Tests
             var loaded = Reload(persistence, settings);
 
             Assert.Equal("operator", loaded.Username);
+            Assert.Equal("The Operator", loaded.DisplayName);
             Assert.Equal("pa55-word", Crypto.CreateString(loaded.Password));
             Assert.DoesNotContain("pa55-word", File.ReadAllText(SettingsFileHelper.GetUserSessionSettingsFileName()));
         }

@@ -1,9 +1,9 @@
+using ZallaLor.Client.Ui.Common.ViewModels;
 using Qualeto.Settings.Interfaces;
 using Qualeto.Types;
 using Qualeto.Types.Connections;
 using NLog;
 using ZallaLor.Client.Common;
-using ZallaLor.Client.UserControls.ViewModels.Connectors.Views;
 using ZallaLor.Client.UserControls.Views;
 using System;
 using System.Collections.Generic;
@@ -71,7 +71,7 @@ namespace ZallaLor.Client.UserControls.ViewModels.Connectors.Connections
       if ((propertyDefinitions == null) ||!propertyDefinitions.Any()) return;
       foreach (var propertyDefinition in propertyDefinitions)
       {
-        var item = new ConnectionProperty(this, propertyDefinition, _connectorConnection);
+        var item = new ConnectionPropertyViewModel(Owner, this, propertyDefinition, _connectorConnection);
         switch (GetConnectorPropertyType(propertyDefinition))
         {
           case PropertyType.String:
@@ -149,7 +149,7 @@ namespace ZallaLor.Client.UserControls.ViewModels.Connectors.Connections
     private void GetConnectionProperties()
     {
       // Errors are cleared before any property is written, so a failed earlier Save leaves no
-      // stale entries; whatever the ConnectionProperty.Save calls report via Add is what the check
+      // stale entries; whatever the ConnectionPropertyViewModel.Save calls report via Add is what the check
       // after this call sees.
       Clear();
       foreach (var vmProperty in ConnectionProperties)
@@ -185,7 +185,7 @@ namespace ZallaLor.Client.UserControls.ViewModels.Connectors.Connections
       }
     }
 
-    private IConnectionProperty GetOAuth2Property(ConnectionProperty vmProperty)
+    private IConnectionProperty GetOAuth2Property(ConnectionPropertyViewModel vmProperty)
     {
       return GetConnectionProperty(vmProperty.PropertyDefintion as IPropertyDefinition<OAuth2Parameters>, vmProperty.OAuth2Value, () => _connectorConnection.CreateOAuth2Property(vmProperty.PropertyDefintion.PropertyName, vmProperty.OAuth2Value));
     }
@@ -202,27 +202,27 @@ namespace ZallaLor.Client.UserControls.ViewModels.Connectors.Connections
       return getProperty();
     }
 
-    private IConnectionProperty GetStringProperty(ConnectionProperty vmProperty)
+    private IConnectionProperty GetStringProperty(ConnectionPropertyViewModel vmProperty)
     {
       return GetConnectionProperty(vmProperty.PropertyDefintion as IPropertyDefinition<string>, vmProperty.StringValue, () => _connectorConnection.CreateStringProperty(vmProperty.PropertyDefintion.PropertyName, vmProperty.StringValue));
     }
 
-    private IConnectionProperty GetBoolProperty(ConnectionProperty vmProperty)
+    private IConnectionProperty GetBoolProperty(ConnectionPropertyViewModel vmProperty)
     {
       return GetConnectionProperty(vmProperty.PropertyDefintion as IPropertyDefinition<bool?>, vmProperty.BoolValue, () => _connectorConnection.CreateBoolProperty(vmProperty.PropertyDefintion.PropertyName, vmProperty.BoolValue));
     }
 
-    private IConnectionProperty GetConnectionStringProperty(ConnectionProperty vmProperty)
+    private IConnectionProperty GetConnectionStringProperty(ConnectionPropertyViewModel vmProperty)
     {
       return GetConnectionProperty(vmProperty.PropertyDefintion as IPropertyDefinition<ConnectionString>, vmProperty.ConnectionStringValue, () => _connectorConnection.CreateConnectionStringProperty(vmProperty.PropertyDefintion.PropertyName, vmProperty.ConnectionStringValue));
     }
 
-    private IConnectionProperty GetIntegerStringProperty(ConnectionProperty vmProperty)
+    private IConnectionProperty GetIntegerStringProperty(ConnectionPropertyViewModel vmProperty)
     {
       return GetConnectionProperty(vmProperty.PropertyDefintion as IPropertyDefinition<int?>, vmProperty.IntegerValue, () => _connectorConnection.CreateIntegerStringProperty(vmProperty.PropertyDefintion.PropertyName, vmProperty.IntegerValue));
     }
 
-    private IConnectionProperty GetCredentialStringProperty(ConnectionProperty vmProperty)
+    private IConnectionProperty GetCredentialStringProperty(ConnectionPropertyViewModel vmProperty)
     {
       return GetConnectionProperty(vmProperty.PropertyDefintion as IPropertyDefinition<NetworkCredential>, vmProperty.CredentialStringValue, () => _connectorConnection.CreateCredentialStringProperty(vmProperty.PropertyDefintion.PropertyName, vmProperty.CredentialStringValue));
     }
@@ -353,7 +353,7 @@ namespace ZallaLor.Client.UserControls.ViewModels.Connectors.Connections
     #endregion
 
     public Telerik.Windows.Controls.GridViewColumn SearchColumn { get; set; }
-    public ObservableCollection<ConnectionProperty> ConnectionProperties { get; } = new ObservableCollection<ConnectionProperty>();
+    public ObservableCollection<ConnectionPropertyViewModel> ConnectionProperties { get; } = new ObservableCollection<ConnectionPropertyViewModel>();
 
     public string DefinitionsCaption => Translate("ConnectionEditWindowControl_DefinitionsHeaderTextBlock.Text", "Definitions");
     public string ConnectionEditWindowTitle => Translate("ConnectionEditWindowControl_EditTextBlock.Text", "Edit");

@@ -1,10 +1,10 @@
+using ZallaLor.Client.Ui.Common.Command;
+using ZallaLor.Client.Ui.Common.ViewModels;
 using Qualeto;
 using Caliburn.Micro;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using NLog;
-using ZallaLor.Client.UserControls.Views._Settings;
-using ZallaLor.WebService.Json.Dto.Common.Connections;
 using System;
 using System.Collections.Generic;
 using System.Linq;

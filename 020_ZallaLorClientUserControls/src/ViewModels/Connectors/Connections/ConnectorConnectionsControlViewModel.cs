@@ -1,3 +1,4 @@
+using ZallaLor.Client.Ui.Common.ViewModels;
 using Qualeto.Connectors;
 using Qualeto.Settings.Interfaces;
 using Qualeto.Settings.Sql;
@@ -9,6 +10,7 @@ using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
 using Telerik.Windows.Data;
 using System;
+using DelegateCommand = ZallaLor.Client.Ui.Common.DelegateCommand;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
@@ -83,7 +85,7 @@ namespace ZallaLor.Client.UserControls.ViewModels.Connectors.Connections
     {
       get
       {
-        return ZallaLor.Client.UserControls.Themes.ThemeManager.GetThemeColor(Themes.ThemeManager.CurrentTheme);
+        return WpfHelper.GetAccentColorBrush(ThemeHelper.DefaultTheme);
       }
     }
 
@@ -104,46 +106,46 @@ namespace ZallaLor.Client.UserControls.ViewModels.Connectors.Connections
       // CanExecute is only re-queried when the command infrastructure asks, so buttons follow
       // SelectedConnector and SelectedConnections only after a requery.
       _addConnectionCommand =
-        new simpleCommand<object>
+        new DelegateCommand
         (AddConnection,
         (o) =>
         SelectedConnector != null);
 
       // Edit needs exactly one selected row; with two or more rows the command stays disabled.
       _editConnectionCommand =
-        new simpleCommand<object>
+        new DelegateCommand
           (EditConnection,
             (o) =>
             SelectedConnections.Count == 1);
 
       _deleteConnectionCommand =
-        new simpleCommand<object>
+        new DelegateCommand
           (DeleteConnections,
             (o) => SelectedConnections.Any());
 
       ClearSearchStringCommand =
-        new simpleCommand<object>
+        new DelegateCommand
         (ClearSearchString, (o) =>
           !string.IsNullOrEmpty(SearchString)
         );
 
       _disableSelectedConnectionsCommand =
-        new simpleCommand<object>
+        new DelegateCommand
         (DisableSelectedItems, (o) => CanDisableSelectedConnectionsExecute()
       );
       _enableSelectedConnectionsCommand =
-        new simpleCommand<object>
+        new DelegateCommand
         (EnableSelected, (o) => CanEnableSelectedConnectionsExecute()
       );
 
       // Reloading connector types goes through the async handler, unlike the other commands, and
       // has no CanExecute guard.
       _reloadConnectionTypesCommand =
-        new AsyncCommandHandler<object>
+        new DelegateCommand
           (ReloadConnectionTypes);
 
       _reloadConnectionsCommand =
-        new simpleCommand<object>
+        new DelegateCommand
           (ReloadConnections,
           (o) => SelectedConnector != null);
 
@@ -164,7 +166,7 @@ namespace ZallaLor.Client.UserControls.ViewModels.Connectors.Connections
     {
       if (SelectedConnections.Any())
       {
-        return SelectedConnections.OfType<UiConnectorConnection>().Any(u => !u.Enabled);
+        return SelectedConnections.OfType<UiConnectorConnection>().Any(u => !u.IsActive);
       }
       return false;
     }
@@ -173,7 +175,7 @@ namespace ZallaLor.Client.UserControls.ViewModels.Connectors.Connections
     {
       if (SelectedConnections.Any())
       {
-        return SelectedConnections.OfType<UiConnectorConnection>().Any(u => u.Enabled);
+        return SelectedConnections.OfType<UiConnectorConnection>().Any(u => u.IsActive);
       }
       return false;
     }
@@ -195,9 +197,9 @@ namespace ZallaLor.Client.UserControls.ViewModels.Connectors.Connections
     private void LoadConnectors(IConnectorsContainer connectorsContainer)
     {
       _connectors.Clear();
-      foreach (UiConnector connector in connectorsContainer.Connectors
-        .Where(connector => (connector.ConnectorWrapper as Qualeto.Types.IQualetoConnections) != null)
-        .Select(connector => new UiConnector(connector, connector.ConnectorWrapper as Qualeto.Types.IQualetoConnections)))
+      foreach (UiConnector connector in connectorsContainer.Connectors.Values
+        .Where(connector => (connector.Connector as Qualeto.Types.IQualetoConnections) != null)
+        .Select(connector => new UiConnector(connector, connector.Connector as Qualeto.Types.IQualetoConnections)))
 
         _connectors.Add(connector);
     }
@@ -321,10 +323,10 @@ namespace ZallaLor.Client.UserControls.ViewModels.Connectors.Connections
 
         // The connector name must parse as a Guid, or the Guid constructor throws and the catch
         // below logs it; the new connection is added before the editor opens.
-        var connection = _connectorConnections.Add(new SqlConnectorConnection
+        var connection = _connectorConnections.AddConnection(new SqlConnectorConnection
         {
-          ConnectorId = new Guid(connector.ConnectorWrapper.ConnectorName),
-          ConnectionName = GetUniqueConnectionName(_newConnectionPrefix)
+          ConnectorId = new Guid(connector.ConnectorWrapper.Guid),
+          Name = GetUniqueConnectionName(_newConnectionPrefix)
         });
 
         System.Diagnostics.Debug.Assert(connection != null, "connection != null");
@@ -335,7 +337,7 @@ namespace ZallaLor.Client.UserControls.ViewModels.Connectors.Connections
         // added is removed again.
         if (!result.GetValueOrDefault() || !result.Value)
         {
-          _connectorConnections.Remove(connection);
+          _connectorConnections.RemoveConnection(connection);
           return;
         }
 
@@ -345,8 +347,8 @@ namespace ZallaLor.Client.UserControls.ViewModels.Connectors.Connections
       }
       catch (Exception exception)
       {
-        Logger.LogException(exception);
-        LogService.LogExceptionTs(Resources.RESOURCE_MANAGER.GetCsString("CONNECTIONS"), exception);
+        Logger.Error(exception);
+        Logger2.LogError(Resources.RESOURCE_MANAGER.GetCsString("CONNECTIONS"), exception.Message, null, exception);
       }
     }
 
@@ -377,8 +379,8 @@ namespace ZallaLor.Client.UserControls.ViewModels.Connectors.Connections
       }
       catch (Exception exception)
       {
-        Logger.LogException(exception);
-        LogService.LogExceptionTs(Resources.RESOURCE_MANAGER.GetCsString("CONNECTIONS"), exception);
+        Logger.Error(exception);
+        Logger2.LogError(Resources.RESOURCE_MANAGER.GetCsString("CONNECTIONS"), exception.Message, null, exception);
       }
     }
 
@@ -398,7 +400,7 @@ namespace ZallaLor.Client.UserControls.ViewModels.Connectors.Connections
 
       // Match rule: the connector id as text must start with the connector name, compared
       // case-insensitively; a mere substring further in does not match.
-      foreach (var c in _connectorConnections.Where(c => c.GetConnectorId().ToString().IndexOf(uiConnector.ConnectorWrapper.ConnectorName, StringComparison.InvariantCultureIgnoreCase) == 0))
+      foreach (var c in _connectorConnections.Where(c => c.ConnectorId.ToString().IndexOf(uiConnector.ConnectorWrapper.Guid.Trim('{', '}'), StringComparison.InvariantCultureIgnoreCase) == 0))
       {
         _connections.Add(new UiConnectorConnection(uiConnector, c));
       }
@@ -430,7 +432,7 @@ namespace ZallaLor.Client.UserControls.ViewModels.Connectors.Connections
       // being looped over.
       foreach (var selectedConnection in SelectedConnections.OfType<UiConnectorConnection>().ToList())
       {
-        _connectorConnections.Remove(selectedConnection.Connection);
+        _connectorConnections.RemoveConnection(selectedConnection.Connection);
       }
 
       try
@@ -469,7 +471,7 @@ namespace ZallaLor.Client.UserControls.ViewModels.Connectors.Connections
     {
       // With no existing name starting with the prefix, the name is the prefix plus the resource
       // "INDEX_1".
-      if (_connectorConnections.All(g => !g.GetConnectionName().StartsWith(prefix)))
+      if (_connectorConnections.All(g => !g.Name.StartsWith(prefix)))
       {
         return prefix + Resources.RESOURCE_MANAGER.GetCsString("INDEX_1");
       }
@@ -478,7 +480,7 @@ namespace ZallaLor.Client.UserControls.ViewModels.Connectors.Connections
       string newName;
       do
         newName = string.Format(Resources.RESOURCE_MANAGER.GetCsString("NAME_INDEX"), prefix, i++);
-      while (!_connectorConnections.All(g => g.GetConnectionName().IndexOf(newName, StringComparison.InvariantCultureIgnoreCase) != 0));
+      while (!_connectorConnections.All(g => g.Name.IndexOf(newName, StringComparison.InvariantCultureIgnoreCase) != 0));
       return newName;
     }
 

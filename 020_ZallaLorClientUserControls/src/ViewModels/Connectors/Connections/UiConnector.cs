@@ -1,3 +1,4 @@
+using ZallaLor.Client.Ui.Common.ViewModels;
 using System;
 using Qualeto.Connectors;
 using Qualeto.Types;
@@ -28,8 +29,8 @@ namespace ZallaLor.Client.UserControls.ViewModels.Connectors.Connections
       _connectorWrapper = connectorWrapper;
       _connections = connections;
       // The lowercased name is taken once here; LoadConnections compares against
-      // ConnectorWrapper.ConnectorName ignoring case, so both agree.
-      Name = _connectorWrapper.ConnectorName.ToLower();
+      // ConnectorWrapper.Guid ignoring case, so both agree.
+      Name = _connectorWrapper.Guid.ToLower();
     }
 
     public IQualetoConnectorWrapper ConnectorWrapper

@@ -1,3 +1,4 @@
+using ZallaLor.Client.Ui.Common.ViewModels;
 using System.Runtime.CompilerServices;
 using Qualeto.Settings.Interfaces;
 
