@@ -236,6 +236,9 @@ namespace ZallaLor.Client.UserControls.Helpers
 
         public DocType DocType { get; set; }
 
+        /// <summary>The picture file, for a document the camera took.</summary>
+        public string Photo { get; set; }
+
         // How an export (Word, Excel, text) reads the document.
         public bool IsAsync { get; set; } = true;
         public bool UsePageNumbers { get; set; } = true;
@@ -310,17 +313,21 @@ namespace ZallaLor.Client.UserControls.Helpers
         /// <summary>Turns every page thumbnail by angle degrees counter-clockwise.</summary>
         public void RotateAllThumbnails(int angle)
         {
-            TransformThumbnails(new RotateTransform(-angle));
+            TransformThumbnails(new RotateTransform(-angle), page => page.RotateFlipImage(angle, false));
         }
 
         /// <summary>Mirrors every page thumbnail: "vertical" top to bottom, otherwise left to right.</summary>
         public void FlipAllThumbnails(string attribute)
         {
-            TransformThumbnails(string.Equals(attribute, "vertical", StringComparison.OrdinalIgnoreCase) ? new ScaleTransform(1, -1) : new ScaleTransform(-1, 1));
+            var vertical = string.Equals(attribute, "vertical", StringComparison.OrdinalIgnoreCase);
+            TransformThumbnails(vertical ? new ScaleTransform(1, -1) : new ScaleTransform(-1, 1), page => page.RotateFlipImage(vertical ? 180 : 0, true));
         }
 
-        private void TransformThumbnails(System.Windows.Media.Transform transform)
+        // Each thumbnail shown turned at once; the page itself gets the edit in its history (made when it is shown large).
+        private void TransformThumbnails(System.Windows.Media.Transform transform, Func<Bitmap, Bitmap> edit)
         {
+            foreach (var page in Thumbnails)
+                page.ActionHistory.Add(edit);
             foreach (var page in Thumbnails.Where(t => t.Thumbnail is System.Windows.Media.Imaging.BitmapSource))
             {
                 var turned = new System.Windows.Media.Imaging.TransformedBitmap((System.Windows.Media.Imaging.BitmapSource)page.Thumbnail, transform);

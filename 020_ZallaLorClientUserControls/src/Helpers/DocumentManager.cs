@@ -107,6 +107,8 @@ namespace ZallaLor.Client.UserControls.Helpers
         public Document AddDocument(string fileName, FileSource fileSource, bool mustBeUploaded, int thumbnailScale)
         {
             var document = AddDocument(fileName, thumbnailScale);
+            if (fileSource == FileSource.Camera)
+                document.Photo = fileName;
             _fileRepository.Add(fileName, fileSource, mustBeUploaded);
             return document;
         }

@@ -27,6 +27,9 @@ namespace ZallaLor.Client.UserControls.ViewModels
         {
         }
 
+        /// <summary>The edits made on the page that its data does not hold yet.</summary>
+        public ImageActionHistory ActionHistory { get; } = new ImageActionHistory();
+
         public int DisplayPageNumber { get; set; }
 
         public int OriginalDocumentPageNumber { get; set; }
