@@ -243,13 +243,34 @@ namespace ZallaLor.Client.UserControls.Helpers
         public bool IsAsync { get; set; } = true;
         public bool UsePageNumbers { get; set; } = true;
 
+        /// <summary>The connector provider that refused the document, when one did.</summary>
+        public object RejectedRenmeNexProvider { get; set; }
+
         /// <summary>The annotations (signature, stamp, mask, ...) standing on the document.</summary>
         public List<IToolboxItem> AnnotationsToolboxCollection { get; } = new List<IToolboxItem>();
 
         public string OriginalExtension => System.IO.Path.GetExtension(Path);
 
-        /// <summary>The first page as a bitmap (the caller owns it).</summary>
-        public Bitmap ImageBitmap => GetBitmapImageAsync(1).GetAwaiter().GetResult();
+        private bool _imageProcessing;
+
+        /// <summary>Whether ImageBitmap gives the page as the engine makes it with the workspace's settings (processing, masks).</summary>
+        public void ModifyDocument(bool imageProcessing)
+        {
+            _imageProcessing = imageProcessing;
+        }
+
+        /// <summary>The first page as a bitmap (the caller owns it), processed when ModifyDocument asked for it.</summary>
+        public Bitmap ImageBitmap
+        {
+            get
+            {
+                var page = GetBitmapImageAsync(1).GetAwaiter().GetResult();
+                if (!_imageProcessing || !Braravik.Engine.Standard.DocumentProcessor.TestRedaction(page, out var processed, true, DesktopClientMainViewModel._configure))
+                    return page;
+                page.Dispose();
+                return processed;
+            }
+        }
 
         private (bool IsPdf, Stream File)? _loadedDocumentInformation;
 

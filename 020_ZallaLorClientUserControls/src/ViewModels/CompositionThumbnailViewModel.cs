@@ -50,7 +50,9 @@ namespace ZallaLor.Client.UserControls.ViewModels
             BlankPageIsDeletable = source.BlankPageIsDeletable;
             Caption = source.Caption;
             Thumbnail = source.Thumbnail;
-            RawData = source.RawData;
+            // A page made in the workspace holds its image only in RawData; a document page reads its own.
+            if (source.Document == null)
+                RawData = source.RawData;
             Rotation = source.Rotation;
             FlipX = source.FlipX;
             ImageProcessingChain.AddRange(source.ImageProcessingChain);

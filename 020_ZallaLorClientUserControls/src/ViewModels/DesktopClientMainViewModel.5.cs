@@ -300,7 +300,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
             var _uploadScreen2 = IoC.Get<UploadDocumentsViewModel>();
             // The upload screen receives a copy of the documents list, so changes the caller makes
             // to its list afterwards do not reach the screen.
-            _uploadScreen2.DocumentsViewSource.Document = documents.ToList();
+            documents.ToList().ForEach(d => _uploadScreen2.AddDocument(d, metadata));
             NavigateToSource(_uploadScreen2);
 
             await _uploadScreen2.Handle(message);
