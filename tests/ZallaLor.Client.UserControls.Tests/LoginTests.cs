@@ -38,7 +38,9 @@ namespace ZallaLor.Client.UserControls.Tests
             }
             finally
             {
-                Directory.Delete(folder, true);
+                // Mono keeps the machine store where the process first opened HKLM: when another test was first, nothing lands here.
+                if (Directory.Exists(folder))
+                    Directory.Delete(folder, true);
             }
         }
 
