@@ -29,11 +29,6 @@ namespace ZallaLor.Client.UserControls.ViewModels
         private Bitmap _modifiedBitmap;
         private Bitmap _thumbnailBitmap;
 
-        /// <summary>A page made in the workspace (a splitter), with no document.</summary>
-        public CompositionThumbnailViewModel()
-        {
-        }
-
         public CompositionThumbnailViewModel(Document document, int pageNumber, int thumbnailHeight, IEventAggregator eventAggregator, int displayPageNumber)
             : base(document, pageNumber, thumbnailHeight, eventAggregator)
         {
@@ -168,9 +163,10 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
         public bool CanFlip => CanRotateCw;
 
+        /// <summary>Turns the page as shown; on a mirrored page that is the other way round on the unmirrored image.</summary>
         public void Rotate(int angle)
         {
-            Rotation = ((Rotation + angle) % 360 + 360) % 360;
+            Rotation = ((Rotation + (FlipX ? -angle : angle)) % 360 + 360) % 360;
             Rebuild();
         }
 
@@ -212,7 +208,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                 {
                     using (var stream = new MemoryStream(RawData))
                     using (var read = new Bitmap(stream))
-                        _fullImageBitmap = new Bitmap(read);
+                        _fullImageBitmap = CopyOf(read);
                 }
                 return _fullImageBitmap;
             }
@@ -225,7 +221,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
             set
             {
                 _modifiedBitmap?.Dispose();
-                _modifiedBitmap = value == null ? null : new Bitmap(value);
+                _modifiedBitmap = value == null ? null : CopyOf(value);
                 if (_modifiedBitmap != null)
                     CreateThumbnailBitmap(_modifiedBitmap);
             }
@@ -237,9 +233,12 @@ namespace ZallaLor.Client.UserControls.ViewModels
             get
             {
                 var shown = ModifiedBitmap ?? FullImageBitmap;
-                return shown == null ? null : new Bitmap(shown);
+                return shown == null ? null : CopyOf(shown);
             }
         }
+
+        // A copy in the same pixel format (a black-and-white page stays 1 bit).
+        private static Bitmap CopyOf(Bitmap bitmap) => bitmap.Clone(new Rectangle(0, 0, bitmap.Width, bitmap.Height), bitmap.PixelFormat);
 
         public string ImagePath => Document?.Path;
 
@@ -259,7 +258,8 @@ namespace ZallaLor.Client.UserControls.ViewModels
         {
             if (source == null)
                 return;
-            Thumbnail = source.CreateImageSource((int)Width, (int)Height);
+            // At the thumbnail's height, the width following the image (a turned page is wider).
+            Thumbnail = source.CreateImageSource((int)(Height * source.Width / source.Height), (int)Height);
             LoadState = ThumbnailLoadState.Loaded;
         }
 

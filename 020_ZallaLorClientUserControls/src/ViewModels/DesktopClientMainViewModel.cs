@@ -931,7 +931,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
             {
                 var index = CompositionThumbnails.IndexOf(thumbnailVM);
 
-                CompositionThumbnails.Insert(index, new CompositionThumbnailViewModel { CompositionAction = CompositionActionType.InsertSplitter, Caption = Common.Constants.SplitterPageCaption });
+                CompositionThumbnails.Insert(index, new CompositionThumbnailViewModel(null, index + 1, 47 * _thumbnailScale, _eventAggregator, index + 1) { CompositionAction = CompositionActionType.InsertSplitter, Caption = Common.Constants.SplitterPageCaption });
             }
 
             LogUtility.Info($"After InsertSplitterPage COunter{DateTime.Now}");
