@@ -47,7 +47,7 @@ namespace ZallaLor.Client.UserControls.Events
         /// <summary>The compositions (by token) this upload finished.</summary>
         public List<System.Guid> Compositions => new List<System.Guid> { tokenGuid };
 
-        /// <summary>No composition failed and every document arrived.</summary>
-        public bool Successful => !isCompositionFailed && (documents == null || documents.TrueForAll(d => d.Status == DocumentUploadState.Uploaded));
+        /// <summary>No composition and no document failed.</summary>
+        public bool Successful => !isCompositionFailed && (documents == null || documents.TrueForAll(d => d.UploadState != ZallaLor.Ui.Common.Types.ProgressState.Failed));
     }
 }
