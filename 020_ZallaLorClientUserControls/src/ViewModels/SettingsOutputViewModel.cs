@@ -149,7 +149,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
         private void CreateConnectionControl(IOutputSettings outputSettings, IConnectorConnections connections)
         {
-            _connectionContent = new InstanceNameConnectorSettingsControl(connections);
+            _connectionContent = new InstanceNameConnectorSettingsControl(outputSettings.ConnectorsContainer, connections);
             ConnectionContent = _connectionContent;
         }
 

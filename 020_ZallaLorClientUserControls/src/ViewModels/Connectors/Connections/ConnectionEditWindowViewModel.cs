@@ -1,5 +1,6 @@
 using ZallaLor.Client.Ui.Common.ViewModels;
 using Qualeto.Settings.Interfaces;
+using Qualeto.Settings.Sql;
 using Qualeto.Types;
 using Qualeto.Types.Connections;
 using NLog;
@@ -53,26 +54,46 @@ namespace ZallaLor.Client.UserControls.ViewModels.Connectors.Connections
       {
         LoadProperties();
         // Runs only after all properties load; an exception in LoadProperties skips it.
-        Exceptions.SetInformation(this);
+        SetInformation();
       }
       catch (Exception exc)
       {
-        Logger.Error(Exceptions.ToCompleteString(exc));
-        Logger2.LogError(Owner, Exceptions.ToCompleteString(exc), null, null);
+        Logger.Error(exc.GetFullExceptionDetails());
+        Logger2.LogError(Owner, exc.GetFullExceptionDetails(), null, null);
       }
+    }
+
+    /// <summary>
+    /// Shows the connection's own values (its status as IsActive, name, description, most connections) for
+    /// editing; Save writes them back.
+    /// </summary>
+    private void SetInformation()
+    {
+      IsActive = _connectorConnection.Status ?? false;
+      Name = _connectorConnection.Name;
+      Description = _connectorConnection.Description;
+      MaxConnections = _connectorConnection.MaxConnections;
+    }
+
+    /// <summary>
+    /// The sign-in window of an OAuth2 property has closed with a token: the edit window comes back to the front.
+    /// </summary>
+    public void EndTrimWindow()
+    {
+      Owner?.Activate();
     }
 
     private void LoadProperties()
     {
       // Cleared first so calling this again rebuilds the grid rather than appending duplicates.
       ConnectionProperties.Clear();
-      var propertyDefinitions = _connections.GetPropertyDefinitions(_connectorConnection);
+      var propertyDefinitions = _connections.GetConnectionPropertyDefinitions(_connectorConnection);
       // A null or empty definition list leaves the grid empty; no error is raised.
       if ((propertyDefinitions == null) ||!propertyDefinitions.Any()) return;
       foreach (var propertyDefinition in propertyDefinitions)
       {
         var item = new ConnectionPropertyViewModel(Owner, this, propertyDefinition, _connectorConnection);
-        switch (GetConnectorPropertyType(propertyDefinition))
+        switch (PropertyHelper.GetPropertyType(propertyDefinition))
         {
           case PropertyType.String:
             // Resolution order is stored value, then the definition's default, then an empty
@@ -89,17 +110,17 @@ namespace ZallaLor.Client.UserControls.ViewModels.Connectors.Connections
             // grid with only the properties loaded so far.
             item.BoolValue = (bool)(valueBool ?? ((IPropertyDefinition<bool?>)propertyDefinition).DefaultValue);
             break;
-          case PropertyType.IntegerString:
+          case PropertyType.Integer:
             int? valueInt = _connections.GetConnectionPropertyValue<int?>(_connectorConnection, propertyDefinition);
             // Same rule as the Boolean case: a missing stored value and a missing default make
             // this cast throw, ending LoadProperties at this property.
-            item.IntegerValue = (int)(valueInt ?? ((IPropertyDefinition<int?>)propertyDefinition).DefaultValue);
+            item.IntValue = (int)(valueInt ?? ((IPropertyDefinition<int?>)propertyDefinition).DefaultValue);
             break;
-          case PropertyType.CredentialString:
-            item.CredentialStringValue = _connections.GetConnectionPropertyValue<NetworkCredential>(_connectorConnection, propertyDefinition) ?? ((IPropertyDefinition<NetworkCredential>)propertyDefinition).DefaultValue ?? new NetworkCredential();
+          case PropertyType.Credential:
+            item.NetworkCredential = _connections.GetConnectionPropertyValue<NetworkCredential>(_connectorConnection, propertyDefinition) ?? ((IPropertyDefinition<NetworkCredential>)propertyDefinition).DefaultValue ?? new NetworkCredential();
             break;
-          case PropertyType.OAuth2Credentials:
-            item.OAuth2Value = _connections.GetConnectionPropertyValue<OAuth2Parameters>(_connectorConnection, propertyDefinition) ?? ((IPropertyDefinition<OAuth2Parameters>)propertyDefinition).DefaultValue ?? new OAuth2Parameters();
+          case PropertyType.OAuth2:
+            item.OAuth2Parameters = _connections.GetConnectionPropertyValue<OAuth2Parameters>(_connectorConnection, propertyDefinition) ?? ((IPropertyDefinition<OAuth2Parameters>)propertyDefinition).DefaultValue ?? new OAuth2Parameters();
             break;
         }
         ConnectionProperties.Add(item);
@@ -119,12 +140,12 @@ namespace ZallaLor.Client.UserControls.ViewModels.Connectors.Connections
         {
           return false;
         }
-        _connectorConnection.IsActive = IsActive;
+        _connectorConnection.Status = IsActive;
         _connectorConnection.Name = Name;
         _connectorConnection.Description = Description;
         _connectorConnection.MaxConnections = MaxConnections;
 
-        if (!_connections.Modify(_connectorConnection))
+        if (!_connections.Save(false))
         {
           return false;
         }
@@ -135,13 +156,13 @@ namespace ZallaLor.Client.UserControls.ViewModels.Connectors.Connections
         // Only the first server-side validation message is shown. First throws if the exception
         // carries an empty list, and that throw escapes this catch, since a later catch clause
         // does not handle exceptions thrown inside an earlier one.
-        MessageBox.Show(ex.ValidationErrors.Select(x => x.ErrorMessage).First());
+        MessageBox.Show(ex.ValidationErrors.Errors.Select(x => x.ErrorMessage).First());
         return false;
       }
       catch (Exception exc)
       {
-        Logger.Error(Exceptions.ToCompleteString(exc));
-        Logger2.LogError(Owner, Exceptions.ToCompleteString(exc), null, null);
+        Logger.Error(exc.GetFullExceptionDetails());
+        Logger2.LogError(Owner, exc.GetFullExceptionDetails(), null, null);
         return false;
       }
     }
@@ -157,7 +178,7 @@ namespace ZallaLor.Client.UserControls.ViewModels.Connectors.Connections
         IConnectionProperty property = null;
         // Each definition is matched by type; a definition whose type falls outside these cases is
         // skipped and never saved.
-        switch (GetConnectorPropertyType(vmProperty.PropertyDefintion))
+        switch (PropertyHelper.GetPropertyType(vmProperty.PropertyDefintion))
         {
           case PropertyType.String:
             property = GetStringProperty(vmProperty);
@@ -168,26 +189,26 @@ namespace ZallaLor.Client.UserControls.ViewModels.Connectors.Connections
           case PropertyType.Boolean:
             property = GetBoolProperty(vmProperty);
             break;
-          case PropertyType.IntegerString:
+          case PropertyType.Integer:
             property = GetIntegerStringProperty(vmProperty);
             break;
-          case PropertyType.CredentialString:
+          case PropertyType.Credential:
             property = GetCredentialStringProperty(vmProperty);
             break;
-          case PropertyType.OAuth2Credentials:
+          case PropertyType.OAuth2:
             property = GetOAuth2Property(vmProperty);
             break;
         }
         if (property != null)
         {
-          property.Save();
+          SqlConnectorConnections.SetConnectionProperty(property);
         }
       }
     }
 
     private IConnectionProperty GetOAuth2Property(ConnectionPropertyViewModel vmProperty)
     {
-      return GetConnectionProperty(vmProperty.PropertyDefintion as IPropertyDefinition<OAuth2Parameters>, vmProperty.OAuth2Value, () => _connectorConnection.CreateOAuth2Property(vmProperty.PropertyDefintion.PropertyName, vmProperty.OAuth2Value));
+      return GetConnectionProperty(vmProperty.PropertyDefintion as IPropertyDefinition<OAuth2Parameters>, vmProperty.OAuth2Parameters, () => new SqlOAuth2ConnectionProperty(_connectorConnection, vmProperty.PropertyDefintion.Id, vmProperty.OAuth2Parameters));
     }
 
     /// <summary>
@@ -204,27 +225,27 @@ namespace ZallaLor.Client.UserControls.ViewModels.Connectors.Connections
 
     private IConnectionProperty GetStringProperty(ConnectionPropertyViewModel vmProperty)
     {
-      return GetConnectionProperty(vmProperty.PropertyDefintion as IPropertyDefinition<string>, vmProperty.StringValue, () => _connectorConnection.CreateStringProperty(vmProperty.PropertyDefintion.PropertyName, vmProperty.StringValue));
+      return GetConnectionProperty(vmProperty.PropertyDefintion as IPropertyDefinition<string>, vmProperty.StringValue, () => new SqlStringConnectionProperty(_connectorConnection, vmProperty.PropertyDefintion.Id, vmProperty.StringValue));
     }
 
     private IConnectionProperty GetBoolProperty(ConnectionPropertyViewModel vmProperty)
     {
-      return GetConnectionProperty(vmProperty.PropertyDefintion as IPropertyDefinition<bool?>, vmProperty.BoolValue, () => _connectorConnection.CreateBoolProperty(vmProperty.PropertyDefintion.PropertyName, vmProperty.BoolValue));
+      return GetConnectionProperty(vmProperty.PropertyDefintion as IPropertyDefinition<bool?>, vmProperty.BoolValue, () => new SqlBooleanConnectionProperty(_connectorConnection, vmProperty.PropertyDefintion.Id, vmProperty.BoolValue));
     }
 
     private IConnectionProperty GetConnectionStringProperty(ConnectionPropertyViewModel vmProperty)
     {
-      return GetConnectionProperty(vmProperty.PropertyDefintion as IPropertyDefinition<ConnectionString>, vmProperty.ConnectionStringValue, () => _connectorConnection.CreateConnectionStringProperty(vmProperty.PropertyDefintion.PropertyName, vmProperty.ConnectionStringValue));
+      return GetConnectionProperty(vmProperty.PropertyDefintion as IPropertyDefinition<ConnectionString>, vmProperty.ConnectionStringValue, () => new SqlConnectionStringConnectionProperty(_connectorConnection, vmProperty.PropertyDefintion.Id, vmProperty.ConnectionStringValue));
     }
 
     private IConnectionProperty GetIntegerStringProperty(ConnectionPropertyViewModel vmProperty)
     {
-      return GetConnectionProperty(vmProperty.PropertyDefintion as IPropertyDefinition<int?>, vmProperty.IntegerValue, () => _connectorConnection.CreateIntegerStringProperty(vmProperty.PropertyDefintion.PropertyName, vmProperty.IntegerValue));
+      return GetConnectionProperty(vmProperty.PropertyDefintion as IPropertyDefinition<int?>, vmProperty.IntValue, () => new SqlIntegerConnectionProperty(_connectorConnection, vmProperty.PropertyDefintion.Id, vmProperty.IntValue));
     }
 
     private IConnectionProperty GetCredentialStringProperty(ConnectionPropertyViewModel vmProperty)
     {
-      return GetConnectionProperty(vmProperty.PropertyDefintion as IPropertyDefinition<NetworkCredential>, vmProperty.CredentialStringValue, () => _connectorConnection.CreateCredentialStringProperty(vmProperty.PropertyDefintion.PropertyName, vmProperty.CredentialStringValue));
+      return GetConnectionProperty(vmProperty.PropertyDefintion as IPropertyDefinition<NetworkCredential>, vmProperty.NetworkCredential, () => new SqlCredentialConnectionProperty(_connectorConnection, vmProperty.PropertyDefintion.Id, vmProperty.NetworkCredential));
     }
 
     /// <summary>

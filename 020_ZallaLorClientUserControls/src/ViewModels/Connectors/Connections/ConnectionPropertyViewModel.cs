@@ -121,11 +121,11 @@ namespace ZallaLor.Client.UserControls.ViewModels.Connectors.Connections
                 return string.Empty;
             }
 
-            byte[] connectorDefinitionId = _connectorConnection.FindBaseAncestor().ConnectorDefinitionId.ToByteArray();
-            byte[] connectorConnectionId = _connectorConnection.Id.ToByteArray();
+            byte[] connectorDefinitionId = _connectorConnection.ConnectorId.ToByteArray();
+            byte[] connectorConnectionId = _connectorConnection.ConnectionId.ToByteArray();
             byte[] connectionPropertyDefinitionId = oAuth2PropertyDefinition.Id.ToByteArray();
             Qualeto.Types.Connections.OAuth2Parameters oAuth2Parameters = OAuth2Parameters;
-            byte[] connectionPropertyId = oAuth2PropertyDefinition.ConnectionPropertyId.ToByteArray();
+            byte[] connectionPropertyId = oAuth2PropertyDefinition.RefreshTokenPropertyId.ToByteArray();
             // This fixed id is part of the state and sits in fifth position, so it must not be
             // changed or moved.
             byte[] inputPropertyDefinitionId = System.Guid.Parse("A37FDA45-C119-47C2-BE25-A8795FAE9A2F").ToByteArray();
@@ -140,7 +140,7 @@ namespace ZallaLor.Client.UserControls.ViewModels.Connectors.Connections
                 return null;
             }
             // Parameters are joined into the query string as they are.
-            return oAuth2Parameters.AuthorizationUrl + "?response_type=code&client_id=" + oAuth2PropertyDefinition.ClientId + "&redirect_uri=" + oAuth2Parameters.RedirectUri + "&state=" + state;
+            return oAuth2Parameters.AuthorizationEndpoint + "?response_type=code&client_id=" + oAuth2Parameters.ClientId + "&redirect_uri=" + oAuth2Parameters.RedirectUri + "&state=" + state;
 
         }
 
@@ -156,13 +156,13 @@ namespace ZallaLor.Client.UserControls.ViewModels.Connectors.Connections
             }
             // The authorized state is read from storage, not from this instance, so a token saved
             // in an earlier session still shows as Authorized.
-            var oAuth2Parameters = Qualeto.Settings.Sql.SqlConnectorConnections.GetConnectionProperty<string>(_connectorConnection.FindBaseAncestor(), oAuth2PropertyDefinition.ConnectionPropertyId);
-            var oAuth2ParametersValue = oAuth2Parameters?.GetStoredValue(_connectorConnection.Id, oAuth2PropertyDefinition.ConnectionPropertyId);
+            var oAuth2Parameters = Qualeto.Settings.Sql.SqlConnectorConnections.GetConnectionProperty<Qualeto.Types.Connections.OAuth2Parameters>(_connectorConnection.Id, oAuth2PropertyDefinition.RefreshTokenPropertyId);
+            var oAuth2ParametersValue = oAuth2Parameters?.GetValue(_connectorConnection.ConnectorId, oAuth2PropertyDefinition.RefreshTokenPropertyId)?.AccessToken;
             if (oAuth2ParametersValue == null)
             {
-                // With nothing stored, the AUTHORIZED_NOT setting string decides. If it is
+                // With nothing stored, the AUTHORIZED_NOT resource string decides. If it is
                 // non-empty, the button shows Authorized.
-                oAuth2ParametersValue = Qualeto.Settings.ApplicationConstants.SettingsString(_connectorConnection.FindBaseAncestor(), "AUTHORIZED_NOT");
+                oAuth2ParametersValue = Resources.RESOURCE_MANAGER.GetCsString("AUTHORIZED_NOT");
             }
             // This only ever sets IsAuth to true and never clears it.
             if (!string.IsNullOrEmpty(oAuth2ParametersValue)) IsAuth = true;
@@ -196,7 +196,7 @@ namespace ZallaLor.Client.UserControls.ViewModels.Connectors.Connections
                     return;
                 }
                 // Expected to return the code the user obtained at the authorization URL.
-                AuthCode = Owner.RequestDataFromOAuth2(authenticationRequest);
+                AuthCode = HttpUtility.ParseQueryString(new Uri(ZallaLor.Client.UserControls.Helpers.CommonFunctions.GetAccessToken(Owner, authenticationRequest)).Query)["code"];
                 Dictionary<string, string> dict = new Dictionary<string, string>
                 {
                     { "grant_type", "authorization_code" },
@@ -241,16 +241,16 @@ namespace ZallaLor.Client.UserControls.ViewModels.Connectors.Connections
                 // been received.
                 _connectionEditWindowViewModel.EndTrimWindow();
 
-                var connectorDefinition = _connectorConnection.FindBaseAncestor();
-                // The token is stored as a connection property of the base ancestor connector,
-                // under the definition's ConnectionPropertyId. GetOAuth2AuthorizeButtonValue reads
+                var connectorDefinition = _connectorConnection;
+                // The token is stored as a connection property of the connection, under the
+                // definition's token property (RefreshTokenPropertyId). GetOAuth2AuthorizeButtonValue reads
                 // it back from that same place.
-                var accessTokenProperty = Qualeto.Settings.Sql.SqlConnectionProperty.Create(connectorDefinition, oAuth2PropertyDefinition.ConnectionPropertyId, Qualeto.Types.Connections.PropertyType.OAuth2Parameters, accessToken);
+                var accessTokenProperty = new Qualeto.Settings.Sql.SqlOAuth2ConnectionProperty(connectorDefinition, oAuth2PropertyDefinition.RefreshTokenPropertyId, new Qualeto.Types.Connections.OAuth2Parameters { AccessToken = accessToken }) { Type = Qualeto.Types.Connections.PropertyType.OAuth2TokenInfo };
 
-                Qualeto.Settings.Sql.SqlConnectorConnections.WriteConnectionProperty(accessTokenProperty);
+                Qualeto.Settings.Sql.SqlConnectorConnections.SetConnectionProperty(accessTokenProperty);
 
                 // Makes the button text re-read the stored value it has just written.
-                UpdateValue(this, nameof(IsAuthText));
+                OnPropertyChanged(nameof(IsAuthText));
 
                 IsAuth = true;
             }
@@ -276,15 +276,15 @@ namespace ZallaLor.Client.UserControls.ViewModels.Connectors.Connections
             Description = _propertyDefinition?.Description;
             // A missing definition is treated as OAuth2Parameters, so the parameterless view model
             // shows the OAuth2 section.
-            PropertyType = _propertyDefinition?.PropertyType ?? Qualeto.Types.Connections.PropertyType.OAuth2Parameters;
+            PropertyType = _propertyDefinition?.Type ?? Qualeto.Types.Connections.PropertyType.OAuth2;
             IsExpanded = true;
-            IsNetworkCredential = PropertyType == Qualeto.Types.Connections.PropertyType.NetworkCredentials;
+            IsNetworkCredential = PropertyType == Qualeto.Types.Connections.PropertyType.Credential;
             IsInteger = PropertyType == Qualeto.Types.Connections.PropertyType.Integer;
             IsBoolean = PropertyType == Qualeto.Types.Connections.PropertyType.Boolean;
             IsString = PropertyType == Qualeto.Types.Connections.PropertyType.String;
-            IsDbConnectionString = PropertyType == Qualeto.Types.Connections.PropertyType.DatabaseConnectionString;
-            IsOAuth2Parameters = PropertyType == Qualeto.Types.Connections.PropertyType.OAuth2Parameters;
-            IsCombobox = PropertyType == Qualeto.Types.Connections.PropertyType.Combobox;
+            IsDbConnectionString = PropertyType == Qualeto.Types.Connections.PropertyType.ConnectionString;
+            IsOAuth2Parameters = PropertyType == Qualeto.Types.Connections.PropertyType.OAuth2;
+            IsCombobox = PropertyType == Qualeto.Types.Connections.PropertyType.Picklist;
         }
 
         public bool IsExpanded { get => _isExpanded; set => this.SetNotifyingProperty(() => IsExpanded, ref _isExpanded, value); }
@@ -319,8 +319,8 @@ namespace ZallaLor.Client.UserControls.ViewModels.Connectors.Connections
 
                 // ConnectionString and Odbc are wrappers over this object, so the UI re-reads them
                 // when it is replaced.
-                UpdateValue(this, nameof(ConnectionString));
-                UpdateValue(this, nameof(Odbc));
+                OnPropertyChanged(nameof(ConnectionString));
+                OnPropertyChanged(nameof(Odbc));
             }
         }
 
@@ -348,7 +348,7 @@ namespace ZallaLor.Client.UserControls.ViewModels.Connectors.Connections
                 // value is never empty.
                 if (string.IsNullOrEmpty(value)) value = ApplicationSettingValues.OAuth2RedirectUri;
                 OAuth2Parameters.RedirectUri = value;
-                UpdateValue(this, nameof(RedirectUriCaption));
+                OnPropertyChanged(nameof(RedirectUriCaption));
             }
         }
 
@@ -385,9 +385,9 @@ namespace ZallaLor.Client.UserControls.ViewModels.Connectors.Connections
                 }
 
                 // Raised even when the value is null, so the radio buttons clear.
-                UpdateValue(this, nameof(IsAuthorizationCodeGrantType));
-                UpdateValue(this, nameof(IsClientCredentialsGrantType));
-                UpdateValue(this, nameof(IsNoneGrantType));
+                OnPropertyChanged(nameof(IsAuthorizationCodeGrantType));
+                OnPropertyChanged(nameof(IsClientCredentialsGrantType));
+                OnPropertyChanged(nameof(IsNoneGrantType));
             }
         }
 
@@ -413,23 +413,28 @@ namespace ZallaLor.Client.UserControls.ViewModels.Connectors.Connections
 
         public string ConnectionString
         {
-            get => ConnectionStringValue?.StringValue;
+            get => ConnectionStringValue?.Value;
             set
             {
                 // ConnectionStringValue must be set first, or this throws NullReferenceException.
-                ConnectionStringValue.StringValue = value;
+                ConnectionStringValue.Value = value;
 
-                UpdateValue(this, nameof(Odbc));
+                OnPropertyChanged(nameof(Odbc));
             }
         }
 
         public bool Odbc
         {
-            get => ConnectionStringValue != null ? ConnectionStringValue.Odbc : false;
+            get => ConnectionStringValue != null ? ConnectionStringValue.IsOdbc : false;
             // Like ConnectionString, this requires ConnectionStringValue to be set. It raises no
             // change notification of its own.
-            set => ConnectionStringValue.Odbc = value;
+            set => ConnectionStringValue.IsOdbc = value;
         }
+
+        /// <summary>
+        /// The definition the property is edited for; the edit window saves the row by it.
+        /// </summary>
+        public Qualeto.Types.Connections.IPropertyDefinition PropertyDefintion => _propertyDefinition;
 
         public string Name { get => _name; set => this.SetNotifyingProperty<string>(() => Name, ref _name, value); }
 
@@ -444,28 +449,28 @@ namespace ZallaLor.Client.UserControls.ViewModels.Connectors.Connections
 
             OAuth2Parameters.GrantType = grantType;
             // These captions are refreshed because the form's layout depends on the grant type.
-            UpdateValue(this, nameof(GrantTypeCaption));
-            UpdateValue(this, nameof(RedirectUriCaption));
-            UpdateValue(this, nameof(UserNameCaption));
+            OnPropertyChanged(nameof(GrantTypeCaption));
+            OnPropertyChanged(nameof(RedirectUriCaption));
+            OnPropertyChanged(nameof(UserNameCaption));
         }
 
         /// <summary>
-        /// Captions are looked up on every read from the settings store, by key.
+        /// Captions are looked up on every read from the resources, by key.
         /// </summary>
-        public string GrantTypeCaption => Qualeto.Settings.ApplicationConstants.SettingsString(Qualeto.Settings.Sql.SqlConnectorConnections.DbContext, "GRANT_TYPE");
-        public string GrantTypeNoneCaption => Qualeto.Settings.ApplicationConstants.SettingsString(Qualeto.Settings.Sql.SqlConnectorConnections.DbContext, "NONE");
-        public string GrantTypeClientCredentialsCaption => Qualeto.Settings.ApplicationConstants.SettingsString(Qualeto.Settings.Sql.SqlConnectorConnections.DbContext, "CLIENT_CREDENTIALS");
-        public string GrantTypeAuthorizationCodeCaption => Qualeto.Settings.ApplicationConstants.SettingsString(Qualeto.Settings.Sql.SqlConnectorConnections.DbContext, "AUTHORIZATION_CODE");
-        public string AuthorizationEndpointCaption => Qualeto.Settings.ApplicationConstants.SettingsString(Qualeto.Settings.Sql.SqlConnectorConnections.DbContext, "AUTHORIZATION_ENDPOINT");
-        public string TokenEndpointCaption => Qualeto.Settings.ApplicationConstants.SettingsString(Qualeto.Settings.Sql.SqlConnectorConnections.DbContext, "TOKEN_ENDPOINT");
-        public string ClientIdCaption => Qualeto.Settings.ApplicationConstants.SettingsString(Qualeto.Settings.Sql.SqlConnectorConnections.DbContext, "CLIENT_ID");
-        public string ClientSecretCaption => Qualeto.Settings.ApplicationConstants.SettingsString(Qualeto.Settings.Sql.SqlConnectorConnections.DbContext, "CLIENT_SECRET");
-        public string ResourceCaption => Qualeto.Settings.ApplicationConstants.SettingsString(Qualeto.Settings.Sql.SqlConnectorConnections.DbContext, "RESOURCE");
-        public string ScopeCaption => Qualeto.Settings.ApplicationConstants.SettingsString(Qualeto.Settings.Sql.SqlConnectorConnections.DbContext, "SCOPE");
-        public string RedirectUriCaption => Qualeto.Settings.ApplicationConstants.SettingsString(Qualeto.Settings.Sql.SqlConnectorConnections.DbContext, "REDIRECT_URI");
-        public string DomainCaption => Qualeto.Settings.ApplicationConstants.SettingsString(Qualeto.Settings.Sql.SqlConnectorConnections.DbContext, "DOMAIN");
-        public string UserNameCaption => Qualeto.Settings.ApplicationConstants.SettingsString(Qualeto.Settings.Sql.SqlConnectorConnections.DbContext, "USER_NAME");
-        public string PasswordCaption => Qualeto.Settings.ApplicationConstants.SettingsString(Qualeto.Settings.Sql.SqlConnectorConnections.DbContext, "PASSWORD");
+        public string GrantTypeCaption => Resources.RESOURCE_MANAGER.GetCsString("GRANT_TYPE");
+        public string GrantTypeNoneCaption => Resources.RESOURCE_MANAGER.GetCsString("NONE");
+        public string GrantTypeClientCredentialsCaption => Resources.RESOURCE_MANAGER.GetCsString("CLIENT_CREDENTIALS");
+        public string GrantTypeAuthorizationCodeCaption => Resources.RESOURCE_MANAGER.GetCsString("AUTHORIZATION_CODE");
+        public string AuthorizationEndpointCaption => Resources.RESOURCE_MANAGER.GetCsString("AUTHORIZATION_ENDPOINT");
+        public string TokenEndpointCaption => Resources.RESOURCE_MANAGER.GetCsString("TOKEN_ENDPOINT");
+        public string ClientIdCaption => Resources.RESOURCE_MANAGER.GetCsString("CLIENT_ID");
+        public string ClientSecretCaption => Resources.RESOURCE_MANAGER.GetCsString("CLIENT_SECRET");
+        public string ResourceCaption => Resources.RESOURCE_MANAGER.GetCsString("RESOURCE");
+        public string ScopeCaption => Resources.RESOURCE_MANAGER.GetCsString("SCOPE");
+        public string RedirectUriCaption => Resources.RESOURCE_MANAGER.GetCsString("REDIRECT_URI");
+        public string DomainCaption => Resources.RESOURCE_MANAGER.GetCsString("DOMAIN");
+        public string UserNameCaption => Resources.RESOURCE_MANAGER.GetCsString("USER_NAME");
+        public string PasswordCaption => Resources.RESOURCE_MANAGER.GetCsString("PASSWORD");
 
         public bool IsAuth
         {
@@ -475,17 +480,17 @@ namespace ZallaLor.Client.UserControls.ViewModels.Connectors.Connections
                 // Assigned without a change check. Only AuthCaption is notified, not IsAuth
                 // itself.
                 _isAuth = value;
-                UpdateValue(this, nameof(AuthCaption));
+                OnPropertyChanged(nameof(AuthCaption));
             }
         }
-        public string AuthCaption => Qualeto.Settings.ApplicationConstants.SettingsString(Qualeto.Settings.Sql.SqlConnectorConnections.DbContext, "AUTHORIZE");
+        public string AuthCaption => Resources.RESOURCE_MANAGER.GetCsString("AUTHORIZE");
 
         public string IsAuthText
         {
             get => GetOAuth2AuthorizeButtonValue();
             // The assigned value is ignored. Setting this only makes bindings re-read the stored
             // state.
-            set { UpdateValue(this, nameof(IsAuthText)); }
+            set { OnPropertyChanged(nameof(IsAuthText)); }
         }
 
         #endregion
