@@ -23,6 +23,18 @@ namespace ZallaLor.Client.UserControls.Views
             }
         }
 
+        /// <summary>
+        /// An ODBC connection string is built from the data sources the machine holds.
+        /// </summary>
+        private void OdbcBuilder_Click(object sender, RoutedEventArgs e)
+        {
+            var property = (ConnectionPropertyViewModel)((FrameworkElement)sender).DataContext;
+            if (new OdbcConnectionStringBuilderView(property) { Owner = this }.ShowDialog() == true)
+            {
+                property.OnPropertyChanged(nameof(ConnectionPropertyViewModel.ConnectionString));
+            }
+        }
+
         private void CredentialPassword_Loaded(object sender, RoutedEventArgs e)
         {
             var box = (PasswordBox)sender;
