@@ -177,11 +177,12 @@ namespace ZallaLor.Client.UserControls.ViewModels
                     {
                         var document = _documentManager.AddDocument(message.RepositoryFile.FileName, _thumbnailScale);
 
-                        // A document without a thumbnail is not listed yet; the early return also
-                        // skips the metadata update and the documents count event below.
+                        // A document without a thumbnail (no page read) is not listed; it leaves the manager and
+                        // the repository (the file stays on disk) so that adding the file again reads it afresh.
+                        // The early return also skips the metadata update and the documents count event below.
                         if (document.DocumentQualityThumbnail == null)
                         {
-                            _fileRepository.GenerateThumbnail(document.FileName);
+                            _documentManager.RemoveDocument(document);
                             return;
                         }
 

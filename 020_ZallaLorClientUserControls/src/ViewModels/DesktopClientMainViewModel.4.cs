@@ -824,7 +824,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                 UploadDocumentsViewModel uploadScreen = new UploadDocumentsViewModel(_eventAggregator, _webService);
                 foreach (var d in documents) uploadScreen.AddDocument(d, metadata);
                 await uploadScreen.StartUploadAsync(null, outputsettings, _documentManager, documents.ToList());
-                await uploadScreen.ExportDocuments();
+                ExportDocuments();
             }
         }
 
