@@ -97,6 +97,19 @@ namespace ZallaLor.Client.UserControls.Tests
             Assert.True(File.Exists(opened));
         }
 
+        [Fact]
+        public void A_name_that_only_starts_like_a_stored_one_is_a_file_of_its_own()
+        {
+            var longer = Write("report.pdf.txt");
+            var report = Write("report.pdf");
+            _repository.Add(longer, FileSource.Open, true);
+
+            Assert.Equal(report, _repository.Add(report, FileSource.Open, true).FileName);
+            _repository.Remove(report);
+
+            Assert.Equal(longer, Assert.Single(_repository.Files).FileName);
+        }
+
         public void Dispose()
         {
             Directory.Delete(_folder, true);

@@ -36,7 +36,7 @@ public class FileRepository : IFileRepository, IDisposable
     public IRepositoryFile Add(string fileName, FileSource source, bool mustBeUploaded)
     {
         IRepositoryFile repFile =
-            _files.SingleOrDefault(f => f.FileName.IndexOf(fileName, StringComparison.InvariantCultureIgnoreCase) == 0);
+            _files.SingleOrDefault(f => f.FileName.Equals(fileName, StringComparison.InvariantCultureIgnoreCase));
 
         if (repFile != null)
             return repFile;
@@ -55,7 +55,7 @@ public class FileRepository : IFileRepository, IDisposable
     public void Remove(string fileName)
     {
         IRepositoryFile repFile =
-            _files.SingleOrDefault(f => f.FileName.IndexOf(fileName, StringComparison.InvariantCultureIgnoreCase) == 0);
+            _files.SingleOrDefault(f => f.FileName.Equals(fileName, StringComparison.InvariantCultureIgnoreCase));
 
         if (repFile == null)
             return;
