@@ -1,6 +1,6 @@
 using System;
-using System.Configuration;
 using System.IO;
+using ZallaLor.Client.UserControls.Helpers;
 
 namespace ZallaLor.Client.Desktop
 {
@@ -18,11 +18,11 @@ namespace ZallaLor.Client.Desktop
         }
 
         /// <summary>
-        /// The culture name in the application settings (appSettings "UICulture"); null when none is set.
+        /// The culture name the Profiles settings page saved (AppLang.Culture, kept in Language.config).
         /// </summary>
         public static string GetCurrentUICulture()
         {
-            return ConfigurationManager.AppSettings["UICulture"];
+            return AppLang.Culture;
         }
     }
 }
