@@ -322,7 +322,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                     OnScreenCollapsed(null);
                     break;
                 default:
-                    targetMethod.Invoke(this, null);
+                    targetMethod.Invoke(this, new object[targetMethod.GetParameters().Length]);
                     break;
             }
         }
