@@ -20,6 +20,11 @@ namespace ZallaLor.Client.Desktop.Views
             SizeToContent = SizeToContent.WidthAndHeight;
             WindowStartupLocation = WindowStartupLocation.CenterScreen;
             Content = new TextBlock { Text = text, Margin = new Thickness(48, 32, 48, 32) };
+
+            // Neither the main window nor the active one, which the window manager takes as the shell's owner: WPF
+            // closes owned windows with their owner, and the splash closes once the workspace has loaded.
+            ShowActivated = false;
+            Application.Current.MainWindow = null;
         }
 
         /// <summary>
