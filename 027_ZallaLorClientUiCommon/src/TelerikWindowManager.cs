@@ -24,6 +24,7 @@ namespace ZallaLor.Client.Ui.Common
                 SizeToContent = SizeToContent.WidthAndHeight,
                 WindowStartupLocation = WindowStartupLocation.CenterScreen
             };
+            window.SetValue(View.IsGeneratedProperty, true);
 
             var owner = InferOwnerOf(window);
             if (owner != null)

@@ -93,9 +93,11 @@ namespace Caliburn.Micro
 
         protected IDictionary<object, object> Views { get; }
 
+        // The view is kept (a window generated around it, which TryClose closes); the screen is told of the view inside.
         public virtual void AttachView(object view, object context = null)
         {
             Views[context ?? DefaultContext] = view;
+            view = View.GetFirstNonGeneratedView(view);
             OnViewAttached(view, context);
             ViewAttached?.Invoke(this, new ViewAttachedEventArgs { View = view, Context = context });
 

@@ -1,5 +1,7 @@
-// Stand-in for Caliburn.Micro's view side (WPF): View.Model, ViewLocator (view model type name with
-// "ViewModel" replaced by "View"), ViewModelBinder/ConventionManager (x:Name to property and method),
+// Stand-in for Caliburn.Micro's view side (WPF): View.Model, View.IsGenerated (a window the window manager made
+// around a view, whose content is the view bound and attached), ViewLocator (view model type name with
+// "ViewModel" replaced by "View"), ViewModelBinder/ConventionManager (x:Name to property and method, also inside
+// elements that properties hold outside the logical tree; items shown through their own views),
 // MessageBinder.SpecialValues, ActionExecutionContext and AssemblySource.
 using System;
 using System.Collections.Generic;
@@ -25,6 +27,13 @@ namespace Caliburn.Micro
         public static object GetModel(DependencyObject d) => d.GetValue(ModelProperty);
 
         public static void SetModel(DependencyObject d, object value) => d.SetValue(ModelProperty, value);
+
+        public static readonly DependencyProperty IsGeneratedProperty = DependencyProperty.RegisterAttached(
+            "IsGenerated", typeof(bool), typeof(View), new PropertyMetadata(false));
+
+        // The view, or the content of a window generated around it.
+        public static object GetFirstNonGeneratedView(object view) =>
+            view is ContentControl generated && (bool)generated.GetValue(IsGeneratedProperty) ? generated.Content : view;
 
         // Shows the located and bound view of the new model as the content of the host.
         private static void OnModelChanged(DependencyObject targetLocation, DependencyPropertyChangedEventArgs args)
@@ -99,7 +108,7 @@ namespace Caliburn.Micro
             var assemblies = AssemblySource.Instance.Count > 0
                 ? AssemblySource.Instance
                 : new List<Assembly> { modelType.Assembly };
-            return assemblies.Select(assembly => assembly.GetType(viewName)).FirstOrDefault(type => type != null)
+            return assemblies.Select(assembly => assembly.GetType(viewName)).FirstOrDefault(type => type != null && typeof(UIElement).IsAssignableFrom(type))
                    ?? assemblies.SelectMany(GetTypes).FirstOrDefault(type =>
                        type.Name == viewNameNoNamespace && typeof(UIElement).IsAssignableFrom(type));
         };
@@ -167,6 +176,7 @@ namespace Caliburn.Micro
             AddElementConvention<TextBox>(TextBox.TextProperty, "Text", "TextChanged");
             AddElementConvention<ToggleButton>(ToggleButton.IsCheckedProperty, "IsChecked", "Click");
             AddElementConvention<ButtonBase>(ContentControl.ContentProperty, "DataContext", "Click");
+            AddElementConvention<MenuItem>(ItemsControl.ItemsSourceProperty, "DataContext", "Click");
             AddElementConvention<Selector>(ItemsControl.ItemsSourceProperty, "SelectedItem", "SelectionChanged");
             AddElementConvention<ItemsControl>(ItemsControl.ItemsSourceProperty, "DataContext", "Loaded");
             AddElementConvention<ContentControl>(View.ModelProperty, "DataContext", "Loaded");
@@ -240,12 +250,22 @@ namespace Caliburn.Micro
 
     public static class ViewModelBinder
     {
+        // Shows each item through its own view (an items control bound by name with no template of its own).
+        private static readonly DataTemplate DefaultItemTemplate = CreateDefaultItemTemplate();
+
+        private static DataTemplate CreateDefaultItemTemplate()
+        {
+            var host = new FrameworkElementFactory(typeof(ContentControl));
+            host.SetBinding(View.ModelProperty, new Binding());
+            return new DataTemplate { VisualTree = host };
+        }
+
         public static void Bind(object viewModel, DependencyObject view, object context)
         {
             if (view is FrameworkElement element)
             {
                 element.DataContext = viewModel;
-                BindNamedElements(viewModel, element);
+                BindNamedElements(viewModel, (FrameworkElement)View.GetFirstNonGeneratedView(element));
             }
 
             (viewModel as IViewAware)?.AttachView(view, context);
@@ -278,6 +298,13 @@ namespace Caliburn.Micro
                 {
                     Mode = property.CanWrite ? BindingMode.TwoWay : BindingMode.OneWay
                 });
+
+                var itemType = property.PropertyType.IsGenericType ? property.PropertyType.GetGenericArguments()[0] : typeof(object);
+                if (element is ItemsControl items && bindableProperty == ItemsControl.ItemsSourceProperty && items.ItemTemplate == null
+                    && items.ItemTemplateSelector == null && string.IsNullOrEmpty(items.DisplayMemberPath) && !itemType.IsValueType && itemType != typeof(string))
+                {
+                    items.ItemTemplate = DefaultItemTemplate;
+                }
 
                 if (element is Selector)
                 {
@@ -323,9 +350,22 @@ namespace Caliburn.Micro
             context.Method.Invoke(context.Target, MessageBinder.DetermineParameters(context, context.Method.GetParameters()));
         }
 
-        private static IEnumerable<FrameworkElement> NamedElements(DependencyObject root)
+        // The logical children, and the elements that properties hold outside the logical tree (a docking's
+        // DocumentHost, a drop-down's DropDownContent), each once.
+        private static IEnumerable<FrameworkElement> NamedElements(DependencyObject root, HashSet<DependencyObject> seen = null)
         {
-            foreach (var child in LogicalTreeHelper.GetChildren(root).OfType<DependencyObject>())
+            seen = seen ?? new HashSet<DependencyObject> { root };
+            var held = new List<DependencyObject>();
+            var values = root.GetLocalValueEnumerator();
+            while (values.MoveNext())
+            {
+                if (values.Current.Value is FrameworkElement value && value.Parent == null)
+                {
+                    held.Add(value);
+                }
+            }
+
+            foreach (var child in LogicalTreeHelper.GetChildren(root).OfType<DependencyObject>().Concat(held).Where(seen.Add).ToList())
             {
                 if (child is FrameworkElement element && !string.IsNullOrEmpty(element.Name))
                 {
@@ -338,7 +378,7 @@ namespace Caliburn.Micro
                     continue;
                 }
 
-                foreach (var nested in NamedElements(child))
+                foreach (var nested in NamedElements(child, seen))
                 {
                     yield return nested;
                 }

@@ -1,6 +1,6 @@
-// Stand-in for Caliburn.Micro's window manager (WPF): locates the view of a model by name, binds it,
-// wraps it in a Window when it is none, and ties the window's life to the model's activation and
-// close guard.
+// Stand-in for Caliburn.Micro's window manager (WPF): locates the view of a model by name, wraps it in a
+// Window when it is none (marked generated, so the view inside is bound), binds it, and ties the window's
+// life to the model's activation and close guard.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -80,6 +80,7 @@ namespace Caliburn.Micro
                 Content = view,
                 SizeToContent = SizeToContent.WidthAndHeight
             };
+            window.SetValue(View.IsGeneratedProperty, true);
 
             var inferredOwner = InferOwnerOf(window);
             if (inferredOwner != null)
