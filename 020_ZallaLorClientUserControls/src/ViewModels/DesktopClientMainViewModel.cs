@@ -395,6 +395,9 @@ namespace ZallaLor.Client.UserControls.ViewModels
                 TwainShortcuts = await _inputSettings.ReadSettings();
                 await _eventAggregator.PublishOnUIThreadAsync(new ThumbnailSizeModified(_thumbnailScale));
             }
+
+            // The shell's window stays disabled from its loading until here.
+            await _eventAggregator.PublishOnUIThreadAsync(new GuiAccessEvent(false));
         }
 
         /// <summary>

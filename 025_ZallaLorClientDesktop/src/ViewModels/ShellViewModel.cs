@@ -16,7 +16,7 @@ using System.Security.Principal;
 
 namespace ZallaLor.Client.Desktop.ViewModels
 {
-    public class ShellViewModel : Conductor<IScreen>, IHandle<NavigateEvent>, IHandle<UiStatusEvent>, IHandle<RequestShutDownEvent>, IShell
+    public class ShellViewModel : Conductor<IScreen>, IHandle<NavigateEvent>, IHandle<UiStatusEvent>, IHandle<RequestShutDownEvent>, IHandle<GuiAccessEvent>, IShell
     {
         #region Properties
         private static readonly NLog.Logger Logger = NLog.LogManager.GetCurrentClassLogger();
@@ -308,6 +308,15 @@ namespace ZallaLor.Client.Desktop.ViewModels
         public void Handle(RequestShutDownEvent message)
         {
             Application.Current.Shutdown();
+        }
+
+        // A scan locks the window while it runs; the workspace unlocks it once its start has ended.
+        public void Handle(GuiAccessEvent message)
+        {
+            if (GetView() is Window window)
+            {
+                window.IsEnabled = !message.IsLocked;
+            }
         }
 
         #endregion
