@@ -8,7 +8,7 @@ namespace ZallaLor.Client.UserControls
     public static class ConfigurationManager
     {
         /// <summary>
-        /// The running program's name and version, e.g. "ZallaLor.Client.Desktop 9.6.0.0".
+        /// The running program's name and version, e.g. "DesktopClient 9.6.0.0".
         /// </summary>
         public static string VersionDesc
         {
