@@ -57,7 +57,7 @@ namespace Braravik.Engine.Excel
                     foreach (var line in ReadLines(xmlPages[p], isTable[p]))
                     {
                         int row = 1, col = 1;
-                        Utils.GetRowAndColumn(line.colAxis, line.rowAxis, width[p], height[p], ref row, ref col);
+                        Utils.GetRowAndColumn(line.colAxis, height[p] - line.rowAxis - line.fsize, width[p], height[p], ref row, ref col);
                         if (!cells.TryGetValue(row, out var rowCells))
                             cells.Add(row, rowCells = new SortedDictionary<int, CellText>());
                         if (!rowCells.TryGetValue(col, out var cell))

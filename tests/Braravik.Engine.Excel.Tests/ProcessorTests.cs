@@ -49,6 +49,23 @@ namespace Braravik.Engine.Excel.Tests
         }
 
         [Fact]
+        public void GenerateExcel_KeepsTheLinesInTheirOrderFromThePageTop()
+        {
+            // posy counts from the page bottom, as the OCR gives it: the heading near the top, the footer near the bottom.
+            const string page = "<text><page1><dline1><text>Heading</text><width>90</width><fsize>30</fsize><posx>100</posx>" +
+                "<posy>1600</posy></dline1><dline2><text>Footer</text><width>90</width><fsize>30</fsize><posx>100</posx>" +
+                "<posy>100</posy></dline2></page1></text>";
+            var dir = TempDir();
+            var outFile = Path.Combine(dir, "out.xlsx");
+
+            new Processor().GenerateExcel(new[] {page}, new[] {false}, outFile, new[] {1240}, new[] {1754}, "", "", 0, 0, "");
+
+            using (var doc = SpreadsheetDocument.Open(outFile, false))
+                Assert.Equal(new[] {"Heading", "Footer"}, CellTexts(doc.WorkbookPart, "Page 1"));
+            Directory.Delete(dir, true);
+        }
+
+        [Fact]
         public void GenerateExcel_MasksHighlightsAndProtectsSheets()
         {
             var dir = TempDir();
