@@ -68,15 +68,18 @@ namespace Braravik.Engine.Standard
       }
 
       /// <summary>
-      /// Image PDF converted to the given PDF/A level; the configured level is restored afterwards.
+      /// Image PDF (searchable: the searchable PDF) converted to the given PDF/A level; the configured level is
+      /// restored afterwards.
       /// </summary>
-      public bool SavePdfA(string outFile, string pdfPassword, bool imageProcessing, int conformanceLevel)
+      public bool SavePdfA(string outFile, string pdfPassword, bool imageProcessing, int conformanceLevel, bool searchable = false)
       {
          var configured = Config.GetPdfAConformance();
          Config.SetPdfAConformance((PdfAConformanceLevel) conformanceLevel);
          try
          {
-            return GeneratePdf(outFile, pdfPassword, imageProcessing);
+            return searchable
+               ? GenerateSearchablePdf(outFile, out _, true, pdfPassword, imageProcessing)
+               : GeneratePdf(outFile, pdfPassword, imageProcessing);
          }
          finally
          {

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
@@ -88,6 +89,37 @@ namespace Braravik.Engine.Standard.Tests
             var xmp = System.Text.Encoding.UTF8.GetString(catalog.Elements.GetDictionary("/Metadata").Stream.Value);
             Assert.Contains("<pdfaid:part>2</pdfaid:part>", xmp);
             Assert.Contains("<pdfaid:conformance>B</pdfaid:conformance>", xmp);
+        }
+
+        [Fact]
+        public void PagesHandedOverAsBitmapsGiveSearchablePdfAAndExcel()
+        {
+            // As the workspace's composition renderer hands them over: each page a bitmap, one save per processor.
+            DocumentProcessor Bitmaps()
+            {
+                var processor = new DocumentProcessor();
+                processor.AddPage(new Bitmap(Page("a.png")), false);
+                processor.AddPage(new Bitmap(Page("b.png")), false);
+                return processor;
+            }
+
+            var writers = new List<string>();
+            using (var processor = Bitmaps())
+            {
+                processor.ProgressEvent += (sender, e) => writers.Add(e.Action);
+                Assert.True(processor.SavePdfA(File("searchable.pdf"), "", false, (int) PdfAConformanceLevel.PdfA2B, true));
+            }
+
+            using (var processor = Bitmaps())
+                Assert.True(processor.GenerateExcel(File("pages.xlsx"), out _));
+
+            Assert.Contains("GenerateSearchablePdf", writers);
+            Assert.Equal(2, Pages(File("searchable.pdf")));
+            var catalog = PdfReader.Open(File("searchable.pdf"), PdfDocumentOpenMode.Import).Internals.Catalog;
+            Assert.Contains("<pdfaid:part>2</pdfaid:part>",
+                System.Text.Encoding.UTF8.GetString(catalog.Elements.GetDictionary("/Metadata").Stream.Value));
+            using (var xlsx = SpreadsheetDocument.Open(File("pages.xlsx"), false))
+                Assert.Equal(2, xlsx.WorkbookPart.WorksheetParts.Count());
         }
 
         [Fact]

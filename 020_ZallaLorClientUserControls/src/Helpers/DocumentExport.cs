@@ -96,7 +96,8 @@ namespace ZallaLor.Client.UserControls.Helpers
                     return processor.SavePdf(fileName, out _, true, string.Empty, false);
                 case SaveFormat.PdfA:
                 case SaveFormat.SearchablePdfA:
-                    return processor.SavePdfA(fileName, string.Empty, false, (int)(template?.OutputPdfAConformanceLevel ?? PdfAConformanceLevel.PdfA1B));
+                    return processor.SavePdfA(fileName, string.Empty, false, (int)(template?.OutputPdfAConformanceLevel ?? PdfAConformanceLevel.PdfA1B),
+                        saveFormat == SaveFormat.SearchablePdfA);
                 case SaveFormat.Tiff:
                     return processor.SaveTiff(fileName, string.Empty, false, 100);
                 case SaveFormat.Docx:
