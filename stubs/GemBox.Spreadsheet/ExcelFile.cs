@@ -1,6 +1,7 @@
 // Stand-in for GemBox.Spreadsheet (a document renderer, not served). Plain: SetLicense keeps the key it
 // is given and checks nothing; Load opens the file (so a missing or locked file fails as it would) and
-// the paginator gives one page for the selection, which Save writes as a blank white A4 bitmap at 96 dpi.
+// the paginator gives one page for the selection, which Save writes as a blank white A4 page at 96 dpi
+// (PNG bytes: libgdiplus reads no resolution back from a BMP).
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
@@ -61,9 +62,10 @@ namespace GemBox.Spreadsheet
         {
             using (var page = new Bitmap(794, 1123))
             {
+                page.SetResolution(96, 96);
                 using (var g = Graphics.FromImage(page))
                     g.Clear(Color.White);
-                page.Save(path, ImageFormat.Bmp);
+                page.Save(path, ImageFormat.Png);
             }
         }
     }

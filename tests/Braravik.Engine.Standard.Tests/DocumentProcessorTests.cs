@@ -123,6 +123,23 @@ namespace Braravik.Engine.Standard.Tests
         }
 
         [Fact]
+        public void OfficeDocumentsRasteriseAtTheirPagesResolution()
+        {
+            System.IO.File.WriteAllText(File("letter.docx"), "");
+            System.IO.File.WriteAllText(File("sheet.xlsx"), "");
+            using (var processor = new DocumentProcessor())
+            {
+                processor.AddInputFile(File("letter.docx"), "", false);
+                processor.AddInputFile(File("sheet.xlsx"), "", false);
+                Assert.True(processor.GeneratePdf(File("office.pdf")));
+                using (var page = processor.RasterizePage(processor.Documents[1], 0, 300))
+                    Assert.Equal(96f, page.HorizontalResolution);
+            }
+
+            Assert.Equal(2, Pages(File("office.pdf")));
+        }
+
+        [Fact]
         public void PageJobsRunThroughTheNativeEngine()
         {
             using (var processor = new DocumentProcessor())

@@ -154,7 +154,7 @@ namespace Braravik.Engine.Standard.Helpers
             {
                 // Copying the bitmap releases the file lock that a file-backed Bitmap holds, so
                 // the cached file can later be deleted.
-                return new System.Drawing.Bitmap(bitmap);
+                return Copy(bitmap);
             }
         }
 
@@ -171,8 +171,17 @@ namespace Braravik.Engine.Standard.Helpers
 
             using (System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(destFile))
             {
-                return new System.Drawing.Bitmap(bitmap);
+                return Copy(bitmap);
             }
+        }
+
+        // The copy keeps the rendered page's resolution (a new bitmap takes the screen's under GDI+, none under
+        // libgdiplus), which RasterizePage caps at the one asked for.
+        private static System.Drawing.Bitmap Copy(System.Drawing.Bitmap page)
+        {
+            var copy = new System.Drawing.Bitmap(page);
+            copy.SetResolution(page.HorizontalResolution, page.VerticalResolution);
+            return copy;
         }
 
         string GenerateRandomString()
