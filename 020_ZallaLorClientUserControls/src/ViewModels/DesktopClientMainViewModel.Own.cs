@@ -519,9 +519,10 @@ namespace ZallaLor.Client.UserControls.ViewModels
         private bool _isComposing;
         public bool IsComposing { get => _isComposing; set => Set(ref _isComposing, value); }
 
-        // A page read again from its document, and the page's processing and annotations applied to it.
+        // A page read again from its document (original: at the 300 dpi a saved composition takes, else at 144), and the
+        // page's processing and annotations applied to it.
         private Task<Bitmap> LoadPageBitmapAsync(string fileName, int pageNumber, bool original) =>
-            Documents.First(d => d.FileName == fileName).GetBitmapImageAsync(pageNumber);
+            Documents.First(d => d.FileName == fileName).ImageStoreProvider.GetBitmapImageAsync(pageNumber, original);
 
         private static Bitmap ApplyThumbnailChanges(Bitmap original, CompositionThumbnailViewModel thumbnail) => DoProcessing(new Bitmap(original), thumbnail);
 
