@@ -166,11 +166,21 @@ namespace ZallaLor.Client.UserControls.ViewModels
                     case SaveFormat.Tiff:
                         result = documentProcessor.SaveTiff(tmpFileName, "", imageProcessing, 100);
                         break;
+                    case SaveFormat.SearchablePdf:
                     case SaveFormat.Pdf:
                         result = documentProcessor.SavePdf(tmpFileName, out ocrResults, true, "", imageProcessing);
                         break;
+                    case SaveFormat.PdfA:
+                    case SaveFormat.SearchablePdfA:
+                        result = documentProcessor.SavePdfA(tmpFileName, "", imageProcessing,
+                            (int)(SelectedQualetoTemplate?.OutputPdfAConformanceLevel ?? PdfAConformanceLevel.PdfA1B),
+                            saveFormat == SaveFormat.SearchablePdfA);
+                        break;
                     case SaveFormat.Docx:
                         result = documentProcessor.SaveDocx(tmpFileName, ref ocrResults, null);
+                        break;
+                    case SaveFormat.Xlsx:
+                        result = documentProcessor.GenerateExcel(tmpFileName, out ocrResults);
                         break;
                     case SaveFormat.Txt:
                         result = documentProcessor.SaveText(tmpFileName, ref ocrResults, "");
