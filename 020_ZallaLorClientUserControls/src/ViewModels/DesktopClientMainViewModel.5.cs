@@ -214,22 +214,9 @@ namespace ZallaLor.Client.UserControls.ViewModels
         /// <returns>IList&lt;System.String&gt;.</returns>
         private async Task<IList<string>> SaveComposedInBackground(SaveFormat saveFormat, bool imageProcessing, List<CompositionThumbnailViewModel> CompositionThumbnails, IList<string> fileNames)
         {
-            // This is the same rotated-only filter, but the target path comes from DocumentToSave
-            // by position, not from fileNames. DocumentToSave needs at least as many entries as
-            // there are rotated thumbnails.
-            var query = CompositionThumbnails.Where(ctvm => ctvm.Rotation != 0);
-            if (query.Any())
-            {
-                var i = 0;
-                foreach (var compositionThumbnailViewModel in query)
-                {
-                    var document = DocumentToSave[i];
-                    // The content format comes from imageProcessing alone: JPEG when true and TIFF
-                    // otherwise. It does not depend on the extension of document.FilePath.
-                    compositionThumbnailViewModel.Image.Save(document.Path, imageProcessing ? ImageFormat.Jpeg : ImageFormat.Tiff);
-                    i++;
-                }
-            }
+            // The pages go through the workspace's renderer in the chosen format, split at separator
+            // pages over the file names.
+            await SaveThumbnailsAsync(CompositionThumbnails, fileNames, saveFormat, imageProcessing);
             // fileNames is returned unchanged, so a caller gets back the list it passed in.
             return fileNames;
         }
@@ -579,17 +566,8 @@ namespace ZallaLor.Client.UserControls.ViewModels
         /// <param name="saveFormat">The save format.</param>
         private async Task SaveComposition(SaveFormat saveFormat)
         {
-            // The first dialog confirms the target. Cancelling it, or choosing a blocked drive,
-            // returns null and nothing is written.
-            var fileName = GetCompositionFileName(saveFormat);
-
-            if (fileName == null)
-            {
-                return;
-            }
-
-            // GetCompositionFileNames opens the save dialog a second time, and that choice is the
-            // one used for the page names. A cancel in this second dialog also aborts.
+            // GetCompositionFileNames asks for the target in the save dialog, and that choice is the
+            // one used for the page names. A cancel, or a blocked drive, aborts.
             var fileNames = GetCompositionFileNames(saveFormat);
 
             if (fileNames == null)
@@ -609,10 +587,6 @@ namespace ZallaLor.Client.UserControls.ViewModels
         /// <param name="imgProcessing">if set to <c>true</c> [img processing].</param>
         private async Task ProcessSaveComposition(IList<string> fileNames, SaveFormat saveFormat, bool imgProcessing)
         {
-            // SaveComposed chooses the file names again, so the fileNames passed in are replaced
-            // and not used.
-            fileNames = await SaveComposed(true, saveFormat, imgProcessing);
-
             // This forces the global background flag on, which overrides any value an earlier
             // upload event set.
             Settings.ProcessInBackground = true;
@@ -627,8 +601,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
         /// <param name="imgProcessing">if set to <c>true</c> [img processing].</param>
         private async Task ProcessSaveCompositionInBackground(IList<string> fileNames, SaveFormat saveFormat, bool imgProcessing, List<CompositionThumbnailViewModel> CompositionThumbnails)
         {
-            // The result is not used. This call only writes the rotated thumbnails to the
-            // DocumentToSave paths.
+            // The result is not used. This call writes the composition to the file names.
             var _fileNames = (await SaveComposedInBackground(saveFormat, imgProcessing, CompositionThumbnails, fileNames)).ToArray();
         }
 
