@@ -61,8 +61,8 @@ namespace ZallaLor.Client.Desktop
         }
 
         /// <summary>
-        /// Each colour is read from application resources by key, and that key is passed as the
-        /// first argument.
+        /// Every call passes the same first argument; each colour is read from application
+        /// resources by key.
         /// </summary>
         private static void SetTheme()
         {
@@ -75,35 +75,35 @@ namespace ZallaLor.Client.Desktop
             // default(Color), which is transparent black.
             Theming.SetSurface("BackgroundBrushValueOverall", Current.Resources["BackgroundBrushValueOverall"] as System.Windows.Media.Color? ?? default(System.Windows.Media.Color));
 
-            Theming.SetDataBackground("DataBackgroundBrushValueOverall", Current.Resources["DataBackgroundBrushValueOverall"] as System.Windows.Media.Color? ?? default(System.Windows.Media.Color));
-            Theming.SetControlBackground("ControlBackgroundBrushValueOverall", Current.Resources["ControlBackgroundBrushValueOverall"] as System.Windows.Media.Color? ?? default(System.Windows.Media.Color));
-            Theming.SetControlOuterBackground("ControlOuterBackgroundBrushValueOverall", Current.Resources["ControlOuterBackgroundBrushValueOverall"] as System.Windows.Media.Color? ?? default(System.Windows.Media.Color));
+            Theming.SetDataBackground("BackgroundBrushValueOverall", Current.Resources["DataBackgroundBrushValueOverall"] as System.Windows.Media.Color? ?? default(System.Windows.Media.Color));
+            Theming.SetControlBackground("BackgroundBrushValueOverall", Current.Resources["ControlBackgroundBrushValueOverall"] as System.Windows.Media.Color? ?? default(System.Windows.Media.Color));
+            Theming.SetControlOuterBackground("BackgroundBrushValueOverall", Current.Resources["ControlOuterBackgroundBrushValueOverall"] as System.Windows.Media.Color? ?? default(System.Windows.Media.Color));
 
-            Theming.SetItemText("ItemTextBrushValueOverall", Current.Resources["ItemTextBrushValueOverall"] as System.Windows.Media.Color? ?? default(System.Windows.Media.Color));
-            Theming.SetErrorText("ErrorTextBrushValueOverall", Current.Resources["ErrorTextBrushValueOverall"] as System.Windows.Media.Color? ?? default(System.Windows.Media.Color));
-            Theming.SetPressedText("PressedTextBrushValueOverall", Current.Resources["PressedTextBrushValueOverall"] as System.Windows.Media.Color? ?? default(System.Windows.Media.Color));
+            Theming.SetItemText("BackgroundBrushValueOverall", Current.Resources["ItemTextBrushValueOverall"] as System.Windows.Media.Color? ?? default(System.Windows.Media.Color));
+            Theming.SetErrorText("BackgroundBrushValueOverall", Current.Resources["ErrorTextBrushValueOverall"] as System.Windows.Media.Color? ?? default(System.Windows.Media.Color));
+            Theming.SetPressedText("BackgroundBrushValueOverall", Current.Resources["PressedTextBrushValueOverall"] as System.Windows.Media.Color? ?? default(System.Windows.Media.Color));
 
-            Theming.SetBackground("BackgroundBrushValueBackground", Current.Resources["BackgroundBrushValueBackground"] as System.Windows.Media.Color? ?? default(System.Windows.Media.Color));
-            Theming.SetBackgroundControl("BackgroundBrushValueControl", Current.Resources["BackgroundBrushValueControl"] as System.Windows.Media.Color? ?? default(System.Windows.Media.Color));
-            Theming.SetInputBackground("BackgroundBrushValueTextBox", Current.Resources["BackgroundBrushValueTextBox"] as System.Windows.Media.Color? ?? default(System.Windows.Media.Color));
-            Theming.SetFocusBackground("BackgroundBrushValueFocusBorder", Current.Resources["BackgroundBrushValueFocusBorder"] as System.Windows.Media.Color? ?? default(System.Windows.Media.Color));
-            Theming.SetErrorBackground("BackgroundBrushValueErrorBorder", Current.Resources["BackgroundBrushValueErrorBorder"] as System.Windows.Media.Color? ?? default(System.Windows.Media.Color));
-            Theming.SetPressedBackground("BackgroundBrushValuePressedBorder", Current.Resources["BackgroundBrushValuePressedBorder"] as System.Windows.Media.Color? ?? default(System.Windows.Media.Color));
+            Theming.SetBackground("BackgroundBrushValueOverall", Current.Resources["BackgroundBrushValueBackground"] as System.Windows.Media.Color? ?? default(System.Windows.Media.Color));
+            Theming.SetBackgroundControl("BackgroundBrushValueOverall", Current.Resources["BackgroundBrushValueControl"] as System.Windows.Media.Color? ?? default(System.Windows.Media.Color));
+            Theming.SetInputBackground("BackgroundBrushValueOverall", Current.Resources["BackgroundBrushValueTextBox"] as System.Windows.Media.Color? ?? default(System.Windows.Media.Color));
+            Theming.SetFocusBackground("BackgroundBrushValueOverall", Current.Resources["BackgroundBrushValueFocusBorder"] as System.Windows.Media.Color? ?? default(System.Windows.Media.Color));
+            Theming.SetErrorBackground("BackgroundBrushValueOverall", Current.Resources["BackgroundBrushValueErrorBorder"] as System.Windows.Media.Color? ?? default(System.Windows.Media.Color));
+            Theming.SetPressedBackground("BackgroundBrushValueOverall", Current.Resources["BackgroundBrushValuePressedBorder"] as System.Windows.Media.Color? ?? default(System.Windows.Media.Color));
 
-            Theming.SetPrimaryBackground("BackgroundBrushValuePrimary", Current.Resources["BackgroundBrushValuePrimary"] as System.Windows.Media.Color? ?? default(System.Windows.Media.Color));
-            Theming.SetSelected("BackgroundBrushValueSelected", Current.Resources["BackgroundBrushValueSelected"] as System.Windows.Media.Color? ?? default(System.Windows.Media.Color));
-            Theming.SetDisabled("BackgroundBrushValueDisabled", Current.Resources["BackgroundBrushValueDisabled"] as System.Windows.Media.Color? ?? default(System.Windows.Media.Color));
-            Theming.SetInactiveSelection("BackgroundBrushValueInactiveSelection", Current.Resources["BackgroundBrushValueInactiveSelection"] as System.Windows.Media.Color? ?? default(System.Windows.Media.Color));
-            Theming.SetLine("BackgroundBrushValueLine", Current.Resources["BackgroundBrushValueLine"] as System.Windows.Media.Color? ?? default(System.Windows.Media.Color));
-            Theming.SetLight("BackgroundBrushValueLight", Current.Resources["BackgroundBrushValueLight"] as System.Windows.Media.Color? ?? default(System.Windows.Media.Color));
-            Theming.SetMediumDark("BackgroundBrushValueMediumDark", Current.Resources["BackgroundBrushValueMediumDark"] as System.Windows.Media.Color? ?? default(System.Windows.Media.Color));
-            Theming.SetMedium("BackgroundBrushValueMedium", Current.Resources["BackgroundBrushValueMedium"] as System.Windows.Media.Color? ?? default(System.Windows.Media.Color));
-            Theming.SetGrayLight("BackgroundBrushValueGrayLight", Current.Resources["BackgroundBrushValueGrayLight"] as System.Windows.Media.Color? ?? default(System.Windows.Media.Color));
-            Theming.SetGray("BackgroundBrushValueGray", Current.Resources["BackgroundBrushValueGray"] as System.Windows.Media.Color? ?? default(System.Windows.Media.Color));
-            Theming.SetMediumLight("BackgroundBrushValueMediumLight", Current.Resources["BackgroundBrushValueMediumLight"] as System.Windows.Media.Color? ?? default(System.Windows.Media.Color));
-            Theming.SetGrayDark("BackgroundBrushValueGrayDark", Current.Resources["BackgroundBrushValueGrayDark"] as System.Windows.Media.Color? ?? default(System.Windows.Media.Color));
-            Theming.SetDark("BackgroundBrushValueDark", Current.Resources["BackgroundBrushValueDark"] as System.Windows.Media.Color? ?? default(System.Windows.Media.Color));
-            Theming.SetDarkest("BackgroundBrushValueDarkest", Current.Resources["BackgroundBrushValueDarkest"] as System.Windows.Media.Color? ?? default(System.Windows.Media.Color));
+            Theming.SetPrimaryBackground("BackgroundBrushValueOverall", Current.Resources["BackgroundBrushValuePrimary"] as System.Windows.Media.Color? ?? default(System.Windows.Media.Color));
+            Theming.SetSelected("BackgroundBrushValueOverall", Current.Resources["BackgroundBrushValueSelected"] as System.Windows.Media.Color? ?? default(System.Windows.Media.Color));
+            Theming.SetDisabled("BackgroundBrushValueOverall", Current.Resources["BackgroundBrushValueDisabled"] as System.Windows.Media.Color? ?? default(System.Windows.Media.Color));
+            Theming.SetInactiveSelection("BackgroundBrushValueOverall", Current.Resources["BackgroundBrushValueInactiveSelection"] as System.Windows.Media.Color? ?? default(System.Windows.Media.Color));
+            Theming.SetLine("BackgroundBrushValueOverall", Current.Resources["BackgroundBrushValueLine"] as System.Windows.Media.Color? ?? default(System.Windows.Media.Color));
+            Theming.SetLight("BackgroundBrushValueOverall", Current.Resources["BackgroundBrushValueLight"] as System.Windows.Media.Color? ?? default(System.Windows.Media.Color));
+            Theming.SetMediumDark("BackgroundBrushValueOverall", Current.Resources["BackgroundBrushValueMediumDark"] as System.Windows.Media.Color? ?? default(System.Windows.Media.Color));
+            Theming.SetMedium("BackgroundBrushValueOverall", Current.Resources["BackgroundBrushValueMedium"] as System.Windows.Media.Color? ?? default(System.Windows.Media.Color));
+            Theming.SetGrayLight("BackgroundBrushValueOverall", Current.Resources["BackgroundBrushValueGrayLight"] as System.Windows.Media.Color? ?? default(System.Windows.Media.Color));
+            Theming.SetGray("BackgroundBrushValueOverall", Current.Resources["BackgroundBrushValueGray"] as System.Windows.Media.Color? ?? default(System.Windows.Media.Color));
+            Theming.SetMediumLight("BackgroundBrushValueOverall", Current.Resources["BackgroundBrushValueMediumLight"] as System.Windows.Media.Color? ?? default(System.Windows.Media.Color));
+            Theming.SetGrayDark("BackgroundBrushValueOverall", Current.Resources["BackgroundBrushValueGrayDark"] as System.Windows.Media.Color? ?? default(System.Windows.Media.Color));
+            Theming.SetDark("BackgroundBrushValueOverall", Current.Resources["BackgroundBrushValueDark"] as System.Windows.Media.Color? ?? default(System.Windows.Media.Color));
+            Theming.SetDarkest("BackgroundBrushValueOverall", Current.Resources["BackgroundBrushValueDarkest"] as System.Windows.Media.Color? ?? default(System.Windows.Media.Color));
             Theming.SetBackgroundBrush("BackgroundBrushValueOverall", Current.Resources["BackgroundBrushValueOverall"] as System.Windows.Media.Color? ?? default(System.Windows.Media.Color));
 
             // 0, 1 and 2 give the first, second and third colour their order.

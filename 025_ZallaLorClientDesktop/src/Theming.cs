@@ -5,9 +5,8 @@ using System.Windows.Media;
 namespace ZallaLor.Client.Desktop
 {
     /// <summary>
-    /// The application's colour theme. Each colour role is set from an application resource key holding a Color
-    /// ("XBrushValueY"); the role keeps the colour and a brush of it is put in the application resources under the
-    /// key without "Value" ("XBrushY"), for views that use {DynamicResource XBrushY}.
+    /// The application's colour theme. Every setter takes the theme's key first (App.SetTheme passes the same key
+    /// to all, as to SetVisual) and the value for its role; each colour role keeps its colour by the role's name.
     /// </summary>
     public static class Theming
     {
@@ -45,76 +44,68 @@ namespace ZallaLor.Client.Desktop
 
         public static void SetFontSize(string key) => FontSize = Resource(key) as double? ?? FontSize;
 
-        public static void SetSurface(string key, Color color) => SetColor("Surface", key, color);
+        public static void SetSurface(string key, Color color) => SetColor("Surface", color);
 
-        public static void SetDataBackground(string key, Color color) => SetColor("DataBackground", key, color);
+        public static void SetDataBackground(string key, Color color) => SetColor("DataBackground", color);
 
-        public static void SetControlBackground(string key, Color color) => SetColor("ControlBackground", key, color);
+        public static void SetControlBackground(string key, Color color) => SetColor("ControlBackground", color);
 
-        public static void SetControlOuterBackground(string key, Color color) => SetColor("ControlOuterBackground", key, color);
+        public static void SetControlOuterBackground(string key, Color color) => SetColor("ControlOuterBackground", color);
 
-        public static void SetItemText(string key, Color color) => SetColor("ItemText", key, color);
+        public static void SetItemText(string key, Color color) => SetColor("ItemText", color);
 
-        public static void SetErrorText(string key, Color color) => SetColor("ErrorText", key, color);
+        public static void SetErrorText(string key, Color color) => SetColor("ErrorText", color);
 
-        public static void SetPressedText(string key, Color color) => SetColor("PressedText", key, color);
+        public static void SetPressedText(string key, Color color) => SetColor("PressedText", color);
 
-        public static void SetBackground(string key, Color color) => SetColor("Background", key, color);
+        public static void SetBackground(string key, Color color) => SetColor("Background", color);
 
-        public static void SetBackgroundControl(string key, Color color) => SetColor("BackgroundControl", key, color);
+        public static void SetBackgroundControl(string key, Color color) => SetColor("BackgroundControl", color);
 
-        public static void SetInputBackground(string key, Color color) => SetColor("InputBackground", key, color);
+        public static void SetInputBackground(string key, Color color) => SetColor("InputBackground", color);
 
-        public static void SetFocusBackground(string key, Color color) => SetColor("FocusBackground", key, color);
+        public static void SetFocusBackground(string key, Color color) => SetColor("FocusBackground", color);
 
-        public static void SetErrorBackground(string key, Color color) => SetColor("ErrorBackground", key, color);
+        public static void SetErrorBackground(string key, Color color) => SetColor("ErrorBackground", color);
 
-        public static void SetPressedBackground(string key, Color color) => SetColor("PressedBackground", key, color);
+        public static void SetPressedBackground(string key, Color color) => SetColor("PressedBackground", color);
 
-        public static void SetPrimaryBackground(string key, Color color) => SetColor("PrimaryBackground", key, color);
+        public static void SetPrimaryBackground(string key, Color color) => SetColor("PrimaryBackground", color);
 
-        public static void SetSelected(string key, Color color) => SetColor("Selected", key, color);
+        public static void SetSelected(string key, Color color) => SetColor("Selected", color);
 
-        public static void SetDisabled(string key, Color color) => SetColor("Disabled", key, color);
+        public static void SetDisabled(string key, Color color) => SetColor("Disabled", color);
 
-        public static void SetInactiveSelection(string key, Color color) => SetColor("InactiveSelection", key, color);
+        public static void SetInactiveSelection(string key, Color color) => SetColor("InactiveSelection", color);
 
-        public static void SetLine(string key, Color color) => SetColor("Line", key, color);
+        public static void SetLine(string key, Color color) => SetColor("Line", color);
 
-        public static void SetLight(string key, Color color) => SetColor("Light", key, color);
+        public static void SetLight(string key, Color color) => SetColor("Light", color);
 
-        public static void SetMediumDark(string key, Color color) => SetColor("MediumDark", key, color);
+        public static void SetMediumDark(string key, Color color) => SetColor("MediumDark", color);
 
-        public static void SetMedium(string key, Color color) => SetColor("Medium", key, color);
+        public static void SetMedium(string key, Color color) => SetColor("Medium", color);
 
-        public static void SetGrayLight(string key, Color color) => SetColor("GrayLight", key, color);
+        public static void SetGrayLight(string key, Color color) => SetColor("GrayLight", color);
 
-        public static void SetGray(string key, Color color) => SetColor("Gray", key, color);
+        public static void SetGray(string key, Color color) => SetColor("Gray", color);
 
-        public static void SetMediumLight(string key, Color color) => SetColor("MediumLight", key, color);
+        public static void SetMediumLight(string key, Color color) => SetColor("MediumLight", color);
 
-        public static void SetGrayDark(string key, Color color) => SetColor("GrayDark", key, color);
+        public static void SetGrayDark(string key, Color color) => SetColor("GrayDark", color);
 
-        public static void SetDark(string key, Color color) => SetColor("Dark", key, color);
+        public static void SetDark(string key, Color color) => SetColor("Dark", color);
 
-        public static void SetDarkest(string key, Color color) => SetColor("Darkest", key, color);
+        public static void SetDarkest(string key, Color color) => SetColor("Darkest", color);
 
-        public static void SetBackgroundBrush(string key, Color color) => SetColor("BackgroundBrush", key, color);
+        public static void SetBackgroundBrush(string key, Color color) => SetColor("BackgroundBrush", color);
         public static void SetFirstColor(string key, int order) => OrderedColors[order] = ResourceColor(key);
 
         public static void SetSecondColor(string key, int order) => OrderedColors[order] = ResourceColor(key);
 
         public static void SetThirdColor(string key, int order) => OrderedColors[order] = ResourceColor(key);
 
-        private static void SetColor(string role, string key, Color color)
-        {
-            Colors[role] = color;
-
-            if (Application.Current != null)
-            {
-                Application.Current.Resources[key.Replace("Value", string.Empty)] = new SolidColorBrush(color);
-            }
-        }
+        private static void SetColor(string role, Color color) => Colors[role] = color;
 
         private static object Resource(string key) => Application.Current?.Resources[key];
 
