@@ -22,7 +22,6 @@ namespace ZallaLor.Client.UserControls.ViewModels
                     SettingsUpdater.UpdateSettings(SettingsReader.GetSettingsValue(InfoSettingsSource.GetInfoSettings(_infoSettings)));
 
                 LoginResponse responseResult;
-                var attempts = 0;
 
                 if (string.IsNullOrEmpty(ConcurrentSessionAccessor.GetConcurrentSessionSettings(_concurrentSessionSettings))
                     || string.IsNullOrEmpty(ConcurrentSessionChecker.GetConcurrentSessionId(_concurrentSessionSettings)))
@@ -33,9 +32,10 @@ namespace ZallaLor.Client.UserControls.ViewModels
                     {
                         responseResult = await LoginTaskFactory.StartLogin(LoginRequestBuilder.BuildLoginRequest(_authenticationScreen.UserName, PasswordConverter.ConvertPassword(_authenticationScreen.Password)));
 
-                        // Retries until a response is non-null and successful, at most MaxLoginAttempts
-                        // times in all. The other ways out are a failed validation or an empty password.
-                        while ((responseResult == null || !LoginResponseChecker.IsSuccessful(responseResult)) && attempts++ < MaxLoginAttempts)
+                        // Retries until a response is non-null and successful. The only other ways
+                        // out are a failed validation or an empty password; there is no retry
+                        // limit.
+                        while (responseResult == null || !LoginResponseChecker.IsSuccessful(responseResult))
                         {
                             if (responseResult != null)
                                 Logger2.LogError("Login Error", ExceptionFormatter.FormatException(responseResult), null, null);
@@ -51,7 +51,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                             responseResult = await LoginTaskFactory.StartLogin(LoginRequestBuilder.BuildLoginRequest(_authenticationScreen.UserName, PasswordConverter.ConvertPassword(_authenticationScreen.Password)));
                         }
 
-                        return responseResult != null && LoginResponseChecker.IsSuccessful(responseResult);
+                        return true;
                     }
 
                     // Reached when a concurrent session value is missing and the login screen has
@@ -66,7 +66,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
                     responseResult = await LoginTaskFactory.StartLogin(LoginRequestBuilder.BuildLoginRequest(_authenticationScreen.UserName, PasswordConverter.ConvertPassword(_authenticationScreen.Password)));
 
-                    while ((responseResult == null || !LoginResponseChecker.IsSuccessful(responseResult)) && attempts++ < MaxLoginAttempts)
+                    while (responseResult == null || !LoginResponseChecker.IsSuccessful(responseResult))
                     {
                         if (responseResult != null)
                             Logger2.LogError("Login Error", ExceptionFormatter.FormatException(responseResult), null, null);
@@ -79,7 +79,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                         responseResult = await LoginTaskFactory.StartLogin(LoginRequestBuilder.BuildLoginRequest(_authenticationScreen.UserName, PasswordConverter.ConvertPassword(_authenticationScreen.Password)));
                     }
 
-                    return responseResult != null && LoginResponseChecker.IsSuccessful(responseResult);
+                    return true;
                 }
 
                 // With a stored concurrent session, login uses the session settings and session id
@@ -92,7 +92,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                 else
                     responseResult = await LoginTaskFactory.StartLogin(LoginRequestBuilder.BuildLoginRequest(_authenticationScreen.UserName, PasswordConverter.ConvertPassword(_authenticationScreen.Password)));
 
-                while ((responseResult == null || !LoginResponseChecker.IsSuccessful(responseResult)) && attempts++ < MaxLoginAttempts)
+                while (responseResult == null || !LoginResponseChecker.IsSuccessful(responseResult))
                 {
                     if (responseResult != null)
                         Logger2.LogError("Login Error", ExceptionFormatter.FormatException(responseResult), null, null);
@@ -107,7 +107,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                     responseResult = await LoginTaskFactory.StartLogin(LoginRequestBuilder.BuildLoginRequest(_authenticationScreen.UserName, PasswordConverter.ConvertPassword(_authenticationScreen.Password)));
                 }
 
-                return responseResult != null && LoginResponseChecker.IsSuccessful(responseResult);
+                return true;
             }
             finally
             {

@@ -771,9 +771,6 @@ namespace ZallaLor.Client.UserControls.ViewModels
             NotifyOfPropertyChange(() => QuestionsCaption);
         }
 
-        // .15: how often a failed login is tried again before checkToShowLogin gives up.
-        private const int MaxLoginAttempts = 3;
-
         // .19: after the composition is cleared, nothing is selected and the tiles take their size again.
         private void ResetCompositionLayout()
         {
