@@ -58,9 +58,9 @@ namespace ZallaLor.Client.UserControls.ViewModels
         /// </summary>
         public SettingsOutputViewModel(IEventAggregator eventAggregator, IOutputSettings outputSettings, IPersistence<IOutputSettings> outputSettingsPersistence, IUserSessionSettings userSessionSettings, IPersistence<IUserSessionSettings> userSessionPersistence, IAuthenticationScreen authenticationScreen) : base(eventAggregator)
         {
-            _outputSettings = outputSettings ?? throw new ArgumentNullException(nameof(outputSettings));
+            _outputSettings = outputSettings;
             _outputSettingsPersistence = outputSettingsPersistence;
-            _userSessionSettings = userSessionSettings ?? throw new ArgumentNullException(nameof(userSessionSettings));
+            _userSessionSettings = userSessionSettings;
             _userSessionPersistence = userSessionPersistence;
             _authenticationScreen = authenticationScreen;
             _initializeConnectors = new DelegateCommand(LoadConnectorComponents);
