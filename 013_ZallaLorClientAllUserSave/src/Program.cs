@@ -21,7 +21,7 @@ public class Program
 			outputSettings.FileName = args[6];
 			OutputSettings outputSettings2 = outputSettings;
 			string base64EncodedData = args[7];
-			outputSettings2.ScannedImageLastPath = XDocument.Parse(Base64Decode(base64EncodedData)).ToString();
+			outputSettings2.ScannedImageLastPath = XDocument.Load(Base64Decode(base64EncodedData)).ToString();
 			outputSettings2.TransferToAllUserProfile();
 			outputSettings2.SaveSettingsToFile(EnvironmentSettings.DefaultFixedSettingsLocation);
 			Environment.Exit(0);

@@ -48,12 +48,15 @@ namespace ZallaLor.Client.Settings.Tests
             user.Save();
             ZallaLor.Common.SettingsFileHelper.SaveContainer(userFile, new System.Threading.Mutex(), user.Root);
 
+            var paths = Path.Combine(_files.Folder, "scan-paths.xml");
+            File.WriteAllText(paths, "<paths><path>/scans</path></paths>");
+
             var target = EnvironmentSettings.DefaultFixedSettingsLocation;
             var backup = File.Exists(target) ? File.ReadAllBytes(target) : null;
             try
             {
                 var code = Run(userFile, Base64("Qualeto Capture"), Base64("ZallaLor"), "true", "false", "true", "scan.pdf",
-                    Base64("<paths><path>/scans</path></paths>"));
+                    Base64(paths));
 
                 Assert.Equal(0, code);
                 var saved = XElement.Load(target);
