@@ -142,7 +142,7 @@ namespace ZallaLor.Client.OutlookAddIn
 
                 if (selection.Count == 0)
                 {
-                    ShowAlert(AlertCaption, NativeResources.SelectOne);
+                    ShowAlert(AlertCaption, NativeResources.NoAttachments);
                     return;
                 }
 

@@ -83,14 +83,14 @@ namespace ZallaLor.Client.OutlookAddIn.Tests
         }
 
         [Fact]
-        public void NoMailSelected_AsksForOneMail_AndWritesNothing()
+        public void NoMailSelected_ShowsNoAttachmentsMessage_AndWritesNothing()
         {
             _outlook.Select();
             var before = Directory.Exists(Constants.OutlookAddinFolder) ? Directory.GetDirectories(Constants.OutlookAddinFolder).Length : 0;
 
             _outlook.Host.Click(_outlook.Button);
 
-            Assert.Equal(new[] { "Please select one mail" }, _outlook.Host.Alerts);
+            Assert.Equal(new[] { "Mail must contain at least one attachment" }, _outlook.Host.Alerts);
             Assert.Equal(before, Directory.Exists(Constants.OutlookAddinFolder) ? Directory.GetDirectories(Constants.OutlookAddinFolder).Length : 0);
         }
 
