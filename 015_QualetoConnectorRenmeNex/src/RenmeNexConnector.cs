@@ -171,9 +171,8 @@ namespace Qualeto.Connector.RenmeNex
         {
             string destinationFolder = _settings.DestinationFolder ?? "";
 
-            // With no configured title, the file name is used without its extension; the file
-            // service adds the extension to the title.
-            string destinationTitle = _settings.DestinationFileTitle ?? Path.GetFileNameWithoutExtension(documentName);
+            // With no configured title, the file name is used with its extension.
+            string destinationTitle = _settings.DestinationFileTitle ?? Path.GetFileName(documentName);
 
             string documentType = _settings.AppliedDocumentType;
 

@@ -50,7 +50,7 @@ namespace Qualeto.Connector.RenmeNex.Helpers
 
             foreach (var child in childList)
             {
-                var item = new DocumentTypeTreeItem(parent, child.Name, child.Title, child);
+                var item = new DocumentTypeTreeItem(null, child.Name, child.Title, child);
                 parent.Children.Add(item);
 
                 if (sourceList.Any())

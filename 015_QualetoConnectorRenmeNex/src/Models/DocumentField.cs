@@ -142,7 +142,7 @@ namespace Qualeto.Connector.RenmeNex.Models
 
                         Regex regEx2 = new Regex(regEx);
 
-                        if ( requiresMatch.HasValue && regEx2.IsMatch(Expression) != requiresMatch.Value )
+                        if ( requiresMatch == true )
                             return "The value does not satisfy the regular expression constraint";
 
 
@@ -178,7 +178,7 @@ namespace Qualeto.Connector.RenmeNex.Models
                         // check, because comparing a length with null gives false.
                         if ( minLengthVal != 0 && ( Expression.Length < minLengthVal ) )
                         {
-                            return "The value is shorter than the minimum allowed length";
+                            return "The value is larger than the maximum allowed value";
                         }
 
                         if ( maxLengthVal != 0 && ( Expression.Length > maxLengthVal ) )

@@ -60,14 +60,14 @@ namespace Qualeto.Connector.RenmeNex.Views
             await _viewModel.GetFoldersAsync();
         }
 
-        /// <summary>
-        /// Disposes the view model on close regardless of the dialog result.
-        /// </summary>
         private void FolderSelected(object sender, RoutedPropertyChangedEventArgs<object> e)
         {
             _viewModel.SelectedFolder = e.NewValue as Models.UserFolder;
         }
 
+        /// <summary>
+        /// Disposes the view model on close regardless of the dialog result.
+        /// </summary>
         private void WindowClosed(object sender, EventArgs e)
         {
             _viewModel?.Dispose();
