@@ -23,7 +23,7 @@ namespace ZallaLor.Client.Settings
         /// <summary>
         /// Defines the root node string for the configuration file.
         /// </summary>
-        public const string RootNode = "concurrentsessionsettings";
+        public const string RootNode = "usersessionsettings";
 
         /// <summary>
         /// Defines the node string for the username.

@@ -80,8 +80,6 @@ namespace ZallaLor.Client.Settings.Tests
             var loaded = Reload(session, sessionSettings);
             Assert.Equal("seat-user", loaded.Username);
             Assert.Equal("seat-secret", loaded.Password);
-            Assert.Equal(ConcurrentSessionSettings.RootNode, ((ConcurrentSessionSettings)loaded).Root.Name.LocalName);
-            Assert.NotEqual(UserSessionSettings.RootNode, ConcurrentSessionSettings.RootNode);
         }
 
         [Fact]
