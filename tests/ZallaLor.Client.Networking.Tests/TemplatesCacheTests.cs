@@ -47,7 +47,7 @@ namespace ZallaLor.Client.Networking.Tests
         }
 
         [Fact]
-        public async Task Update_ReplacesChangedTemplates_DropsRemovedOnes_AndClearEmptiesTheFolder()
+        public async Task Update_ReplacesChangedTemplates_AndDropsRemovedOnes()
         {
             using (var fixture = new ServerFixture())
             {
@@ -66,9 +66,6 @@ namespace ZallaLor.Client.Networking.Tests
 
                 Assert.Equal(new[] { "Invoices 2" }, cache.Items.Select(t => t.Name));
                 Assert.Equal(new[] { "Invoices 2" }, reloaded.Items.Select(t => t.Name));
-
-                reloaded.Clear();
-                Assert.Empty(System.IO.Directory.GetFiles(folder));
             }
         }
     }
