@@ -515,8 +515,8 @@ namespace Braravik.Engine.Standard.Helpers
             int lHeight = image.LHeight;
             var rotateFlip = RotateFlipType.RotateNoneFlipNone;
 
-            // For 90 and 270, the y flip below uses LWidth as the height of the turned image. A half
-            // turn and any other angle keep LHeight.
+            // For 90, 180 and 270, the y flip below uses LWidth as the height of the turned image.
+            // Any other angle keeps LHeight.
             switch (rotation)
             {
                 case 90:
@@ -526,6 +526,7 @@ namespace Braravik.Engine.Standard.Helpers
 
                 case 180:
                     rotateFlip = RotateFlipType.Rotate180FlipNone;
+                    lHeight = image.LWidth;
                     break;
 
                 case 270:
