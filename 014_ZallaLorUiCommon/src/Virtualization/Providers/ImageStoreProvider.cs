@@ -147,7 +147,7 @@ namespace ZallaLor.Ui.Common.Virtualization.Providers
                 if (DocumentProcessor?.Documents.Count > 1)
                 {
                     var doc = DocumentProcessor.Documents[pageNumber - 1];
-                    return DocumentProcessor.GetOriginalPageImage(doc, 0, isSaveComposition ? 300 : 144);
+                    return DocumentProcessor.GetOriginalPageImage(doc, 1, isSaveComposition ? 300 : 144);
                 }
 
                 // Also reached when DocumentProcessor is null or holds no documents.
