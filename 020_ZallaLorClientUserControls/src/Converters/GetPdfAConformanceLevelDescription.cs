@@ -26,17 +26,17 @@ namespace ZallaLor.Client.UserControls.Converters
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             // Maps conformance levels to combo box captions. ConvertBack must stay the exact
-            // reverse of this mapping, or a selection will not survive a round trip. The engine
-            // (007) has no PDF/A-4, so the PDF/A-4 caption has no level.
+            // reverse of this mapping, or a selection will not survive a round trip.
+            // The engine (007) has no PDF/A-4, so the PDF/A-4 caption has no level.
             if (value is PdfAConformanceLevel)
             {
                 var level = (PdfAConformanceLevel)value;
 
                 switch (level)
                 {
-                    // PDF/A-1a shares its caption with the fallback, so None (no PDF/A) and a level
-                    // that is unknown or not an enum show up the same way as PDF/A-1a.
-                    case PdfAConformanceLevel.PdfA1A:
+                    // None shares its caption with the fallback, so a level that is unknown or not
+                    // an enum shows up the same way as None.
+                    case PdfAConformanceLevel.None:
                         return Resources.ComboItemPdfA1A;
 
                     case PdfAConformanceLevel.PdfA1B:
@@ -51,7 +51,7 @@ namespace ZallaLor.Client.UserControls.Converters
             }
 
             // Values that are not a PdfAConformanceLevel, and levels without a case, get the same
-            // caption as PDF/A-1a.
+            // caption as None.
             return Resources.ComboItemPdfA1A;
         }
 
@@ -75,7 +75,7 @@ namespace ZallaLor.Client.UserControls.Converters
                 // methods.
                 if (strValue == Resources.ComboItemPdfA1A)
                 {
-                    return PdfAConformanceLevel.PdfA1A;
+                    return PdfAConformanceLevel.None;
                 }
                 else if (strValue == Resources.ComboItemPdfA1B)
                 {
