@@ -17,6 +17,7 @@ namespace OutlookHost
         private static int Main(string[] args)
         {
             var work = Path.Combine(Path.GetTempPath(), "OutlookHost");
+            Directory.CreateDirectory(work);
             var installFolder = args.Length > 0 ? Path.GetFullPath(args[0]) : Path.Combine(work, "Qualeto Client");
             var recorder = !File.Exists(Path.Combine(installFolder, "DesktopClient.exe")) && Environment.OSVersion.Platform == PlatformID.Unix;
             if (recorder) Installation.WriteClientRecorder(installFolder);
