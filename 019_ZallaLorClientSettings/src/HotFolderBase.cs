@@ -93,24 +93,9 @@ namespace ZallaLor.Client.Settings
         }
 
         /// <summary>
-        /// Gets or sets the unique name of the hot folder entry as InputSettings stores it
-        /// </summary>
-        public string Name { get; set; }
-
-        /// <summary>
-        /// Gets or sets the path of the watched folder
-        /// </summary>
-        public string Path { get; set; }
-
-        /// <summary>
         /// Gets or sets the location shown for the folder; not stored, InputSettings works it out from the path
         /// </summary>
         public string Location { get; set; }
-
-        /// <summary>
-        /// Gets or sets if the folder is watched automatically
-        /// </summary>
-        public bool Auto { get; set; }
 
         /// <summary>
         /// Gets or sets if the documents of the folder are loaded asynchronously
@@ -121,11 +106,6 @@ namespace ZallaLor.Client.Settings
         /// Gets or sets the file extensions that are not loaded from the folder
         /// </summary>
         public string ExcludedExtensions { get; set; }
-
-        /// <summary>
-        /// Gets or sets the file extensions that are loaded from the folder
-        /// </summary>
-        public string IncludedExtensions { get; set; }
 
         /// <summary>
         /// Gets or sets if scanning into the folder is enabled

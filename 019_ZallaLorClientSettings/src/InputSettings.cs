@@ -54,7 +54,7 @@ namespace ZallaLor.Client.Settings
                 {
                     // Location falls back to the default hot folder name when "path" is empty,
                     // otherwise it mirrors the path.
-                    HotFolders.Add(new HotFolderBase() { Name = XElementBase.GetValue(element, "name"), Path = XElementBase.GetValue(element, "path"), Location = XElementBase.GetValue(element, "path") == string.Empty ? DefaultHotFolderName : XElementBase.GetValue(element, "path"), Auto = XElementBase.GetValue(element, "auto", false), Async = XElementBase.GetValue(element, "async", false), ExcludedExtensions = XElementBase.GetValue(element, "excludedextensions"), IncludedExtensions = XElementBase.GetValue(element, "includedextensions"), ScanEnabled = XElementBase.GetValue(element, "scanenabled", false), IsRetain = XElementBase.GetValue(element, "isretain", false), Daily = XElementBase.GetValue(element, "daily", false), Weekly = XElementBase.GetValue(element, "weekly", false), Monthly = XElementBase.GetValue(element, "monthly", false), Delete = XElementBase.GetValue(element, "delete", false), Rename = XElementBase.GetValue(element, "rename", false), DestinationPath = XElementBase.GetValue(element, "destinationpath"), Scripts = XElementBase.GetValue(element, "scripts") }
+                    HotFolders.Add(new HotFolderBase() { HotFolderName = XElementBase.GetValue(element, "name"), AutoLoadFolder = XElementBase.GetValue(element, "path"), Location = XElementBase.GetValue(element, "path") == string.Empty ? DefaultHotFolderName : XElementBase.GetValue(element, "path"), IsEnabled = XElementBase.GetValue(element, "auto", false), Async = XElementBase.GetValue(element, "async", false), ExcludedExtensions = XElementBase.GetValue(element, "excludedextensions"), AutoLoadFilter = XElementBase.GetValue(element, "includedextensions"), ScanEnabled = XElementBase.GetValue(element, "scanenabled", false), IsRetain = XElementBase.GetValue(element, "isretain", false), Daily = XElementBase.GetValue(element, "daily", false), Weekly = XElementBase.GetValue(element, "weekly", false), Monthly = XElementBase.GetValue(element, "monthly", false), Delete = XElementBase.GetValue(element, "delete", false), Rename = XElementBase.GetValue(element, "rename", false), DestinationPath = XElementBase.GetValue(element, "destinationpath"), Scripts = XElementBase.GetValue(element, "scripts") }
                     );
                 }
             }
@@ -97,13 +97,13 @@ namespace ZallaLor.Client.Settings
 
             return new HotFolderBase()
             {
-                Auto = false,
-                Name = guid.ToString("B"),
-                Path = @"$SOURCE\SourceFolder_{guid}",
+                IsEnabled = false,
+                HotFolderName = guid.ToString("B"),
+                AutoLoadFolder = @"$SOURCE\SourceFolder_{guid}",
                 Location = DefaultHotFolderName,
                 Async = false,
                 ExcludedExtensions = string.Empty,
-                IncludedExtensions = string.Empty,
+                AutoLoadFilter = string.Empty,
                 ScanEnabled = false,
                 IsRetain = false
             };
@@ -171,13 +171,13 @@ namespace ZallaLor.Client.Settings
                     // Location is not written; it is worked out again from the path on the next
                     // load.
                     node.Add(new XElement("hotfolder",
-                        new XElement("name", folder.Name),
-                        new XElement("path", folder.Path),
-                        new XElement("auto", folder.Auto),
+                        new XElement("name", folder.HotFolderName),
+                        new XElement("path", folder.AutoLoadFolder),
+                        new XElement("auto", folder.IsEnabled),
                         new XElement("async", folder.Async),
                         new XElement("excludedextensions", folder.ExcludedExtensions),
                         new XElement("scanenabled", folder.ScanEnabled),
-                        new XElement("includedextensions", folder.IncludedExtensions),
+                        new XElement("includedextensions", folder.AutoLoadFilter),
                         new XElement("isretain", folder.IsRetain),
                         new XElement("daily", folder.Daily),
                         new XElement("weekly", folder.Weekly),

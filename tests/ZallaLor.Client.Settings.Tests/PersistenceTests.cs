@@ -111,8 +111,8 @@ namespace ZallaLor.Client.Settings.Tests
             var persistence = new PersistInputSettings();
             var settings = persistence.GetInstance();
             Assert.Single(settings.HotFolders);
-            settings.HotFolders.Add(new HotFolderBase { Name = "second", Path = "/scans/2", Auto = true, IncludedExtensions = ".pdf" });
-            settings.HotFolders.Add(new HotFolderBase { Name = "third", Path = "/scans/3", IsRetain = true, Weekly = true, Delete = true, DestinationPath = "/done" });
+            settings.HotFolders.Add(new HotFolderBase { HotFolderName = "second", AutoLoadFolder = "/scans/2", IsEnabled = true, AutoLoadFilter = "*.pdf" });
+            settings.HotFolders.Add(new HotFolderBase { HotFolderName = "third", AutoLoadFolder = "/scans/3", IsRetain = true, Weekly = true, Delete = true, DestinationPath = "/done" });
             settings.TwainSource = "Scanner A";
             settings.UseADF = true;
 
@@ -121,13 +121,14 @@ namespace ZallaLor.Client.Settings.Tests
             Assert.Equal("Scanner A", loaded.TwainSource);
             Assert.True(loaded.UseADF);
             var second = loaded.HotFolders[1];
-            Assert.Equal(new object[] { "second", "/scans/2", true, ".pdf" }, new object[] { second.Name, second.Path, second.Auto, second.IncludedExtensions });
+            // The names the Input page copies and the hot folder watchers read.
+            Assert.Equal(new object[] { "second", "/scans/2", true, "*.pdf" }, new object[] { second.HotFolderName, second.AutoLoadFolder, second.IsEnabled, second.AutoLoadFilter });
 
             loaded.HotFolders.RemoveAt(0);
             loaded.HotFolders.Move(1, 0);
             loaded = Reload(persistence, loaded);
 
-            Assert.Equal(new[] { "third", "second" }, loaded.HotFolders.Select(f => f.Name));
+            Assert.Equal(new[] { "third", "second" }, loaded.HotFolders.Select(f => f.HotFolderName));
             Assert.True(loaded.HotFolders[0].IsRetain);
             Assert.Equal(new object[] { true, false, true, false, "/done" }, new object[] { loaded.HotFolders[0].Weekly, loaded.HotFolders[0].Daily, loaded.HotFolders[0].Delete, loaded.HotFolders[0].Rename, loaded.HotFolders[0].DestinationPath });
         }

@@ -174,7 +174,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 		/// </summary>
 		private bool Exist(string folderName)
 		{
-			var item = _inputSettings.HotFolders?.FirstOrDefault(x => x.Name == folderName);
+			var item = _inputSettings.HotFolders?.FirstOrDefault(x => x.HotFolderName == folderName);
 			return item != null;
 		}
 
@@ -333,7 +333,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 				if (Exist(folder.HotFolderName))
 				{
 					var oldFolder =
-						_inputSettings.HotFolders.FirstOrDefault(x => x.Name == folder.HotFolderName);
+						_inputSettings.HotFolders.FirstOrDefault(x => x.HotFolderName == folder.HotFolderName);
 
 					if (oldFolder != null)
 					{
@@ -355,8 +355,11 @@ namespace ZallaLor.Client.UserControls.ViewModels
 						Monthly = folder.Monthly,
 						Delete = folder.Delete,
 						Rename = folder.Rename,
-						Name = folder.HotFolderName,
-						Scripts = folder.Scripts
+						HotFolderName = folder.HotFolderName,
+						Scripts = folder.Scripts,
+						IsEnabled = folder.IsEnabled,
+						AutoLoadFolder = folder.AutoLoadFolder,
+						AutoLoadFilter = folder.AutoLoadFilter
 					};
 
 					_inputSettings.HotFolders.Add(actualHotFolder);
@@ -429,14 +432,17 @@ namespace ZallaLor.Client.UserControls.ViewModels
 			{
 				foreach (var item in _inputSettings.HotFolders)
 				{
-					var f = new HotFolder(item.Name) {
+					var f = new HotFolder(item.HotFolderName) {
 						Daily = item.Daily,
 						DestinationPath = item.DestinationPath,
 						Weekly = item.Weekly,
 						Monthly = item.Monthly,
 						Delete = item.Delete,
 						Rename = item.Rename,
-						Scripts = item.Scripts
+						Scripts = item.Scripts,
+						IsEnabled = item.IsEnabled,
+						AutoLoadFolder = item.AutoLoadFolder,
+						AutoLoadFilter = item.AutoLoadFilter
 					};
 					HotFolders.Add(f);
 				}
