@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading.Tasks;
 using Caliburn.Micro;
 using Microsoft.Win32;
 using Xunit;
@@ -21,16 +24,7 @@ namespace ZallaLor.Client.UserControls.Tests
             // Mono keeps HKLM in this folder: the install keys as the installer writes them (machine name, all-user, desktop client).
             var folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
             Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", folder);
-            using (var root = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64).CreateSubKey(ClientConstants.ClientRegistryRootPath))
-            {
-                root.SetValue("Name", "TestMachine");
-            }
-
-            using (var client = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64).CreateSubKey(ClientConstants.ClientRegistryKeyPath))
-            {
-                client.SetValue("IsAllUser", "True");
-                client.SetValue("Capture Pack", 0, RegistryValueKind.DWord);
-            }
+            WriteInstallKeys();
 
             try
             {
@@ -41,6 +35,51 @@ namespace ZallaLor.Client.UserControls.Tests
                 // Mono keeps the machine store where the process first opened HKLM: when another test was first, nothing lands here.
                 if (Directory.Exists(folder))
                     Directory.Delete(folder, true);
+            }
+        }
+
+        // The web service asks the login screen when the server wants a user (GetLoginDetails, as the workspace joins
+        // them, against the server stand-in): the dialog's answer signs in; a new connection sends it again unasked.
+        [Fact]
+        public async Task WebServiceSignsInWithWhatTheLoginScreenAnswers()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            var folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            using (var server = new ZallaLorServer.Server(port, folder, new Dictionary<string, string> { { "bob", "secret" } }) { Version = "9.6.0.0" })
+            {
+                server.Start();
+                var webService = new Networking.WebService(new OutputSettings { SvServerAddress = "127.0.0.1", SvServerPort = port, SvTimeout = 10, SvUseSsl = false });
+                WriteInstallKeys();
+                var dialog = new Dialog { Answer = true };
+                var login = new LoginViewModel(dialog, new UserSessionSettings(), new Recorded<IUserSessionSettings>(), new ConcurrentSessionSettings(), new Recorded<IConcurrentSessionSettings>());
+                webService.GetLoginDetails += login.GetLoginDetails;
+
+                await webService.CheckWebServiceIsRunning();
+                Assert.Equal("bob", webService.Username);
+                Assert.Equal(1, dialog.Shown);
+
+                await webService.ResetSettingsChanged(false);
+                Assert.NotNull(webService.ServerInformation);
+                Assert.Equal(1, dialog.Shown);
+            }
+
+            Directory.Delete(folder, true);
+        }
+
+        private static void WriteInstallKeys()
+        {
+            using (var root = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64).CreateSubKey(ClientConstants.ClientRegistryRootPath))
+            {
+                root.SetValue("Name", "TestMachine");
+            }
+
+            using (var client = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64).CreateSubKey(ClientConstants.ClientRegistryKeyPath))
+            {
+                client.SetValue("IsAllUser", "True");
+                client.SetValue("Capture Pack", 0, RegistryValueKind.DWord);
             }
         }
 
@@ -70,8 +109,11 @@ namespace ZallaLor.Client.UserControls.Tests
         {
             public bool Answer { get; set; }
 
+            public int Shown { get; private set; }
+
             public bool? ShowDialog(object rootModel, object context = null, IDictionary<string, object> settings = null)
             {
+                Shown++;
                 var login = (LoginViewModel)rootModel;
                 login.UserName = "bob";
                 login.BoundPassword = "secret";

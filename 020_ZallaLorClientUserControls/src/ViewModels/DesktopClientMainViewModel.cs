@@ -241,6 +241,8 @@ namespace ZallaLor.Client.UserControls.ViewModels
             _concurrentSessionSettings = concurrentSessionSettings;
             _concurrentSessionSettings = concurrentSessionSettings;
             _authenticationScreen = authenticationScreen;
+            // The web service asks the login screen for a user and password when the server wants them.
+            _webService?.GetLoginDetails += ((LoginViewModel)_authenticationScreen).GetLoginDetails;
             CropCommand2 = new RelayCommand(Crop);
             KeyUpCommand2 = new RelayCommand(DoKeyUp);
             RemoveDocumentsCommand2 = new RelayCommand(RemoveDocumentsCommandExecute, o => DocumentsSelected);

@@ -315,6 +315,18 @@ namespace ZallaLor.Client.UserControls.ViewModels
             return result ?? false;
         }
 
+        /// <summary>
+        /// Answers the web service's request for credentials (IWebService.GetLoginDetails): the stored ones until
+        /// they are refused, else those entered in the dialog, which is told when the last ones were refused.
+        /// </summary>
+        public bool GetLoginDetails(object sender, out string username, out string password, bool isFailedLogin)
+        {
+            var answered = !isFailedLogin && CanLogin && Password?.Length > 0 || ShowLogin(false, true, isFailedLogin);
+            username = UserName;
+            password = Password?.AsPlainText();
+            return answered;
+        }
+
         #endregion IScreen members
 
         #region Bindings
