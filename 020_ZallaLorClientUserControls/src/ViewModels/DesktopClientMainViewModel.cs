@@ -657,14 +657,12 @@ namespace ZallaLor.Client.UserControls.ViewModels
             return false;
         }
         /// <summary>
-        /// The injected licence is always replaced by a new QualetoLicense(false). With no local
-        /// licence file, the status and the licence holder are cleared.
+        /// The injected licence (the one the Info page tests) is kept, so the concurrent login details
+        /// set on it reach that page. With no local licence file, the status and the licence holder are cleared.
         /// </summary>
         private void LoadLicenseFile()
         {
             var hasLocalLicense = System.IO.File.Exists(QualetoConstants.QualetoLicenseFileName);
-
-            _qualetoLicense = new QualetoLicense(false);
 
             if (hasLocalLicense)
             {

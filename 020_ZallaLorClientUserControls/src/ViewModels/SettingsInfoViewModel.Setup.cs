@@ -44,8 +44,8 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
         /// <summary>
         /// True when the concurrent-licence server grants a seat to the login the licence holds (the server and
-        /// user the main view set on it). With no server or user there is nothing to test; a failed call is
-        /// logged and counts as false.
+        /// user the main view set on it). With no server or user there is nothing to test; a refusal shows in the
+        /// licence status; a failed call is logged and counts as false.
         /// </summary>
         public bool TestSettings()
         {
@@ -54,7 +54,10 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
             try
             {
-                return _qualetoLicense.Login();
+                if (_qualetoLicense.Login())
+                    return true;
+                LicenseStatus = Properties.Resources.LoginFailedLicense;
+                return false;
             }
             catch (Exception ex)
             {
