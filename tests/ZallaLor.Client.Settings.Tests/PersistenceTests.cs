@@ -148,7 +148,10 @@ namespace ZallaLor.Client.Settings.Tests
             var expressions = store.GetInstance();
             Assert.Equal(2, expressions.RedactionExpressions.Count);
             expressions.RedactionExpressions.Add(new ExpressionItem { Content = "[0-9]{11}", Description = "Personal number", IsRegex = true });
-            var added = Reload(store, expressions).RedactionExpressions.Last();
+            expressions.RedactionExpressions.RemoveAt(0);
+            var reloaded = Reload(store, expressions).RedactionExpressions;
+            Assert.Equal(2, reloaded.Count);
+            var added = reloaded.Last();
             Assert.Equal("[0-9]{11}", added.Content);
             Assert.True(added.IsRegex);
         }

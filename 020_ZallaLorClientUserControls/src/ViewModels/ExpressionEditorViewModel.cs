@@ -54,6 +54,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
         protected override void Save()
         {
+            AvailableExpressionStore.Save();
             _expressionStorePersistence.Persist(AvailableExpressionStore);
         }
         
