@@ -311,6 +311,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
             _outputSettings.SvServerAddress = SvServerAddress;
             _outputSettings.SvServerPort = SvServerPort;
             _outputSettings.SvUseSsl = SvUseSsl;
+            _outputSettings.SvTimeout = SvConnectionTimeout;
             _outputSettings.Save();
 
             _userSessionSettings.Username = SavedUserName;
@@ -450,6 +451,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
             SvServerAddress = _outputSettings.SvServerAddress;
             SvServerPort = _outputSettings.SvServerPort;
             SvUseSsl = _outputSettings.SvUseSsl;
+            SvConnectionTimeout = _outputSettings.SvTimeout;
             HideOpenButton = _outputSettings.HideOpenButton;
             ShowLoggedInAs = _outputSettings.ShowLoggedInAs;
             AutomaticallySelectLastTemplate = _outputSettings.AutoSelectedLastTemplate;

@@ -435,6 +435,11 @@ namespace ZallaLor.Client.UserControls.ViewModels.Connectors.Connections
         _connectorConnections.RemoveConnection(selectedConnection.Connection);
       }
 
+      SaveConnections();
+    }
+
+    private void SaveConnections()
+    {
       try
       {
         _connectorConnections.Save(false);
@@ -445,7 +450,7 @@ namespace ZallaLor.Client.UserControls.ViewModels.Connectors.Connections
     }
 
     /// <summary>
-    /// Only the in-memory enabled flag changes here; nothing in this method saves it.
+    /// The enabled flag is saved with the connections, as a deletion is.
     /// </summary>
     private void DisableSelectedItems(object obj)
     {
@@ -453,6 +458,8 @@ namespace ZallaLor.Client.UserControls.ViewModels.Connectors.Connections
       {
         selectedConnection.SetEnabledState(false);
       }
+
+      SaveConnections();
     }
 
     private void EnableSelected(object obj)
@@ -461,6 +468,8 @@ namespace ZallaLor.Client.UserControls.ViewModels.Connectors.Connections
       {
         selectedConnection.SetEnabledState(true);
       }
+
+      SaveConnections();
     }
 
     /// <summary>
