@@ -362,6 +362,11 @@ namespace ZallaLor.Client.UserControls.ViewModels
                     {
                         return new EditListQuestionViewModel(_eventAggregator, jsonQuestion, focused, index, _webService);
                     }
+                case JsonQuestion.QuestionType.Browse:
+                case JsonQuestion.QuestionType.BrowseList:
+                    {
+                        return new BrowseQuestionViewModel(_eventAggregator, jsonQuestion, focused, index, _webService);
+                    }
                 case JsonQuestion.QuestionType.ConnectorList:
                 case JsonQuestion.QuestionType.ConnectorTree:
                     {
