@@ -166,10 +166,12 @@ namespace ZallaLor.Client.UserControls.ViewModels
                 catch { }
             }
 
-            // RegexMatches and MinLengthMatches are not set here, so both stay false for
-            // property-based questions; RegexTooltip ignores them because _propertyDefinition is
-            // never null.
+            // A property-based question has no pattern or minimum length to fail; RegexTooltip
+            // ignores both flags because _propertyDefinition is never null.
             EventAggregator.Subscribe(this);
+
+            RegexMatches = true;
+            MinLengthMatches = true;
         }
 
         protected QuestionViewModel(IEventAggregator eventAggregator, bool focused, int index, string settings)
