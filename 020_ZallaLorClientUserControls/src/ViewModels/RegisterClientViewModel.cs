@@ -98,6 +98,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                     _cancellationTokenSource.Token);
 
                 BusyContent = SharedLocalization.Registering;
+                RegistryHelpers.SetClientRegistrationCode(receiptNumber);
                 B2CHelpers.ShowRegistrationResults(receiptNumber);
 
                 IsBusy = false;
