@@ -109,8 +109,8 @@ namespace ZallaLor.Client.Settings.Tests
             var persistence = new PersistInputSettings();
             var settings = persistence.GetInstance();
             Assert.Single(settings.HotFolders);
-            settings.HotFolders.Add(new HotFolderBase { Name = "second", Path = "/scans/2", Auto = true, IncludedExtensions = ".pdf" });
-            settings.HotFolders.Add(new HotFolderBase { Name = "third", Path = "/scans/3", IsRetain = true, Weekly = true, Delete = true, DestinationPath = "/done" });
+            settings.HotFolders.Add(new HotFolderBase { HotFolderName = "second", AutoLoadFolder = "/scans/2", IsEnabled = true, AutoLoadFilter = "*.pdf" });
+            settings.HotFolders.Add(new HotFolderBase { HotFolderName = "third", AutoLoadFolder = "/scans/3", IsRetain = true, Weekly = true, Delete = true, DestinationPath = "/done" });
             settings.TwainSource = "Scanner A";
             settings.UseADF = true;
 
@@ -119,13 +119,14 @@ namespace ZallaLor.Client.Settings.Tests
             Assert.Equal("Scanner A", loaded.TwainSource);
             Assert.True(loaded.UseADF);
             var second = loaded.HotFolders[1];
-            Assert.Equal(new object[] { "second", "/scans/2", true, ".pdf" }, new object[] { second.Name, second.Path, second.Auto, second.IncludedExtensions });
+            // The names the Input page copies and the hot folder watchers read.
+            Assert.Equal(new object[] { "second", "/scans/2", true, "*.pdf" }, new object[] { second.HotFolderName, second.AutoLoadFolder, second.IsEnabled, second.AutoLoadFilter });
 
             loaded.HotFolders.RemoveAt(0);
             loaded.HotFolders.Move(1, 0);
             loaded = Reload(persistence, loaded);
 
-            Assert.Equal(new[] { "third", "second" }, loaded.HotFolders.Select(f => f.Name));
+            Assert.Equal(new[] { "third", "second" }, loaded.HotFolders.Select(f => f.HotFolderName));
             Assert.True(loaded.HotFolders[0].IsRetain);
             Assert.Equal(new object[] { true, false, true, false, "/done" }, new object[] { loaded.HotFolders[0].Weekly, loaded.HotFolders[0].Daily, loaded.HotFolders[0].Delete, loaded.HotFolders[0].Rename, loaded.HotFolders[0].DestinationPath });
         }
@@ -145,7 +146,10 @@ namespace ZallaLor.Client.Settings.Tests
             var expressions = store.GetInstance();
             Assert.Equal(2, expressions.RedactionExpressions.Count);
             expressions.RedactionExpressions.Add(new ExpressionItem { Content = "[0-9]{11}", Description = "Personal number", IsRegex = true });
-            var added = Reload(store, expressions).RedactionExpressions.Last();
+            expressions.RedactionExpressions.RemoveAt(0);
+            var reloaded = Reload(store, expressions).RedactionExpressions;
+            Assert.Equal(2, reloaded.Count);
+            var added = reloaded.Last();
             Assert.Equal("[0-9]{11}", added.Content);
             Assert.True(added.IsRegex);
         }

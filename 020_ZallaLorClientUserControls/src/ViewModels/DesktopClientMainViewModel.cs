@@ -241,6 +241,8 @@ namespace ZallaLor.Client.UserControls.ViewModels
             _concurrentSessionSettings = concurrentSessionSettings;
             _concurrentSessionSettings = concurrentSessionSettings;
             _authenticationScreen = authenticationScreen;
+            // The web service asks the login screen for a user and password when the server wants them.
+            _webService?.GetLoginDetails += ((LoginViewModel)_authenticationScreen).GetLoginDetails;
             CropCommand2 = new RelayCommand(Crop);
             KeyUpCommand2 = new RelayCommand(DoKeyUp);
             RemoveDocumentsCommand2 = new RelayCommand(RemoveDocumentsCommandExecute, o => DocumentsSelected);
@@ -658,14 +660,12 @@ namespace ZallaLor.Client.UserControls.ViewModels
             return false;
         }
         /// <summary>
-        /// The injected licence is always replaced by a new QualetoLicense(false). With no local
-        /// licence file, the status and the licence holder are cleared.
+        /// The injected licence (the one the Info page tests) is kept, so the concurrent login details
+        /// set on it reach that page. With no local licence file, the status and the licence holder are cleared.
         /// </summary>
         private void LoadLicenseFile()
         {
             var hasLocalLicense = System.IO.File.Exists(QualetoConstants.QualetoLicenseFileName);
-
-            _qualetoLicense = new QualetoLicense(false);
 
             if (hasLocalLicense)
             {
