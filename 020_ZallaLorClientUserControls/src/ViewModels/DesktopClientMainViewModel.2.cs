@@ -699,7 +699,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                 // removes them even if clearing one document throws.
                 foreach (var document in Documents.ToList())
                 {
-                    filestoRemove.Add(document.FileName);
+                    filestoRemove.Add(document.Path);
                     if (document != null)
                     {
                         document.Dispose();
