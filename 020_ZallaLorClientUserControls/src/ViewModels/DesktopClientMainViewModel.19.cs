@@ -194,7 +194,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
                 // The scanner writes into this temp file. The catch block below uses the same name
                 // to delete the file and drop its document after a failure.
-                fileName = TempFileCollection.GetTempFile(string.Empty);
+                fileName = TempFileCollection.GetTempFile(".tif");
                 this.IsScanning = true;
                 await Task.Run(() => this._twain.StartTwain(fileName, scanProfile));
 

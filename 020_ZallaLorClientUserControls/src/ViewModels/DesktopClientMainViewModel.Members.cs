@@ -9,11 +9,8 @@ namespace ZallaLor.Client.UserControls.ViewModels
     // Members the pieces call and none holds, written from their callers.
     public partial class DesktopClientMainViewModel
     {
-        private async Task ScanAsync(string scanProfile)
-        {
-            _twain ??= new Twain(_eventAggregator, _inputSettings);
-            await _twain.ScanDocument(scanProfile);
-        }
+        // The scan saves its pages, lists them and hands them to the upload (.19).
+        private Task ScanAsync(string scanProfile) => StartScan(scanProfile);
 
         // The manager adds the picked files to the repository, whose events list them here.
         private async Task OpenFileAsync()
