@@ -90,7 +90,7 @@ namespace ZallaLor.Client.UserControls.Helpers
 
         public Document AddDocument(string fileName, int thumbnailScale)
         {
-            var document = _documents.SingleOrDefault(d => string.Compare(d.FileName, fileName, StringComparison.InvariantCultureIgnoreCase) == 0);
+            var document = _documents.SingleOrDefault(d => string.Compare(d.Path, fileName, StringComparison.InvariantCultureIgnoreCase) == 0);
 
             if (document != null)
                 return document;
@@ -118,7 +118,7 @@ namespace ZallaLor.Client.UserControls.Helpers
             if (document == null) return;
 
             _documents.Remove(document);
-            _fileRepository.Remove(document.FileName);
+            _fileRepository.Remove(document.Path);
             document.Dispose();
         }
 

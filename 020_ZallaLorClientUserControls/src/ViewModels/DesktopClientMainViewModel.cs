@@ -92,7 +92,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
         private string _previewCaption;
         private BindableCollection<ThumbnailViewModel> _thumbnails;
         private BindableCollection<CompositionThumbnailViewModel> _compositionThumbnails;
-        private BindableCollection<Document> _documents;
+        private BindableCollection<Document> _documents = new();
         private Document _selectedDocument;
         private int _thumbnailScale = 1;
         private int _thumbnailSizeIndex;
