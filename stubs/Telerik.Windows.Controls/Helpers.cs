@@ -1,5 +1,7 @@
 // Stand-in for Telerik UI for WPF's helpers: DelegateCommand, the visual-tree extensions
-// ParentOfType/ChildrenOfType, and RadWebCam's device list (Media Foundation capture devices).
+// ParentOfType/ChildrenOfType, and RadWebCam with its device list (Media Foundation capture devices). The
+// webcam is a device: the stand-in offers one camera, "Stand-in Camera", whose picture is generated (a blue
+// 320x240 frame with the time on it); its snapshot button raises SnapshotTaken with that picture.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -7,6 +9,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
+using System.Windows.Media.Imaging;
 using Telerik.Windows.MediaFoundation;
 
 namespace Telerik.Windows.Controls
@@ -89,12 +92,46 @@ namespace Telerik.Windows.Controls
         }
     }
 
-    public class RadWebCam : Control
+    public class RadWebCam : ContentControl
     {
+        public RadWebCam()
+        {
+            var snapshot = new Button { Content = "Snapshot" };
+            snapshot.Click += (sender, e) => SnapshotTaken?.Invoke(this, new SnapshotTakenEventArgs { Snapshot = Picture() });
+            var panel = new DockPanel();
+            DockPanel.SetDock(snapshot, Dock.Bottom);
+            panel.Children.Add(snapshot);
+            panel.Children.Add(new Image { Source = Picture() });
+            Content = panel;
+        }
+
+        public event EventHandler<SnapshotTakenEventArgs> SnapshotTaken;
+
         public static ReadOnlyCollection<MediaFoundationDeviceInfo> GetVideoCaptureDevices()
         {
             return MediaFoundationCaptureDevice.GetDeviceInfos();
         }
+
+        // What the stand-in camera sees.
+        private static BitmapSource Picture()
+        {
+            var visual = new DrawingVisual();
+            using (var context = visual.RenderOpen())
+            {
+                context.DrawRectangle(Brushes.SteelBlue, null, new Rect(0, 0, 320, 240));
+                context.DrawText(new FormattedText(DateTime.Now.ToString("T"), System.Globalization.CultureInfo.CurrentCulture,
+                    FlowDirection.LeftToRight, new Typeface("Segoe UI"), 32, Brushes.White, 1.0), new Point(20, 100));
+            }
+
+            var picture = new RenderTargetBitmap(320, 240, 96, 96, PixelFormats.Pbgra32);
+            picture.Render(visual);
+            return picture;
+        }
+    }
+
+    public class SnapshotTakenEventArgs : EventArgs
+    {
+        public BitmapSource Snapshot { get; set; }
     }
 }
 
@@ -111,10 +148,13 @@ namespace Telerik.Windows.MediaFoundation
 
     public static class MediaFoundationCaptureDevice
     {
-        // The stand-in has no Media Foundation: no capture device is ever found.
+        // The stand-in has no Media Foundation: it offers its one camera, whose picture RadWebCam generates.
         public static ReadOnlyCollection<MediaFoundationDeviceInfo> GetDeviceInfos()
         {
-            return new ReadOnlyCollection<MediaFoundationDeviceInfo>(new List<MediaFoundationDeviceInfo>());
+            return new ReadOnlyCollection<MediaFoundationDeviceInfo>(new List<MediaFoundationDeviceInfo>
+            {
+                new MediaFoundationDeviceInfo { FriendlyName = "Stand-in Camera" }
+            });
         }
     }
 }

@@ -74,6 +74,13 @@ namespace ZallaLor.Client.UserControls.ViewModels
             ImageHasBeenSent = true;
         }
 
+        /// <summary>Without a capture device the window is not shown: the workspace tells that no camera was found.</summary>
+        protected override void OnViewAttached(object view, object context)
+        {
+            if (CameraSources.Count == 0)
+                throw new InvalidOperationException("NoCameraFound");
+        }
+
         public MediaFoundationDeviceInfo SelectedSource
         {
             get => _selectedSource;

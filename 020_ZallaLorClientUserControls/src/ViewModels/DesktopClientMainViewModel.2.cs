@@ -573,6 +573,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
                     }
                     CameraScan.ImageHasBeenSent = false;
+                    OnCameraViewDeactivated();
                 }
                 catch
                 { }
