@@ -32,6 +32,9 @@ namespace ZallaLor.Client.UserControls.ViewModels
         // The view hands on the scale the image editor shows the page at.
         public void OnAspectRatioChanged(double scale) => PreviewZoomScale = scale;
 
+        // A drop on the preview (.11).
+        public void PreviewDrop(DragEventArgs e) => OnPreviewDrop(e);
+
         public void AddDocument(string path) => Documents.Add(_documentManager.AddDocument(path, FileSource.Open, true, _thumbnailScale));
 
         // Keyboard shortcuts: the tools as the ribbon buttons pick them; a control added by key is placed by the next drag.

@@ -810,6 +810,26 @@ namespace ZallaLor.Client.UserControls.Views
             viewModel.AddDocument(DesktopClientMainViewModel.StartupFilePath);
         }
 
+        // Drops go to the workspace: files and folders on the documents; composition pages, and any other
+        // pages or documents, on the composition; documents and pages on the preview (viewer, compare view).
+        void DocumentsDrop(object sender, DragEventArgs e)
+        {
+            _viewModel?.OnDropped(e);
+        }
+
+        void CompositionDrop(object sender, DragEventArgs e)
+        {
+            if (e.Data.GetDataPresent(Common.Constants.CompositionThumbnail))
+                _viewModel?.CompositionDroppedCommand.Execute(e);
+            else
+                _viewModel?.DroppedCommand.Execute(e.Data);
+        }
+
+        void PreviewGridDrop(object sender, DragEventArgs e)
+        {
+            _viewModel?.PreviewDrop(e);
+        }
+
         void ScaleTimeoutElapsed(object sender, EventArgs e)
         {
             _scaleChangeTimer.Stop();
