@@ -194,7 +194,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                     }
                     else
                     {
-                        Documents.Add(_documentManager.AddDocument(file, FileSource.Dropped, true, _thumbnailScale));
+                        _documentManager.AddDocument(file, FileSource.Dropped, true, _thumbnailScale);
                     }
                 }
             }

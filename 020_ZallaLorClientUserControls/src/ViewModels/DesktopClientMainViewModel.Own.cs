@@ -354,7 +354,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                 if (_inputSettings.ExcludedExtensions?.Contains(Path.GetExtension(file)) == true
                     || _inputSettings.ExcludedDirectories?.Any(d => file.StartsWith(d, StringComparison.OrdinalIgnoreCase)) == true)
                     continue;
-                Documents.Add(_documentManager.AddDocument(file, FileSource.Dropped, true, _thumbnailScale));
+                _documentManager.AddDocument(file, FileSource.Dropped, true, _thumbnailScale);
             }
         }
 
