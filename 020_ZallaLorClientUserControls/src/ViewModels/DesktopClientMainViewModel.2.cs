@@ -573,6 +573,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
                     }
                     CameraScan.ImageHasBeenSent = false;
+                    OnCameraViewDeactivated();
                 }
                 catch
                 { }
@@ -699,7 +700,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                 // removes them even if clearing one document throws.
                 foreach (var document in Documents.ToList())
                 {
-                    filestoRemove.Add(document.FileName);
+                    filestoRemove.Add(document.Path);
                     if (document != null)
                     {
                         document.Dispose();
