@@ -528,7 +528,7 @@ namespace ZallaLor.Client.UserControls.Views
                     // of a one-pixel-thin selection.
                     if (actualMouseDown.X != actualMouseUp.X && actualMouseDown.Y != actualMouseUp.Y)
                     {
-                        _eventAggregator.PublishOnUIThread(new SelectionAreaChangedEventArgs(
+                        _eventAggregator.PublishOnUIThread(new ImageSelected(
                             actualMouseDown.X - imageXScale,
                             actualMouseDown.Y - imageYScale,
                             actualMouseUp.X - imageXScale,
@@ -536,7 +536,7 @@ namespace ZallaLor.Client.UserControls.Views
                     }
                     else
                     {
-                        _eventAggregator.PublishOnUIThread(new SelectionAreaChangedEventArgs(0, 0, 0, 0));
+                        _eventAggregator.PublishOnUIThread(new ImageSelected(0, 0, 0, 0));
                     }
                     break;
                 case ToolboxType.Mask:
@@ -1020,7 +1020,7 @@ namespace ZallaLor.Client.UserControls.Views
 
             // The published rectangle runs from top-left to bottom-right in image pixels at the
             // current zoom. A hidden box of width and height 0 yields a zero-size rectangle.
-            _eventAggregator.PublishOnUIThread(new SelectionAreaChangedEventArgs(
+            _eventAggregator.PublishOnUIThread(new ImageSelected(
                 (int)(startControlXPos - imageXScale),
                 (int)(startControlYPos - imageYScale),
                 (int)(startControlXPos + SelectionBox.ActualWidth - imageXScale),
