@@ -18,12 +18,10 @@ namespace ZallaLor.Client.UserControls.Events
 
         public bool IsBarcode => isBarcode;
 
-        /// <summary>The image file the control names; Callback puts the processed file's path back into it.</summary>
-        public string Url => textBox.Text;
-
-        public void Callback(string path)
+        /// <summary>Puts the text or barcode read from the marked area into the control.</summary>
+        public void Callback(string text)
         {
-            textBox.Text = path;
+            textBox.Text = text;
         }
 
         /// <summary>

@@ -21,7 +21,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
             // invoked.
             if (await CameraSettings.CheckCameraAsync())
             {
-                var updatedPath = await ProcessImageAsync(message.Url);
+                var updatedPath = await GetSelectedAreaTextAsync(message.IsBarcode);
                 message.Callback(updatedPath);
             }
         }
@@ -30,7 +30,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
         {
             if (await CameraSettings.CheckCameraAsync())
             {
-                var updatedPath = await ProcessImageAsync(message.Url);
+                var updatedPath = await GetSelectedAreaTextAsync(message.IsBarcode);
                 message.Callback(updatedPath);
             }
         }

@@ -651,21 +651,6 @@ namespace ZallaLor.Client.UserControls.ViewModels
             }
         }
 
-        // .12: an image the processing event names, processed with the selected page's settings into a new file.
-        private async Task<string> ProcessImageAsync(string path)
-        {
-            if (SelectedThumbnail == null || !File.Exists(path))
-                return path;
-            var updatedPath = Path.Combine(Path.GetDirectoryName(path), Path.GetFileNameWithoutExtension(path) + "_processed" + Path.GetExtension(path));
-            await Task.Run(() =>
-            {
-                using var image = ImageIOQualeto.LoadNewImage(path, false);
-                using var processed = DoProcessing(image, SelectedThumbnail);
-                processed.Save(updatedPath);
-            });
-            return updatedPath;
-        }
-
         private void RefreshSelectedDocument() => NotifyOfPropertyChange(() => SelectedDocument);
         private void RefreshUploadQueue() => NotifyOfPropertyChange(() => Documents);
         private BindableCollection<Document> DocumentsCollection => Documents;

@@ -248,25 +248,25 @@ namespace ZallaLor.Client.UserControls.ViewModels
         {
 
             var textBox = UiHelper.FindChild<TextBox>(View, "OcrTextBox");
-            EventAggregator.Publish(new UserControlEvent(textBox, false));
+            EventAggregator.Publish(new ImageProcessingEvent(textBox, false));
         }
 
         public void Barcode()
         {
             var textBox = UiHelper.FindChild<TextBox>(View, "BarcodeTextBox");
-            EventAggregator.Publish(new UserControlEvent(textBox, true));
+            EventAggregator.Publish(new ImageProcessingEvent(textBox, true));
         }
 
         public void OcrS()
         {
             var comboBox = UiHelper.FindChild<RadComboBox>(View, "OcrComboBox");
-            EventAggregator.Publish(new UserControlEvent(comboBox, false));
+            EventAggregator.Publish(new ImageProcessingEventSelect(comboBox, false));
         }
 
         public void BarcodeS()
         {
             var comboBox = UiHelper.FindChild<RadComboBox>(View, "BarcodeComboBox");
-            EventAggregator.Publish(new UserControlEvent(comboBox, true));
+            EventAggregator.Publish(new ImageProcessingEventSelect(comboBox, true));
         }
 
         private void OnSetFocusTimoutElapsed(object sender, EventArgs e)
