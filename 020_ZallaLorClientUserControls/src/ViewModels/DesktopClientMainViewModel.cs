@@ -302,9 +302,9 @@ namespace ZallaLor.Client.UserControls.ViewModels
             OpenCompareViewCommand2 = new RelayCommand(OpenCompareView);
             // Each collection is wired to its change handler here, so selection or document
             // changes made later in this constructor already update the panels.
-            SelectedThumbnails.CollectionChanged += SelectedDocumentsCollectionChanged;
-            SelectedCompositionThumbnails.CollectionChanged += OnDocumentsChanged;
-            Documents.CollectionChanged += OnCompositionThumbnailsChanged;
+            SelectedDocuments.CollectionChanged += SelectedDocumentsCollectionChanged;
+            SelectedThumbnails.CollectionChanged += OnDocumentsChanged;
+            SelectedCompositionThumbnails.CollectionChanged += OnCompositionThumbnailsChanged;
             _documentManager = new DocumentManager(_webService, _fileRepository, _eventAggregator);
             Dock = new RadDocking();
             SetDocumentInfo(Documents);
