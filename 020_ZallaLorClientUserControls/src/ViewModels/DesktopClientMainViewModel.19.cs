@@ -36,7 +36,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
         /// </summary>
         /// <param name="isComposition">Whether the changed selection belongs to the compositions.</param>
         /// <param name="e">The <see cref="System.Collections.Specialized.NotifyCollectionChangedEventArgs"/> instance containing the event data.</param>
-        private async void ThumbnailViewModelsCollection_OnSelectionChanged(bool isComposition, NotifyCollectionChangedEventArgs e)
+        private async Task ThumbnailViewModelsCollection_OnSelectionChanged(bool isComposition, NotifyCollectionChangedEventArgs e)
         {
             // Only the first new item's Cargo is checked; a selection that starts on a separator
             // or on a thumbnail with no document is ignored completely, so no selection state,

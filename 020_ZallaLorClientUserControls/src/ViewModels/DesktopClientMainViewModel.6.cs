@@ -227,7 +227,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
             var composition = CompositionProvider.Children;
             composition?.Clear();
 
-            NotifyOfPropertyChange(()=>SelectedThumbnail);
+            NotifyOfPropertyChange(()=>SelectedCompositionThumbnail);
         }
         #endregion
 

@@ -110,7 +110,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
         // The mask editor over the preview; while it shows, rotate/flip act on it instead of the pages.
         private bool _operationMaskEditorVisible;
         public bool OperationMaskEditorVisible { get => _operationMaskEditorVisible; set => Set(ref _operationMaskEditorVisible, value); }
-        public bool CompositionOperationMaskEditorVisible => OperationMaskEditorVisible && SelectedThumbnail != null;
+        public bool CompositionOperationMaskEditorVisible => OperationMaskEditorVisible && SelectedCompositionThumbnail != null;
 
         // The bottom panel tells how many pages the change touched and the composition's page count.
         private void SetCompositionBottomPanelDetails(IList thumbnails)
@@ -341,7 +341,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                 return;
             var page = await first.Document.GetBitmapImageAsync(first.PageNumber);
             comparePage.SourceBitmap = page;
-            comparePage.ResultBitmap = SelectedThumbnail != null ? DoProcessing(new Bitmap(page), SelectedThumbnail) : new Bitmap(page);
+            comparePage.ResultBitmap = SelectedCompositionThumbnail != null ? DoProcessing(new Bitmap(page), SelectedCompositionThumbnail) : new Bitmap(page);
             _windowManager.ShowWindow(comparePage, null, null);
         }
 
@@ -469,8 +469,8 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
         private void CreateThumbnailBitmap(Bitmap preview)
         {
-            if (SelectedThumbnail != null && preview != null)
-                SelectedThumbnail.Thumbnail = preview.ToBitmapImageSource();
+            if (SelectedCompositionThumbnail != null && preview != null)
+                SelectedCompositionThumbnail.Thumbnail = preview.ToBitmapImageSource();
         }
 
         private bool _previewImageIsEnabled, _hasQuestionGroup;
@@ -763,7 +763,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
         private void ResetCompositionLayout()
         {
             SelectedCompositionThumbnails.Clear();
-            SelectedThumbnail = null;
+            SelectedCompositionThumbnail = null;
             NotifyOfPropertyChange(() => ThumbnailWidth);
             NotifyOfPropertyChange(() => ThumbnailHeight);
         }

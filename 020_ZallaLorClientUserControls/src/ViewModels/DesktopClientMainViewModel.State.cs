@@ -32,7 +32,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
         private QualetoProfileBase GetCurrentProfile() => SelectedProfile;
 
         // The thumbnail the compare view opens: the selected composition page.
-        private ThumbnailViewModelBase SelectedItem => SelectedThumbnail;
+        private ThumbnailViewModelBase SelectedItem => SelectedCompositionThumbnail;
 
         // Turns of the preview in degrees (the rotate buttons add or take 90).
         private int PreviewImageRotation { get; set; }
@@ -63,7 +63,6 @@ namespace ZallaLor.Client.UserControls.ViewModels
         private BindableCollection<ThumbnailViewModel> SelectedThumbnailViewModels => SelectedThumbnails;
         private BindableCollection<CompositionThumbnailViewModel> CompositionThumbnailViewModels => CompositionThumbnails;
         private BindableCollection<CompositionThumbnailViewModel> SelectedCompositionThumbnailViewModels => SelectedCompositionThumbnails;
-        private CompositionThumbnailViewModel SelectedCompositionThumbnail { get => SelectedThumbnail; set => SelectedThumbnail = value; }
         private DocumentManager DocumentManager => _documentManager;
         private void NotifyCompositionThumbnailsChanged() => NotifyOfPropertyChange(() => CompositionThumbnails);
         private void SetPreviewImage(int angle, bool cumulative, Bitmap image) => RotateFlipPreviewImage(angle, cumulative, image);

@@ -13,7 +13,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
         public static string StartupFilePath { get; set; }
 
         // The composition page the annotation controls are placed on (their holder is its Children).
-        public CompositionThumbnailViewModel CompositionThumbnail => SelectedThumbnail;
+        public CompositionThumbnailViewModel CompositionThumbnail => SelectedCompositionThumbnail;
 
         // Editing mode while a composition page is shown; null leaves the editor read-only.
         public bool? IsCompositionEnabled => CompositionThumbnail != null ? true : null;

@@ -718,13 +718,13 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
         #region Public Members 
 
-        public CompositionThumbnailViewModel SelectedThumbnail
+        public CompositionThumbnailViewModel SelectedCompositionThumbnail
         {
             get => _selectedThumbnail;
             set
             {
                 _selectedThumbnail = value;
-                NotifyOfPropertyChange(() => SelectedThumbnail);
+                NotifyOfPropertyChange(() => SelectedCompositionThumbnail);
             }
         }
 
@@ -746,6 +746,8 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
             try
             {
+                // .19 marks the selected pages (IsSelected, which the page commands read) and the current one.
+                await ThumbnailViewModelsCollection_OnSelectionChanged(isComposition, e);
                 if (!isComposition)
                 {
                     await _eventAggregator.PublishOnUIThreadAsync(e);
@@ -754,7 +756,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                     StampSource = StampImage = SignatureSource = SignatureImage = InitialsSource = InitialsImage = null;
                     CamSource = null;
                     SignatureTextVisibility = StampTextVisibility = InitialsTextVisibility = false;
-                    await LoadPreviewImage(SelectedThumbnail);
+                    await LoadPreviewImage(SelectedCompositionThumbnail);
                 }
                 else
                 {
@@ -790,22 +792,22 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
         /// <summary>
         /// Each flag reflects whether the selected thumbnail's processing chain contains the
-        /// matching operation. SelectedThumbnail must be non-null here.
+        /// matching operation. SelectedCompositionThumbnail must be non-null here.
         /// </summary>
         private void SetImageProcessingFlags()
         {
-            IsBinarization = SelectedThumbnail.ImageProcessingChain.Contains(ImageOperation.Binarization);
-            IsDeleteBorder = SelectedThumbnail.ImageProcessingChain.Contains(ImageOperation.DeleteBorder);
-            IsDeleteEmptyPages = SelectedThumbnail.ImageProcessingChain.Contains(ImageOperation.RemoveBlank);
-            IsDeleteWhiteSpace = SelectedThumbnail.ImageProcessingChain.Contains(ImageOperation.DeleteWhiteSpace);
-            IsOrientation = SelectedThumbnail.ImageProcessingChain.Contains(ImageOperation.Orientation);
-            IsDeskew = SelectedThumbnail.ImageProcessingChain.Contains(ImageOperation.Deskew);
-            IsDenoise = SelectedThumbnail.ImageProcessingChain.Contains(ImageOperation.Denoise);
-            IsSmoothing = SelectedThumbnail.ImageProcessingChain.Contains(ImageOperation.Sharpen);
-            IsPunchHoleRemoval = SelectedThumbnail.ImageProcessingChain.Contains(ImageOperation.RemovePunchHole);
-            IsInvertText = SelectedThumbnail.ImageProcessingChain.Contains(ImageOperation.InvertText);
-            IsDotRemoval = SelectedThumbnail.ImageProcessingChain.Contains(ImageOperation.DotRemoval);
-            IsLineRemoval = SelectedThumbnail.ImageProcessingChain.Contains(ImageOperation.LineRemoval);
+            IsBinarization = SelectedCompositionThumbnail.ImageProcessingChain.Contains(ImageOperation.Binarization);
+            IsDeleteBorder = SelectedCompositionThumbnail.ImageProcessingChain.Contains(ImageOperation.DeleteBorder);
+            IsDeleteEmptyPages = SelectedCompositionThumbnail.ImageProcessingChain.Contains(ImageOperation.RemoveBlank);
+            IsDeleteWhiteSpace = SelectedCompositionThumbnail.ImageProcessingChain.Contains(ImageOperation.DeleteWhiteSpace);
+            IsOrientation = SelectedCompositionThumbnail.ImageProcessingChain.Contains(ImageOperation.Orientation);
+            IsDeskew = SelectedCompositionThumbnail.ImageProcessingChain.Contains(ImageOperation.Deskew);
+            IsDenoise = SelectedCompositionThumbnail.ImageProcessingChain.Contains(ImageOperation.Denoise);
+            IsSmoothing = SelectedCompositionThumbnail.ImageProcessingChain.Contains(ImageOperation.Sharpen);
+            IsPunchHoleRemoval = SelectedCompositionThumbnail.ImageProcessingChain.Contains(ImageOperation.RemovePunchHole);
+            IsInvertText = SelectedCompositionThumbnail.ImageProcessingChain.Contains(ImageOperation.InvertText);
+            IsDotRemoval = SelectedCompositionThumbnail.ImageProcessingChain.Contains(ImageOperation.DotRemoval);
+            IsLineRemoval = SelectedCompositionThumbnail.ImageProcessingChain.Contains(ImageOperation.LineRemoval);
         }
 
         /// <summary>

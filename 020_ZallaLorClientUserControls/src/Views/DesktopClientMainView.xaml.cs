@@ -1060,6 +1060,22 @@ namespace ZallaLor.Client.UserControls.Views
             }
         }
 
+        // A list's selection goes into the view model's selected pages (SelectedThumbnails, SelectedCompositionThumbnails),
+        // whose change handlers mark them for the page and composition commands.
+        void ThumbnailsSelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            var selected = sender == Thumbnails ? (System.Collections.IList)_viewModel?.SelectedThumbnails : _viewModel?.SelectedCompositionThumbnails;
+            foreach (var item in e.RemovedItems)
+            {
+                selected?.Remove(item);
+            }
+
+            foreach (var item in e.AddedItems)
+            {
+                selected?.Add(item);
+            }
+        }
+
         void Vm_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
             if (e.PropertyName == "CompositionThumbnail")
