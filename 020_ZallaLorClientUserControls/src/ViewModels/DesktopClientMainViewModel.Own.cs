@@ -112,12 +112,14 @@ namespace ZallaLor.Client.UserControls.ViewModels
         public bool OperationMaskEditorVisible { get => _operationMaskEditorVisible; set => Set(ref _operationMaskEditorVisible, value); }
         public bool CompositionOperationMaskEditorVisible => OperationMaskEditorVisible && SelectedCompositionThumbnail != null;
 
-        // The bottom panel tells how many pages the change touched and the composition's page count.
+        // The bottom panel tells how many pages the change touched and the composition's page count; the composition
+        // buttons' guards are read again.
         private void SetCompositionBottomPanelDetails(IList thumbnails)
         {
             if (thumbnails == null)
                 return;
             UpdateMainCompositionToolbox();
+            NotifyCanComposition();
             _eventAggregator.PublishOnUIThread(new StatusBarUpdateEvent((int)StatusbarSection.PageCount, DesktopClientMainPage.StatusBarPages,
                 $"{thumbnails.Count}/{CompositionThumbnails?.Count ?? 0}"));
         }
