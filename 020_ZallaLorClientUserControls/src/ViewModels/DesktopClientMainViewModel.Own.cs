@@ -110,14 +110,16 @@ namespace ZallaLor.Client.UserControls.ViewModels
         // The mask editor over the preview; while it shows, rotate/flip act on it instead of the pages.
         private bool _operationMaskEditorVisible;
         public bool OperationMaskEditorVisible { get => _operationMaskEditorVisible; set => Set(ref _operationMaskEditorVisible, value); }
-        public bool CompositionOperationMaskEditorVisible => OperationMaskEditorVisible && SelectedThumbnail != null;
+        public bool CompositionOperationMaskEditorVisible => OperationMaskEditorVisible && SelectedCompositionThumbnail != null;
 
-        // The bottom panel tells how many pages the change touched and the composition's page count.
+        // The bottom panel tells how many pages the change touched and the composition's page count; the composition
+        // buttons' guards are read again.
         private void SetCompositionBottomPanelDetails(IList thumbnails)
         {
             if (thumbnails == null)
                 return;
             UpdateMainCompositionToolbox();
+            NotifyCanComposition();
             _eventAggregator.PublishOnUIThread(new StatusBarUpdateEvent((int)StatusbarSection.PageCount, DesktopClientMainPage.StatusBarPages,
                 $"{thumbnails.Count}/{CompositionThumbnails?.Count ?? 0}"));
         }
@@ -341,7 +343,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                 return;
             var page = await first.Document.GetBitmapImageAsync(first.PageNumber);
             comparePage.SourceBitmap = page;
-            comparePage.ResultBitmap = SelectedThumbnail != null ? DoProcessing(new Bitmap(page), SelectedThumbnail) : new Bitmap(page);
+            comparePage.ResultBitmap = SelectedCompositionThumbnail != null ? DoProcessing(new Bitmap(page), SelectedCompositionThumbnail) : new Bitmap(page);
             _windowManager.ShowWindow(comparePage, null, null);
         }
 
@@ -469,8 +471,8 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
         private void CreateThumbnailBitmap(Bitmap preview)
         {
-            if (SelectedThumbnail != null && preview != null)
-                SelectedThumbnail.Thumbnail = preview.ToBitmapImageSource();
+            if (SelectedCompositionThumbnail != null && preview != null)
+                SelectedCompositionThumbnail.Thumbnail = preview.ToBitmapImageSource();
         }
 
         private bool _previewImageIsEnabled, _hasQuestionGroup;
@@ -652,21 +654,6 @@ namespace ZallaLor.Client.UserControls.ViewModels
             }
         }
 
-        // .12: an image the processing event names, processed with the selected page's settings into a new file.
-        private async Task<string> ProcessImageAsync(string path)
-        {
-            if (SelectedThumbnail == null || !File.Exists(path))
-                return path;
-            var updatedPath = Path.Combine(Path.GetDirectoryName(path), Path.GetFileNameWithoutExtension(path) + "_processed" + Path.GetExtension(path));
-            await Task.Run(() =>
-            {
-                using var image = ImageIOQualeto.LoadNewImage(path, false);
-                using var processed = DoProcessing(image, SelectedThumbnail);
-                processed.Save(updatedPath);
-            });
-            return updatedPath;
-        }
-
         private void RefreshSelectedDocument() => NotifyOfPropertyChange(() => SelectedDocument);
         private void RefreshUploadQueue() => NotifyOfPropertyChange(() => Documents);
         private BindableCollection<Document> DocumentsCollection => Documents;
@@ -776,7 +763,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
         private void ResetCompositionLayout()
         {
             SelectedCompositionThumbnails.Clear();
-            SelectedThumbnail = null;
+            SelectedCompositionThumbnail = null;
             NotifyOfPropertyChange(() => ThumbnailWidth);
             NotifyOfPropertyChange(() => ThumbnailHeight);
         }

@@ -528,7 +528,7 @@ namespace ZallaLor.Client.UserControls.Views
                     // of a one-pixel-thin selection.
                     if (actualMouseDown.X != actualMouseUp.X && actualMouseDown.Y != actualMouseUp.Y)
                     {
-                        _eventAggregator.PublishOnUIThread(new SelectionAreaChangedEventArgs(
+                        _eventAggregator.PublishOnUIThread(new ImageSelected(
                             actualMouseDown.X - imageXScale,
                             actualMouseDown.Y - imageYScale,
                             actualMouseUp.X - imageXScale,
@@ -536,7 +536,7 @@ namespace ZallaLor.Client.UserControls.Views
                     }
                     else
                     {
-                        _eventAggregator.PublishOnUIThread(new SelectionAreaChangedEventArgs(0, 0, 0, 0));
+                        _eventAggregator.PublishOnUIThread(new ImageSelected(0, 0, 0, 0));
                     }
                     break;
                 case ToolboxType.Mask:
@@ -1040,7 +1040,7 @@ namespace ZallaLor.Client.UserControls.Views
 
             // The published rectangle runs from top-left to bottom-right in image pixels at the
             // current zoom. A hidden box of width and height 0 yields a zero-size rectangle.
-            _eventAggregator.PublishOnUIThread(new SelectionAreaChangedEventArgs(
+            _eventAggregator.PublishOnUIThread(new ImageSelected(
                 (int)(startControlXPos - imageXScale),
                 (int)(startControlYPos - imageYScale),
                 (int)(startControlXPos + SelectionBox.ActualWidth - imageXScale),
@@ -1077,6 +1077,22 @@ namespace ZallaLor.Client.UserControls.Views
             if (_viewModel != null)
             {
                 _viewModel.PropertyChanged += Vm_PropertyChanged;
+            }
+        }
+
+        // A list's selection goes into the view model's selected pages (SelectedThumbnails, SelectedCompositionThumbnails),
+        // whose change handlers mark them for the page and composition commands.
+        void ThumbnailsSelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            var selected = sender == Thumbnails ? (System.Collections.IList)_viewModel?.SelectedThumbnails : _viewModel?.SelectedCompositionThumbnails;
+            foreach (var item in e.RemovedItems)
+            {
+                selected?.Remove(item);
+            }
+
+            foreach (var item in e.AddedItems)
+            {
+                selected?.Add(item);
             }
         }
 
