@@ -1,10 +1,11 @@
 // Stand-in for Caliburn.Micro.Autofac's AutofacBootstrapper<TRootViewModel>: starts on construction,
-// registers the window manager, the event aggregator (one for the run) and the root view model,
+// registers the window manager, the event aggregator (one for the run), the root view model and the views,
 // lets the application add its registrations, builds the container and hands it to IoC; the root
 // view model's view is shown at startup unless the application shows its own; objects that handle events
 // can be subscribed to the event aggregator as the container creates them.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows;
 using Autofac;
 
@@ -32,6 +33,8 @@ namespace Caliburn.Micro.Autofac
             builder.RegisterType<WindowManager>().As<IWindowManager>().SingleInstance();
             builder.RegisterType<EventAggregator>().As<IEventAggregator>().SingleInstance();
             builder.RegisterType<TRootViewModel>().AsSelf();
+            // The views of the application's assemblies, so that a view taking services in its constructor is made.
+            builder.RegisterAssemblyTypes(AssemblySource.Instance.ToArray()).Where(type => type.Name.EndsWith("View")).AsSelf();
             ConfigureContainer(builder);
             if (AutoSubscribeEventAggregatorHandlers)
             {

@@ -133,7 +133,8 @@ namespace Caliburn.Micro
                 return new TextBlock { Text = $"Cannot find view for {modelType}." };
             }
 
-            return (UIElement)Activator.CreateInstance(viewType);
+            // As Caliburn does, a view the container holds (one that takes services in its constructor) comes from it.
+            return IoC.GetAllInstances(viewType).FirstOrDefault() as UIElement ?? (UIElement)Activator.CreateInstance(viewType);
         }
 
         public static UIElement LocateForModel(object model, DependencyObject displayLocation, object context)
