@@ -113,7 +113,7 @@ namespace ZallaLor.Client.Networking.Tests
         }
 
         [Fact]
-        public async Task Upload_StoresTheSameBytesAndMetadata_WithProgress()
+        public async Task Upload_StoresTheSameBytesAndMetadata_WithProgress_AlsoAfterSigningInAgain()
         {
             using (var fixture = new ServerFixture())
             {
@@ -145,6 +145,13 @@ namespace ZallaLor.Client.Networking.Tests
                 await Task.Delay(200);
                 lock (sent)
                     Assert.Contains((long)bytes.Length, sent);
+
+                // A new session (the old one logged out) sends its files with its own cookie.
+                fixture.WebService.LogOut();
+                await fixture.WebService.CheckWebServiceIsRunning();
+                var again = new JsonMetadataUploadRequest { TemplateGuid = "t1" };
+                Assert.False((await fixture.WebService.UploadAsync(file, again, (s, total, done) => { })).InError);
+                Assert.Equal(bytes, File.ReadAllBytes(Path.Combine(fixture.Server.UploadFolder, again.UploadFileName)));
             }
         }
     }

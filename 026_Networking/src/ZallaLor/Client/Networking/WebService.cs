@@ -190,6 +190,7 @@ namespace ZallaLor.Client.Networking
             finally
             {
                 _client = null;
+                _uploadClient = null;
             }
         }
 
@@ -230,6 +231,7 @@ namespace ZallaLor.Client.Networking
         public async Task ResetSettingsChanged(bool isFailedLogin)
         {
             _client = null;
+            _uploadClient = null;
             ServerInformation = null;
             _isLicensed = false;
             await CheckWebServiceIsRunning(isFailedLogin);
