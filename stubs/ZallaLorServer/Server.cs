@@ -323,12 +323,15 @@ namespace ZallaLorServer
             return JsonSerializer.DeserializeFromString<T>(ReadText(request));
         }
 
-        // The client sends a GET's request DTO as a query string of JSV values (ServiceStack's QueryStringSerializer).
+        // The client sends a GET's request DTO as a query string of JSV values (ServiceStack's QueryStringSerializer),
+        // each read on its own into the property of its name.
         private static T ReadQuery<T>(HttpListenerRequest request)
         {
             var query = request.QueryString;
-            string jsv = "{" + string.Join(",", query.AllKeys.Where(k => k != null).Select(k => k + ":" + query[k])) + "}";
-            return TypeSerializer.DeserializeFromString<T>(jsv);
+            var dto = Activator.CreateInstance<T>();
+            foreach (var property in typeof(T).GetProperties().Where(p => p.CanWrite && query[p.Name] != null))
+                property.SetValue(dto, TypeSerializer.DeserializeFromString(query[property.Name], property.PropertyType));
+            return dto;
         }
 
         private class HttpException : Exception

@@ -98,6 +98,7 @@ namespace ZallaLor.Client.Networking.Tests
                     new[] { new JsonPicklistItem { Key = "nl", Value = "Netherlands" }, new JsonPicklistItem { Key = "be", Value = "Belgium" } }.ToJson());
                 Directory.CreateDirectory(Path.Combine(fixture.DataFolder, "browse", "Clients", "Acme"));
                 Directory.CreateDirectory(Path.Combine(fixture.DataFolder, "browse", "Clients", "Zeta"));
+                Directory.CreateDirectory(Path.Combine(fixture.DataFolder, "browse", "Clients", "Smith, John", "2026"));
                 fixture.SignIn();
                 var answers = new Dictionary<string, string> { { "Country", "nl" } };
 
@@ -107,8 +108,9 @@ namespace ZallaLor.Client.Networking.Tests
 
                 Assert.Equal("pl1", picklist.Guid);
                 Assert.Equal(new[] { "nl:Netherlands", "be:Belgium" }, picklist.Items.Select(i => i.Key + ":" + i.Value));
-                Assert.Equal(new[] { "Acme", "Zeta" }, browse.Folders);
+                Assert.Equal(new[] { "Acme", "Smith, John", "Zeta" }, browse.Folders);
                 Assert.Equal(browse.Folders, browsePicklist.Folders);
+                Assert.Equal(new[] { "2026" }, (await fixture.WebService.BrowseAsync("Clients/Smith, John", answers)).Folders);
             }
         }
 
