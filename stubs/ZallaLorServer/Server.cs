@@ -41,6 +41,8 @@ namespace ZallaLorServer
 
         public string Edition { get; set; } = "Professional Edition";
 
+        public string[] SupportedDocumentFormats { get; set; } = { ".pdf", ".tif", ".tiff", ".jpg", ".png" };
+
         public string UploadFolder => Path.Combine(_root, "uploads");
 
         public void Start()
@@ -211,7 +213,7 @@ namespace ZallaLorServer
                 Edition = Edition,
                 ClientId = request.ClientId,
                 ClientName = request.ClientHostName,
-                SupportedDocumentFormats = new[] { ".pdf", ".tif", ".tiff", ".jpg", ".png" }
+                SupportedDocumentFormats = SupportedDocumentFormats
             };
         }
 

@@ -19,6 +19,7 @@ namespace ZallaLor.Client.Networking.Tests
         {
             using (var fixture = new ServerFixture())
             {
+                fixture.Server.SupportedDocumentFormats = new[] { ".pdf", ".docx" };
                 var asked = new List<bool>();
                 string loggedIn = null;
                 fixture.WebService.UserLoggedIn += (s, user) => loggedIn = user;
@@ -36,6 +37,7 @@ namespace ZallaLor.Client.Networking.Tests
                 Assert.Equal("alice", loggedIn);
                 Assert.Equal("alice", fixture.WebService.Username);
                 Assert.Equal("9.6.0.0", fixture.WebService.ServerInformation.ServerVersion);
+                Assert.Equal(new[] { ".pdf", ".docx" }, fixture.WebService.ServerInformation.SupportedDocumentFormats);
             }
         }
 
