@@ -590,6 +590,7 @@ namespace Qualeto.Connector.RenmeNex
                 // Check folder containing illegal character
                 if (ContainsIllegalCharacters(folder, IllegalUtils.IllegalCharsFolderPath)) throw new Exception("Destination folder name contains illegal characters.Upload cancelled.");
                 FolderService = new FolderService(connection, new ResponseParser());
+                Folders.Clear();
                 List<string> foldersList = new List<string>();
                 folder = folder.FixForwardAndBackSlashesInString();
                 string rootFolder = "";
@@ -621,17 +622,10 @@ namespace Qualeto.Connector.RenmeNex
                     return Folders;
                 }
                 System.Threading.SynchronizationContext.SetSynchronizationContext(new System.Threading.SynchronizationContext());
-                if (folderSource == FolderSource.User.ToString())
-                {
-                    // FindFolderId is handed "Home" or "Shared" as the first path segment to
-                    // resolve.
-                    foldersList.Add("Home");
-                }
-                else if (folderSource == FolderSource.Shared.ToString())
-                {
-                    foldersList.Add("Shared");
-                }
-                var selectedRootFolder = FolderService.FindFolderId(foldersList.ToArray()).Result;
+                // The folder's own path is walked from the source's root folder, one sub-folder by id at a time.
+                var selectedRootFolder = (folderSource == FolderSource.Shared.ToString() ? await FolderService.GetUserSharedFolder() : await FolderService.GetUserRootFolder()).NodeEntry.Id;
+                foreach (var name in folder.Split(new[] { '\\' }, StringSplitOptions.RemoveEmptyEntries))
+                    selectedRootFolder = (await FolderService.GetFolderById(selectedRootFolder, name, CancellationToken.None)).Id;
                 var folders =  FolderService.GetFoldersById(selectedRootFolder).Result;
                 foreach (var entry in folders.List.Entries)
                 {

@@ -68,12 +68,15 @@ namespace Qualeto.Connectors.Tests
         public void Folder_and_document_type_browsing_returns_what_the_server_holds()
         {
             var connection = SignIn("secret");
-            var home = _fixture.Server.Find("User Homes", "alice");
-            home.Children.Add(new RenmeNexServer.Node { Name = "Browse", IsFolder = true, NodeType = "cm:folder", Parent = home });
             var folders = new FolderService(connection);
             var root = folders.GetUserRootFolder().GetAwaiter().GetResult().NodeEntry;
             Assert.Equal("alice", root.Name);
+            var browse = folders.CreateFolder("Browse", root.Id, CancellationToken.None).GetAwaiter().GetResult();
+            folders.CreateFolder("2026", browse.Id, CancellationToken.None).GetAwaiter().GetResult();
             Assert.Contains("Browse", folders.GetFoldersById(root.Id).GetAwaiter().GetResult().List.Entries.Select(e => e.NodeEntry.Name));
+            // A sub-folder (the connector's "\Browse") is reached by walking its path from the root by id.
+            var sub = folders.GetFolderById(root.Id, "Browse", CancellationToken.None).GetAwaiter().GetResult();
+            Assert.Equal("2026", Assert.Single(folders.GetFoldersById(sub.Id).GetAwaiter().GetResult().List.Entries).NodeEntry.Name);
 
             var metadata = new MetadataService(connection);
             var types = metadata.GetRepositoryTypes(CancellationToken.None, "dv", "dv:document").GetAwaiter().GetResult();
