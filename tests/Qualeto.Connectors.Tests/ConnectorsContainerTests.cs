@@ -10,8 +10,8 @@ using Xunit;
 namespace Qualeto.Connectors.Tests
 {
     /// <summary>
-    /// A Connectors folder holding this test assembly (its two plug-ins) loaded by the container, and a connection
-    /// saved in the in-memory settings database for the recording connector.
+    /// A Connectors folder holding this test assembly (its two plug-ins) loaded by the container (the settings database
+    /// in the same folder), and a connection saved in the in-memory settings database for the recording connector.
     /// </summary>
     public sealed class ContainerFixture : IDisposable
     {
@@ -24,6 +24,7 @@ namespace Qualeto.Connectors.Tests
             var assembly = GetType().Assembly.Location;
             File.Copy(assembly, Path.Combine(connectors, Path.GetFileName(assembly)));
             Container = new ConnectorsContainer();
+            ConnectorsHelper.SettingsFolder = _folder;
             Container.LoadConnectors(connectors, "en-US");
 
             var recording = (IQualetoConnections)Container.GetConnector(RecordingConnector.Id);
@@ -65,6 +66,8 @@ namespace Qualeto.Connectors.Tests
         {
             Assert.Equal(new[] { RecordingConnector.Id }, _container.Connectors.Keys.ToArray());
             Assert.Throws<ConnectorsContainerException>(() => _container.GetConnector(OldApiConnector.OldApiId));
+            // Loading them opened the settings database their connection services read.
+            Assert.True(File.Exists(Path.Combine(ConnectorsHelper.SettingsFolder, "QualetoConnections.db")));
 
             var messages = new List<string>();
             _container.LogMessageEvent += (sender, args) => messages.Add(args.LogMessage);

@@ -190,6 +190,8 @@ namespace Qualeto.Connectors
                 var compositionContainer = new CompositionContainer(new DirectoryCatalog(currentDir), true);
 
                 CompositionContainer container = compositionContainer;
+                // The connection services read the connector settings database, which is opened before the connectors get them.
+                Qualeto.Settings.Sql.ConnectorsHelper.Initialize(false);
                 container.ComposeExportedValue<IConnectionServices>(FileRepositoryResources.ConnectionContainer, ConnectionServices);
 
 
