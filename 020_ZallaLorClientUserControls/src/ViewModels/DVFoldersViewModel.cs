@@ -78,9 +78,9 @@ namespace ZallaLor.Client.UserControls.ViewModels
             try
             {
                 XElement contentXml = XElement.Parse(Connector.Settings);
-                // Takes the text of the first direct child element named "config". If there is no
+                // Takes the text of the first direct child element named "foldersource". If there is no
                 // such element, the source passed on is null.
-                string folderSource = contentXml.Elements().FirstOrDefault(x => x.Name == "config")?.Value;
+                string folderSource = contentXml.Elements().FirstOrDefault(x => x.Name == "foldersource")?.Value;
 
                 string folder = "";
 

@@ -650,8 +650,8 @@ namespace ZallaLor.Client.UserControls.ViewModels
                     {
                         IsReloadLoading = true;
                         var settings = connector.GetConnectorSettingsXElement();
-                        var selectedFolder = settings.Elements().FirstOrDefault(x => x.Name == "SelectedFolder")?.GetElementValue();
-                        var selectedFolderSource = settings.Elements().FirstOrDefault(x => x.Name == "SelectedFolderSource")?.GetElementValue();
+                        var selectedFolder = settings.Elements().FirstOrDefault(x => x.Name == "destinationfolderpath")?.GetElementValue();
+                        var selectedFolderSource = settings.Elements().FirstOrDefault(x => x.Name == "foldersource")?.GetElementValue();
                             // The results are cast to the concrete collection types, so a
                             // different return type throws and lands in the catch below, leaving
                             // the connector panels empty.
