@@ -719,7 +719,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                                                                           GetQuestions(_dvFolderConnectorQuestions),
                                                                           _uploadOption,
                                                                           new FileSystemInfo(_fileSystemQuestions.FirstOrDefault()?.Value ?? "")
-                                                                          ));
+                                                                          ) { TriggerUploadAfterSettings = true });
         }
 
         public bool CanSendToServer
