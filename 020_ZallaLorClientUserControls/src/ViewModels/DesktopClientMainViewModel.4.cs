@@ -681,7 +681,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                 {
                     case "RenmeNex":
                         // Upload Documents
-                        await _webService.UploadAsync(Path.Combine(Path.GetTempPath(), tmpFilename), metadata, null);
+                        await _webService.UploadAsync(Path.Combine(Path.GetTempPath(), tmpFilename), metadata, (sender, total, sent) => { });
 
                         // composition export done by timer
                         break;
