@@ -160,6 +160,9 @@ namespace ZallaLor.Client.UserControls.ViewModels
                 return;
             }
 
+            // The composition is written under the names given before they are sent.
+            await SaveComposedInBackground(saveFormat, imageProcessing, CompositionThumbnails, _fileNames);
+
             // This call is not awaited, so the method returns while the upload may still be
             // running. Its exceptions do not reach this method.
             _uploadScreen2.UploadAsync(message, CompositionThumbnails, _fileNames.ToList(), metadata);

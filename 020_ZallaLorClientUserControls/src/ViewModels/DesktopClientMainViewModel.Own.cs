@@ -694,14 +694,18 @@ namespace ZallaLor.Client.UserControls.ViewModels
             UploadAllDocuments(message, documents.ToList(), imgProcessing, SelectedQualetoTemplate, GetMetadata(message), _documentManager, OutputSettingsCache[0]);
 
         private Task UploadDocumentsInBackground(SendToServerEvent message, IEnumerable<Document> documents, JsonMetadataUploadRequest metadata, bool imgProcessing) =>
-            UploadAllOrSelectedInBackground(message, documents.ToList(), imgProcessing, SelectedQualetoTemplate, metadata, _uploadScreen as UploadDocumentsViewModel);
+            SendToCaptureWithClassification(message, documents.ToList(), imgProcessing, SelectedQualetoTemplate, metadata, OutputSettingsCache[0], _documentManager);
 
-        private Task UploadDocumentsAndCompositionInBackground(SendToServerEvent message, IList<string> fileNames, JsonMetadataUploadRequest metadata,
-            CancellationTokenSource token, List<CompositionThumbnailViewModel> thumbnails) =>
-            UploadAllAndComposedDocuments(message, Documents.ToList(), SelectedQualetoTemplate?.ImageProcessingEnabled == true, SelectedQualetoTemplate, metadata,
+        private async Task UploadDocumentsAndCompositionInBackground(SendToServerEvent message, IList<string> fileNames, JsonMetadataUploadRequest metadata,
+            CancellationTokenSource token, List<CompositionThumbnailViewModel> thumbnails)
+        {
+            await SaveComposedInBackground(ClientSettings.SaveFormat, SelectedQualetoTemplate?.ImageProcessingEnabled == true, thumbnails, fileNames);
+            await UploadAllAndComposedDocuments(message, Documents.ToList(), SelectedQualetoTemplate?.ImageProcessingEnabled == true, SelectedQualetoTemplate, metadata,
                 _documentManager, OutputSettingsCache[0], thumbnails, fileNames, Guid.NewGuid());
+        }
 
-        // The composition files an upload sends, named for the profile (written when saving is asked).
+        // The composition files an upload sends, named for the profile; the background upload writes them before sending
+        // (the renderer awaits the pages, which this call on the UI thread can't wait for).
         private IList<string> SaveCompositionFiles(bool saveDocument, SaveFormat saveFormat, List<CompositionThumbnailViewModel> thumbnails,
             ClientSettingsValues settings, QualetoProfileBase profile) =>
             GetCompositionFileNamesUploadInBackground(saveDocument, saveFormat, thumbnails, SelectedQualetoTemplate, profile);
@@ -809,12 +813,13 @@ namespace ZallaLor.Client.UserControls.ViewModels
             return Task.CompletedTask;
         }
 
-        private static async Task RemoveUploadItem(List<Document> documents, SendToServerEvent message, QualetoTemplateBase template,
+        // The upload's own screen sends them one after another to the template's destination and then publishes its finish.
+        private async Task RemoveUploadItem(List<Document> documents, SendToServerEvent message, QualetoTemplateBase template,
             JsonMetadataUploadRequest metadata, UploadDocumentsViewModel uploadScreen)
         {
             foreach (var document in documents)
                 uploadScreen.AddDocument(document, metadata);
-            await uploadScreen.StartUploadAsync();
+            await uploadScreen.StartUploadAsync(template, OutputSettingsCache[0], _documentManager, documents);
         }
 
         private async Task RemoveCompositionUploadItem(List<Document> documents, SendToServerEvent message)
