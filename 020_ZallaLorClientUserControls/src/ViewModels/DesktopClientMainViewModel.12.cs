@@ -57,7 +57,9 @@ namespace ZallaLor.Client.UserControls.ViewModels
                 RefreshUploadQueue();
                 // Detaching stops this view model from receiving further updates from the finished
                 // session.
-                message.EventAggregator.Unsubscribe(this);
+                // That is the aggregator an upload made for itself and subscribed this to, never the application's.
+                if (message.EventAggregator != _eventAggregator)
+                    message.EventAggregator.Unsubscribe(this);
                 if (message.Documents != null)
                 {
                     // Every document in the batch leaves the uploading count whatever its outcome,
