@@ -68,6 +68,8 @@ namespace ZallaLor.Client.UserControls.ViewModels {
             _webService = webService;
             _eventAggregator = eventAggregator;
             _metadata = metadata;
+            // A connector step gets the same answers.
+            ConnectorMetadata = new Dictionary<string, string>(metadata.TemplateQuestions);
             _progressMessage = Resources.UploadDocumentView_DoUpload_Processing___x0025___;
             _fullName = document.Path;
             _fileName = document.FileName;
@@ -169,7 +171,7 @@ namespace ZallaLor.Client.UserControls.ViewModels {
                         // Only the first connector whose name equals the template name is used; if
                         // none matches, no state is changed and the entry stays in Processing.
                         foreach (var item in connectors) {
-                            if (item.Name != template.TemplateName) {
+                            if (item.InstanceName != template.TemplateName) {
                                 continue;
                             }
 
@@ -269,7 +271,7 @@ namespace ZallaLor.Client.UserControls.ViewModels {
                         var connectors = outputSettings.Connectors.Connectors;
                         var connectorsContainer = outputSettings.ConnectorsContainer;
                         foreach (var item in connectors) {
-                            if (item.Name != qualetoTemplate.TemplateName) {
+                            if (item.InstanceName != qualetoTemplate.TemplateName) {
                                 continue;
                             }
 
