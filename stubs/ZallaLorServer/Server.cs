@@ -41,6 +41,8 @@ namespace ZallaLorServer
 
         public string Edition { get; set; } = "Professional Edition";
 
+        public string[] SupportedDocumentFormats { get; set; } = { ".pdf", ".tif", ".tiff", ".jpg", ".png" };
+
         public string UploadFolder => Path.Combine(_root, "uploads");
 
         public void Start()
@@ -211,7 +213,7 @@ namespace ZallaLorServer
                 Edition = Edition,
                 ClientId = request.ClientId,
                 ClientName = request.ClientHostName,
-                SupportedDocumentFormats = new[] { ".pdf", ".tif", ".tiff", ".jpg", ".png" }
+                SupportedDocumentFormats = SupportedDocumentFormats
             };
         }
 
@@ -323,12 +325,15 @@ namespace ZallaLorServer
             return JsonSerializer.DeserializeFromString<T>(ReadText(request));
         }
 
-        // The client sends a GET's request DTO as a query string of JSV values (ServiceStack's QueryStringSerializer).
+        // The client sends a GET's request DTO as a query string of JSV values (ServiceStack's QueryStringSerializer),
+        // each read on its own into the property of its name.
         private static T ReadQuery<T>(HttpListenerRequest request)
         {
             var query = request.QueryString;
-            string jsv = "{" + string.Join(",", query.AllKeys.Where(k => k != null).Select(k => k + ":" + query[k])) + "}";
-            return TypeSerializer.DeserializeFromString<T>(jsv);
+            var dto = Activator.CreateInstance<T>();
+            foreach (var property in typeof(T).GetProperties().Where(p => p.CanWrite && query[p.Name] != null))
+                property.SetValue(dto, TypeSerializer.DeserializeFromString(query[property.Name], property.PropertyType));
+            return dto;
         }
 
         private class HttpException : Exception

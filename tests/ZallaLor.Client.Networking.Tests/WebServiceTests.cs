@@ -19,6 +19,7 @@ namespace ZallaLor.Client.Networking.Tests
         {
             using (var fixture = new ServerFixture())
             {
+                fixture.Server.SupportedDocumentFormats = new[] { ".pdf", ".docx" };
                 var asked = new List<bool>();
                 string loggedIn = null;
                 fixture.WebService.UserLoggedIn += (s, user) => loggedIn = user;
@@ -36,6 +37,7 @@ namespace ZallaLor.Client.Networking.Tests
                 Assert.Equal("alice", loggedIn);
                 Assert.Equal("alice", fixture.WebService.Username);
                 Assert.Equal("9.6.0.0", fixture.WebService.ServerInformation.ServerVersion);
+                Assert.Equal(new[] { ".pdf", ".docx" }, fixture.WebService.ServerInformation.SupportedDocumentFormats);
             }
         }
 
@@ -98,6 +100,7 @@ namespace ZallaLor.Client.Networking.Tests
                     new[] { new JsonPicklistItem { Key = "nl", Value = "Netherlands" }, new JsonPicklistItem { Key = "be", Value = "Belgium" } }.ToJson());
                 Directory.CreateDirectory(Path.Combine(fixture.DataFolder, "browse", "Clients", "Acme"));
                 Directory.CreateDirectory(Path.Combine(fixture.DataFolder, "browse", "Clients", "Zeta"));
+                Directory.CreateDirectory(Path.Combine(fixture.DataFolder, "browse", "Clients", "Smith, John", "2026"));
                 fixture.SignIn();
                 var answers = new Dictionary<string, string> { { "Country", "nl" } };
 
@@ -107,13 +110,14 @@ namespace ZallaLor.Client.Networking.Tests
 
                 Assert.Equal("pl1", picklist.Guid);
                 Assert.Equal(new[] { "nl:Netherlands", "be:Belgium" }, picklist.Items.Select(i => i.Key + ":" + i.Value));
-                Assert.Equal(new[] { "Acme", "Zeta" }, browse.Folders);
+                Assert.Equal(new[] { "Acme", "Smith, John", "Zeta" }, browse.Folders);
                 Assert.Equal(browse.Folders, browsePicklist.Folders);
+                Assert.Equal(new[] { "2026" }, (await fixture.WebService.BrowseAsync("Clients/Smith, John", answers)).Folders);
             }
         }
 
         [Fact]
-        public async Task Upload_StoresTheSameBytesAndMetadata_WithProgress()
+        public async Task Upload_StoresTheSameBytesAndMetadata_WithProgress_AlsoAfterSigningInAgain()
         {
             using (var fixture = new ServerFixture())
             {
@@ -145,6 +149,13 @@ namespace ZallaLor.Client.Networking.Tests
                 await Task.Delay(200);
                 lock (sent)
                     Assert.Contains((long)bytes.Length, sent);
+
+                // A new session (the old one logged out) sends its files with its own cookie.
+                fixture.WebService.LogOut();
+                await fixture.WebService.CheckWebServiceIsRunning();
+                var again = new JsonMetadataUploadRequest { TemplateGuid = "t1" };
+                Assert.False((await fixture.WebService.UploadAsync(file, again, (s, total, done) => { })).InError);
+                Assert.Equal(bytes, File.ReadAllBytes(Path.Combine(fixture.Server.UploadFolder, again.UploadFileName)));
             }
         }
     }
