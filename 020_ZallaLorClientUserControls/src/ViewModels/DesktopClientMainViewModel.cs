@@ -91,7 +91,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
         private bool _showComposition;
         private string _previewCaption;
         private BindableCollection<ThumbnailViewModel> _thumbnails;
-        private BindableCollection<CompositionThumbnailViewModel> _compositionThumbnails;
+        private BindableCollection<CompositionThumbnailViewModel> _compositionThumbnails = new();
         private BindableCollection<Document> _documents = new();
         private Document _selectedDocument;
         private int _thumbnailScale = 1;
@@ -723,7 +723,10 @@ namespace ZallaLor.Client.UserControls.ViewModels
             get => _selectedThumbnail;
             set
             {
+                // The current page is the one marked CanChangeZoom (CanInsertBlankPage).
+                _selectedThumbnail?.CanChangeZoom = false;
                 _selectedThumbnail = value;
+                _selectedThumbnail?.CanChangeZoom = true;
                 NotifyOfPropertyChange(() => SelectedCompositionThumbnail);
             }
         }
@@ -880,7 +883,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                 TempImageHeight = _tempPreviewImage.Height.ToString();
                 if (last is ThumbnailViewModel thumbnailViewModel)
                 {
-                    SetImageProcessingFlags();;
+                    ClearImageProcessingFlags();
                 }
                 else if (last is CompositionThumbnailViewModel compositionThumbnail
                          && compositionThumbnail.CompositionAction == null)

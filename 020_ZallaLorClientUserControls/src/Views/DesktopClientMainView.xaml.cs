@@ -23,7 +23,7 @@ namespace ZallaLor.Client.UserControls.Views
     /// <summary>
     ///     Interaction logic for DesktopClientMainView.xaml
     /// </summary>
-    public partial class DesktopClientMainView
+    public partial class DesktopClientMainView : IHandle<ImageToViewerMessage>
     {
         readonly DispatcherTimer _startupTimer;
         readonly DispatcherTimer _scaleChangeTimer;
@@ -63,6 +63,7 @@ namespace ZallaLor.Client.UserControls.Views
             InitializeComponent();
 
             _eventAggregator = eventAggregator;
+            _eventAggregator.Subscribe(this);
 
             BitmapImage = ImageEditor;
 
@@ -1080,11 +1081,27 @@ namespace ZallaLor.Client.UserControls.Views
             }
         }
 
-        // A list's selection goes into the view model's selected pages (SelectedThumbnails, SelectedCompositionThumbnails),
-        // whose change handlers mark them for the page and composition commands.
+        // The editor shows the page the workspace sends (null: nothing), and the workspace's preview once it changes (Crop).
+        public void Handle(ImageToViewerMessage message)
+        {
+            ImageEditor.Image = (System.Windows.Media.Imaging.BitmapSource)new Converters.BitmapToRadBitmapImageConverter().Convert(message.Image, null, null, null);
+        }
+
+        // A document's selected pages are dragged onto the composition (CompositionDrop).
+        void ThumbnailsMouseMove(object sender, MouseEventArgs e)
+        {
+            if (e.LeftButton == MouseButtonState.Pressed && _viewModel?.SelectedThumbnails.Count > 0)
+            {
+                DragDrop.DoDragDrop(Thumbnails, new DataObject(Common.Constants.CompositionThumbnail, _viewModel.SelectedThumbnails.ToList()), DragDropEffects.Copy);
+            }
+        }
+
+        // A list's selection goes into the view model's selected documents and pages (SelectedDocuments, SelectedThumbnails,
+        // SelectedCompositionThumbnails), whose change handlers mark them for the document, page and composition commands.
         void ThumbnailsSelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            var selected = sender == Thumbnails ? (System.Collections.IList)_viewModel?.SelectedThumbnails : _viewModel?.SelectedCompositionThumbnails;
+            var selected = sender == Documents ? _viewModel?.SelectedDocuments
+                : sender == Thumbnails ? (System.Collections.IList)_viewModel?.SelectedThumbnails : _viewModel?.SelectedCompositionThumbnails;
             foreach (var item in e.RemovedItems)
             {
                 selected?.Remove(item);
@@ -1098,6 +1115,11 @@ namespace ZallaLor.Client.UserControls.Views
 
         void Vm_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
+            if (e.PropertyName == nameof(DesktopClientMainViewModel.PreviewImage))
+            {
+                Handle(new ImageToViewerMessage(_viewModel.PreviewImage));
+            }
+
             if (e.PropertyName == "CompositionThumbnail")
             {
                 // The designer canvas is emptied only when the new thumbnail has zero children. A

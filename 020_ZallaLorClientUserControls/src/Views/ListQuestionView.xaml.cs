@@ -10,6 +10,10 @@ namespace ZallaLor.Client.UserControls.Views
         public ListQuestionView()
         {
             InitializeComponent();
+
+            // Opening the list fetches its items with the answers given so far; closing it publishes the selection.
+            PicklistValues.DropDownOpened += (sender, e) => ((ViewModels.ListQuestionViewModel)DataContext).PicklistOpenedCommand.Execute(null);
+            PicklistValues.DropDownClosed += (sender, e) => ((ViewModels.ListQuestionViewModel)DataContext).PicklistClosedCommand.Execute(null);
         }
     }
 }

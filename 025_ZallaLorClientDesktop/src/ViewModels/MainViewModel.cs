@@ -134,6 +134,18 @@ namespace ZallaLor.Client.Desktop.ViewModels
             }
         }
 
+        protected override void OnActivate()
+        {
+            (this.MainScreen as IActivate)?.Activate();
+        }
+
+        // The workspace goes with this screen, and is closed (its layout saved, SaveLayoutOnExit) only with the
+        // program: when the shell itself is no longer active. A move to the settings leaves it open.
+        protected override void OnDeactivate(bool close)
+        {
+            (this.MainScreen as IDeactivate)?.Deactivate(close && this.Parent is IActivate { IsActive: false });
+        }
+
         public void Configure()
         {
             _eventAggregator.PublishOnUIThread(new ViewBusyEvent());

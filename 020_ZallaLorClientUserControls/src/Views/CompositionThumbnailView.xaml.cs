@@ -1,0 +1,10 @@
+namespace ZallaLor.Client.UserControls.Views
+{
+    public partial class CompositionThumbnailView
+    {
+        public CompositionThumbnailView()
+        {
+            InitializeComponent();
+        }
+    }
+}
