@@ -171,8 +171,9 @@ namespace Qualeto.Connector.RenmeNex
         {
             string destinationFolder = _settings.DestinationFolder ?? "";
 
-            // With no configured title, the file name is used with its extension.
-            string destinationTitle = _settings.DestinationFileTitle ?? Path.GetFileName(documentName);
+            // With no configured title, the file name is used without its extension; the file
+            // service adds the extension back.
+            string destinationTitle = _settings.DestinationFileTitle ?? Path.GetFileNameWithoutExtension(documentName);
 
             string documentType = _settings.AppliedDocumentType;
 
@@ -301,7 +302,7 @@ namespace Qualeto.Connector.RenmeNex
             string destinationFolder = folder ?? _settings.DestinationFolder ?? "";
 
             // A caller-supplied name wins. Otherwise the title is the file name without its
-            // extension, unlike Upload.
+            // extension, as in Upload.
             string destinationTitle = string.IsNullOrWhiteSpace(name) ? Path.GetFileNameWithoutExtension(documentName) ?? _settings.DestinationFileTitle : name;
 
             string documentType = _settings.AppliedDocumentType;

@@ -1,18 +1,21 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
 using System.Threading;
+using Qualeto.Connector;
 using Qualeto.Connector.RenmeNex;
 using Qualeto.Connector.RenmeNex.Api.Classes;
 using Qualeto.Connector.RenmeNex.Api.Interfaces;
+using Qualeto.Types;
+using Qualeto.Types.Connections;
 using Xunit;
 
 namespace Qualeto.Connectors.Tests
 {
     /// <summary>
     /// The repository calls RenmeNexConnector makes (its Upload, GetFolders and GetTypes run these services), against
-    /// the server stand-in. RenmeNexConnector itself cannot be created under Mono: its collections are
-    /// ThreadSafeObservableCollections, whose constructor calls WPF's BindingOperations.
+    /// the server stand-in, and the connector's own Upload (made under Mono with WpfTypeNames).
     /// </summary>
     public class RenmeNexApiTests : IClassFixture<RepositoryFixture>
     {
@@ -55,6 +58,40 @@ namespace Qualeto.Connectors.Tests
             Assert.Same(document, Assert.Single(folder.Children));
             Assert.Equal(second, document.Content);
             Assert.Equal("INV-43", (string)document.Properties["dv:number"]);
+        }
+
+        [Fact]
+        public void A_connector_upload_with_no_configured_title_files_the_scan_under_its_own_name()
+        {
+            WpfTypeNames.Register();
+            var connector = new RenmeNexConnector(new Connections(_fixture.Server));
+            connector.Settings = new RenmeNexConnectorSettings(null) { ConnectionId = "c-1", DestinationFolder = "Untitled", AppliedDocumentType = "dv:document" }.GetSettingsXml();
+
+            connector.Upload(_fixture.Scan("scan-0001.pdf", new byte[] { 37, 80, 68, 70 }));
+
+            Assert.Equal("scan-0001.pdf", Assert.Single(_fixture.Server.Find("User Homes", "alice", "Untitled").Children).Name);
+        }
+
+        /// <summary>The connection values Upload reads: the stand-in's address and ports, and alice's sign-in.</summary>
+        private sealed class Connections : IConnectionServices
+        {
+            private readonly RenmeNexServer.Server _server;
+
+            public Connections(RenmeNexServer.Server server) => _server = server;
+
+            public string GetString(string connectionId, string propertyName) => propertyName == "Server" ? "localhost" : null;
+            public int? GetInteger(string connectionId, string propertyName) =>
+                propertyName == "Content Service Port" ? _server.ContentPort : propertyName == "Identity Service Port" ? _server.IdentityPort : 0;
+            public NetworkCredential GetCredential(string connectionId, string propertyName) => new NetworkCredential("alice", "secret");
+            public void RegisterCaller(IQualetoConnections component) { }
+            public byte[] GetBinary(string connectionId, string propertyName) => throw new NotSupportedException();
+            public bool? GetBoolean(string connectionId, string propertyName) => throw new NotSupportedException();
+            public IReadOnlyDictionary<string, string> GetConnections() => throw new NotSupportedException();
+            public ConnectionString GetConnectionString(string connectionId, string propertyName) => throw new NotSupportedException();
+            public string GetOAuth2AccessToken(string connectionId, string propertyName, bool isCached = true) => throw new NotSupportedException();
+            public bool GetOAuth2Enabled(string connectionId, string propertyName) => throw new NotSupportedException();
+            public string GetPicklistKey(string connectionId, string propertyName) => throw new NotSupportedException();
+            public bool SetPrivateProperty(string connectionId, string propertyName, object value) => throw new NotSupportedException();
         }
 
         [Fact]
