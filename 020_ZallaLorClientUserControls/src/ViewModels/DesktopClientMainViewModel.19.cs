@@ -212,14 +212,14 @@ namespace ZallaLor.Client.UserControls.ViewModels
                         // thumbnail.
                         if (this.DocumentManager.CanMerge)
                         {
-                            var documents = new List<Document> { this._documentManager.AddDocument(fileName, FileSource.Scan, true, this._thumbnailScale) };
+                            var documents = new List<Document> { this._documentManager.AddDocument(fileName, FileSource.Scanned, true, this._thumbnailScale) };
 
                             this.AddThumbnailViewModel(documents[0]);
                             await this.AppendScanToDocument(documents);
                         }
                         else
                         {
-                            this.AddThumbnailViewModel(this._documentManager.AddDocument(fileName, FileSource.Scan, true, this._thumbnailScale));
+                            this.AddThumbnailViewModel(this._documentManager.AddDocument(fileName, FileSource.Scanned, true, this._thumbnailScale));
                         }
                     }
 
