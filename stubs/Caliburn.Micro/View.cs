@@ -1,7 +1,9 @@
 // Stand-in for Caliburn.Micro's view side (WPF): View.Model, View.IsGenerated (a window the window manager made
 // around a view, whose content is the view bound and attached), ViewLocator (view model type name with
-// "ViewModel" replaced by "View"), ViewModelBinder/ConventionManager (x:Name to property and method, also inside
-// elements that properties hold outside the logical tree; items shown through their own views),
+// "ViewModel" replaced by "View"; a model's cached view is reused, taken out of its old host first),
+// ViewModelBinder/ConventionManager (x:Name to property and method, also inside elements that properties hold
+// outside the logical tree, once per view; two-way only to a public setter, a text box on each change; items
+// shown through their own views),
 // MessageBinder.SpecialValues, ActionExecutionContext and AssemblySource.
 using System;
 using System.Collections.Generic;
@@ -139,19 +141,17 @@ namespace Caliburn.Micro
 
         public static UIElement LocateForModel(object model, DependencyObject displayLocation, object context)
         {
-            if (model is IViewAware viewAware && viewAware.GetView(context) is UIElement cached
-                && !(cached is Window) && VisualTreeParentIsEmpty(cached))
+            if (model is IViewAware viewAware && viewAware.GetView(context) is UIElement cached && !(cached is Window))
             {
+                if ((cached as FrameworkElement)?.Parent is ContentControl oldHost)
+                {
+                    oldHost.Content = null;
+                }
+
                 return cached;
             }
 
             return LocateForModelType(model.GetType(), displayLocation, context);
-        }
-
-        private static bool VisualTreeParentIsEmpty(UIElement element)
-        {
-            return System.Windows.Media.VisualTreeHelper.GetParent(element) == null
-                   && (element as FrameworkElement)?.Parent == null;
         }
     }
 
@@ -261,12 +261,21 @@ namespace Caliburn.Micro
             return new DataTemplate { VisualTree = host };
         }
 
+        // Set on a view whose named elements were bound, so that a reused view is not bound (and wired) again.
+        private static readonly DependencyProperty ConventionsAppliedProperty = DependencyProperty.RegisterAttached(
+            "ConventionsApplied", typeof(bool), typeof(ViewModelBinder), new PropertyMetadata(false));
+
         public static void Bind(object viewModel, DependencyObject view, object context)
         {
             if (view is FrameworkElement element)
             {
                 element.DataContext = viewModel;
-                BindNamedElements(viewModel, (FrameworkElement)View.GetFirstNonGeneratedView(element));
+                var namedRoot = (FrameworkElement)View.GetFirstNonGeneratedView(element);
+                if (!(bool)namedRoot.GetValue(ConventionsAppliedProperty))
+                {
+                    namedRoot.SetValue(ConventionsAppliedProperty, true);
+                    BindNamedElements(viewModel, namedRoot);
+                }
             }
 
             (viewModel as IViewAware)?.AttachView(view, context);
@@ -297,7 +306,8 @@ namespace Caliburn.Micro
 
                 element.SetBinding(bindableProperty, new Binding(element.Name)
                 {
-                    Mode = property.CanWrite ? BindingMode.TwoWay : BindingMode.OneWay
+                    Mode = ModeFor(property),
+                    UpdateSourceTrigger = element is TextBox ? UpdateSourceTrigger.PropertyChanged : UpdateSourceTrigger.Default
                 });
 
                 var itemType = property.PropertyType.IsGenericType ? property.PropertyType.GetGenericArguments()[0] : typeof(object);
@@ -313,11 +323,14 @@ namespace Caliburn.Micro
                                    ?? modelType.GetProperty("Active" + Singular(element.Name));
                     if (selected != null)
                     {
-                        element.SetBinding(Selector.SelectedItemProperty, new Binding(selected.Name) { Mode = BindingMode.TwoWay });
+                        element.SetBinding(Selector.SelectedItemProperty, new Binding(selected.Name) { Mode = ModeFor(selected) });
                     }
                 }
             }
         }
+
+        // Two-way only to a property with a public setter (WPF refuses a two-way binding to any other).
+        private static BindingMode ModeFor(PropertyInfo property) => property.GetSetMethod() != null ? BindingMode.TwoWay : BindingMode.OneWay;
 
         private static string Singular(string name) => name.EndsWith("s") ? name.Substring(0, name.Length - 1) : name;
 
