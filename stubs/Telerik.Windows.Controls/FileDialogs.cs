@@ -1,7 +1,7 @@
 // Stand-in for Telerik UI for WPF's file dialogs: RadOpenFileDialog, RadOpenFolderDialog and
-// RadSaveFileDialog wrap the WPF (files) and WinForms (folders) dialogs. DirectoryRequesting is raised
-// for the start folder (a handler may cancel it or put another folder in its place) and for the
-// folder of the chosen path (cancelling it refuses the choice).
+// RadSaveFileDialog wrap the WPF (files; owned by the Owner's window when it has one, else unowned) and
+// WinForms (folders) dialogs. DirectoryRequesting is raised for the start folder (a handler may cancel it or
+// put another folder in its place) and for the folder of the chosen path (cancelling it refuses the choice).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -43,7 +43,8 @@ namespace Telerik.Windows.Controls
 {
     public abstract class DialogWindowBase : Control
     {
-        public Window Owner { get; set; }
+        // A window, or an element (a user control) whose window owns the dialog.
+        public ContentControl Owner { get; set; }
 
         public string Title { get; set; }
 
@@ -123,7 +124,8 @@ namespace Telerik.Windows.Controls
             dialog.FileName = FileName ?? string.Empty;
             dialog.InitialDirectory = initialDirectory ?? string.Empty;
             dialog.RestoreDirectory = RestoreDirectory;
-            if (dialog.ShowDialog(Owner) != true)
+            var owner = Owner == null ? null : Window.GetWindow(Owner);
+            if ((owner == null ? dialog.ShowDialog() : dialog.ShowDialog(owner)) != true)
             {
                 return null;
             }

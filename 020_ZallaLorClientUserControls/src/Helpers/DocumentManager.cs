@@ -226,7 +226,7 @@ namespace ZallaLor.Client.UserControls.Helpers
 
             _dialog = new RadOpenFileDialog()
             {
-                Owner = Window.GetWindow(_view),
+                Owner = _view,
                 RestoreDirectory = true,
                 InitialDirectory = _lastPath,
                 MultipleSelection = true,
