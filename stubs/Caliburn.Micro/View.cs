@@ -2,8 +2,8 @@
 // around a view, whose content is the view bound and attached), ViewLocator (view model type name with
 // "ViewModel" replaced by "View"; a model's cached view is reused, taken out of its old host first),
 // ViewModelBinder/ConventionManager (x:Name to property and method, also inside elements that properties hold
-// outside the logical tree, once per view; two-way only to a public setter, a text box on each change; items
-// shown through their own views),
+// outside the logical tree, once per view; two-way only to a public setter, a text box on each change, a selected
+// item only where the view has not bound it; items shown through their own views),
 // MessageBinder.SpecialValues, ActionExecutionContext and AssemblySource.
 using System;
 using System.Collections.Generic;
@@ -317,7 +317,8 @@ namespace Caliburn.Micro
                     items.ItemTemplate = DefaultItemTemplate;
                 }
 
-                if (element is Selector)
+                // A selected item the view binds itself is left as it is.
+                if (element is Selector && !BindingOperations.IsDataBound(element, Selector.SelectedItemProperty))
                 {
                     var selected = modelType.GetProperty("Selected" + Singular(element.Name))
                                    ?? modelType.GetProperty("Active" + Singular(element.Name));
