@@ -315,10 +315,11 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
         public BindableCollection<ThumbnailViewModel> Pages => Document?.Thumbnails ?? new BindableCollection<ThumbnailViewModel>();
 
-        /// <summary>Set on a multi-page item shown zoomed as one tile.</summary>
+        /// <summary>Set on the workspace's current page (SelectedCompositionThumbnail).</summary>
         public bool CanChangeZoom { get; set; }
 
-        public ThumbnailType Type => CanChangeZoom ? ThumbnailType.MultiPageZoomedImage : ThumbnailType.Page;
+        // Every item is one page; none stands for several pages shown as one tile.
+        public ThumbnailType Type => ThumbnailType.Page;
 
         public CompositionStatus Status { get; set; }
 

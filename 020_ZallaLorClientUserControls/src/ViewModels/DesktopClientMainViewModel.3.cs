@@ -333,6 +333,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
         private void UpdateMainCompositionToolbox()
         {
             _eventAggregator.PublishOnUIThread(new UpdateCompositionToolboxEvent(CanSaveCompositionDocument, CanSaveComposition, CanInsertSplitterPage, CanInsertBlankPage, CanDeleteBlankPages, CanRotatePagesCw, CanRotatePagesCcw, CanFlipPages, CanDeletePages, CanUndoDeletePages, CanClearComposition, CanCrop, IsBinarization, IsOrientation, IsDeskew, IsDenoise, IsSmoothing, IsInvertText, IsDotRemoval, IsLineRemoval));
+            NotifyCanComposition();
         }
 
         /// <summary>

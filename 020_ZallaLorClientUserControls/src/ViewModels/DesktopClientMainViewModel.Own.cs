@@ -119,7 +119,6 @@ namespace ZallaLor.Client.UserControls.ViewModels
             if (thumbnails == null)
                 return;
             UpdateMainCompositionToolbox();
-            NotifyCanComposition();
             _eventAggregator.PublishOnUIThread(new StatusBarUpdateEvent((int)StatusbarSection.PageCount, DesktopClientMainPage.StatusBarPages,
                 $"{thumbnails.Count}/{CompositionThumbnails?.Count ?? 0}"));
         }

@@ -728,6 +728,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                 _selectedThumbnail = value;
                 _selectedThumbnail?.CanChangeZoom = true;
                 NotifyOfPropertyChange(() => SelectedCompositionThumbnail);
+                NotifyOfPropertyChange(() => CompositionThumbnail);
             }
         }
 

@@ -80,6 +80,12 @@ namespace ZallaLor.Client.UserControls.Views
 
             BusyIndicator.IsBusy = true;
 
+            // The zoom slider sets the editor's zoom; the Sign drop-down's items start their tools.
+            ScaleSlider.ValueChanged += (sender, e) => ImageEditor.ScaleFactor = e.NewValue;
+            SignatureItem.PreviewMouseLeftButtonUp += (sender, e) => _viewModel?.SignatureToolboxCommand.Execute(sender);
+            InitialsItem.PreviewMouseLeftButtonUp += (sender, e) => _viewModel?.InitialsToolboxCommand.Execute(sender);
+            StampItem.PreviewMouseLeftButtonUp += (sender, e) => _viewModel?.StampToolboxCommand.Execute(sender);
+
             SelectionBox.Visibility = Visibility.Hidden;
 
             // The startup file is opened 200 ms after construction at Background priority, once
