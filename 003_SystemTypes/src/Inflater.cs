@@ -469,10 +469,20 @@ internal sealed class Inflater
 
         internal void ReadRawBytes(byte[] buffer, int offset, int count)
         {
-            // A single Stream.Read may return fewer than count bytes, and only what it returned is
-            // counted.
-            int read = stream.Read(buffer, offset, count);
-            BitPosition += read << 3;
+            // A single Stream.Read may return fewer than count bytes, so reads repeat until count
+            // bytes have arrived.
+            while (count > 0)
+            {
+                int read = stream.Read(buffer, offset, count);
+                if (read <= 0)
+                {
+                    throw new System.IO.EndOfStreamException();
+                }
+
+                BitPosition += read << 3;
+                offset += read;
+                count -= read;
+            }
         }
     }
 
