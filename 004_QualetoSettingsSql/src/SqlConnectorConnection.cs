@@ -199,16 +199,17 @@ namespace Qualeto.Settings.Sql
                 return null;
             }
 
-            // An existing entry is matched by byte-for-byte equal Value; SingleOrDefault throws if
+            // An existing entry is matched by PropertyId; SingleOrDefault throws if
             // more than one entry matches.
             SqlConnectionProperty cp = (SqlConnectionProperty)Properties
-                .SingleOrDefault(x => x.Value.SequenceEqual(property.Value));
+                .SingleOrDefault(x => x.PropertyId == property.PropertyId);
             
             // On a match the stored instance is updated and returned, not the argument, so callers
             // should use the returned object.
             if (cp != null) {
                 cp.ConnectorId = property.ConnectorId;
-                cp.PropertyId = property.PropertyId;
+                cp.Value = property.Value;
+                this.Set(true, true, "Properties");
                 return cp;
             }
             

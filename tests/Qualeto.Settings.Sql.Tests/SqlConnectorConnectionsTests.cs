@@ -119,6 +119,24 @@ namespace Qualeto.Settings.Sql.Tests
         }
 
         [Fact]
+        public void EqualValuesOfDifferentPropertiesOfANewConnectionAreAllSaved()
+        {
+            var connections = new SqlConnectorConnections(Connectors);
+            var connection = Add(connections, "Main");
+            // Both values are left empty, so their stored bytes are equal.
+            SqlConnectorConnections.SetConnectionProperty(new SqlIntegerConnectionProperty(connection, TestConnector.Port.Id, null));
+            SqlConnectorConnections.SetConnectionProperty(new SqlStringConnectionProperty(connection, TestConnector.Server.Id, null));
+            connections.Save(false);
+
+            using (var db = ConnectorsHelper.GetSettingsDb())
+            {
+                var rows = db.Connection.Select<SqlConnectionProperty>(p => p.ConnectionId == connection.Id);
+                Assert.Equal(new[] { TestConnector.Server.Id, TestConnector.Port.Id }.OrderBy(g => g),
+                    rows.Select(r => r.PropertyId).OrderBy(g => g));
+            }
+        }
+
+        [Fact]
         public void ChangingAValueOfASavedConnectionUpdatesItsRow()
         {
             var connections = new SqlConnectorConnections(Connectors);
