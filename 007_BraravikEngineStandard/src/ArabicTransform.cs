@@ -222,9 +222,12 @@ public static class ArabicGlyphConverter
                             result = glyph.Isolated;
                             break;
                     }
-                    // The ligature already covers the following character, so it is skipped here
-                    // rather than shaped again.
-                    x++;
+                    // The ligature already covers the alef, so it is skipped here rather than
+                    // shaped again; any marks between the two follow the ligature.
+                    sb.Append(result);
+                    sb.Append(text, x + 1, k - x - 1);
+                    x = k;
+                    continue;
                 }
                 // check for general glyphs
                 else if (ch != '\0' && cn != '\0' && glyph.Medial != '\0')
