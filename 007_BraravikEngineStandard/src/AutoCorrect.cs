@@ -170,8 +170,8 @@ namespace Braravik.Engine.Standard
                     string result1 = "<dline" + (ele.i + 1) + ">";
                     replacedtext.Append(result1);
 
-                    // The corrected text is inserted as raw markup, so its angle brackets are
-                    // escaped to keep the element well formed.
+                    // The corrected text is inserted as raw markup, so its ampersands and angle
+                    // brackets are escaped to keep the element well formed.
                     string result2 = "<text>" + HTMLString(OcrData.Text) + "</text>";
                     replacedtext.Append(result2);
                     replacedtext.Append(OcrData.Width);
@@ -196,12 +196,13 @@ namespace Braravik.Engine.Standard
         }
 
         /// <summary>
-        /// Escapes only '&gt;' and '&lt;'. Other characters, including '&amp;', are left as they
+        /// Escapes only '&amp;', '&gt;' and '&lt;'. Other characters are left as they
         /// are.
         /// </summary>
         private string HTMLString(string s)
         {
             StringBuilder sb = new StringBuilder(s);
+            sb.Replace("&", "&amp;");
             sb.Replace(">", "&gt;");
             sb.Replace("<", "&lt;");
             return sb.ToString();

@@ -19,6 +19,10 @@ namespace Braravik.Engine.Standard.Tests
 
             Assert.Equal("<text><page1><dline1><text>hello world 42</text><width>9 9 4</width><fsize>8</fsize><posx>1 11 21</posx><posy>5</posy></dline1></page1></text>", corrected);
             Assert.Equal(Line, new Autocorrect().AutoCorrectXml(Line, "None"));
+
+            // An ampersand in the text stays escaped, so the result is still well-formed XML.
+            var ampersand = Line.Replace("helo world 42", "hello &amp; world");
+            Assert.Equal(ampersand.Replace("dline4", "dline1"), new Autocorrect().AutoCorrectXml(ampersand, "Testish"));
         }
     }
 }
