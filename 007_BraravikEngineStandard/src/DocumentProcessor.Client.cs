@@ -103,8 +103,7 @@ namespace Braravik.Engine.Standard
       }
 
       /// <summary>
-      /// The pages as a TIFF together with their OCR results. The TIFF is written first, because OCR
-      /// frees the in-memory pages.
+      /// The pages as a TIFF together with their OCR results.
       /// </summary>
       public bool SaveAnnotatedTif(string outFile, out OcrResult[] outResults, string password)
       {

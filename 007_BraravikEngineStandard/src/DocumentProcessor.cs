@@ -219,9 +219,10 @@ namespace Braravik.Engine.Standard
                var pgeCount = 1;
                var type = DocumentType.ImageFiles;
 
-               // This is a substring test, so ".tiff" and any path containing ".tif" anywhere are
+               // The extension is compared without regard to case, so ".tif" and ".tiff" files are
                // treated as multi-page TIFF.
-               if (documentPath.Contains(".tif"))
+               if (string.Equals(Path.GetExtension(documentPath), ".tif", StringComparison.OrdinalIgnoreCase) ||
+                   string.Equals(Path.GetExtension(documentPath), ".tiff", StringComparison.OrdinalIgnoreCase))
                {
                   type = DocumentType.Tiff;
                   pgeCount = Helper.GetTifPageCount(documentPath);
@@ -934,7 +935,8 @@ namespace Braravik.Engine.Standard
                         bitmap.Dispose();
                         break;
                      default:
-                        // ImageData pages use the in-memory image, which DeleteImage below frees.
+                        // ImageData pages use the in-memory image, which stays with the document
+                        // until Dispose.
                         img = value.Img;
                         break;
                   }
@@ -944,7 +946,8 @@ namespace Braravik.Engine.Standard
 
                   widthArr[pageCount] = img.LWidth;
                   heightArr[pageCount] = img.LHeight;
-                  DeleteImage(img, ImageSources.Local);
+                  if (value.Type != DocumentType.ImageData)
+                     DeleteImage(img, ImageSources.Local);
                   pageCount++;
                }
 
@@ -1080,9 +1083,10 @@ namespace Braravik.Engine.Standard
                      ImageBoxes = isImgExtraction ? documentImages : null
                   };
 
-                  // The shared List is appended to from every worker thread; with noOfThreads
-                  // above 1 these Add calls run concurrently on a non-concurrent collection.
-                  OcrResults.Add(ocrResult);
+                  // The shared List is appended to from every worker thread, so each Add is
+                  // done under a lock.
+                  lock (OcrResults)
+                     OcrResults.Add(ocrResult);
 
                   // Non-short-circuit OR; both operands are plain booleans, so the result equals
                   // ||. A page image is written when JPGs are requested or when embedded images
@@ -1093,7 +1097,8 @@ namespace Braravik.Engine.Standard
                      // Masking takes priority: with any mask filter, the redacted image is written
                      // in place of the processed or caller-supplied image.
                      if (Config.GetMaskedFilters().Length > 0)
-                        Helper.RedactingImage(textInfo, Config.GetMaskedFilters(),
+                        lock (_imagePaths)
+                           Helper.RedactingImage(textInfo, Config.GetMaskedFilters(),
                            Config.GetMaskColor(),
                            img,
                            ocringDetail.PageCount, TempImageFolder, _imagePaths, (int) rotationAngle);
@@ -1106,10 +1111,10 @@ namespace Braravik.Engine.Standard
                         MoveImagesToTemporaryFolder(ocringDetail.ModifiedImagePath, ocringDetail.PageCount, _imagePaths); // Command caller saved the modified image to this location.
                   }
 
-                  // ImageData documents hand over their own Img here, and it is freed here too;
-                  // after that the document's Img pointer no longer refers to live memory, so
-                  // OCRing the same loaded image twice reuses freed memory.
-                  DeleteImage(img, ImageSources.Local);
+                  // ImageData documents hand over their own Img here; it stays with the document
+                  // and is freed in Dispose, so only images created here are freed now.
+                  if (ocringDetail.Document.Type != DocumentType.ImageData)
+                     DeleteImage(img, ImageSources.Local);
                   // A forced collection after each page releases the large bitmaps from
                   // rasterising before the next page is taken.
                   GC.Collect();
@@ -1163,8 +1168,8 @@ namespace Braravik.Engine.Standard
                   Document = i.value,
                   IsXmlByWord = ocrConfig.isXmlByWord
                };
-               // OcringDetails is an instance field and is never cleared here, so any items still
-               // queued from an earlier call are processed again with this call's result list.
+               // OcringDetails is an instance field; the workers empty it, and after a failed run the
+               // pages still queued are dropped below.
                OcringDetails.Enqueue(ocringDetail);
                // pageCount is the running page index across all documents, for example 3 pages
                // then 2 pages give 0..4. It becomes the temporary JPG file name and the key in
@@ -1174,21 +1179,36 @@ namespace Braravik.Engine.Standard
 
          // noOfThreads is a static field, so changing it affects every DocumentProcessor in the
          // process. All workers drain the same OcringDetails queue until it is empty.
+         var failed = false;
          for (var i = 0; i < noOfThreads; i++)
          {
-            var thread = new Thread(input => { StartOcring(OcringDetails, OcrResults, _imagePaths); });
+            var thread = new Thread(input =>
+            {
+               try
+               {
+                  StartOcring(OcringDetails, OcrResults, _imagePaths);
+               }
+               catch (Exception e)
+               {
+                  Logger.Error(e, "Failed to OCR pages");
+                  failed = true;
+               }
+            });
             thread.Start();
             threads.Add(thread);
          }
 
          foreach (var thread in threads) thread.Join();
+         // Pages a failed worker left queued are dropped, so a later call does not OCR them again.
+         if (failed)
+            while (OcringDetails.TryDequeue(out _)) { }
 
          // After OCRing all the pages we again need to pick the results in ascending order.
          result = OcrResults.OrderBy(o => o.PageNo).OrderBy(d => d.DocumentIndex).ToArray();
          stopWatch.Stop();
          Logger.Debug("Finished {0} pages in {1} seconds", PageCount, stopWatch.ElapsedMilliseconds / 1000.0);
 
-         return true;
+         return !failed;
       }
 
       private void GetDocumentImages(Ocr ocr, BraravikImage image, ICollection<DocumentImage> documentImages,
@@ -1306,7 +1326,9 @@ namespace Braravik.Engine.Standard
                   break;
                default:
                {
-                  image = new Bitmap(doc.DocumentPath);
+                  image = doc.Type == DocumentType.ImageData
+                     ? Helper.ConvertBraravikImageToBitmap(doc.Img, false)
+                     : new Bitmap(doc.DocumentPath);
 
                   var horizontalResolutions = image.HorizontalResolution > resolution ? resolution : image.HorizontalResolution;
                   var verticalResolutions = image.VerticalResolution > resolution ? resolution : image.VerticalResolution;
@@ -1363,7 +1385,9 @@ namespace Braravik.Engine.Standard
                   break;
                default:
                   {
-                     image = new Bitmap(doc.DocumentPath);
+                     image = doc.Type == DocumentType.ImageData
+                        ? Helper.ConvertBraravikImageToBitmap(doc.Img, false)
+                        : new Bitmap(doc.DocumentPath);
 
                      var horizontalResolutions = image.HorizontalResolution > resolution ? resolution : image.HorizontalResolution;
                      var verticalResolutions = image.VerticalResolution > resolution ? resolution : image.VerticalResolution;
@@ -1411,7 +1435,8 @@ namespace Braravik.Engine.Standard
 
          // Add throws if this page number is already present, as when pages are saved twice into
          // one dictionary.
-         _imagePaths.Add(pageNum, path);
+         lock (_imagePaths)
+            _imagePaths.Add(pageNum, path);
          Logger.Trace("Saved page {0} to temporary file: {1}", pageNum, path);
       }
 
@@ -1460,7 +1485,8 @@ namespace Braravik.Engine.Standard
             }
          }
 
-         _imagePaths.Add(pageNum, path);
+         lock (_imagePaths)
+            _imagePaths.Add(pageNum, path);
          Logger.Trace("Saved page {0} to temporary file: {1}", pageNum, path);
       }
 
@@ -1494,6 +1520,15 @@ namespace Braravik.Engine.Standard
             {
                doc.OfficeDocument.Dispose();
                doc.OfficeDocument = null;
+            }
+
+            var imageDocument = Documents.Where(document => document.Type == DocumentType.ImageData)
+               .Where(document => !Equals(document.Img, default(BraravikImage))).ToArray();
+
+            foreach (var doc in imageDocument)
+            {
+               DeleteImage(doc.Img, ImageSources.Local);
+               doc.Img = default(BraravikImage);
             }
 
             _imageProcessorManaged.Delete();
@@ -1570,12 +1605,15 @@ namespace Braravik.Engine.Standard
       /// <param name="_imagePaths">paths of the temporary images</param>
       private void RemoveTempFolderWithFiles(SortedDictionary<int, string> _imagePaths)
       {
+         var folder = TempImageFolder;
+         // Later exports on this instance write to a fresh folder, apart from the one removed here.
+         GenerateRandomFolderName();
          var thread = new Thread(input =>
             {
                foreach (var imgPath in _imagePaths) { File.Delete(imgPath.Value); }
                // Non-recursive delete; it throws on this background thread if any other file is
                // left in the folder.
-               Directory.Delete(TempImageFolder);
+               Directory.Delete(folder);
             });
          thread.Start();
       }

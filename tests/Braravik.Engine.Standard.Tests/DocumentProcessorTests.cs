@@ -48,6 +48,20 @@ namespace Braravik.Engine.Standard.Tests
         }
 
         [Fact]
+        public void UpperCaseTiffExtensionLoadsEveryPage()
+        {
+            var tiff = File("PAGES.TIF");
+            using (var processor = new DocumentProcessor())
+            {
+                processor.AddPage(new Bitmap(Page("a.png")), false);
+                processor.AddPage(new Bitmap(Page("b.png")), false);
+                Assert.True(processor.SaveTiff(tiff, "", false, 90));
+            }
+
+            Assert.Equal(2, Pages(tiff));
+        }
+
+        [Fact]
         public void WritesEachOutputThatOpensAgain()
         {
             using (var processor = new DocumentProcessor())
