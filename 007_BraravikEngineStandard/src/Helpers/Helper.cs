@@ -261,7 +261,11 @@ namespace Braravik.Engine.Standard.Helpers
                 using (var stream = new MemoryStream())
                 {
                     image.Save(stream, ImageFormat.Bmp);
-                    result[i] = (Bitmap)Image.FromStream(stream);
+                    using (var decoded = Image.FromStream(stream))
+                    {
+                        result[i] = new Bitmap(decoded);
+                        result[i].SetResolution(decoded.HorizontalResolution, decoded.VerticalResolution);
+                    }
                 }
             }
             return result;
@@ -455,15 +459,15 @@ namespace Braravik.Engine.Standard.Helpers
                 return image;
             }
             double proporsi;
-            // The ratio is taken from the larger side of the image. For example, a 2000×5000 image
-            // in 2480×3507 gives 5000/3507 ≈ 1.426, so the result is 1402×3507.
+            // The ratio is taken from the side that overflows the target most. For example, a
+            // 2000×5000 image in 2480×3507 gives 5000/3507 ≈ 1.426, so the result is 1402×3507.
             if (image.Width >= image.Height)
             {
-                proporsi = (double)image.Width / (double)width;
+                proporsi = Math.Max((double)image.Width / (double)width, (double)image.Height / (double)height);
             }
             else
             {
-                proporsi = (double)image.Height / (double)height;
+                proporsi = Math.Max((double)image.Width / (double)width, (double)image.Height / (double)height);
             }
             int scaledWidth = (int)(image.Width / proporsi);
             int scaledHeight = (int)(image.Height / proporsi);
@@ -515,8 +519,8 @@ namespace Braravik.Engine.Standard.Helpers
             int lHeight = image.LHeight;
             var rotateFlip = RotateFlipType.RotateNoneFlipNone;
 
-            // For 90, 180 and 270, the y flip below uses LWidth as the height of the turned image.
-            // Any other angle keeps LHeight.
+            // For 90 and 270, the y flip below uses LWidth as the height of the turned image.
+            // Any other angle, including 180, keeps LHeight.
             switch (rotation)
             {
                 case 90:
@@ -526,7 +530,7 @@ namespace Braravik.Engine.Standard.Helpers
 
                 case 180:
                     rotateFlip = RotateFlipType.Rotate180FlipNone;
-                    lHeight = image.LWidth;
+                    lHeight = image.LHeight;
                     break;
 
                 case 270:
@@ -605,6 +609,7 @@ namespace Braravik.Engine.Standard.Helpers
 
                 string newImagePath = string.Format("{0}\\{1}{2}", tempImageFolder, pageNum, ".jpg");
                 saveImage.Save(newImagePath, ImageFormat.Jpeg);
+                saveImage.Dispose();
 
                 // SortedDictionary.Add throws if this page number is already recorded.
                 _imagePaths.Add(pageNum, newImagePath);
@@ -735,8 +740,9 @@ namespace Braravik.Engine.Standard.Helpers
         public static void ExtractingTextFromPdf(out string endres, bool isXml, int pgNumber, IDocReader pdfDoc, int rotation)
         {
             // Every page is appended under the same page1 wrapper. The closing tags are written
-            // only when the last character of a page is reached.
+            // once, after the last page. With no characters on any page the result is empty.
             endres = "<text>\n\t" + "<page1>";
+            var anyCharacters = false;
             for (int i = 0; i < pgNumber; i++)
             {
                 IPageReader pageReader = pdfDoc.GetPageReader(i);
@@ -744,14 +750,15 @@ namespace Braravik.Engine.Standard.Helpers
                 int width = pageReader.GetPageWidth();
                 IEnumerable<Character> characters = pageReader.GetCharacters();
 
-                // A page with no characters clears everything built so far, including earlier
-                // pages.
+                // A page with no characters adds nothing. In plain-text mode, a blank first page
+                // still drops the opening tags.
                 if (characters.Count() <= 0)
                 {
-                    endres = string.Empty;
+                    endres = !isXml && i == 0 ? string.Empty : endres;
                 }
                 else
                 {
+                    anyCharacters = true;
                     if (isXml)
                     {
                         StringBuilder sb = new StringBuilder();
@@ -881,7 +888,7 @@ namespace Braravik.Engine.Standard.Helpers
                                         sb.Append(extractedFsize + "</fsize>\n\t\t\t<posx>");
                                         sb.Append(extractedPosx + "</posx>\n\t\t\t<posy>");
                                         sb.Append(posy + "</posy>");
-                                        sb.Append("\n\t\t</dline" + (dnlines) + ">\n\t</page1>\n</text>");
+                                        sb.Append("\n\t\t</dline" + (dnlines) + ">");
                                     }
                                     else
                                     {
@@ -890,6 +897,8 @@ namespace Braravik.Engine.Standard.Helpers
                                         fsizeList.Add(fsize);
                                     }
                                 }
+                                CloseTrailingLine(sb, extractedWidth, extractedFsize, extractedPosx, characters.Last().Char,
+                                    Convert.ToInt32(characters.Last().Box.Right), dnlines);
                             }
                             else
                             {
@@ -992,7 +1001,7 @@ namespace Braravik.Engine.Standard.Helpers
                                         sb.Append(extractedFsize + "</fsize>\n\t\t\t<posx>");
                                         sb.Append(extractedPosx + "</posx>\n\t\t\t<posy>");
                                         sb.Append(posy + "</posy>");
-                                        sb.Append("\n\t\t</dline" + (dnlines) + ">\n\t</page1>\n</text>");
+                                        sb.Append("\n\t\t</dline" + (dnlines) + ">");
                                     }
                                     else
                                     {
@@ -1001,6 +1010,8 @@ namespace Braravik.Engine.Standard.Helpers
                                         fsizeList.Add(fsize);
                                     }
                                 }
+                                CloseTrailingLine(sb, extractedWidth, extractedFsize, extractedPosx, characters.Last().Char,
+                                    Convert.ToInt32(width - characters.Last().Box.Right), dnlines);
                             }
                             else
                             {
@@ -1103,7 +1114,7 @@ namespace Braravik.Engine.Standard.Helpers
                                         sb.Append(extractedFsize + "</fsize>\n\t\t\t<posx>");
                                         sb.Append(extractedPosx + "</posx>\n\t\t\t<posy>");
                                         sb.Append(posy + "</posy>");
-                                        sb.Append("\n\t\t</dline" + (dnlines) + ">\n\t</page1>\n</text>");
+                                        sb.Append("\n\t\t</dline" + (dnlines) + ">");
                                     }
                                     else
                                     {
@@ -1112,6 +1123,8 @@ namespace Braravik.Engine.Standard.Helpers
                                         fsizeList.Add(fsize);
                                     }
                                 }
+                                CloseTrailingLine(sb, extractedWidth, extractedFsize, extractedPosx, characters.Last().Char,
+                                    Convert.ToInt32(characters.Last().Box.Bottom), dnlines);
                             }
                             else
                             {
@@ -1226,7 +1239,7 @@ namespace Braravik.Engine.Standard.Helpers
                                         sb.Append(extractedFsize + "</fsize>\n\t\t\t<posx>");
                                         sb.Append(extractedPosx + "</posx>\n\t\t\t<posy>");
                                         sb.Append(posy + "</posy>");
-                                        sb.Append("\n\t\t</dline" + (dnlines) + ">\n\t</page1>\n</text>");
+                                        sb.Append("\n\t\t</dline" + (dnlines) + ">");
                                     }
                                     else
                                     {
@@ -1235,6 +1248,8 @@ namespace Braravik.Engine.Standard.Helpers
                                         fsizeList.Add(fsize);
                                     }
                                 }
+                                CloseTrailingLine(sb, extractedWidth, extractedFsize, extractedPosx, characters.Last().Char,
+                                    Convert.ToInt32(height - characters.Last().Box.Bottom), dnlines);
                             }
                             else
                             {
@@ -1252,7 +1267,8 @@ namespace Braravik.Engine.Standard.Helpers
                         StringBuilder sbx = new StringBuilder();
                         StringBuilder sbz = new StringBuilder();
                         // Around 180°, the words of each line are rebuilt in reverse order by
-                        // inserting each one at the front. A line is emitted only at '\n'.
+                        // inserting each one at the front. A line is emitted at '\n' and at the end
+                        // of the page.
                         if (175 <= rotation && rotation <= 185)
                         {
                             characters.OrderBy(y => y.Box.Top);
@@ -1276,6 +1292,8 @@ namespace Braravik.Engine.Standard.Helpers
                                     sbz.Clear();
                                 }
                             }
+                            sbx.Insert(0, sbz);
+                            sb.Append(sbx);
                         }
                         else
                         {
@@ -1287,6 +1305,26 @@ namespace Braravik.Engine.Standard.Helpers
                         endres = endres + sb;
                     }
                 }
+            }
+            if (isXml)
+            {
+                endres = anyCharacters ? endres + "\n\t</page1>\n</text>" : string.Empty;
+            }
+        }
+
+        private static void CloseTrailingLine(StringBuilder sb, StringBuilder extractedWidth, StringBuilder extractedFsize,
+            StringBuilder extractedPosx, char lastChar, int posy, int dnlines)
+        {
+            // A page ending in '\r', ' ' or '\n' never reaches the last-character branch, so its
+            // open dline is closed here.
+            if (lastChar.Equals('\r') || lastChar.Equals(' ') || lastChar.Equals('\n'))
+            {
+                sb.Append("</text>\n\t\t\t<width>");
+                sb.Append(extractedWidth + "</width>\n\t\t\t<fsize>");
+                sb.Append(extractedFsize + "</fsize>\n\t\t\t<posx>");
+                sb.Append(extractedPosx + "</posx>\n\t\t\t<posy>");
+                sb.Append(posy + "</posy>");
+                sb.Append("\n\t\t</dline" + dnlines + ">");
             }
         }
 
