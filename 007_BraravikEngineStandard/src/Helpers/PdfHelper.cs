@@ -87,8 +87,6 @@ namespace Braravik.Engine.Standard.Helpers
         {
             Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
 
-            var prevEncoding = Encoding.GetEncoding(1252);
-
             XNamespace dc = XNamespace.Get("http://purl.org/dc/elements/1.1/");
             XNamespace pdf = XNamespace.Get("http://ns.adobe.com/pdf/1.3/");
             XNamespace pdfaid = XNamespace.Get("http://www.aiim.org/pdfa/ns/id/");
@@ -194,8 +192,8 @@ namespace Braravik.Engine.Standard.Helpers
             dMetadata.Elements.SetName("/Type", "/Metadata");
             dMetadata.Elements.SetName("/Subtype", "/XML");
 
-            // The packet is serialised without indentation and encoded as code page 1252.
-            var docBytes = prevEncoding.GetBytes(xd.ToString(SaveOptions.DisableFormatting));
+            // The packet is serialised without indentation and encoded as UTF-8.
+            var docBytes = Encoding.UTF8.GetBytes(xd.ToString(SaveOptions.DisableFormatting));
             _xmpPacket = docBytes;
 
             if (dMetadata.Stream == null)
@@ -272,7 +270,7 @@ namespace Braravik.Engine.Standard.Helpers
 
             markInfo.Elements.Add("/Marked", PdfBoolean.True);
 
-            document.Internals.Catalog.Elements.Add("/MarkInfo", markInfo);
+            document.Internals.Catalog.Elements.SetObject("/MarkInfo", markInfo);
         }
 
         private static void SetStructuretreeRoot(PdfDocument document, PdfAConformanceLevel pdfacl)
@@ -281,7 +279,7 @@ namespace Braravik.Engine.Standard.Helpers
 
             document.Internals.AddObject(structureRoot);
 
-            document.Internals.Catalog.Elements.Add("/StructTreeRoot", structureRoot);
+            document.Internals.Catalog.Elements.SetReference("/StructTreeRoot", structureRoot);
 
             // For PDF/A-1a only the bare root is written. Later parts also get a /Document element
             // and an empty parent tree.
@@ -457,10 +455,10 @@ namespace Braravik.Engine.Standard.Helpers
                 }
 
                 // The loop starts at 1 because one branch writes bytes[i - 1]. It stops at Length
-                // - 4 so that bytes[i + 4] stays in range.
+                // - 4 so that bytes[i + 3] stays in range.
                 for (var i = 1; i <= bytes.Length - 4; i++)
                 {
-                    if (bytes[i] == 114 && bytes[i + 1] == 101 && bytes[i + 2] == 10 && bytes[i + 3] == 102 && bytes[i + 4] == 10)
+                    if (i + 4 < bytes.Length && bytes[i] == 114 && bytes[i + 1] == 101 && bytes[i + 2] == 10 && bytes[i + 3] == 102 && bytes[i + 4] == 10)
                     {
                         bytes[i + 3] = 110;
                     }
@@ -587,11 +585,11 @@ namespace Braravik.Engine.Standard.Helpers
                     // A filter takes effect only when it is at least two characters long. When
                     // both filters are active, masking runs first, and highlighting then works on
                     // the already masked text.
-                    if (maskFilter.Count() > 1 && highlightFilter.Count() < 1) //if masking only
+                    if (maskFilter.Count() > 1 && highlightFilter.Count() < 2) //if masking only
                     {
                         newRealTargetString = this.RegexingProcess(inWord, r1, 'x');
                     }
-                    else if (highlightFilter.Count() > 1 && maskFilter.Count() < 1) //if highlight only
+                    else if (highlightFilter.Count() > 1 && maskFilter.Count() < 2) //if highlight only
                     {
                         newRealTargetString = this.RegexingProcess(inWord, r2, 'y');
                     }
@@ -768,7 +766,7 @@ namespace Braravik.Engine.Standard.Helpers
         /// </summary>
         private void GetOptimumSize(double width, double height, String inRotation, ref double f4X, ref double f4Y)
         {
-            if (int.Parse(inRotation) > 40 && width > height || int.Parse(inRotation) == 0 && width > height) //normal image
+            if (int.Parse(inRotation ?? "0") > 40 && width > height || int.Parse(inRotation ?? "0") == 0 && width > height) //normal image
             {
                 double pixelPerMmF4 = width / 842;
                 f4X = 842;
