@@ -24,7 +24,7 @@ namespace Braravik.Engine.Standard
         /// True only when this instance built the pixel buffer from a Bitmap, Image or file path.
         /// Only then does Dispose free it.
         /// </summary>
-        private readonly bool _isLocalImage;
+        private bool _isLocalImage;
         private static readonly Logger Logger = LogManager.GetCurrentClassLogger();
 
         /// <summary>
@@ -201,9 +201,10 @@ namespace Braravik.Engine.Standard
         {
             Logger.Trace("AutoRotation image");
 
-            // The output buffer is sized as stride times height of the source image. A rotation by
-            // 90 degrees swaps width and height but keeps the same byte count.
-            var outImage = Marshal.AllocHGlobal(_image.LWidthLine * _image.LHeight);
+            // The output buffer is sized for the larger of the source layout and the layout after a
+            // 90 degree rotation, where width and height swap and the stride is padded again.
+            var outImage = Marshal.AllocHGlobal(Math.Max(_image.LWidthLine * _image.LHeight,
+                Helper.GetLineWidth(_image.LHeight, _image.LBitCount) * _image.LWidth));
 
             int rotatedWidth;
             int rotatedHeight;
@@ -349,8 +350,13 @@ namespace Braravik.Engine.Standard
         /// <param name="image"></param>
         public void SetImage(BraravikImage image)
         {
-            // The previous image is not freed here. For locally built images the old buffer must
-            // be released separately.
+            // A locally built previous image is freed here, and the new image stays owned by the
+            // caller.
+            if (_isLocalImage && image.ImageArray != _image.ImageArray)
+            {
+                DeleteImage(_image);
+                _isLocalImage = false;
+            }
             _image = image;
         }
 
