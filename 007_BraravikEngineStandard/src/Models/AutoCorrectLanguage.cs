@@ -53,7 +53,7 @@ namespace Braravik.Engine.Standard.Models
         Croatian = 16,
         [Description("Danish")]
         Danish = 17,
-        [Description("Deutch")]
+        [Description("Dutch")]
         Dutch = 18,
         [Description("Galician")]
         Galician = 19,
