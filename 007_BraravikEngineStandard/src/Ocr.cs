@@ -118,9 +118,9 @@ namespace Braravik.Engine.Standard
                     angle = 0;
                     ocredTextXml = isXml ? EmptyXml : string.Empty;
                     ocredText = string.Empty;
-                    // A native failure is logged but still returns true, with empty text, angle 0
+                    // A native failure is logged and returns false, with empty text, angle 0
                     // and no table.
-                    return true;
+                    return false;
                 }
 
                 // Table detection is queried only after a successful OCR, because it reads the
@@ -414,6 +414,7 @@ namespace Braravik.Engine.Standard
             //load ocr data language before ocr, pass mcr as param
             var ocrLanguageString = Marshal.StringToHGlobalUni("mcr");
             ImageProcessorManaged.SetOcrLanguage(ocrLanguageString);
+            _language = "mcr";
 
             var result = ImageProcessorManaged.ZoneOcr(outMgp, image.LWidth, image.LHeight, image.LWidthLine, image.LBitCount
                                              , originalWidth, originalHeight, out IntPtr pOutputText);
