@@ -29,14 +29,17 @@ namespace Braravik.Engine.Standard
             using (var ms = new MemoryStream())            
             {
                 // Perform image processing
-                bitmap = new Grayscale(0.2125, 0.7154, 0.0721).Apply(bitmap);
+                var gray = new Grayscale(0.2125, 0.7154, 0.0721).Apply(bitmap);
                 // Pixels at or above 100 become white. After the inversion below, dark ink becomes
                 // the foreground that the blob counter looks for.
-                bitmap = new Threshold(100).Apply(bitmap);
+                bitmap = new Threshold(100).Apply(gray);
+                gray.Dispose();
                 new Invert().ApplyInPlace(bitmap);
                 // Converted back to RGB because the blob filtering and median filters below are
                 // applied to a colour image here.
+                var thresholded = bitmap;
                 bitmap = new GrayscaleToRGB().Apply(bitmap);
+                thresholded.Dispose();
                 // process filter
                 var filter = new BlobsFiltering { MinWidth = 10, MinHeight = 10 };
                 filter.ApplyInPlace(bitmap);
