@@ -107,10 +107,9 @@ namespace Qualeto.CSCommon.Types
         {
             double result;
 
-            // The same narrow number style as ConvertVersion, so negative values and whitespace
-            // are rejected.
+            // Accepts signs, exponents and surrounding whitespace, unlike ConvertVersion.
             if (Double.TryParse(value,
-                    global::System.Globalization.NumberStyles.AllowDecimalPoint,
+                    global::System.Globalization.NumberStyles.Float,
                     Constants.DefaultCultureInfo, out result))
             {
                 return result;

@@ -45,6 +45,8 @@ namespace Qualeto.CSCommon.Types.Tests
         {
             Assert.Equal(42, Converters.ToInt("42"));
             Assert.Equal(2.5, Converters.ToDouble("2.5"));
+            Assert.Equal(-1.5, Converters.ToDouble("-1.5"));
+            Assert.Equal(1000d, Converters.ToDouble("1e3"));
             Assert.True(Converters.ToBool("YES"));
             Assert.False(Converters.ToBool("0"));
             Assert.Equal(new TimeSpan(1, 2, 3, 4), Converters.ToTimeSpan("1.02:03:04"));
@@ -56,7 +58,7 @@ namespace Qualeto.CSCommon.Types.Tests
         public void BadInputNamesTheExpectedType()
         {
             Assert.Equal("int", Assert.Throws<InvalidDataTypeException>(() => Converters.ToInt("4x")).ExpectedDatatype);
-            Assert.Equal("double", Assert.Throws<InvalidDataTypeException>(() => Converters.ToDouble("-1")).ExpectedDatatype);
+            Assert.Equal("double", Assert.Throws<InvalidDataTypeException>(() => Converters.ToDouble("2.5x")).ExpectedDatatype);
             Assert.Equal("bool", Assert.Throws<InvalidDataTypeException>(() => Converters.ToBool("maybe")).ExpectedDatatype);
             Assert.Throws<InvalidVersionNumberException>(() => Converters.ConvertVersion(" 1.2"));
         }
