@@ -174,8 +174,9 @@ namespace Qualeto.CSCommon.Types
                 return false;
             }
 
-            // Unlike the other SetError helpers, success does not invoke setPropertyError, so any
-            // earlier object error stays in place.
+            // As in the other SetError helpers, success resets the property error to an empty
+            // string, so an earlier object error goes away.
+            setPropertyError?.Invoke(String.Empty);
             return true;
         }
 
