@@ -28,11 +28,11 @@ namespace ZallaLor.Ui.Common.Virtualization.Providers
 
                 string key = pageNumber.ToString();
                 // The key is only the page number, so an entry stored by another provider on the
-                // same cache (such as a display-ready image) reaches the cast below and throws.
-                var cachedImageStream = Cache.Get(key);
+                // same cache (such as a display-ready image) may sit under it; only a bitmap is reused.
+                var cachedImageStream = Cache.Get(key) as Bitmap;
                 if (cachedImageStream != null)
                 {
-                    return (Bitmap)cachedImageStream;
+                    return cachedImageStream;
                 }
 
                 var imageStream = await ImageReadProvider.GetBitmapImageAsync(pageNumber);
