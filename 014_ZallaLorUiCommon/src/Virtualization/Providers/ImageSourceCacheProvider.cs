@@ -59,11 +59,16 @@ namespace ZallaLor.Ui.Common.Virtualization.Providers
                     {
                         // The processor works on a converted copy and is told not to dispose it,
                         // so the original can still be disposed below.
-                        var processor = new ImageProcessor(((System.Drawing.Bitmap)imageStream).ToTiffPageBitmap(), disposeOriginal: false)
+                        var converted = ((System.Drawing.Bitmap)imageStream).ToTiffPageBitmap();
+                        var processor = new ImageProcessor(converted, disposeOriginal: false)
                         {
                             Config = configure
                         };
                         processor.TransformImage(out image, imageProcessingFeatures);
+                        if (!ReferenceEquals(converted, image))
+                        {
+                            converted.Dispose();
+                        }
 
                         imageStream = image;
                     }
@@ -76,9 +81,12 @@ namespace ZallaLor.Ui.Common.Virtualization.Providers
                     }
                 }
 
-                // Because ObjectCache.Add does not replace an existing entry, a processed result
-                // is stored only when nothing is cached for this page yet.
-                Cache.Add(key, imageStream, CachePolicy.GetCachePolicy());
+                // Only an unprocessed result is stored; ObjectCache.Add does not replace an
+                // existing entry.
+                if (imageProcessingFeatures == 0)
+                {
+                    Cache.Add(key, imageStream, CachePolicy.GetCachePolicy());
+                }
 
                 CancellationTokenSource.Token.ThrowIfCancellationRequested();
 
@@ -87,8 +95,8 @@ namespace ZallaLor.Ui.Common.Virtualization.Providers
                     return imageStreamInteropBitmap;
                 }
                     
-                // A processed bitmap is copied into a WPF image and then disposed, yet the cache
-                // may still hold that same bitmap object.
+                // A processed bitmap is copied into a WPF image and then disposed; it is never
+                // held by the cache.
                 ImageSource imageSource1 = ((System.Drawing.Bitmap)imageStream).ToMemoryBitmapImage();
                 if (imageStream is System.Drawing.Bitmap toDispose)
                 {
