@@ -30,6 +30,7 @@ namespace Qualeto.Connector.RenmeNex.Api.Classes
         public FileService(IConnection connection) : base(connection, new ResponseParser())
         {
             FolderService = new FolderService(connection);
+            MetadataService = new MetadataService(connection);
         }
         public FileService(IConnection connection, FolderService service, MetadataService metadataService, IResponseParser parser) : base(connection, parser)
         {
