@@ -108,6 +108,8 @@ namespace Qualeto.Connectors.Tests
             var folders = new FolderService(connection);
             var root = folders.GetUserRootFolder().GetAwaiter().GetResult().NodeEntry;
             Assert.Equal("alice", root.Name);
+            // A one-segment path gives the folder's id, not its name.
+            Assert.Equal(root.Id, folders.FindFolderId(new[] { root.Name }).GetAwaiter().GetResult());
             var browse = folders.CreateFolder("Browse", root.Id, CancellationToken.None).GetAwaiter().GetResult();
             folders.CreateFolder("2026", browse.Id, CancellationToken.None).GetAwaiter().GetResult();
             Assert.Contains("Browse", folders.GetFoldersById(root.Id).GetAwaiter().GetResult().List.Entries.Select(e => e.NodeEntry.Name));

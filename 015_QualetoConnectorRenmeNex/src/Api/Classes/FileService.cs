@@ -56,7 +56,7 @@ namespace Qualeto.Connector.RenmeNex.Api.Classes
             CheckConnection();
 
             // With no parent folder given, the root folder's name becomes a one-segment path.
-            // FindFolderId then returns that name as it stands.
+            // FindFolderId then looks up that folder's id.
             if (string.IsNullOrEmpty(parentFolder))
                 parentFolder = (await FolderService.GetUserRootFolder(token)).NodeEntry.Name;
 

@@ -99,7 +99,7 @@ namespace Qualeto.Connector.RenmeNex.Api.Classes
         {
             CheckConnection();
 
-            // The first segment is a starting folder name, never looked up or created itself.
+            // The first segment is a starting folder name, never created itself.
             string currentParent = folders[0];
 
             string subFolderId = "";
@@ -130,9 +130,15 @@ namespace Qualeto.Connector.RenmeNex.Api.Classes
                 }
                 else
                 {
-                    // If the first segment under the start is missing, subFolderId is still empty,
-                    // so the folder is created under an empty parent id.
+                    // If the first segment under the start is missing, the start folder's id is
+                    // resolved first, so the folder is created under it.
+                    if (string.IsNullOrEmpty(subFolderId))
+                        subFolderId = await FindId(currentParent, NodeType.Folder, token) ?? string.Empty;
+
                     subFolder = await CreateFolder(folders[index], subFolderId, token);
+
+                    if (subFolder == null)
+                        break;
 
                     subFolderId = subFolder.Id;
 
@@ -167,9 +173,10 @@ namespace Qualeto.Connector.RenmeNex.Api.Classes
                 node = null;
             }
 
-            // Also covers a response without a created node.
+            // Also covers a response without a created node. A folder beyond the first page of
+            // children is found by a search under the parent.
             if (node?.CreatedNode == null)
-                return await GetFolderById(parentId, name, token);
+                return await GetFolderById(parentId, name, token) ?? await FindNode(name, NodeType.Folder, token, null, parentId);
 
             return node.CreatedNode;
         }
@@ -187,10 +194,9 @@ namespace Qualeto.Connector.RenmeNex.Api.Classes
             string currentParent = folders[0];
             NodeEntry subFolder = null;
 
-            // A single segment returns the name, not an id, and the caller passes it on as a
-            // folder id.
+            // A single segment returns the id of that folder.
             if (folders.Length == 1)
-                return currentParent;
+                return await FindId(currentParent, NodeType.Folder, token);
 
             for (int index = 1; index < folders.Length; index++)
             {
