@@ -57,8 +57,8 @@ namespace Qualeto.Connector.RenmeNex.Api.Classes
             {
                 foreach ( var row in body)
                 {
-                    // Each pair becomes its own form-encoded body parameter.
-                    request.AddParameter(row.Key, row.Value, "application/x-www-form-urlencoded", ParameterType.RequestBody);
+                    // Each pair becomes its own form-encoded field.
+                    request.AddParameter(row.Key, row.Value, ParameterType.GetOrPost);
                 }
             }
 
