@@ -60,11 +60,11 @@ namespace Qualeto.Connector.RenmeNex.Api.Resources
         }
 
         /// <summary>
-        /// The search text is appended as it stands, without URL encoding.
+        /// The search text is URL encoded before it is appended.
         /// </summary>
         public static string GetQueryResource(string searchText)
         {
-            var path = "/api/-default-/public/alfresco/versions/1/queries/nodes?term=" + searchText;
+            var path = "/api/-default-/public/alfresco/versions/1/queries/nodes?term=" + Uri.EscapeDataString(searchText ?? string.Empty);
 
             return path;
         }
@@ -72,7 +72,7 @@ namespace Qualeto.Connector.RenmeNex.Api.Resources
         public static string GetFindFileResource(string fileName, NodeType nodeType)
         {
             var isFolder = nodeType == NodeType.Folder ? "folder" : "content";
-            var path = "/api/-default-/public//alfresco/versions/1/queries/nodes?term=" + fileName + "&nodeType=cm:" +
+            var path = "/api/-default-/public//alfresco/versions/1/queries/nodes?term=" + Uri.EscapeDataString(fileName ?? string.Empty) + "&nodeType=cm:" +
                        isFolder;
 
             return path;
