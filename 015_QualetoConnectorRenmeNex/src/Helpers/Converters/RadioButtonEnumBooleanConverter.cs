@@ -38,6 +38,9 @@ namespace Qualeto.Connector.RenmeNex.Helpers.Converters
             if(!(parameter is string p))
                 return DependencyProperty.UnsetValue;
 
+            if(!true.Equals(value))
+                return Binding.DoNothing;
+
             // Checking a button writes back the member named by the parameter.
             return Enum.Parse(targetType, p);
         }
