@@ -6,7 +6,9 @@ using System.Threading;
 using Qualeto.Connector;
 using Qualeto.Connector.RenmeNex;
 using Qualeto.Connector.RenmeNex.Api.Classes;
+using Qualeto.Connector.RenmeNex.Api.Classes.Models.Repository_API;
 using Qualeto.Connector.RenmeNex.Api.Interfaces;
+using Qualeto.Connector.RenmeNex.Models;
 using Qualeto.Types;
 using Qualeto.Types.Connections;
 using Xunit;
@@ -122,6 +124,19 @@ namespace Qualeto.Connectors.Tests
             Assert.Equal("dv:invoice", Assert.Single(types).Name);
             var property = Assert.Single(metadata.GetProperties("dv:invoice", CancellationToken.None).GetAwaiter().GetResult());
             Assert.True(property.Name == "dv:number" && property.IsMandatory);
+        }
+
+        [Fact]
+        public void A_field_value_is_checked_against_its_regex_and_a_refused_value_sets_HasErrors()
+        {
+            WpfTypeNames.Register();
+            var regex = new Constraint { Type = "REGEX", Parameters = new RegexParameters { Expression = "^INV-[0-9]+$", RequiresMatch = true } };
+            var field = new DocumentField { Name = "dv:number", DataType = "d:text", IsMandatory = true, Constraint = regex, Expression = "INV-42" };
+            Assert.Null(field[nameof(DocumentField.Expression)]);
+
+            field.Expression = "42";
+            Assert.NotNull(field[nameof(DocumentField.Expression)]);
+            Assert.True(field.HasErrors);
         }
 
         [Fact]

@@ -131,6 +131,7 @@ namespace Qualeto.Connector.RenmeNex.Models
                         if ( values != null &&
                              !Array.Exists(values, listValue => listValue == Expression) )
                         {
+                            HasErrors = true;
                             return "ERR_INVALID_CONSTRAINT";
                         }
 
@@ -142,8 +143,11 @@ namespace Qualeto.Connector.RenmeNex.Models
 
                         Regex regEx2 = new Regex(regEx);
 
-                        if ( requiresMatch == true )
+                        if ( requiresMatch == true && !regEx2.IsMatch(Expression ?? string.Empty) )
+                        {
+                            HasErrors = true;
                             return "The value does not satisfy the regular expression constraint";
+                        }
 
 
                         break;
@@ -159,11 +163,13 @@ namespace Qualeto.Connector.RenmeNex.Models
 
                         if ( minDecVal != null && ( tryDecParse && decVal < minDecVal ) )
                         {
+                            HasErrors = true;
                             return "The value is smaller than the minimum allowed value";
                         }
 
                         if ( maxDecVal != null && ( tryDecParse && decVal > maxDecVal ) )
                         {
+                            HasErrors = true;
                             return "ERR_INVALID_MAX_VALUE_CONSTRAINT";
                         }
 
@@ -176,13 +182,15 @@ namespace Qualeto.Connector.RenmeNex.Models
 
                         // A bound of zero means there is no limit. A null bound also skips its
                         // check, because comparing a length with null gives false.
-                        if ( minLengthVal != 0 && ( Expression.Length < minLengthVal ) )
+                        if ( minLengthVal != 0 && ( ( Expression ?? string.Empty ).Length < minLengthVal ) )
                         {
+                            HasErrors = true;
                             return "The value is larger than the maximum allowed value";
                         }
 
-                        if ( maxLengthVal != 0 && ( Expression.Length > maxLengthVal ) )
+                        if ( maxLengthVal != 0 && ( ( Expression ?? string.Empty ).Length > maxLengthVal ) )
                         {
+                            HasErrors = true;
                             return "Value exceeds the maximum allowable amount of characters.";
                         }
 
