@@ -68,30 +68,30 @@ namespace Qualeto.Connector.RenmeNex
         }
         /// <summary>
         /// Pulls the window back when more than half of it lies past the right or bottom edge, then
-        /// clamps negative offsets to zero.
+        /// clamps offsets to the virtual screen origin.
         /// </summary>
         public void MoveIntoView()
         {
-            if (_windowTop + _windowHeight / 2 > SystemParameters.VirtualScreenHeight)
+            if (_windowTop + _windowHeight / 2 > SystemParameters.VirtualScreenTop + SystemParameters.VirtualScreenHeight)
             {
                 // For example, with a screen height of 1080 and a height of 600, a top of 900
                 // becomes 480.
-                _windowTop = SystemParameters.VirtualScreenHeight - _windowHeight;
+                _windowTop = SystemParameters.VirtualScreenTop + SystemParameters.VirtualScreenHeight - _windowHeight;
             }
 
-            if (_windowLeft + _windowWidth / 2 > SystemParameters.VirtualScreenWidth)
+            if (_windowLeft + _windowWidth / 2 > SystemParameters.VirtualScreenLeft + SystemParameters.VirtualScreenWidth)
             {
-                _windowLeft = SystemParameters.VirtualScreenWidth - _windowWidth;
+                _windowLeft = SystemParameters.VirtualScreenLeft + SystemParameters.VirtualScreenWidth - _windowWidth;
             }
 
-            if (_windowTop < 0)
+            if (_windowTop < SystemParameters.VirtualScreenTop)
             {
-                _windowTop = 0;
+                _windowTop = SystemParameters.VirtualScreenTop;
             }
 
-            if (_windowLeft < 0)
+            if (_windowLeft < SystemParameters.VirtualScreenLeft)
             {
-                _windowLeft = 0;
+                _windowLeft = SystemParameters.VirtualScreenLeft;
             }
         }
 
