@@ -396,17 +396,17 @@ namespace Qualeto.Connector.RenmeNex.ViewModels
         }
 
         /// <summary>
-        /// Returns false as soon as any child of the root has a mandatory property, which is the
-        /// inverse of what the name suggests. It must only be called when a root is selected.
+        /// Returns true as soon as any child of the root has a mandatory property. It must only be
+        /// called when a root is selected.
         /// </summary>
         private bool CheckForRequiredFields()
         {
             foreach (var obj in SelectedRootDocumentType.Children)
             {
-                if (obj.Properties.Any(prop => prop.IsMandatory)) return false;
+                if (obj.Properties.Any(prop => prop.IsMandatory)) return true;
             }
 
-            return true;
+            return false;
         }
 
         private void SetSelectedAppliedDocumentTypeTitle(DocumentTypeTreeItem rootDocumentType)
