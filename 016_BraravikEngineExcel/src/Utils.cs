@@ -244,8 +244,8 @@ namespace Braravik.Engine.Excel
                 var strRes = "";
                 // Words of the replaced text and of the original are paired by position. A word
                 // made of one repeated character, such as a fully masked one, is taken from the
-                // replaced text; every other word comes from the original. If the replacement
-                // changes the word count, the indices drift, and sepTxt[i] can go out of range.
+                // replaced text; every other word comes from the original. The replacement keeps
+                // each whitespace character, so both texts split into the same number of words.
                 foreach (var (i, value) in txt.Select((value, i) => (i, value)))
                 {
                     if (IsAllCharsSame(value))
@@ -305,7 +305,7 @@ namespace Braravik.Engine.Excel
                 // spaces.
                 if (char.IsWhiteSpace(char.Parse(match.Value.Substring(i, 1))))
                 {
-                    myresult[i] = ' ';
+                    myresult[i] = match.Value[i];
                 }
                 else
                 {
@@ -322,7 +322,7 @@ namespace Braravik.Engine.Excel
             {
                 if (char.IsWhiteSpace(char.Parse(match.Value.Substring(i, 1))))
                 {
-                    myresult[i] = ' ';
+                    myresult[i] = match.Value[i];
                 }
                 else
                 {
@@ -353,8 +353,10 @@ namespace Braravik.Engine.Excel
 
         private bool IsAllCharsSame(string testStr)
         {
-            // An empty string counts as all the same.
-            return testStr.Length == 0 || testStr.All(ch => ch == testStr[0]);
+            // An empty string counts as all the same. Whitespace kept inside a match is skipped,
+            // so a masked "xxxxx\txxxxxx" still counts.
+            var chars = testStr.Where(ch => !char.IsWhiteSpace(ch)).ToArray();
+            return chars.Length == 0 || chars.All(ch => ch == chars[0]);
         }
 
         public string UnHTMLString(string s)

@@ -66,6 +66,23 @@ namespace Braravik.Engine.Excel.Tests
         }
 
         [Fact]
+        public void GenerateExcel_MasksAMatchThatSpansATab()
+        {
+            // The tab stays inside the first space-separated word, so the words still pair up.
+            const string page = "<text><page1><dline1><text>Total\tAmount due 42.00</text><width>90 120 80</width>" +
+                "<fsize>30 30 30</fsize><posx>100 200 900</posx><posy>300 300 300</posy></dline1></page1></text>";
+            var dir = TempDir();
+            var outFile = Path.Combine(dir, "out.xlsx");
+
+            new Processor().GenerateExcel(new[] {page}, new[] {false}, outFile, new[] {1240}, new[] {1754},
+                @"Total\s+Amount", "", -16777216, -256, "");
+
+            using (var doc = SpreadsheetDocument.Open(outFile, false))
+                Assert.Equal(new[] {"xxxxx\txxxxxx due 42.00"}, CellTexts(doc.WorkbookPart, "Page 1"));
+            Directory.Delete(dir, true);
+        }
+
+        [Fact]
         public void GenerateExcel_MasksHighlightsAndProtectsSheets()
         {
             var dir = TempDir();
