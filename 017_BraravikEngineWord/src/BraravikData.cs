@@ -396,7 +396,7 @@ namespace Braravik.Engine.Word
             {
                 // Whitespace is preserved so the word boundaries stay the same.
                 if (char.IsWhiteSpace(char.Parse(match.Value.Substring(i, 1))))
-                    m[i] = ' ';
+                    m[i] = match.Value[i];
                 else
                     m[i] = 'x';
             }
@@ -424,7 +424,7 @@ namespace Braravik.Engine.Word
             for (int i = 0; i < match.Value.Length; i++)
             {
                 if (char.IsWhiteSpace(char.Parse(match.Value.Substring(i, 1))))
-                    m[i] = ' ';
+                    m[i] = match.Value[i];
                 else
                     m[i] = 'y';
             }
@@ -451,8 +451,10 @@ namespace Braravik.Engine.Word
 
         private bool IsAllCharsSame(string testStr)
         {
-            // An empty string counts as all-same.
-            return testStr.Length == 0 || testStr.All(ch => ch == testStr[0]);
+            // An empty string counts as all-same. Whitespace kept inside a match is skipped, so
+            // a masked "xxxxx\txxxxxx" still counts.
+            var chars = testStr.Where(ch => !char.IsWhiteSpace(ch)).ToArray();
+            return chars.Length == 0 || chars.All(ch => ch == chars[0]);
         }
     }
 }
