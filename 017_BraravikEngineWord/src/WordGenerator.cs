@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -62,6 +63,7 @@ namespace Braravik.Engine.Word
         {
             // Each call adds a new image part, so one document holds one part per placed image.
             var imagePart1 = mainDoc.AddImagePart(ImagePartType.Jpeg);
+            var drawingId = (uint) mainDoc.ImageParts.Count();
             // feed data to the image part
             using (var stream1 = new MemoryStream())
             {
@@ -87,7 +89,7 @@ namespace Braravik.Engine.Word
                 LayoutInCell = (BooleanValue) true,
                 AllowOverlap = (BooleanValue) true,
                 EditId = "4D59BF2A",
-                AnchorId = "3FAE3FEA"
+                AnchorId = drawingId.ToString("X8")
             };
 
             var simplePosition1 = new SimplePosition {X = 0L, Y = 0L};
@@ -108,11 +110,11 @@ namespace Braravik.Engine.Word
             var effectExtent1 = new EffectExtent
                 {LeftEdge = 0L, TopEdge = 0L, RightEdge = 0L, BottomEdge = 0L};
             var wrapNone1 = new WrapNone();
-            // The docPr id is num, and the pic:cNvPr id below is num + 65. Ids repeat across
-            // pages, because num restarts at 0 on each page.
+            // The docPr id is the count of image parts, and the pic:cNvPr id below is that count
+            // + 65, so ids stay unique across pages.
             var docProperties1 = new DocProperties
             {
-                Id = Convert.ToUInt32(num),
+                Id = drawingId,
                 Name = "Picture " + page + "Num" + num
             };
             var nonVisualGraphicFrameDrawingProperties1 = new NonVisualGraphicFrameDrawingProperties();
@@ -139,7 +141,7 @@ namespace Braravik.Engine.Word
             var nonVisualPictureProperties1 = new NonVisualPictureProperties();
             var nonVisualDrawingProperties1 = new NonVisualDrawingProperties
             {
-                Id = Convert.ToUInt32(num + 65),
+                Id = drawingId + 65,
                 Name = "Picture " + page + "Num" + num
             };
             var nonVisualPictureDrawingProperties1 = new NonVisualPictureDrawingProperties();
@@ -356,7 +358,7 @@ namespace Braravik.Engine.Word
             var splitOriText1 = Regex.Split(oriText, " ");
             var run3 = new DocumentFormat.OpenXml.Wordprocessing.Run();
             // The non-short-circuit & is harmless here; the loop only runs when isRegex is true.
-            // All words go into one run, each with its own properties and text.
+            // Each word goes into its own run, with its own properties and text.
             for (int i = 0; i < splitRegex1.Length & isRegex; i++)
             {
                 var runProperties3 = new DocumentFormat.OpenXml.Wordprocessing.RunProperties();
@@ -365,8 +367,10 @@ namespace Braravik.Engine.Word
                 var fontSize3 = new FontSize {Val = fontSize};
                 var fontSizeComplexScript3 = new FontSizeComplexScript {Val = fontSize};
 
-                MaskHighlightProcess(run3, runProperties3, i, splitRegex1, splitOriText1, maskColor, highlightColor,
+                var wordRun = new DocumentFormat.OpenXml.Wordprocessing.Run();
+                MaskHighlightProcess(wordRun, runProperties3, i, splitRegex1, splitOriText1, maskColor, highlightColor,
                     fontSize3, fontSizeComplexScript3);
+                paragraph1.Append(wordRun);
             }
 
             if (!isRegex)
@@ -387,7 +391,7 @@ namespace Braravik.Engine.Word
                 run3.Append(text3);
             }
 
-            paragraph1.Append(paragraphProperties1);
+            paragraph1.PrependChild(paragraphProperties1);
             paragraph1.Append(run3);
 
             tableCell1.Append(tableCellProperties1);
@@ -527,12 +531,12 @@ namespace Braravik.Engine.Word
                     // font size is taken only from the first entry, and y only from the first
                     // entry.
                     string[] content = Regex.Split(text, "\\s+");
-                    // double.Parse uses the current culture, so a decimal comma or point in the
-                    // input depends on the machine's locale.
-                    double[] fontsizeAttr = Array.ConvertAll(Regex.Split(fontSizes, "\\s+"), double.Parse);
-                    double[] wordWidth = Array.ConvertAll(Regex.Split(width, "\\s+"), double.Parse);
-                    double[] xAxis = Array.ConvertAll(Regex.Split(pos_x, "\\s+"), double.Parse);
-                    double[] yAxis = Array.ConvertAll(Regex.Split(pos_y, "\\s+"), double.Parse);
+                    // double.Parse uses the invariant culture, so the input is read with a decimal
+                    // point whatever the machine's locale.
+                    double[] fontsizeAttr = Array.ConvertAll(Regex.Split(fontSizes, "\\s+"), s => double.Parse(s, CultureInfo.InvariantCulture));
+                    double[] wordWidth = Array.ConvertAll(Regex.Split(width, "\\s+"), s => double.Parse(s, CultureInfo.InvariantCulture));
+                    double[] xAxis = Array.ConvertAll(Regex.Split(pos_x, "\\s+"), s => double.Parse(s, CultureInfo.InvariantCulture));
+                    double[] yAxis = Array.ConvertAll(Regex.Split(pos_y, "\\s+"), s => double.Parse(s, CultureInfo.InvariantCulture));
 
                     Formulae formula = new Formulae();
 
@@ -757,8 +761,8 @@ namespace Braravik.Engine.Word
                             foreach (var (i, value3) in wordImages.Select((value3, i) => (i, value3)))
                             {
                                 // Offsets go as strings because PositionOffset holds text; width
-                                // and height go as EMU numbers. The index i is used for the
-                                // drawing ids, so ids restart at 0 on every page.
+                                // and height go as EMU numbers. The index i goes into the
+                                // picture names.
                                 PlaceImageAtCoordinate(mainDoc, value3.Lbitmap, run2,
                                     formulation.ConvertToEMUs(value3.LXcoordinate, ratio_x).ToString(),
                                     formulation.ConvertToEMUs(value3.LYcoordinate, ratio_y).ToString(),

@@ -53,5 +53,34 @@ namespace Braravik.Engine.Word.Tests
             Assert.False(File.Exists(pageImage));
             Directory.Delete(dir, true);
         }
+
+        [Fact]
+        public void GenerateWord_ImagesOnTwoPagesGetTheirOwnDrawingIds()
+        {
+            var dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
+            var outFile = Path.Combine(dir, "out.docx");
+            var box = new List<ImageBox> {new ImageBox {MinX = 100, MaxX = 300, MinY = 400, MaxY = 500}};
+            var boxes = new Dictionary<int, List<ImageBox>>();
+            for (var page = 1; page <= 2; page++)
+            {
+                using (var bmp = new Bitmap(1240, 1754))
+                    bmp.Save(dir + @"\" + (page - 1) + ".jpg", ImageFormat.Jpeg);
+                boxes.Add(page, box);
+            }
+
+            new WordGenerator().GenerateWord(outFile, new[] {Page, Page}, new[] {1240, 1240}, new[] {1754, 1754},
+                "", "000000", "", "yellow", "", boxes, dir);
+
+            using (var doc = WordprocessingDocument.Open(outFile, false))
+            {
+                var body = doc.MainDocumentPart.Document.Body;
+                var ids = body.Descendants<DocumentFormat.OpenXml.Drawing.Wordprocessing.DocProperties>().Select(d => d.Id.Value).ToArray();
+                var anchorIds = body.Descendants<DocumentFormat.OpenXml.Drawing.Wordprocessing.Anchor>().Select(a => a.AnchorId.Value).ToArray();
+                Assert.Equal(2, ids.Distinct().Count());
+                Assert.Equal(2, anchorIds.Distinct().Count());
+            }
+
+            Directory.Delete(dir, true);
+        }
     }
 }
