@@ -265,7 +265,7 @@ namespace Braravik.Engine.Wrapper
         public static extern Int32 TableDetection(IntPtr instance, IntPtr pucSrc, Int32 lWidth, Int32 lHeight, Int32 lWidthLine, Int32 lBitCount, IntPtr pucDst);
 
         [DllImport(ImageProcessorDllName, CallingConvention = CallingConvention.Cdecl)]
-        public static extern Int32 Barcode_1D_Detection(IntPtr instance, IntPtr pucSrc, Int32 lWidth, Int32 lHeight, int lWidthLine, int lBitCount, out int iNumber, [Out][MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.Struct, SizeParamIndex = 1)] out PdfImageArray[] images);
+        public static extern Int32 Barcode_1D_Detection(IntPtr instance, IntPtr pucSrc, Int32 lWidth, Int32 lHeight, int lWidthLine, int lBitCount, out int iNumber, [Out][MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.Struct, SizeParamIndex = 6)] out PdfImageArray[] images);
         
         [DllImport(ImageProcessorDllName, CallingConvention = CallingConvention.Cdecl)]
         public static extern void ReleaseBitmapImage(IntPtr instance, PdfImageArray[] barcodes, Int32 iNumber);
@@ -338,7 +338,7 @@ namespace Braravik.Engine.Wrapper
         public static extern Int32 TableDetection(IntPtr instance, IntPtr pucSrc, Int32 lWidth, Int32 lHeight, Int32 lWidthLine, Int32 lBitCount, IntPtr pucDst);
 
         [DllImport(ImageProcessorDllName, CallingConvention = CallingConvention.Cdecl)]
-        public static extern Int32 Barcode_1D_Detection(IntPtr instance, IntPtr pucSrc, Int32 lWidth, Int32 lHeight, int lWidthLine, int lBitCount, out int iNumber, [Out][MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.Struct, SizeParamIndex = 1)] out PdfImageArray[] images);
+        public static extern Int32 Barcode_1D_Detection(IntPtr instance, IntPtr pucSrc, Int32 lWidth, Int32 lHeight, int lWidthLine, int lBitCount, out int iNumber, [Out][MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.Struct, SizeParamIndex = 6)] out PdfImageArray[] images);
 
         [DllImport(ImageProcessorDllName, CallingConvention = CallingConvention.Cdecl)]
         public static extern void ReleaseBitmapImage(IntPtr instance, PdfImageArray[] barcodes, Int32 iNumber);
