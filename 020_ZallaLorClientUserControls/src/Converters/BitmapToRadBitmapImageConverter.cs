@@ -50,6 +50,7 @@ namespace ZallaLor.Client.UserControls.Converters
                     // again afterwards.
                     copy2.Dispose();
                     ms.Flush();
+                    ms.Position = 0;
 
                     // The stream is read before the using block ends and disposes it.
                     return Telerik.Windows.Controls.RadBitmapImageExtensions.CreateFromStream(ms);
