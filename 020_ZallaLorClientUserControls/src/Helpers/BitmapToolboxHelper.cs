@@ -1,5 +1,6 @@
 using System.Drawing;
 using System.Drawing.Drawing2D;
+using System.IO;
 
 namespace ZallaLor.Client.UserControls.Helpers
 {
@@ -48,8 +49,7 @@ namespace ZallaLor.Client.UserControls.Helpers
             graphics.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.Bicubic;
             graphics.PixelOffsetMode = PixelOffsetMode.HighQuality;
 
-            // Bold and italic together fall to the last branch and draw underlined text, not bold
-            // italic.
+            // Bold and italic together draw bold italic text.
             if (isBold == false && isItalic == false)
                 graphics.DrawString(overlaidTextContent, new Font("Verdana", 7), solidBrush, scaledRectangle);
 
@@ -60,6 +60,10 @@ namespace ZallaLor.Client.UserControls.Helpers
             //if italic
             else if (isItalic == true && isBold == false)
                 graphics.DrawString(overlaidTextContent, new Font("Verdana", 7, FontStyle.Italic), solidBrush, scaledRectangle);
+
+            //if bold and italic
+            else if (isBold == true && isItalic == true)
+                graphics.DrawString(overlaidTextContent, new Font("Verdana", 7, FontStyle.Bold | FontStyle.Italic), solidBrush, scaledRectangle);
 
             //if Underlinded
             else
@@ -139,7 +143,7 @@ namespace ZallaLor.Client.UserControls.Helpers
         /// </summary>
         public static void CreateTransparentCopy(string fileName)
         {
-            Bitmap image = new(fileName);
+            Bitmap image = new(new MemoryStream(File.ReadAllBytes(fileName)));
             image.MakeTransparent(Color.White);
             image.Save(fileName);
             image.Dispose();
