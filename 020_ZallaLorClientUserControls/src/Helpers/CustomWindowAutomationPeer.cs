@@ -31,12 +31,12 @@ namespace ZallaLor.Client.UserControls.Helpers
         }
 
         /// <summary>
-        /// Returning an empty list means automation clients see no children below the window
+        /// Returns the default children so automation clients see the controls below the window
         /// through this peer.
         /// </summary>
         protected override List<AutomationPeer> GetChildrenCore()
         {
-            return new List<AutomationPeer>();
+            return base.GetChildrenCore();
         }
     }
 }
