@@ -1,4 +1,5 @@
 using System;
+using System.Threading.Tasks;
 using Microsoft.Win32;
 using ZallaLor.Client.UserControls.Helpers;
 using Xunit;
@@ -49,6 +50,16 @@ namespace ZallaLor.Client.UserControls.Tests
                 GroupPolicyDrive.PopulateDrivesToFilter();
 
                 Assert.Equal(new[] { @"C:\", @"D:\", @"A:\" }, GroupPolicyDrive.DrivesToFilter);
+
+                // The last drive letter alone is found at once.
+                using (var key = Registry.CurrentUser.CreateSubKey(PolicyKey))
+                {
+                    key.SetValue("NoDrives", 1 << 25, RegistryValueKind.DWord);
+                    key.SetValue("DisallowRun", 1 << 25, RegistryValueKind.DWord);
+                }
+
+                Assert.True(Task.Run(GroupPolicyDrive.PopulateDrivesToFilter).Wait(TimeSpan.FromSeconds(10)));
+                Assert.Equal(new[] { @"Z:\" }, GroupPolicyDrive.DrivesToFilter);
             }
             finally
             {

@@ -102,6 +102,9 @@ namespace ZallaLor.Client.UserControls.Helpers
             {
                 List<double> listnumbers = new List<double>();
                 double n = numbers[i];
+                // Numbers are powers of two, so only a bit still missing from the target can be part of the sum.
+                if (((long)(target - total) & (long)n) == 0)
+                    continue;
                 // Only later elements are passed on, so each power is used at most once and the
                 // search moves forward only.
                 for (int j = i + 1; j < numbers.Count; j++)
