@@ -88,9 +88,13 @@ namespace ZallaLor.Client.UserControls.Helpers
 
         public void SelectFolder(object obj)
         {
-            // Cancelling the dialog returns an empty string, which overwrites any folder chosen
-            // before.
-            AutoLoadFolder = GetFolder();
+            // Cancelling the dialog returns an empty string, which leaves any folder chosen
+            // before in place.
+            var folder = GetFolder();
+            if (!String.IsNullOrEmpty(folder))
+            {
+                AutoLoadFolder = folder;
+            }
         }
         public string GetFolder()
         {
@@ -467,7 +471,7 @@ namespace ZallaLor.Client.UserControls.Helpers
         }
 
         private string? _autoLoadFolder;
-        private string? _autoLoadFilter;
+        private string? _autoLoadFilter = string.Empty;
         public event PropertyChangedEventHandler PropertyChanged;
 
         /// <summary>
