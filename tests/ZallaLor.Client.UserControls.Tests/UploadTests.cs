@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Threading.Tasks;
 using Xunit;
 using ZallaLor.Client.UserControls.Helpers;
 
@@ -30,6 +31,16 @@ namespace ZallaLor.Client.UserControls.Tests
                 Assert.Null(existing);
             }
             Assert.Equal("first", File.ReadAllText(Path.Combine(_folder, "invoice.pdf")));
+        }
+
+        // A name too long for the file system fails at once: every next name tried is longer still.
+        [Fact]
+        public void ANameTooLongFailsAtOnce()
+        {
+            var upload = Task.Run(() => UniqueFilenameBuilder.CreateDestinationFileStreams(_folder, new string('a', 300), new NamePair { Doc = ".pdf" }, null));
+
+            Assert.True(((IAsyncResult)upload).AsyncWaitHandle.WaitOne(TimeSpan.FromSeconds(10)));
+            Assert.IsType<CreateUniqueFileStreamException>(upload.Exception?.InnerException);
         }
     }
 }

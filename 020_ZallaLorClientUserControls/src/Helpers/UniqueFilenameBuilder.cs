@@ -133,9 +133,10 @@ namespace ZallaLor.Client.UserControls.Helpers
                 }
                 catch (IOException ex)
                 {
-                    // A plain IOException fails at once. Derived IOExceptions wait 55 to 104 ms
+                    // A plain IOException, or a path, directory or drive error that a new name
+                    // cannot clear, fails at once. Other derived IOExceptions wait 55 to 104 ms
                     // and return null, so the next round tries a new name.
-                    if (ex.GetType() == typeof(IOException))
+                    if (ex.GetType() == typeof(IOException) || ex is PathTooLongException || ex is DirectoryNotFoundException || ex is DriveNotFoundException)
                     {
                         throw new CreateUniqueFileStreamException(ex);
                     }
