@@ -44,6 +44,10 @@ namespace ZallaLor.Client.UserControls.ViewModels.Connectors.Connections
     {
       _connections = connections;
       _connectorConnection = connectorConnection;
+      _isActive = connectorConnection.Status ?? false;
+      _name = connectorConnection.Name;
+      _description = connectorConnection.Description;
+      _maxConnections = connectorConnection.MaxConnections;
       Errors = new ReadOnlyCollection<IValidationError>(_validationErrors);
       Initialize();
     }
