@@ -36,11 +36,10 @@ namespace ZallaLor.Client.UserControls.ViewModels.Connectors.Connections
       DataSources = new ObservableCollection<string>();
       ReloadDataSourcesCommand = new ZallaLor.Client.Ui.Common.DelegateCommand(ReloadDataSources,
         x => true);
-      ConnectionString = null;
-      // The baseline hash is taken before any data sources are loaded, so it is the hash of the
-      // empty string that the getter returns.
-      _inSettingsHash = GetSettingsHash();
+      ReloadDataSources(null);
       GetUserNamePassword();
+      // The baseline hash is taken after the data sources are loaded and the stored string applied.
+      _inSettingsHash = GetSettingsHash();
     }
     #endregion Constructors
 
