@@ -37,6 +37,7 @@ namespace ZallaLor.Client.UserControls.ViewModels.Connectors
             _outputSettings = outputSettings;
 
             _availableConnectors = new ObservableCollection<IQualetoConnectorWrapper>();
+            _connectorsToExecute = new ThreadSafeObservableCollection<ConnectorToExecuteViewModel>();
 
             //Initialize all modules within the OutputSetting
             if (_outputSettings?.Connectors != null)
