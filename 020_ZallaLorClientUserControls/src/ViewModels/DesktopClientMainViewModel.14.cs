@@ -97,6 +97,8 @@ namespace ZallaLor.Client.UserControls.ViewModels
             }
 
             imageContext.image = image;
+            // The loaded page is released when the method ends, on every path.
+            using Bitmap loadedPage = image;
 
             // The marked rectangle is in preview coordinates, so each edge is divided by the
             // preview scale first; taking min and abs lets the user drag in any direction. For
@@ -224,8 +226,8 @@ namespace ZallaLor.Client.UserControls.ViewModels
                 }
             }
 
-            // Early returns after the page is loaded skip this disposal, so only the paths that
-            // reach here release the page bitmap.
+            // The page bitmap is released here; early returns release it through the using
+            // declaration above.
             imageContext.image?.Dispose();
             return text;
         }
