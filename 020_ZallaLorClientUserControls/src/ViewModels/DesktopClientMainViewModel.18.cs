@@ -247,8 +247,14 @@ namespace ZallaLor.Client.UserControls.ViewModels
             // On this path IsComposing is set, composing runs off the UI thread, and the lock is
             // released once it finishes.
             IsComposing = true;
-            await Task.Run(() => ComposeFilesAsync(fileNames, saveFormat, imgProcessing));
-            Semaphore.Release();
+            try
+            {
+                await Task.Run(() => ComposeFilesAsync(fileNames, saveFormat, imgProcessing));
+            }
+            finally
+            {
+                Semaphore.Release();
+            }
         }
 
         /// <summary>
