@@ -320,12 +320,12 @@ namespace ZallaLor.Client.UserControls.ViewModels
                     System.Drawing.Bitmap image = new System.Drawing.Bitmap(edited.Width, edited.Height, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
                     // Resolution is capped at 96 DPI. For example, a 300 DPI copy becomes 96 DPI,
                     // while 72 DPI stays 72.
-                    float scaleWidth = image.HorizontalResolution > 96 ? 96 : image.HorizontalResolution;
-                    float scaleHeight = image.VerticalResolution > 96 ? 96 : image.VerticalResolution;
+                    float scaleWidth = edited.HorizontalResolution > 96 ? 96 : edited.HorizontalResolution;
+                    float scaleHeight = edited.VerticalResolution > 96 ? 96 : edited.VerticalResolution;
                     image.SetResolution(scaleWidth, scaleHeight);
                     using (System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(image))
                     {
-                        g.DrawImageUnscaled(edited, new System.Drawing.Rectangle(0, 0, edited.Width, edited.Height));
+                        g.DrawImage(edited, new System.Drawing.Rectangle(0, 0, edited.Width, edited.Height));
                     }
 
                     // Rotation is reduced modulo 360. For example, 450 becomes 90.
