@@ -155,7 +155,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                 var copy = thumb.Copy();
                 await Task.Run(() => { CompositionThumbnails.Add(copy); });
             }
-            else if (obj is IEnumerable<object>)
+            else if (obj is IEnumerable<object> && !(obj is string[]))
             {
                 // A list of dragged items goes through the same per-item handling as a single
                 // item.
@@ -166,9 +166,9 @@ namespace ZallaLor.Client.UserControls.ViewModels
                 //this converts file list to array list which is required to convert obj to an object enumerable
                 ArrayList al = new ArrayList((System.Collections.Specialized.StringCollection)dataObject.GetFileDropList());
 
-                // The file paths are handed over as plain strings, so they are handled by the type
-                // checks in the loop.
-                await HandleDroppedCompositionDocuments(al.ToArray().ToList());
+                // The file paths are handed over as a string array, so they are handled by the
+                // path branch below.
+                DroppedCommandExecute((string[])al.ToArray(typeof(string)));
             }
             else if (obj is string[] paths)
             {
@@ -192,8 +192,15 @@ namespace ZallaLor.Client.UserControls.ViewModels
                     }
 
                     // Only top-level files of the directory are loaded; subfolders are not
-                    // traversed.
-                    AddFilesInDirectory(path);
+                    // traversed. A dropped file is loaded itself.
+                    if (Directory.Exists(path))
+                    {
+                        AddFilesInDirectory(path);
+                    }
+                    else
+                    {
+                        _documentManager.AddDocument(path, FileSource.Dropped, true, _thumbnailScale);
+                    }
                     // The directory is checked again to decide whether the window opened above
                     // needs closing.
                     if (Directory.Exists(path))
