@@ -35,10 +35,15 @@ namespace ZallaLor.Client.UserControls.ViewModels
             // Waits here until the previous upload has released the semaphore. Calls queue up in
             // order and none of them is dropped.
             await Semaphore.WaitAsync();
-            await UploadFilesMovedLambdaInMethod(SelectedQualetoTemplate.SaveFormat, imgProcessing, message, CompositionThumbnailsList, metadata, SelectedQualetoTemplate, fileNames, _uploadScreen2);
-            // Released only on the normal path. If the upload step throws, the semaphore stays
-            // taken and every later upload waits forever.
-            Semaphore.Release();
+            try
+            {
+                await UploadFilesMovedLambdaInMethod(SelectedQualetoTemplate.SaveFormat, imgProcessing, message, CompositionThumbnailsList, metadata, SelectedQualetoTemplate, fileNames, _uploadScreen2);
+            }
+            finally
+            {
+                // Released on every path, so a failing upload step does not block later uploads.
+                Semaphore.Release();
+            }
             // Cleanup comes after the release, so the next queued upload can start while this
             // screen is being closed.
             _uploadScreen2.CompleteAndCleanupAfterUpload();
