@@ -531,7 +531,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
             //Standard single page mode
             //If we selecting same angle - do not change
-            if (angle == PreviewImageRotation)
+            if (angle == PreviewImageRotation || PreviewImage == null)
             {
                 return;
             }
