@@ -354,8 +354,7 @@ namespace ZallaLor.Client.UserControls.ViewModels {
         private static void UpdateThumbnail(CompositionThumbnailViewModel thumbnail, Bitmap source) {
             var result = 0;
             result = thumbnail.Rotation % Constants.Rotation.FullCircle;
-            if (result == Constants.Rotation.QuarterCircle || result == Constants.Rotation.ThreeQuarterCircle
-                                                           || result == Constants.Rotation.HalfCircle || result == Constants.Rotation.FullCircle) {
+            if (result == 0 || result == Constants.Rotation.HalfCircle) {
                 thumbnail.ThumbnailBitmap = ImageHelper.CreateThumbnail(source, thumbnail.Width, thumbnail.Height);
             } else {
                 thumbnail.ThumbnailBitmap = ImageHelper.CreateThumbnail(source, thumbnail.Height, thumbnail.Width);
