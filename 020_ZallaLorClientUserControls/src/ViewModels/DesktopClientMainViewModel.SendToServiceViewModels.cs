@@ -34,15 +34,20 @@ namespace ZallaLor.Client.UserControls.ViewModels
 			// rather than interleaving on the upload screen.
 			await Semaphore.WaitAsync();
 
-			await SendDocumentsToOutput(
-				message,
-				documents,
-				imgProcessing,
-				SelectedQualetoTemplate,
-				metadata,
-				_uploadScreen2);
-
-			Semaphore.Release();
+			try
+			{
+				await SendDocumentsToOutput(
+					message,
+					documents,
+					imgProcessing,
+					SelectedQualetoTemplate,
+					metadata,
+					_uploadScreen2);
+			}
+			finally
+			{
+				Semaphore.Release();
+			}
 
 			FinishUploadViewModel(_uploadScreen2);
 
