@@ -172,6 +172,7 @@ public class ListQuestionViewModel : QuestionViewModel, IHandle<PicklistValueSel
             if (PicklistValues.Count == 1)
             {
                 SelectedPicklistIndex = 0;
+                SelectedPicklistValue = PicklistValues[0].Value;
             }
 
             CurrentlyReloading = false;
