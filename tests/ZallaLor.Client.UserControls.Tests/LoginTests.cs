@@ -102,12 +102,20 @@ namespace ZallaLor.Client.UserControls.Tests
             Assert.Same(session, Assert.Single(persistence.Persisted));
             Assert.Equal("bob", session.Username);
             Assert.Equal("secret", session.Password.AsPlainText());
+
+            // The next start preloads bob's stored password; logging in without retyping it keeps it.
+            login = new LoginViewModel(dialog, session, persistence, new ConcurrentSessionSettings(), new Recorded<IConcurrentSessionSettings>());
+            dialog.TypesPassword = false;
+            Assert.True(login.ShowLogin(false, true, false));
+            Assert.Equal("secret", session.Password.AsPlainText());
         }
 
-        // The user types "bob"/"secret" and presses Login or Cancel; the window then asks the screen whether it may close.
+        // The user types "bob" and "secret" (or leaves the password as it is) and presses Login or Cancel; the window then asks the screen whether it may close.
         private class Dialog : IWindowManager
         {
             public bool Answer { get; set; }
+
+            public bool TypesPassword { get; set; } = true;
 
             public int Shown { get; private set; }
 
@@ -116,7 +124,8 @@ namespace ZallaLor.Client.UserControls.Tests
                 Shown++;
                 var login = (LoginViewModel)rootModel;
                 login.UserName = "bob";
-                login.BoundPassword = "secret";
+                if (TypesPassword)
+                    login.BoundPassword = "secret";
                 login.DialogResult = Answer;
                 login.CanClose(_ => { });
                 return Answer;

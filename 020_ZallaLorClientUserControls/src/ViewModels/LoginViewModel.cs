@@ -306,9 +306,10 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
             ShowDomain = showDomain;
             ShowRememberMe = showRememberMe;
-            // The password is cleared before every display, so text from an earlier attempt is not
-            // reused.
-            Password = null;
+            // The password is cleared when the caller reports a failed login, so the rejected text
+            // is not reused; otherwise the preloaded or last entered password stays.
+            if (isFailedLogin)
+                Password = null;
 
             var result = _windowManager.ShowDialog(this);
             // A dialog closed without a result counts as not logged in.
