@@ -293,7 +293,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
         {
             // The instance check runs before the early return for SV installations, so duplicate
             // instance names block saving there as well.
-            if (Connectors.Connectors != null && !InstanceNamesAreValid(Connectors))
+            if (Connectors?.Connectors != null && !InstanceNamesAreValid(Connectors))
             {
                 throw new Qualeto.CSCommon.ShowError(Resources.ConnectorsInstanceIdsInvalid);
             }
