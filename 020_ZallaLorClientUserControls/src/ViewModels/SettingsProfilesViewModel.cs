@@ -303,7 +303,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 			}
 
 			// Used when the startup culture code has no entry in the map.
-			SelectedLanguage = "English";
+			SelectedLanguage = AppLang.profile_settings_LanguageEnglish;
 		}
 
 		public string SelectedLanguage
