@@ -182,6 +182,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                         SavePdfInUserInbox = qualetoTemplate.SavePdfInUserInbox,
                         SaveXmlInUserInbox = qualetoTemplate.SaveXmlInUserInbox,
                         FolderBrowserHasChanged = qualetoTemplate.FolderBrowserHasChanged,
+                        UploadInBackgroundFileAr = qualetoTemplate.UploadInBackgroundFileAr,
 
                         UseWorkflowId1 = qualetoTemplate.UseWorkflowId1,
                         UseWorkflowId2 = qualetoTemplate.UseWorkflowId2,
