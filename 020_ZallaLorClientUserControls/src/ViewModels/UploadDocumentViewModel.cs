@@ -139,9 +139,11 @@ namespace ZallaLor.Client.UserControls.ViewModels {
                     Message = _progressMessage;
 
                     var template = IoC.Get<IQualetoTemplatesSettings>().SelectedTemplate;
-                    // With no current template the method returns early and the entry stays in
-                    // Processing, but the finally block still publishes UploadFinishedEvent.
+                    // With no current template the method marks the entry failed and returns early;
+                    // the finally block still publishes UploadFinishedEvent.
                     if (string.IsNullOrEmpty(template?.TemplateName)) {
+                        ProgressState = ProgressState.Failed;
+                        CanRetry = true;
                         return;
                     }
 
@@ -169,7 +171,7 @@ namespace ZallaLor.Client.UserControls.ViewModels {
                         var connectors = outputSettings.Connectors.Connectors;
                         var connectorsContainer = outputSettings.ConnectorsContainer;
                         // Only the first connector whose name equals the template name is used; if
-                        // none matches, no state is changed and the entry stays in Processing.
+                        // none matches, the entry is marked failed and can be retried.
                         foreach (var item in connectors) {
                             if (item.InstanceName != template.TemplateName) {
                                 continue;
@@ -188,6 +190,11 @@ namespace ZallaLor.Client.UserControls.ViewModels {
                                 File.Delete(FullName);
                             }
                             break ;
+                        }
+
+                        if (ProgressState == ProgressState.Processing) {
+                            ProgressState = ProgressState.Failed;
+                            CanRetry = true;
                         }
                     } else {
                         await Task.Run(() => {
@@ -329,7 +336,7 @@ namespace ZallaLor.Client.UserControls.ViewModels {
         /// </summary>
         private void Upload(string documentName) {
             try {
-                if (DirectoryUtils.DirectoryExists(_folderName)) {
+                if (!DirectoryUtils.DirectoryExists(_folderName)) {
                     DirectoryUtils.CreateDirectory(_folderName, _fileSystemCredential);
                 }
 
