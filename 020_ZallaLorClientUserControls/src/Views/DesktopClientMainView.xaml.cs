@@ -550,8 +550,8 @@ namespace ZallaLor.Client.UserControls.Views
                 {
                     var control = new MaskControl();
                     // Point is a struct, so clamping inside PlaceToolboxItem does not change
-                    // actualMouseUp. SetControlPosition therefore receives the unclamped release
-                    // point.
+                    // actualMouseUp. SetControlPosition therefore clamps the release point
+                    // again.
                     PlaceToolboxItem(control, mouseDownPos: actualMouseDown, mouseUpPos: actualMouseUp);
                     if (control.DataContext is IToolboxItem viewModel)
                     {
@@ -621,8 +621,32 @@ namespace ZallaLor.Client.UserControls.Views
             }
         }
 
+        Point ClampToImage(Point pos)
+        {
+            if (pos.X < _paddingLeft)
+            {
+                pos.X = (int)_paddingLeft;
+            }
+            else if (pos.X > BitmapImage.ActualWidth - _paddingLeft - 2)
+            {
+                pos.X = (int)(BitmapImage.ActualWidth - _paddingLeft - 2);
+            }
+
+            if (pos.Y < _paddingTop)
+            {
+                pos.Y = (int)_paddingTop;
+            }
+            else if (pos.Y > BitmapImage.ActualHeight - _paddingTop)
+            {
+                pos.Y = (int)(BitmapImage.ActualHeight - _paddingTop);
+            }
+
+            return pos;
+        }
+
         void SetControlPosition(IToolboxItem viewModel, Point mouseDownPos, Point mouseUpPos, int imageXScale, int imageYScale)
         {
+            mouseUpPos = ClampToImage(mouseUpPos);
             // The view model records the preview size as it was when the control was drawn, so its
             // coordinates can later be mapped to other sizes.
             viewModel.ControlHeight = DesktopClientMainViewModel.previewHeight;
@@ -686,7 +710,7 @@ namespace ZallaLor.Client.UserControls.Views
             {
                 Canvas.SetLeft(control, mouseDownPos.X);
                 // MaxWidth is set to the far edge's canvas coordinate rather than the width. This
-                // only caps the size at that coordinate value.
+                // cap is rescaled with each zoom in ScaleTimeoutElapsed.
                 control.MaxWidth = mouseUpPos.X;
             }
             else
@@ -950,6 +974,8 @@ namespace ZallaLor.Client.UserControls.Views
                 {
                     if (child is UserControl userControl)
                     {
+                        userControl.MaxHeight *= scale;
+                        userControl.MaxWidth *= scale;
                         userControl.Height = userControl.ActualHeight * scale;
                         userControl.Width = userControl.ActualWidth * scale;
                     }
@@ -1121,6 +1147,7 @@ namespace ZallaLor.Client.UserControls.Views
 
         void Vm_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
+            var scrollRestored = false;
             if (e.PropertyName == nameof(DesktopClientMainViewModel.PreviewImage))
             {
                 Handle(new ImageToViewerMessage(_viewModel.PreviewImage));
@@ -1176,6 +1203,7 @@ namespace ZallaLor.Client.UserControls.Views
                             {
                                 scrollViewer.ScrollToHorizontalOffset(viewModel.XPositionView);
                                 scrollViewer.ScrollToVerticalOffset(viewModel.YPositionView);
+                                scrollRestored = true;
                             }
                         }
                     }
@@ -1184,6 +1212,12 @@ namespace ZallaLor.Client.UserControls.Views
 
             // A UseCompositor change leaves the editor mode and the canvas controls untouched.
             if (e.PropertyName == "UseCompositor")
+            {
+                return;
+            }
+
+            // Only a change of the editing mode or of the selected page updates the editor state.
+            if (!string.IsNullOrEmpty(e.PropertyName) && e.PropertyName != nameof(DesktopClientMainViewModel.IsCompositionEnabled) && e.PropertyName != nameof(DesktopClientMainViewModel.CompositionThumbnail))
             {
                 return;
             }
@@ -1201,8 +1235,11 @@ namespace ZallaLor.Client.UserControls.Views
                 var scrollViewer = BitmapImage.ChildrenOfType<ScrollViewer>().FirstOrDefault();
                 if (scrollViewer != null)
                 {
-                    scrollViewer.ScrollToTop();
-                    scrollViewer.ScrollToLeftEnd();
+                    if (!scrollRestored)
+                    {
+                        scrollViewer.ScrollToTop();
+                        scrollViewer.ScrollToLeftEnd();
+                    }
 
                     // This adds a handler each time this branch runs, so ScrollChanged can fire
                     // several times per scroll. Each call only restarts the same timer, so the
