@@ -103,6 +103,11 @@ namespace ZallaLor.Client.UserControls.Views.Toolbox
                     // Encoding to memory first means the file is only touched once the PNG is
                     // complete; an existing file is overwritten, and a locked file raises
                     // IOException.
+                    if (File.Exists(Filepath))
+                    {
+                        ZallaLor.Client.Common.FileHelper.RemoveReadOnly(Filepath);
+                    }
+
                     File.WriteAllBytes(Filepath, stm.ToArray());
                 }
 
