@@ -72,7 +72,7 @@ namespace ZallaLor.Common
 
         public void Write(IoBuffer ioBuffer)
         {
-            Write(ioBuffer.Buffer, ioBuffer.Offset, ioBuffer.Size);
+            Write(ioBuffer.Buffer, ioBuffer.Offset, ioBuffer.Remaining);
         }
 
         public void Write(byte[] buffer)
