@@ -17,6 +17,7 @@ namespace Qualeto.CSCommon
             // manually add all our catalogs because we cannot load our assemblies from the GAC,
             // and there is no guarantee that the DirectoryCatalog will load plugins even if copy local
             catalog.Catalogs.Add(new SafeDirectoryCatalog());
+            SafeDirectoryCatalog.AddDllFiles(catalog, path, recurse);
 
             return new CompositionContainer(catalog);
         }
@@ -31,11 +32,16 @@ namespace Qualeto.CSCommon
             {
                 var currentDirectory = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "."));
                 currentDirectory = currentDirectory.TrimEnd(Path.DirectorySeparatorChar);
+                AddDllFiles(_aggregateCatalog, currentDirectory, recurse);
+            }
 
-                if (!Directory.Exists(currentDirectory)) return;
+            // Adds to the catalog each DLL under the directory that holds parts.
+            internal static void AddDllFiles(AggregateCatalog catalog, string directory, bool recurse)
+            {
+                if (!Directory.Exists(directory)) return;
 
                 // Get all DLL files..
-                foreach (var dllFilePath in Directory.EnumerateFiles(currentDirectory, "*.dll", recurse ? SearchOption.AllDirectories : SearchOption.TopDirectoryOnly))
+                foreach (var dllFilePath in Directory.EnumerateFiles(directory, "*.dll", recurse ? SearchOption.AllDirectories : SearchOption.TopDirectoryOnly))
                 {
                     try
                     {
@@ -44,7 +50,7 @@ namespace Qualeto.CSCommon
                         if (fileAssemblyCatalog.Parts.ToList().Count > 0)
                         {
                             // We found type(s) matching! Add this assembly to the catalog..
-                            _aggregateCatalog.Catalogs.Add(fileAssemblyCatalog);
+                            catalog.Catalogs.Add(fileAssemblyCatalog);
                         }
                     }
                     catch (System.Reflection.ReflectionTypeLoadException)
