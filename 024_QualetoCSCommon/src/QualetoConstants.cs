@@ -91,7 +91,7 @@ namespace Qualeto.CSCommon
         /// </summary>
         public static string GetProgramDataFolderDir()
         {
-            var programDataFolderDir = "";
+            string programDataFolderDir = null;
             if (!string.IsNullOrEmpty(QualetoRegistryKeyPath))
             {
                 using (RegistryKey mainKey = Registry.LocalMachine.OpenSubKey(QualetoRegistryKeyPath, RegistryKeyPermissionCheck.ReadSubTree))
