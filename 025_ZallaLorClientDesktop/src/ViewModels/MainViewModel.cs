@@ -429,6 +429,7 @@ namespace ZallaLor.Client.Desktop.ViewModels
                 _isBusy = value;
 
                 this.NotifyOfPropertyChange(() => this.IsBusy);
+                this.NotifyOfPropertyChange(() => this.CanSwitchProfile);
                 this.NotifyOfPropertyChange(() => this.CanConfigure);
                 this.NotifyOfPropertyChange(() => this.CanOpenDocument);
                 this.NotifyOfPropertyChange(() => this.CanScanDocument);
@@ -454,6 +455,7 @@ namespace ZallaLor.Client.Desktop.ViewModels
                 this.NotifyOfPropertyChange(() => this.CanOpenDocument);
                 this.NotifyOfPropertyChange(() => this.CanScanDocument);
                 this.NotifyOfPropertyChange(() => this.CanCompositionAbort);
+                this.NotifyOfPropertyChange(() => this.CanSwitchProfile);
             }
         }
 
