@@ -142,6 +142,7 @@ namespace ZallaLor.Client.Networking
                     ValidateAudience = true,
                     ValidAudiences = ValidAudiences,
                     ValidateIssuer = true,
+                    ValidIssuer = configurationManager.Issuer,
                     ValidateIssuerSigningKey = true,
                     IssuerSigningKeys = configurationManager.SigningKeys,
                     ValidateLifetime = true,
