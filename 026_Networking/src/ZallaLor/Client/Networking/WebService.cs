@@ -163,6 +163,11 @@ namespace ZallaLor.Client.Networking
                 return true;
             }
 
+            if ((policyErrors & System.Net.Security.SslPolicyErrors.RemoteCertificateNameMismatch) != 0)
+            {
+                return false;
+            }
+
             var errorCode = 0;
             var validity = TSBCertificateValidity.cvInvalid;
             X509Certificate2 cert = new X509Certificate2(certificate);
@@ -472,7 +477,7 @@ namespace ZallaLor.Client.Networking
                 Answers = answers
             };
 
-            var response = Client.GetAsync<JsonBrowseResponse>(request).GetAwaiter().GetResult();
+            var response = await Client.GetAsync<JsonBrowseResponse>(request);
             return response;
         }
 
