@@ -178,8 +178,14 @@ namespace ZallaLor.Client.UserControls.ViewModels
                             // completed and awaited only after the lock is released, so the next
                             // queued upload can start while this screen is still open.
                             await Semaphore.WaitAsync();
-                            await SendDocuments(message, documents, imgProcessing);
-                            Semaphore.Release();
+                            try
+                            {
+                                await SendDocuments(message, documents, imgProcessing);
+                            }
+                            finally
+                            {
+                                Semaphore.Release();
+                            }
                             _uploadScreen.UploadFinished();
                             await _uploadScreen.WaitForCloseAsync();
                             RefreshAfterUpload();
@@ -271,8 +277,14 @@ namespace ZallaLor.Client.UserControls.ViewModels
                             }
 
                             await Semaphore.WaitAsync();
-                            await UploadComposedDocuments(message, imgProcessing, SelectedQualetoTemplate, GetMetadata(message), _documentManager, OutputSettingsCache[0], CompositionThumbnails.ToList(), GetCompositionFileNamesUpload(false, ClientSettings.SaveFormat), Guid.NewGuid());
-                            Semaphore.Release();
+                            try
+                            {
+                                await UploadComposedDocuments(message, imgProcessing, SelectedQualetoTemplate, GetMetadata(message), _documentManager, OutputSettingsCache[0], CompositionThumbnails.ToList(), GetCompositionFileNamesUpload(false, ClientSettings.SaveFormat), Guid.NewGuid());
+                            }
+                            finally
+                            {
+                                Semaphore.Release();
+                            }
                             _uploadScreen.UploadFinished();
                             await _uploadScreen.WaitForCloseAsync();
                             RefreshAfterUpload();
@@ -356,9 +368,15 @@ namespace ZallaLor.Client.UserControls.ViewModels
                             // while holding the one semaphore, so no other foreground upload can
                             // interleave with them.
                             await Semaphore.WaitAsync();
-                            await UploadComposedDocuments(message, imgProcessing, SelectedQualetoTemplate, GetMetadata(message), _documentManager, OutputSettingsCache[0], CompositionThumbnails.ToList(), GetCompositionFileNamesUpload(false, ClientSettings.SaveFormat), Guid.NewGuid());
-                            await SendDocuments(message, Documents, imgProcessing);
-                            Semaphore.Release();
+                            try
+                            {
+                                await UploadComposedDocuments(message, imgProcessing, SelectedQualetoTemplate, GetMetadata(message), _documentManager, OutputSettingsCache[0], CompositionThumbnails.ToList(), GetCompositionFileNamesUpload(false, ClientSettings.SaveFormat), Guid.NewGuid());
+                                await SendDocuments(message, Documents, imgProcessing);
+                            }
+                            finally
+                            {
+                                Semaphore.Release();
+                            }
                             _uploadScreen.UploadFinished();
                             await _uploadScreen.WaitForCloseAsync();
                             RefreshAfterUpload();
