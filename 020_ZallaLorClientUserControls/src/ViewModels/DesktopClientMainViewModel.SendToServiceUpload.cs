@@ -40,27 +40,32 @@ namespace ZallaLor.Client.UserControls.ViewModels
 			// and the document part.
 			await Semaphore.WaitAsync();
 
-			await UploadCompositionInBackground(
-				ConvertOutputType(SelectedQualetoTemplate),
-				imgProcessing,
-				message,
-				CompositionThumbnailsList,
-				metadata,
-				SelectedQualetoTemplate,
-				fileNames,
-				_uploadScreen2);
+			try
+			{
+				await UploadCompositionInBackground(
+					ConvertOutputType(SelectedQualetoTemplate),
+					imgProcessing,
+					message,
+					CompositionThumbnailsList,
+					metadata,
+					SelectedQualetoTemplate,
+					fileNames,
+					_uploadScreen2);
 
-			await SendDocumentsToOutput(
-				message,
-				Documents,
-				imgProcessing,
-				SelectedQualetoTemplate,
-				metadata,
-				_uploadScreen2);
-
-			// Released before cleanup, so a queued upload may start while this batch's originals
-			// are still being removed.
-			Semaphore.Release();
+				await SendDocumentsToOutput(
+					message,
+					Documents,
+					imgProcessing,
+					SelectedQualetoTemplate,
+					metadata,
+					_uploadScreen2);
+			}
+			finally
+			{
+				// Released before cleanup, so a queued upload may start while this batch's originals
+				// are still being removed.
+				Semaphore.Release();
+			}
 
 			FinishUploadViewModel(_uploadScreen2);
 
