@@ -712,11 +712,11 @@ namespace Braravik.Engine.Word
                         // A word list counts only when its length is over 1, so a one-character
                         // list is treated like an empty one. Masking runs before highlighting when
                         // both are given, so highlighting sees the already masked text.
-                        if (maskWords.Length > 1 && higlightWords.Length < 1)
+                        if (maskWords.Length > 1 && higlightWords.Length < 2)
                         {
                             regexedText = normalizer.MaskingXmlContent(converted2, maskWords);
                         }
-                        else if (higlightWords.Length > 1 && maskWords.Length < 1)
+                        else if (higlightWords.Length > 1 && maskWords.Length < 2)
                         {
                             regexedText = normalizer.HighlightXmlContent(converted2, higlightWords);
                         }
