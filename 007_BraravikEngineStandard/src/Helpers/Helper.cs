@@ -644,7 +644,7 @@ namespace Braravik.Engine.Standard.Helpers
             {
                 if (Char.IsWhiteSpace(char.Parse(match.Value.Substring(i, 1))))
                 {
-                    masked[i] = ' ';
+                    masked[i] = match.Value[i];
                 }
                 else
                 {
@@ -695,8 +695,9 @@ namespace Braravik.Engine.Standard.Helpers
         private static bool IsAllCharsSame(string testStr)
         {
             // An empty string counts as uniform. Any word made of a single repeated letter also
-            // passes, even when it was never matched.
-            return testStr.Length == 0 || testStr.All(ch => ch == testStr[0]);
+            // passes, even when it was never matched. Whitespace kept inside a match is skipped.
+            var chars = testStr.Where(ch => !Char.IsWhiteSpace(ch)).ToArray();
+            return chars.Length == 0 || chars.All(ch => ch == chars[0]);
         }
 
         /// <summary>
