@@ -573,10 +573,10 @@ namespace Braravik.Engine.Standard.Helpers
                     }
 
                     var wordNumCount = Regex.Split(inWord, @"\s+");
-                    double[] HeightToDraw = Array.ConvertAll(Regex.Split(inFsize, @"\s+"), double.Parse);
-                    double[] WidthToDraw = Array.ConvertAll(Regex.Split(inWidth, @"\s+"), double.Parse);
-                    double[] PosXToDraw = Array.ConvertAll(Regex.Split(inPosX, @"\s+"), double.Parse);
-                    double[] PosYToDraw = Array.ConvertAll(Regex.Split(inPosY, @"\s+"), double.Parse);
+                    double[] HeightToDraw = Array.ConvertAll(Regex.Split(inFsize, @"\s+"), n => double.Parse(n, CultureInfo.InvariantCulture));
+                    double[] WidthToDraw = Array.ConvertAll(Regex.Split(inWidth, @"\s+"), n => double.Parse(n, CultureInfo.InvariantCulture));
+                    double[] PosXToDraw = Array.ConvertAll(Regex.Split(inPosX, @"\s+"), n => double.Parse(n, CultureInfo.InvariantCulture));
+                    double[] PosYToDraw = Array.ConvertAll(Regex.Split(inPosY, @"\s+"), n => double.Parse(n, CultureInfo.InvariantCulture));
 
                     var r1 = new Regex(maskFilter, RegexOptions.Compiled | RegexOptions.IgnoreCase);
                     var r2 = new Regex(highlightFilter, RegexOptions.Compiled | RegexOptions.IgnoreCase);
@@ -613,7 +613,7 @@ namespace Braravik.Engine.Standard.Helpers
                     {
                         var temp = new maskedImg()
                         {
-                            xCoor = Convert.ToDouble(PosXInt) * 0.75 * widthInc,
+                            xCoor = Convert.ToDouble(PosXInt, CultureInfo.InvariantCulture) * 0.75 * widthInc,
                         };
                         listOfWordPositions.Add(temp);
                     }
@@ -643,10 +643,10 @@ namespace Braravik.Engine.Standard.Helpers
                         if (!WordWidth.Equals(" "))
                         {
                             //caliblate stuff
-                            var textFsize = Math.Round((Convert.ToDouble(inFsize) * 0.75 * heightInc), 2);
-                            var inWordWidth = Convert.ToDouble(WordWidth) * 0.75 * Math.Round(widthInc, 2);
-                            var inPosXCal = (((Convert.ToDouble(WordPosX)) - 2.7) * 0.75) * widthInc;
-                            var inPosYCal = f4Y - textFsize - (Convert.ToDouble(inPosY) * 0.75 * heightInc);
+                            var textFsize = Math.Round((Convert.ToDouble(inFsize, CultureInfo.InvariantCulture) * 0.75 * heightInc), 2);
+                            var inWordWidth = Convert.ToDouble(WordWidth, CultureInfo.InvariantCulture) * 0.75 * Math.Round(widthInc, 2);
+                            var inPosXCal = (((Convert.ToDouble(WordPosX, CultureInfo.InvariantCulture)) - 2.7) * 0.75) * widthInc;
+                            var inPosYCal = f4Y - textFsize - (Convert.ToDouble(inPosY, CultureInfo.InvariantCulture) * 0.75 * heightInc);
 
                             //calculate the word width
                             listOfWordPositions.First();
