@@ -589,12 +589,12 @@ namespace Braravik.Engine.Standard.Helpers
                             {
                                 continue;
                             }
-                            var width = Convert.ToDouble(widthString.GetValue(idx));
+                            var width = Convert.ToDouble(widthString.GetValue(idx), System.Globalization.CultureInfo.InvariantCulture);
                             // Font size and y are read from the first entry only, so one value
                             // serves the whole line.
-                            var fsize = Convert.ToDouble(fsizeString.GetValue(0));
-                            var posx = Convert.ToDouble(posxString.GetValue(idx));
-                            var posy = Convert.ToDouble(posyString.GetValue(0));
+                            var fsize = Convert.ToDouble(fsizeString.GetValue(0), System.Globalization.CultureInfo.InvariantCulture);
+                            var posx = Convert.ToDouble(posxString.GetValue(idx), System.Globalization.CultureInfo.InvariantCulture);
+                            var posy = Convert.ToDouble(posyString.GetValue(0), System.Globalization.CultureInfo.InvariantCulture);
                             // posy counts up from the bottom, so the top of the box is lHeight −
                             // posy − fsize. For example, with lHeight 3508, posy 1000 and fsize
                             // 40, the box top is at 2468.
