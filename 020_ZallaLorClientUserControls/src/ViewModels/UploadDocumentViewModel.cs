@@ -244,6 +244,8 @@ namespace ZallaLor.Client.UserControls.ViewModels {
                     Message = _progressMessage;
 
                     if (string.IsNullOrEmpty(qualetoTemplate?.TemplateName)) {
+                        ProgressState = ProgressState.Failed;
+                        CanRetry = true;
                         return;
                     }
 
@@ -292,6 +294,11 @@ namespace ZallaLor.Client.UserControls.ViewModels {
                                 File.Delete(FullName);
                             }
                             break;
+                        }
+
+                        if (ProgressState == ProgressState.Processing) {
+                            ProgressState = ProgressState.Failed;
+                            CanRetry = true;
                         }
                     } else {
                         await Task.Run(() => {
