@@ -299,7 +299,9 @@ namespace Braravik.Engine.Standard
             if (Helper.IsSupportedDocument(documentPath))
             {
                var pgeCount = 1;
-               if (documentPath.Contains(".tif")) pgeCount = Helper.GetTifPageCount(documentPath);
+               if (string.Equals(Path.GetExtension(documentPath), ".tif", StringComparison.OrdinalIgnoreCase) ||
+                   string.Equals(Path.GetExtension(documentPath), ".tiff", StringComparison.OrdinalIgnoreCase))
+                  pgeCount = Helper.GetTifPageCount(documentPath);
 
                return pgeCount;
             }

@@ -59,6 +59,7 @@ namespace Braravik.Engine.Standard.Tests
             }
 
             Assert.Equal(2, Pages(tiff));
+            Assert.Equal(2, DocumentProcessor.GetDocumentPages(tiff));
         }
 
         [Fact]
