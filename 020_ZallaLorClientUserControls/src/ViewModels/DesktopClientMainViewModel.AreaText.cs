@@ -4,7 +4,7 @@ using Braravik.Engine.Standard;
 
 namespace ZallaLor.Client.UserControls.ViewModels
 {
-    // The readers GetSelectedAreaTextAsync (.14) runs: the barcode of the whole page or of the marked area, or the
+    // The readers GetSelectedAreaTextAsync (.AsyncLoading) runs: the barcode of the whole page or of the marked area, or the
     // text of the marked area, through the engine's Ocr; each sets CompletionResult and, when read, TextResult.
     public partial class DesktopClientMainViewModel
     {

@@ -9,7 +9,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
     // Members the pieces call and none holds, written from their callers.
     public partial class DesktopClientMainViewModel
     {
-        // The scan saves its pages, lists them and hands them to the upload (.19).
+        // The scan saves its pages, lists them and hands them to the upload (.ExportScanPreview).
         private Task ScanAsync(string scanProfile) => StartScan(scanProfile);
 
         // The manager adds the picked files to the repository, whose events list them here.
@@ -24,7 +24,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
         // Connected once the server has answered with its information (set just before ClientConnected is raised).
         private bool IsConnected => _webService?.ServerInformation != null;
 
-        // The captions .10 shows, read from the resources.
+        // The captions .CaptionsAndGuards shows, read from the resources.
         private static readonly string _StampCaption = Properties.Resources.Stamp;
         private static readonly string _ComparePreviewCaption = Properties.Resources.Compare;
         private static readonly string _ComparePreviewDescriptionCaption = Properties.Resources.ComparePreviewDescriptionCaption;
@@ -38,7 +38,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
         private static readonly string _RemoveCompositionTooltip = Properties.Resources.RemoveCompositionTooltip;
         private static readonly string _PreviousCompositionCaption = Properties.Resources.PreviousCompositionCaption;
 
-        // The guards the command Can-methods of .10 ask: each reports the view model's Can property of its name.
+        // The guards the command Can-methods of .CaptionsAndGuards ask: each reports the view model's Can property of its name.
         private static class RemoveDocumentsGuard { public static bool Check(DesktopClientMainViewModel vm) => vm.CanRemoveDocuments; }
         private static class ClearDocumentsGuard { public static bool Check(DesktopClientMainViewModel vm) => vm.CanClearDocuments; }
         private static class DeletePagesGuard { public static bool Check(DesktopClientMainViewModel vm) => vm.CanDeletePages; }

@@ -295,7 +295,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
             return Task.CompletedTask;
         }
 
-        // .11: the screen capture. The screen is taken when the capture area shows; its drag is in device-independent
+        // .ToolbarAndCamera: the screen capture. The screen is taken when the capture area shows; its drag is in device-independent
         // units, DpiScale turns them into the screen's pixels.
         private Visibility _cropAreaVisibility = Visibility.Hidden;
         public Visibility CropAreaVisibility
@@ -391,7 +391,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
         public int PageCount => SelectedDocument?.PageCount ?? 0;
 
-        // .19: the tool the page selection leaves: none selected extracts (the selection box), one selected moves its controls.
+        // .ExportScanPreview: the tool the page selection leaves: none selected extracts (the selection box), one selected moves its controls.
         private void ActivateExtractionTool() => ActiveToolbox = ToolboxType.Select;
 
         private void ActivateMoveTool()
@@ -443,7 +443,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
         private void RefreshStatusBar(int pageNumber) =>
             _eventAggregator.PublishOnUIThread(new StatusBarUpdateEvent((int)StatusbarSection.PageCount, DesktopClientMainPage.StatusBarPages, $"{pageNumber}/{PageCount}"));
 
-        // .6: the status bar follows the selected document; the view refreshes its pages; the load bar shows a page's progress.
+        // .SignaturesAndStatusbar: the status bar follows the selected document; the view refreshes its pages; the load bar shows a page's progress.
         private static void UpdateScreenSettings(DesktopClientMainViewModel vm, int pageNumber)
         {
             vm.SetStatusBarPageCount(Path.GetFileName(vm.SelectedDocument?.Path), vm.PageCount);
@@ -459,7 +459,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
             ProgressMessage = $"{progress:0}%";
         }
 
-        // .7: once the preview settles, its bitmap is taken and the selected page's tile shows it.
+        // .ImageProcessing: once the preview settles, its bitmap is taken and the selected page's tile shows it.
         private Bitmap PreviewBitmap { get; set; }
 
         private void CreatePreviewBitmap(Bitmap source)
@@ -494,7 +494,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
             NotifyCompositionThumbnailsChanged();
         }
 
-        // .5: a screen the upload or questions open, shown in its own window.
+        // .CompositionUpload: a screen the upload or questions open, shown in its own window.
         private void NavigateToSource(object screen) => _windowManager.ShowWindow(screen, null, null);
 
         // The documents being saved are the queue the save paths fill.
@@ -508,7 +508,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
         private QualetoProfileBase SelectedQualetoIndexProfile { get => SelectedQualetoProfile; set => SelectedQualetoProfile = value; }
 
-        // .18: the save texts, the busy text of the composition, the temp folder the files are written into.
+        // .Compose: the save texts, the busy text of the composition, the temp folder the files are written into.
         private string BusyContent { get => IsCompositionBusyContent; set => IsCompositionBusyContent = value; }
         private static string SavingTiffText => Properties.Resources.SavingComposition;
         private static string SavingDocumentText => Properties.Resources.SavingComposition;
@@ -577,7 +577,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
             }
         }
 
-        // .4: the composition's busy state and texts, set on the UI thread.
+        // .EditingAndUpload: the composition's busy state and texts, set on the UI thread.
         private static void CallOnDispatcherThread(Action action) => action.OnUIThread();
         private void UiThreadSetCompositeStatus(CompositeStatus status) => CallOnDispatcherThread(() => IsCompositionBusy = status == CompositeStatus.Busy);
         private void UiThreadClearComposeStatus() => CallOnDispatcherThread(() =>
@@ -665,7 +665,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
             await _eventAggregator.PublishOnUIThreadAsync(new SendToServerEvent(new(), new(), new(), new(), new(), UploadOption.SelectedDocuments, null));
         }
 
-        // .13: the upload paths of Handle(SendToServerEvent) on the upload methods of .4.
+        // .SendToServer: the upload paths of Handle(SendToServerEvent) on the upload methods of .EditingAndUpload.
         private Visibility _scanProgressVisibility = Visibility.Hidden;
         public Visibility ScanProgressVisibility { get => _scanProgressVisibility; set => Set(ref _scanProgressVisibility, value); }
 
@@ -717,7 +717,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
             CompositionUploads.Add((fileNames, token));
         }
 
-        // .2: the selected pages; the image filters (the engine's operations by number and name) of a group.
+        // .DropAndSaveAs: the selected pages; the image filters (the engine's operations by number and name) of a group.
         private BindableCollection<ThumbnailViewModel> SelectedImages => SelectedThumbnails;
 
         private static List<(int TypeInt, string TypeName)> ImageProcessingFilter(string group = null) =>
@@ -730,10 +730,10 @@ namespace ZallaLor.Client.UserControls.ViewModels
             NotifyOfPropertyChange(() => InfoMessage);
         }
 
-        // .4: the composition's pages are written with the manager's composition list.
+        // .EditingAndUpload: the composition's pages are written with the manager's composition list.
         private void SaveCompositionThumbnails() => DocumentManager.SaveCompositionThumbnailsXml(CompositionThumbnails, _documentManager.TimeStamp);
 
-        // .5: the composition files an upload of existing documents sends, in the template's output format.
+        // .CompositionUpload: the composition files an upload of existing documents sends, in the template's output format.
         private IList<string> GetExistingCompositionFileNames(SendToServerEvent message) =>
             GetCompositionFileNamesUpload(false, ConvertOutputType(SelectedQualetoTemplate));
 
@@ -750,10 +750,10 @@ namespace ZallaLor.Client.UserControls.ViewModels
         private void SelectAnswerDocument(bool first) => SelectedDocument = first ? Documents.FirstOrDefault() : Documents.LastOrDefault();
         private AidocumentTabs SelectedAidocumentTab { get; set; } = AidocumentTabs.AITAB_SINGLE;
 
-        // .7: the connector mode the client works in; none is set here, so templates are never refused as offline.
+        // .ImageProcessing: the connector mode the client works in; none is set here, so templates are never refused as offline.
         private QualetoWorkingModeEnum? WorkingMode { get; set; }
 
-        // .15: the templates the user's files hold; the questions screen shows once its questions are loaded.
+        // .Startup: the templates the user's files hold; the questions screen shows once its questions are loaded.
         private IEnumerable<QualetoTemplateBase> _userFilesForDefaultTemplate => _qualetoTemplatesSettings.QualetoTemplates;
 
         private void FinishQuestions()
@@ -762,7 +762,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
             NotifyOfPropertyChange(() => QuestionsCaption);
         }
 
-        // .19: after the composition is cleared, nothing is selected and the tiles take their size again.
+        // .ExportScanPreview: after the composition is cleared, nothing is selected and the tiles take their size again.
         private void ResetCompositionLayout()
         {
             SelectedCompositionThumbnails.Clear();

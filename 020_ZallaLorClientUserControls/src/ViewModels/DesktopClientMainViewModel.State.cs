@@ -58,7 +58,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
             public static void DeleteSignature(string path) => File.Delete(path);
         }
 
-        // The lists and the selection under the names .19 reads.
+        // The lists and the selection under the names .ExportScanPreview reads.
         private BindableCollection<ThumbnailViewModel> ThumbnailViewModels => Thumbnails;
         private BindableCollection<ThumbnailViewModel> SelectedThumbnailViewModels => SelectedThumbnails;
         private BindableCollection<CompositionThumbnailViewModel> CompositionThumbnailViewModels => CompositionThumbnails;
@@ -115,7 +115,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
         // The composition list shows its pages' new thumbnails.
         private void UpdateThumbnails() => NotifyOfPropertyChange(() => CompositionThumbnails);
 
-        // .15's start: the preview shown again, the composition list refreshed, the view attached.
+        // .Startup's start: the preview shown again, the composition list refreshed, the view attached.
         private Task DisplayImageViewAsync(ThumbnailViewModelBase last) => LoadPreviewImageAsync(last);
         private void RefreshCompositionThumbnails() => UpdateThumbnails();
         private bool IsViewReady() => GetView() != null;
@@ -126,7 +126,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
             public ScanningException(string message) : base(message) { }
         }
 
-        // The camera window .2 opens is the one .15 opens (created once, from the container).
+        // The camera window .DropAndSaveAs opens is the one .Startup opens (created once, from the container).
         private CameraViewModel CameraScan => _cameraViewModel ??= IoC.Get<ICameraScreen>() as CameraViewModel;
 
         // Documents waiting to be saved; the info line tells how many.

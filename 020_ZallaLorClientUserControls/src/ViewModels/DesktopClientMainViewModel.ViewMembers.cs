@@ -18,7 +18,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
         // Editing mode while a composition page is shown; null leaves the editor read-only.
         public bool? IsCompositionEnabled => CompositionThumbnail != null ? true : null;
 
-        // The tool in use is ActiveToolbox (.9).
+        // The tool in use is ActiveToolbox (.CommandStates).
         public ToolboxType SelectedToolboxType
         {
             get => ActiveToolbox;
@@ -32,7 +32,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
         // The view hands on the scale the image editor shows the page at.
         public void OnAspectRatioChanged(double scale) => PreviewZoomScale = scale;
 
-        // A drop on the preview (.11).
+        // A drop on the preview (.ToolbarAndCamera).
         public void PreviewDrop(DragEventArgs e) => OnPreviewDrop(e);
 
         public void AddDocument(string path) => Documents.Add(_documentManager.AddDocument(path, FileSource.Open, true, _thumbnailScale));

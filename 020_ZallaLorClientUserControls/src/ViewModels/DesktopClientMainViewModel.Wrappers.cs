@@ -17,7 +17,7 @@ using ZallaLor.Client.UserControls.Helpers;
 
 namespace ZallaLor.Client.UserControls.ViewModels
 {
-    // The one-expression helpers .14-.16 call, each written from its callers over the members the class holds.
+    // The one-expression helpers .AsyncLoading, .Startup and .CompareAndSaveFiles call, each written from its callers over the members the class holds.
     public partial class DesktopClientMainViewModel
     {
         // Camera check of the drop/compose paths: they go on only while the camera view is closed.
@@ -46,7 +46,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
             }
         }
 
-        // A page's processing flags applied to its image: DoProcessing (.7) under the names .7/.8 call.
+        // A page's processing flags applied to its image: DoProcessing (.ImageProcessing) under the names .ImageProcessing/.OptionsAndIcons call.
         private static Bitmap ProcessFlags(Bitmap image, CompositionThumbnailViewModel thumbnail) => DoProcessing(image, thumbnail);
         private static class ImageHelper
         {

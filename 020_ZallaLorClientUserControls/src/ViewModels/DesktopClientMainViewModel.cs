@@ -750,7 +750,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
             try
             {
-                // .19 marks the selected pages (IsSelected, which the page commands read) and the current one.
+                // .ExportScanPreview marks the selected pages (IsSelected, which the page commands read) and the current one.
                 await ThumbnailViewModelsCollection_OnSelectionChanged(isComposition, e);
                 if (!isComposition)
                 {
