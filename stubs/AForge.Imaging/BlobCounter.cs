@@ -1,6 +1,6 @@
 // Stand-in for AForge.Imaging.BlobCounter, BlobCounterBase and Blob (AForge is not served): labels the
 // 8-connected groups of non-black pixels, and gives each blob's rectangle, area and fullness (area over
-// rectangle area), its edge points and its left and right edges, as 007's Omr reads them.
+// rectangle area), its edge points and its left and right edges, as Braravik.Engine.Standard's Omr reads them.
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;

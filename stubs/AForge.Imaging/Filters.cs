@@ -1,4 +1,4 @@
-// Stand-in for the AForge.Imaging.Filters that 007's Omr calls (AForge is not served). Each filter does
+// Stand-in for the AForge.Imaging.Filters that Braravik.Engine.Standard's Omr calls (AForge is not served). Each filter does
 // its pixel work: weighted greyscale, threshold, invert, grey to RGB, removal of small blobs and a 3x3
 // median.
 using System;

@@ -1,6 +1,6 @@
 // Stand-in helper for the AForge.Imaging stand-in (AForge is not served): reads and writes a bitmap's
 // pixels as grey bytes (8 bpp indexed) or B, G, R bytes (any other format, read through 32 bpp), which is how the
-// filters that 007's Omr calls do their pixel work.
+// filters that Braravik.Engine.Standard's Omr calls do their pixel work.
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.Runtime.InteropServices;

@@ -1,5 +1,5 @@
 // Stand-in for AForge.IntPoint (AForge is not served): an integer point, used by the blob counter and
-// the shape checker that 007's Omr calls.
+// the shape checker that Braravik.Engine.Standard's Omr calls.
 namespace AForge
 {
     public struct IntPoint

@@ -1,5 +1,5 @@
 /* Stand-in for the native Braravik image processor (NativeDlls\X64|Win32\Braravik.Engine.ImageProcessor.dll),
- * which 018_BraravikEngine P/Invokes. Built by build.sh with the machine's C compiler into
+ * which Braravik.Engine P/Invokes. Built by build.sh with the machine's C compiler into
  * libBraravikEngineNative.so and mapped for Mono by Braravik.Engine.dll.config. It does plain work on
  * the BMP-style pixel rows it is given: image processing copies the image (binarisation and inversion
  * are done for real), orientation keeps the page upright (angle 0), and OCR returns the engine's XML

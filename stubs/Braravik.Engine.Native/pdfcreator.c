@@ -1,5 +1,5 @@
 /* Stand-in for the native Braravik PDF writer (NativeDlls\X64|Win32\Braravik.Engine.Pdf.dll), which
- * 018_BraravikEngine P/Invokes. Built by build.sh into libBraravikEngineNative.so with the image
+ * Braravik.Engine P/Invokes. Built by build.sh into libBraravikEngineNative.so with the image
  * processor stand-in. Both exports write a plain PDF with one page per JPEG path: the JPEG is embedded
  * as is (DCTDecode), the page is sized from its pixels and density and turned by the page's rotation.
  * The text layer, masking, highlighting and password are not written. */

@@ -1,5 +1,5 @@
 // Stand-in for Norvedor.Licensing.Types (the licensing library is not served).
-// Here the licence is the plain record 020's DesktopClientMainViewModel reads from the web server's answer;
+// Here the licence is the plain record ZallaLor.Client.UserControls's DesktopClientMainViewModel reads from the web server's answer;
 // a new one holds no serial number and is not valid (status Invalid).
 using System;
 

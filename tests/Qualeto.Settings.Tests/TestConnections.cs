@@ -6,7 +6,7 @@ using Qualeto.Types.Connections;
 
 namespace Qualeto.Settings.Tests
 {
-    // Plain in-memory connection and description, as a settings store (004) would hand them to the validators.
+    // Plain in-memory connection and description, as a settings store (Qualeto.Settings.Sql) would hand them to the validators.
     public class Connection : IConnectorConnection
     {
         public bool? Status { get; set; }

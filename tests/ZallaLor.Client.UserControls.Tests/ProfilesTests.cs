@@ -8,7 +8,7 @@ namespace ZallaLor.Client.UserControls.Tests
 {
     /// <summary>
     /// The interface language the profiles settings page chooses (AppLang.Culture) is kept by QualetoLanguage in
-    /// 005's Language.config. The page itself (a SettingsViewModelBase) doesn't run under Mono.
+    /// ZallaLor.Client.Common's Language.config. The page itself (a SettingsViewModelBase) doesn't run under Mono.
     /// </summary>
     public class ProfilesTests
     {

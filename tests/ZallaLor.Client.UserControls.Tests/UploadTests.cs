@@ -9,7 +9,7 @@ namespace ZallaLor.Client.UserControls.Tests
     /// <summary>
     /// The upload to a folder (UploadDocumentViewModel.DoSuffixesAndUpload) opens its target through
     /// UniqueFilenameBuilder. The upload view models themselves don't run under Mono: the template they read
-    /// (019's QualetoTemplateBase) holds a WPF Color and the entry an ImageSource.
+    /// (ZallaLor.Client.Settings's QualetoTemplateBase) holds a WPF Color and the entry an ImageSource.
     /// </summary>
     public class UploadTests : IDisposable
     {
