@@ -628,9 +628,9 @@ namespace Braravik.Engine.Word
 
             var pageMargin1 = new PageMargin
             {
-                Top = (int)0,
+                Top = 0,
                 Right = (UInt32Value)0U,
-                Bottom = (int)0,
+                Bottom = 0,
                 Left = (UInt32Value)0U,
                 Header = (UInt32Value)0U,
                 Footer = (UInt32Value)0U,
