@@ -63,9 +63,9 @@ namespace ZallaLor.Client.Common
 			{
 				if (IsX64Platform || IsTwain2)
 				{
-					return "Saraff.Twain.Aux_MSIL.exe";
+					return MsilAux;
 				}
-				return "Saraff.Twain.Aux_x86.exe";
+				return X86Aux;
 			}
 		}
 
@@ -161,14 +161,12 @@ namespace ZallaLor.Client.Common
 
 		public override int GetHashCode()
 		{
-			int id = _id;
-			return id.GetHashCode();
+			return _id.GetHashCode();
 		}
 
 		public override string ToString()
 		{
-			string[] name = new string[] { "Сканер: ", (IsTwain2 ? "TWAIN2" : "TWAIN"), " ", (IsX64Platform ? "x64" : "x86"), " ", _productFamily };
-			return string.Concat(name);
+			return string.Concat(new string[] { "Сканер: ", (IsTwain2 ? "TWAIN2" : "TWAIN"), " ", (IsX64Platform ? "x64" : "x86"), " ", _productFamily });
 		}
 	}
 }
