@@ -60,7 +60,7 @@ namespace Qualeto.CSCommon.Types
         /// <summary>
         ///  Checks the status without clearing the errors collected so far.
         /// </summary>
-        protected bool Info()
+        protected bool CheckStatus()
         {
             return IsStatusValid && IsRequiredTypeValid(_status.Status, "STATUS");
         }

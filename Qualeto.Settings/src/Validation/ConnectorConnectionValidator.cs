@@ -24,7 +24,7 @@ namespace Qualeto.Settings.Validation
                 {
                     if (_connection.ConnectionId != System.Guid.Empty)
                     {
-                        result = Info() && this.Assert(_connection.Description, PropertyDescriptionHandleIsNullValidationErrorMessage) && Assert();
+                        result = CheckStatus() && this.Assert(_connection.Description, PropertyDescriptionHandleIsNullValidationErrorMessage) && Assert();
                     }
                     else
                     {
