@@ -115,8 +115,8 @@ namespace Qualeto.CSCommon
         public static string QualetoLicenseFileName = System.IO.Path.Combine(QualetoConfigDirectory, QualetoLicenseFileNameToken);
        
         /// <summary>
-        /// Has no initialiser on purpose. An initialiser here would run after line 724 and wipe the
-        /// value cached there.
+        /// Has no initialiser on purpose. An initialiser here would run after the QualetoConfigDirectory
+        /// initialiser above and wipe the value cached there.
         /// </summary>
         private static string _programDataDirectory;
 
