@@ -48,7 +48,7 @@ namespace ZallaLor.Client.Common
 
         private NamedPipeClientStream Connect()
         {
-            NamedPipeClientStream namedPipeClientStream = new NamedPipeClientStream(".", "SvLogger-142BEB65-0F4C-4FBA-82B3-744DBE132CAC", PipeDirection.InOut, PipeOptions.None);
+            NamedPipeClientStream namedPipeClientStream = new NamedPipeClientStream(".", PipeName, PipeDirection.InOut, PipeOptions.None);
             namedPipeClientStream.Connect(100);
             return namedPipeClientStream;
         }
@@ -73,7 +73,7 @@ namespace ZallaLor.Client.Common
                             {
                                 break;
                             }
-                            Thread.Sleep(300);
+                            Thread.Sleep(TimeOut);
                         }
                     }
                 }
@@ -86,13 +86,13 @@ namespace ZallaLor.Client.Common
 
         private bool Send()
         {
-            bool flag = false;
+            bool connected = false;
 
             try
             {
                 using (NamedPipeClientStream namedPipeClientStream = Connect())
                 {
-                    flag = true;
+                    connected = true;
 
                     if (!_logMessages.TryDequeue(out string str))
                     {
@@ -112,7 +112,7 @@ namespace ZallaLor.Client.Common
             catch (IOException)
             {
             }
-            return flag;
+            return connected;
         }
 
         protected void Dispose(bool disposing)
