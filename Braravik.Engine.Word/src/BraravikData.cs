@@ -97,7 +97,7 @@ namespace Braravik.Engine.Word
             double val = ((height + yAxis) * 0.75) * ratio;
             // 595 x 842 points is an A4 page; rotate swaps the axes. The value is measured from
             // the top of the image but returned from the bottom edge of the page.
-            double pos = rotate ? 595 - val : 842 - val;
+            double pos = rotate ? Constants.A4_WIDTH_PT - val : Constants.A4_HEIGHT_PT - val;
             Console.WriteLine("ycoordinate: " + pos.ToString() + " Round: " + RoundToSignificantDigits(pos, 3).ToString() + " Trunc: " + TruncateToSignificantDigits(pos, 3).ToString());
             return RoundToSignificantDigits(pos, 3);
         }
@@ -110,14 +110,14 @@ namespace Braravik.Engine.Word
         public double GetTextXRatio(double imageDimension, bool rotate)
         {
             double temp = imageDimension * 0.75;
-            double val = rotate ? 842 / temp : 595 / temp;
+            double val = rotate ? Constants.A4_HEIGHT_PT / temp : Constants.A4_WIDTH_PT / temp;
             return RoundToSignificantDigits(val, 3);
         }
 
         public double GetTextYRatio(double imageDimension, bool rotate)
         {
             double temp = imageDimension * 0.75;
-            double val = rotate ? 595 / temp : 842 / temp;
+            double val = rotate ? Constants.A4_WIDTH_PT / temp : Constants.A4_HEIGHT_PT / temp;
             return RoundToSignificantDigits(val, 3);
         }
 
@@ -157,7 +157,7 @@ namespace Braravik.Engine.Word
 
         private void TextRendererWidth(double fontRatioSize, double yRatio, string xmltext, int width, ref double graphicWidth)
         {
-            Font stringFont = new Font("Calibri", (float)fontRatioSize, FontStyle.Regular);
+            Font stringFont = new Font(Constants.FontType, (float)fontRatioSize, FontStyle.Regular);
             graphicWidth = GetWidth(stringFont, xmltext, width);
         }
 
@@ -179,13 +179,13 @@ namespace Braravik.Engine.Word
             // Adds 5% slack, then multiplies by 20 to give twips. Example: width 100, ratio 1
             // gives 75, then 78.75, then 1575.
             double wp = twp + (twp * 0.05);
-            double val = wp * 20;
+            double val = wp * Constants.DxaPerPoint;
             return RoundToSignificantDigits(val, 4).ToString();
         }
 
         public int TblHeight(double fontSize, double yratio)
         {
-            double hp = (fontSize * 0.75 * yratio) * 20;
+            double hp = (fontSize * 0.75 * yratio) * Constants.DxaPerPoint;
             // The row height is 1.5 times the font height in twips.
             double hpp = (hp * 0.5) + hp;
             return Convert.ToInt32(RoundToSignificantDigits(hpp, 3));
@@ -193,29 +193,29 @@ namespace Braravik.Engine.Word
 
         public int XCoordinate(double xAxis, double ratio)
         {
-            return Convert.ToInt32(((xAxis * 0.75) * ratio) * 20);
+            return Convert.ToInt32(((xAxis * 0.75) * ratio) * Constants.DxaPerPoint);
         }
 
         public int YCoordinate(double height, double yAxis, double ratio, bool rotate)
         {
-            var val = (((height + yAxis) * 0.75) * ratio) * 20;
+            var val = (((height + yAxis) * 0.75) * ratio) * Constants.DxaPerPoint;
             // 11900 x 16840 twips is the A4 page (595 x 842 points times 20). The position is
             // measured from the bottom edge.
-            int pos = Convert.ToInt32((rotate ? 11900 - val : 16840 - val));
+            int pos = Convert.ToInt32((rotate ? Constants.A4_WIDTH_DXA - val : Constants.A4_HEIGHT_DXA - val));
             return pos;
         }
 
         public double GetXRatio(double imageDimension, bool rotate)
         {
             double temp = imageDimension * 0.75;
-            double val = rotate ? 842 / temp : 595 / temp;
+            double val = rotate ? Constants.A4_HEIGHT_PT / temp : Constants.A4_WIDTH_PT / temp;
             return RoundToSignificantDigits(val, 3);
         }
 
         public double GetYRatio(double imageDimension, bool rotate)
         {
             double temp = imageDimension * 0.75;
-            double val = rotate ? 595 / temp : 842 / temp;
+            double val = rotate ? Constants.A4_WIDTH_PT / temp : Constants.A4_HEIGHT_PT / temp;
             return RoundToSignificantDigits(val, 3);
         }
 
@@ -234,7 +234,7 @@ namespace Braravik.Engine.Word
         public long ConvertToEMUs(double pixel, double xyratio)
         {
             //1 Inch = 914400 EMU
-            return (Int64)( ((pixel * xyratio) * 0.75 / 72) * 914400 );
+            return (Int64)( ((pixel * xyratio) * 0.75 / Constants.PointPerInch) * Constants.EMUsPerInch );
         }
 
         public bool IsInLine(double[] posxSplit, double[] widthSplit)

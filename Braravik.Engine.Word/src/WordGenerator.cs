@@ -619,11 +619,11 @@ namespace Braravik.Engine.Word
             PageSize pageSize1;
             if (!rotation)
             {
-                pageSize1 = new PageSize { Width = (UInt32Value)11900U, Height = (UInt32Value)16840U, Orient = PageOrientationValues.Portrait };
+                pageSize1 = new PageSize { Width = Constants.A4_WIDTH_DXA, Height = Constants.A4_HEIGHT_DXA, Orient = PageOrientationValues.Portrait };
             }
             else
             {
-                pageSize1 = new PageSize { Width = (UInt32Value)16840U, Height = (UInt32Value)11900U, Orient = PageOrientationValues.Landscape };
+                pageSize1 = new PageSize { Width = Constants.A4_HEIGHT_DXA, Height = Constants.A4_WIDTH_DXA, Orient = PageOrientationValues.Landscape };
             }
 
             var pageMargin1 = new PageMargin
