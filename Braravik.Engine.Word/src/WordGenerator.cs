@@ -785,7 +785,7 @@ namespace Braravik.Engine.Word
                     {
                         var para5 = new Paragraph();
                         var sectPr = new SectionProperties();
-                        // STAGE 2 create section properties
+                        // create section properties
                         CreateSectionProperties(ref sectPr, isLandscape);
                         body.Append(para5);
                         body.Append(sectPr);
