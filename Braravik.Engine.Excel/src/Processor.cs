@@ -207,8 +207,8 @@ namespace Braravik.Engine.Excel
 
                             var id = (uint) drawingsPart.WorksheetDrawing.ChildElements.Count + 1;
                             drawingsPart.WorksheetDrawing.Append(NewPicture(drawingsPart.GetIdOfPart(imagePart), id,
-                                Utils.Pixel2MTU((int) (box.MinX * xScale)), Utils.Pixel2MTU((int) (box.MinY * yScale)),
-                                Utils.Pixel2MTU((int) (w * xScale)), Utils.Pixel2MTU((int) (h * yScale))));
+                                Utils.Pixel2EMU((int) (box.MinX * xScale)), Utils.Pixel2EMU((int) (box.MinY * yScale)),
+                                Utils.Pixel2EMU((int) (w * xScale)), Utils.Pixel2EMU((int) (h * yScale))));
                         }
                     }
 

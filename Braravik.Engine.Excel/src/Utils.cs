@@ -68,7 +68,7 @@ namespace Braravik.Engine.Excel
         /// <summary>
         /// 9525 EMU per pixel at 96 DPI, so 64 px is 609600.
         /// </summary>
-        public static int Pixel2MTU(int pixels) => pixels * 9525;
+        public static int Pixel2EMU(int pixels) => pixels * 9525;
 
         public static string GetLast(string source, int tail_length)
         {
@@ -156,18 +156,16 @@ namespace Braravik.Engine.Excel
                 {
                     double checkPre = lineSplit.ElementAtOrDefault(j - 1);
                     double checkPost = lineSplit.ElementAtOrDefault(j);
-                    var tmpk = j;
-
                     // The nearest grid line to checkValue is found over the whole list on every
                     // pass, and the cell number is the later of the two indices around that line.
                     // Later matches overwrite earlier ones, so the last qualifying j wins.
                     if (lineSplit.Aggregate((x, y) => Math.Abs(x - checkValue) < Math.Abs(y - checkValue) ? x : y) == Math.Max(checkPre, checkPost))
                     {
-                        cellNo = tmpk;
+                        cellNo = j;
                     }
                     else if (checkValue > lineSplit.Max())
                     {
-                        cellNo = tmpk + 1;
+                        cellNo = j + 1;
                     }
                 }
             }
@@ -199,7 +197,7 @@ namespace Braravik.Engine.Excel
                     // A fragment starting within 30 units of where the previous input fragment
                     // ended is joined to the last output row. The gap is measured against the
                     // previous input item, not against the merged row.
-                    if (Math.Abs(tmpData.colAxis - (prevTmpData.colAxisEnd)) < (double)30)
+                    if (Math.Abs(tmpData.colAxis - (prevTmpData.colAxisEnd)) < 30)
                     {
                         // The merged row replaces the row at j by remove then add. This keeps it
                         // at index j only while j is the last index, which holds as long as
