@@ -283,7 +283,7 @@ namespace Braravik.Engine.Standard
             {
                // 0.0139 is close to 1/72, so this turns DPI into the Docnet scale factor; for
                // example 300 DPI gives about 4.17.
-               var dpi = 0.0139 * resolution;
+               var dpi = Constants.ScaleFactorRatio * resolution;
                var dr = DocLib.Instance.GetDocReader(documentPath, pdfPassword, new PageDimensions(dpi));
                var pageCount = dr.GetPageCount();
                dr.Dispose();
@@ -319,7 +319,7 @@ namespace Braravik.Engine.Standard
          var document = Documents[documentIndex];
          OnRaiseProgressEvent(new ProgressEvent(document.DocumentPath, MethodBase.GetCurrentMethod()?.Name, pageNum));
 
-         var image = RasterizePage(document, pageNum, 300, out var pdfReader, document.Password);
+         var image = RasterizePage(document, pageNum, Constants.OcrImageResolution, out var pdfReader, document.Password);
          var img = Helper.ConvertToBraravikImage(image);
 
          var pureText = string.Empty;
@@ -370,7 +370,7 @@ namespace Braravik.Engine.Standard
             OnRaiseProgressEvent(new ProgressEvent(document.DocumentPath, MethodBase.GetCurrentMethod()?.Name, pageNum + 1));
 
             // Get raster image from the given page
-            var originalImage = RasterizePage(document, pageNum, 300, document.Password);
+            var originalImage = RasterizePage(document, pageNum, Constants.OcrImageResolution, document.Password);
 
             zone.RasterWidth = originalImage.Width;
             zone.RasterHeight = originalImage.Height;
@@ -430,7 +430,7 @@ namespace Braravik.Engine.Standard
             OnRaiseProgressEvent(new ProgressEvent(document.DocumentPath, MethodBase.GetCurrentMethod()?.Name, pageNum + 1));
 
             // Get raster image from the given page
-            var originalImage = RasterizePage(document, pageNum, 300, document.Password);
+            var originalImage = RasterizePage(document, pageNum, Constants.OcrImageResolution, document.Password);
 
             zone.RasterWidth = originalImage.Width;
             zone.RasterHeight = originalImage.Height;
@@ -741,7 +741,7 @@ namespace Braravik.Engine.Standard
          // Bit 16 of the image-process feature mask marks that the rotation is already applied to
          // the saved image, so the PDF must not rotate it again and uses the swapped dimensions
          // instead.
-         var doesImageProcessContainsRotate = (16 & Options) != 0;
+         var doesImageProcessContainsRotate = ((int) ImageProcessingFeatures.Orientation & Options) != 0;
 
          var rotates = new string[PageCount];
          for (var i = 0; i < rotates.Length; i++)
@@ -919,7 +919,7 @@ namespace Braravik.Engine.Standard
                   {
                      case DocumentType.Pdf:
                         var reader = DocLib.Instance.GetDocReader(value.DocumentPath, pdfPassword,
-                           new PageDimensions(0.0139 * resolution));
+                           new PageDimensions(Constants.ScaleFactorRatio * resolution));
                         // Each PDF page reopens the file at the requested resolution; j indexes
                         // the page within this document.
                         img = PdfConversion.Render(reader.GetPageReader(j)).ConvertBitmapToBraravikImage();
@@ -1010,9 +1010,9 @@ namespace Braravik.Engine.Standard
                      // In hybrid mode the PDF reader for the single split page is kept open so its
                      // embedded text can be read below; other document types leave pdfReader null.
                      if (Config.GetHybrid())
-                        image = RasterizePage(ocringDetail.Document, ocringDetail.Page, 300, out pdfReader, ocringDetail.Document.Password);
+                        image = RasterizePage(ocringDetail.Document, ocringDetail.Page, Constants.OcrImageResolution, out pdfReader, ocringDetail.Document.Password);
                      else
-                        image = RasterizePage(ocringDetail.Document, ocringDetail.Page, 300, ocringDetail.Document.Password);
+                        image = RasterizePage(ocringDetail.Document, ocringDetail.Page, Constants.OcrImageResolution, ocringDetail.Document.Password);
 
                      img = image.ConvertBitmapToBraravikImage();
                      image.Dispose();
@@ -1298,7 +1298,7 @@ namespace Braravik.Engine.Standard
                   // renders page index 0.
                   var docbytes = DocLib.Instance.Unlock(doc.DocumentPath, pdfPassword);
                   var byt = DocLib.Instance.Split(docbytes, page, page);
-                  var reader = DocLib.Instance.GetDocReader(byt, pdfPassword, new PageDimensions(0.0139 * resolution));
+                  var reader = DocLib.Instance.GetDocReader(byt, pdfPassword, new PageDimensions(Constants.ScaleFactorRatio * resolution));
                   image = PdfConversion.Render(reader.GetPageReader(0));
                   reader.Dispose();
                   break;
@@ -1362,7 +1362,7 @@ namespace Braravik.Engine.Standard
                      var byt = DocLib.Instance.Split(docbytes, page, page);
                      // The reader is returned to the caller, who must dispose it; the Pdf branch
                      // leaves it open for text extraction.
-                     pdfDoc = DocLib.Instance.GetDocReader(byt, pdfPassword, new PageDimensions(0.0139 * resolution));
+                     pdfDoc = DocLib.Instance.GetDocReader(byt, pdfPassword, new PageDimensions(Constants.ScaleFactorRatio * resolution));
                      image = PdfConversion.Render(pdfDoc.GetPageReader(0));
                      break;
                   }
@@ -1463,8 +1463,8 @@ namespace Braravik.Engine.Standard
                {
                   // Dividing by 1 keeps the size, so this only copies the processed bitmap before
                   // saving.
-                  var pdfImageBitMap = new Bitmap(bitmap, new Size(bitmap.Width / 1,
-                     bitmap.Height / 1));
+                  var pdfImageBitMap = new Bitmap(bitmap, new Size(bitmap.Width / Constants.ImageDivisor,
+                     bitmap.Height / Constants.ImageDivisor));
                   pdfImageBitMap.Save(path, ImageFormat.Jpeg);
                   pdfImageBitMap.Dispose();
                }
@@ -1555,7 +1555,7 @@ namespace Braravik.Engine.Standard
             var document = Documents[documentIndex];
             OnRaiseProgressEvent(new ProgressEvent(document.DocumentPath, MethodBase.GetCurrentMethod()?.Name, pageNum + 1));
             // Get raster image from the given page
-            var originalImage = RasterizePage(document, pageNum, 300, document.Password);
+            var originalImage = RasterizePage(document, pageNum, Constants.OcrImageResolution, document.Password);
             
             zone.RasterWidth = originalImage.Width;
             zone.RasterHeight = originalImage.Height;
@@ -1637,7 +1637,7 @@ namespace Braravik.Engine.Standard
             OnRaiseProgressEvent(new ProgressEvent(document.DocumentPath, MethodBase.GetCurrentMethod()?.Name, pageNum + 1));
 
             // Get raster image from the given page
-            var originalImage = RasterizePage(document, pageNum, 300, document.Password);
+            var originalImage = RasterizePage(document, pageNum, Constants.OcrImageResolution, document.Password);
 
             var img = Helper.ConvertToBraravikImage(originalImage);
 

@@ -98,7 +98,7 @@ namespace Braravik.Engine.Standard.Helpers
             Array.Copy(bfReserved2, 0, anysizeAddHeader, 8, 2);
             Array.Copy(bfOffBits, 0, anysizeAddHeader, 10, 4);
             //BITMAPINFOHEADER 40
-            var biSize = BitConverter.GetBytes(40);
+            var biSize = BitConverter.GetBytes(BITMAPINFOHEADER);
             var biWidth = BitConverter.GetBytes(width);
             // A positive height means bottom-up rows in BMP, so the first row in rawBitmap is the
             // bottom of the picture.
@@ -213,7 +213,7 @@ namespace Braravik.Engine.Standard.Helpers
                     saveImage.RotateFlip(rotateFlip);
                     if (reduceSize)
                     {
-                        var newBitmap = new Bitmap(saveImage, new Size(saveImage.Width / 1, saveImage.Height / 1));
+                        var newBitmap = new Bitmap(saveImage, new Size(saveImage.Width / Constants.ImageDivisor, saveImage.Height / Constants.ImageDivisor));
                         newBitmap.Save(imageFilePath, ImageFormat.Jpeg);
                         newBitmap.Dispose();
                     }
@@ -725,7 +725,7 @@ namespace Braravik.Engine.Standard.Helpers
             result.RotateFlip(rotateFlip);
             if (reduceSize)
             {
-                return new Bitmap(result, new Size(result.Width / 1, result.Height / 1));
+                return new Bitmap(result, new Size(result.Width / Constants.ImageDivisor, result.Height / Constants.ImageDivisor));
             }
             else
             {
@@ -810,7 +810,7 @@ namespace Braravik.Engine.Standard.Helpers
                                     if ((visitor.ix - 1) > 0)
                                     {
                                         backChar = characters.ElementAt(visitor.ix - 1).Char;
-                                        backcharFsize = characters.ElementAt(visitor.ix - 1).FontSize * 4.17;
+                                        backcharFsize = characters.ElementAt(visitor.ix - 1).FontSize * Constants.ScaleFactor;
                                     }
                                     tops.Add(visitor.value.Box.Top);
 
@@ -931,7 +931,7 @@ namespace Braravik.Engine.Standard.Helpers
                                     if ((visitor.ix - 1) > 0)
                                     {
                                         backChar = characters.ElementAt(visitor.ix - 1).Char;
-                                        backcharFsize = characters.ElementAt(visitor.ix - 1).FontSize * 4.17;
+                                        backcharFsize = characters.ElementAt(visitor.ix - 1).FontSize * Constants.ScaleFactor;
                                     }
                                     tops.Add(height - visitor.value.Box.Top);
 
@@ -1044,7 +1044,7 @@ namespace Braravik.Engine.Standard.Helpers
                                     if ((visitor.ix - 1) > 0)
                                     {
                                         backChar = characters.ElementAt(visitor.ix - 1).Char;
-                                        backcharFsize = characters.ElementAt(visitor.ix - 1).FontSize * 4.17;
+                                        backcharFsize = characters.ElementAt(visitor.ix - 1).FontSize * Constants.ScaleFactor;
                                     }
                                     tops.Add(visitor.value.Box.Right);
 
@@ -1157,7 +1157,7 @@ namespace Braravik.Engine.Standard.Helpers
                                     if ((visitor.ix - 1) > 0)
                                     {
                                         backChar = characters.ElementAt(visitor.ix - 1).Char;
-                                        backcharFsize = characters.ElementAt(visitor.ix - 1).FontSize * 4.17;
+                                        backcharFsize = characters.ElementAt(visitor.ix - 1).FontSize * Constants.ScaleFactor;
                                     }
                                     tops.Add(visitor.value.Box.Left);
 
