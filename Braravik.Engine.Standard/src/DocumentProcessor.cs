@@ -522,9 +522,9 @@ namespace Braravik.Engine.Standard
          var colorDiffs = colors.Select(n => ColorDiff(n, target));
          var colorDiff = colorDiffs.Min(n => n);
          // Ties go to the earliest colour in the list, since FindIndex returns the first match.
-         var fruitIndex = colors.FindIndex(n => ColorDiff(n, target) == colorDiff);
+         var colorIndex = colors.FindIndex(n => ColorDiff(n, target) == colorDiff);
 
-         return colors[fruitIndex].Name;
+         return colors[colorIndex].Name;
       }
 
       /// <summary>
@@ -908,7 +908,7 @@ namespace Braravik.Engine.Standard
 
          // This counter numbers the pages globally, matching the JPG file names and the
          // _imagePaths keys.
-         var pageCount = 0;
+         var pageIndex = 0;
          using (var ocr = new Ocr())
             foreach (var value in Documents)
                for (var j = 0; j < value.PageNumber; j++)
@@ -943,14 +943,14 @@ namespace Braravik.Engine.Standard
                         break;
                   }
 
-                  SaveImagesToTemporaryFolder(ocr, pageCount, img, 0, imageProcessing, imagePaths,
+                  SaveImagesToTemporaryFolder(ocr, pageIndex, img, 0, imageProcessing, imagePaths,
                      value.Type == DocumentType.Pdf);
 
-                  widthArr[pageCount] = img.LWidth;
-                  heightArr[pageCount] = img.LHeight;
+                  widthArr[pageIndex] = img.LWidth;
+                  heightArr[pageIndex] = img.LHeight;
                   if (value.Type != DocumentType.ImageData)
                      DeleteImage(img, ImageSources.Local);
-                  pageCount++;
+                  pageIndex++;
                }
 
          Logger.Debug("Generating pdf: {0}", outFile);
@@ -1103,14 +1103,14 @@ namespace Braravik.Engine.Standard
                            Helper.RedactingImage(textInfo, Config.GetMaskedFilters(),
                            Config.GetMaskColor(),
                            img,
-                           ocringDetail.PageCount, TempImageFolder, _imagePaths, (int) rotationAngle);
+                           ocringDetail.PageIndex, TempImageFolder, _imagePaths, (int) rotationAngle);
                      else if (string.IsNullOrEmpty(ocringDetail.ModifiedImagePath))
                         // Not a modified image path, save the page the standard way.
-                        SaveImagesToTemporaryFolder(ocr, ocringDetail.PageCount, img, (int) rotationAngle,
+                        SaveImagesToTemporaryFolder(ocr, ocringDetail.PageIndex, img, (int) rotationAngle,
                            ocringDetail.ImageProcessing, _imagePaths, 
                            ocringDetail.Document.Type == DocumentType.Pdf);
                      else
-                        MoveImagesToTemporaryFolder(ocringDetail.ModifiedImagePath, ocringDetail.PageCount, _imagePaths); // Command caller saved the modified image to this location.
+                        MoveImagesToTemporaryFolder(ocringDetail.ModifiedImagePath, ocringDetail.PageIndex, _imagePaths); // Command caller saved the modified image to this location.
                   }
 
                   // ImageData documents hand over their own Img here; it stays with the document
@@ -1153,7 +1153,7 @@ namespace Braravik.Engine.Standard
          if (ocrConfig.saveJpg)
             _imagePaths.Clear();
 
-         var pageCount = 0;
+         var pageIndex = 0;
          foreach (var i in Documents.Select((value, i) => new {i, value}))
             for (var j = 0; j < i.value.PageNumber; j++)
             {
@@ -1164,7 +1164,7 @@ namespace Braravik.Engine.Standard
                   ExtractImages = ocrConfig.extractImages,
                   Page = j,
                   SaveJpg = ocrConfig.saveJpg,
-                  PageCount = pageCount,
+                  PageIndex = pageIndex,
                   ImageProcessing = ocrConfig.imageProcessing,
                   ModifiedImagePath = i.value.ModifiedImagePath,
                   Document = i.value,
@@ -1173,10 +1173,10 @@ namespace Braravik.Engine.Standard
                // OcringDetails is an instance field; the workers empty it, and after a failed run the
                // pages still queued are dropped below.
                OcringDetails.Enqueue(ocringDetail);
-               // pageCount is the running page index across all documents, for example 3 pages
+               // pageIndex is the running page index across all documents, for example 3 pages
                // then 2 pages give 0..4. It becomes the temporary JPG file name and the key in
                // _imagePaths, which keeps pages in order there.
-               pageCount++;
+               pageIndex++;
             }
 
          // noOfThreads is a static field, so changing it affects every DocumentProcessor in the
@@ -1685,7 +1685,7 @@ namespace Braravik.Engine.Standard
          /// <summary>
          /// Global page index across all documents, used to name the temporary JPG.
          /// </summary>
-         public int PageCount;
+         public int PageIndex;
          public int Angle;
          public bool ImageProcessing;
          public string ModifiedImagePath;
