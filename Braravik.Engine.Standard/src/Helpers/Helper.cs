@@ -795,7 +795,7 @@ namespace Braravik.Engine.Standard.Helpers
                             {
                                 foreach (var visitor in characters.Select((value, ix) => new { ix, value }))
                                 {
-                                    var currChar = ' ';
+                                    var nextChar = ' ';
                                     var backChar = ' ';
                                     double backcharFsize = 0.0;
                                     // The next and previous characters drive the word and line
@@ -803,7 +803,7 @@ namespace Braravik.Engine.Standard.Helpers
                                     // a space.
                                     if ((visitor.ix + 1) < characters.Count())
                                     {
-                                        currChar = characters.ElementAt(visitor.ix + 1).Char;
+                                        nextChar = characters.ElementAt(visitor.ix + 1).Char;
                                     }
                                     // The strict > 0 means the first two characters keep a font
                                     // size of 0.
@@ -853,7 +853,7 @@ namespace Braravik.Engine.Standard.Helpers
                                     {
                                         // A space that comes right before '\r' or right after '\n'
                                         // does not close a word, so line ends add no empty entry.
-                                        if (!currChar.Equals('\r') && !backChar.Equals('\n'))
+                                        if (!nextChar.Equals('\r') && !backChar.Equals('\n'))
                                         {
                                             var minFirst = tops.First();
                                             var minLast = tops2.Last();
@@ -921,12 +921,12 @@ namespace Braravik.Engine.Standard.Helpers
                             {
                                 foreach (var visitor in characters.Select((value, ix) => new { ix, value }))
                                 {
-                                    var currChar = ' ';
+                                    var nextChar = ' ';
                                     var backChar = ' ';
                                     double backcharFsize = 0.0;
                                     if ((visitor.ix + 1) < characters.Count())
                                     {
-                                        currChar = characters.ElementAt(visitor.ix + 1).Char;
+                                        nextChar = characters.ElementAt(visitor.ix + 1).Char;
                                     }
                                     if ((visitor.ix - 1) > 0)
                                     {
@@ -966,7 +966,7 @@ namespace Braravik.Engine.Standard.Helpers
                                     }
                                     else if (visitor.value.Char.Equals(' '))
                                     {
-                                        if (!currChar.Equals('\r') && !backChar.Equals('\n'))
+                                        if (!nextChar.Equals('\r') && !backChar.Equals('\n'))
                                         {
                                             var minFirst = tops.First();
                                             var minLast = tops2.Last();
@@ -1034,12 +1034,12 @@ namespace Braravik.Engine.Standard.Helpers
                             {
                                 foreach (var visitor in characters.Select((value, ix) => new { ix, value }))
                                 {
-                                    var currChar = ' ';
+                                    var nextChar = ' ';
                                     var backChar = ' ';
                                     double backcharFsize = 0.0;
                                     if ((visitor.ix + 1) < characters.Count())
                                     {
-                                        currChar = characters.ElementAt(visitor.ix + 1).Char;
+                                        nextChar = characters.ElementAt(visitor.ix + 1).Char;
                                     }
                                     if ((visitor.ix - 1) > 0)
                                     {
@@ -1079,7 +1079,7 @@ namespace Braravik.Engine.Standard.Helpers
                                     }
                                     else if (visitor.value.Char.Equals(' '))
                                     {
-                                        if (!currChar.Equals('\r') && !backChar.Equals('\n'))
+                                        if (!nextChar.Equals('\r') && !backChar.Equals('\n'))
                                         {
                                             var minFirst = tops2.First();
                                             var minLast = tops.Last();
@@ -1147,12 +1147,12 @@ namespace Braravik.Engine.Standard.Helpers
                             {
                                 foreach (var visitor in characters.Select((value, ix) => new { ix, value }))
                                 {
-                                    var currChar = ' ';
+                                    var nextChar = ' ';
                                     var backChar = ' ';
                                     double backcharFsize = 0.0;
                                     if ((visitor.ix + 1) < characters.Count())
                                     {
-                                        currChar = characters.ElementAt(visitor.ix + 1).Char;
+                                        nextChar = characters.ElementAt(visitor.ix + 1).Char;
                                     }
                                     if ((visitor.ix - 1) > 0)
                                     {
@@ -1197,7 +1197,7 @@ namespace Braravik.Engine.Standard.Helpers
                                     }
                                     else if (visitor.value.Char.Equals(' '))
                                     {
-                                        if (!currChar.Equals('\r') && !backChar.Equals('\n'))
+                                        if (!nextChar.Equals('\r') && !backChar.Equals('\n'))
                                         {
                                             var minFirst = tops.First();
                                             var minLast = tops.Last();
