@@ -102,12 +102,12 @@ namespace Braravik.Engine.Standard
                     isXml = true;
                 }
 
-                var outMgp = Marshal.AllocHGlobal(Marshal.SizeOf(image));
-                Marshal.StructureToPtr(image, outMgp, false);
+                var inMgp = Marshal.AllocHGlobal(Marshal.SizeOf(image));
+                Marshal.StructureToPtr(image, inMgp, false);
 
                 // Both the XML/text output and the plain-text-only output come back as native
                 // strings, which must be released with DisposeText.
-                var result = (ImageProResult)ImageProcessorManaged.OcrImage(outMgp, 1, isXml, out IntPtr pOutputText, out angle,
+                var result = (ImageProResult)ImageProcessorManaged.OcrImage(inMgp, 1, isXml, out IntPtr pOutputText, out angle,
                                                                 0, timeStamp, isXmlByWord, out IntPtr po_otext_only);
 
                 //If ocr worked the result is 0 and gives successfull
@@ -151,7 +151,7 @@ namespace Braravik.Engine.Standard
                     ExtractImages();
                 }
 
-                Marshal.FreeHGlobal(outMgp);
+                Marshal.FreeHGlobal(inMgp);
                 Marshal.FreeHGlobal(timeStamp);
                 ImageProcessorManaged.DisposeText(ref pOutputText);
                 ImageProcessorManaged.DisposeText(ref po_otext_only);
@@ -300,8 +300,8 @@ namespace Braravik.Engine.Standard
             // This timing block is never passed to the native call and never freed.
             var timeStamp = Marshal.AllocHGlobal(56);
 
-            var outMgp = Marshal.AllocHGlobal(Marshal.SizeOf(image));
-            Marshal.StructureToPtr(image, outMgp, false);
+            var inMgp = Marshal.AllocHGlobal(Marshal.SizeOf(image));
+            Marshal.StructureToPtr(image, inMgp, false);
 
             if (_language != ocrLanguage)
             {
@@ -310,10 +310,10 @@ namespace Braravik.Engine.Standard
                 _language = ocrLanguage;
             }
 
-            var result = ImageProcessorManaged.ZoneOcr(outMgp, image.LWidth, image.LHeight, image.LWidthLine, image.LBitCount
+            var result = ImageProcessorManaged.ZoneOcr(inMgp, image.LWidth, image.LHeight, image.LWidthLine, image.LBitCount
                                              , originalWidth, originalHeight, out IntPtr pOutputText);
 
-            Marshal.FreeHGlobal(outMgp);
+            Marshal.FreeHGlobal(inMgp);
 
             // A non-zero native result returns false with empty text. No output string is read or
             // released.
@@ -408,18 +408,18 @@ namespace Braravik.Engine.Standard
         public bool GetMICRData(BraravikImage image, int originalWidth, int originalHeight, out string ocredText)
         {
             ocredText = string.Empty;
-            var outMgp = Marshal.AllocHGlobal(Marshal.SizeOf(image));
-            Marshal.StructureToPtr(image, outMgp, false);
+            var inMgp = Marshal.AllocHGlobal(Marshal.SizeOf(image));
+            Marshal.StructureToPtr(image, inMgp, false);
 
             //load ocr data language before ocr, pass mcr as param
             var ocrLanguageString = Marshal.StringToHGlobalUni("mcr");
             ImageProcessorManaged.SetOcrLanguage(ocrLanguageString);
             _language = "mcr";
 
-            var result = ImageProcessorManaged.ZoneOcr(outMgp, image.LWidth, image.LHeight, image.LWidthLine, image.LBitCount
+            var result = ImageProcessorManaged.ZoneOcr(inMgp, image.LWidth, image.LHeight, image.LWidthLine, image.LBitCount
                                              , originalWidth, originalHeight, out IntPtr pOutputText);
 
-            Marshal.FreeHGlobal(outMgp);
+            Marshal.FreeHGlobal(inMgp);
 
             if (result != 0)
                 return false;
