@@ -365,11 +365,11 @@ namespace Braravik.Engine.Standard.Helpers
 
                 for (var j = 0; j <= buffer.Length - originalProducer.Length; j++)
                 {
-                    // isFound is true when any byte differs, so the branch below runs only on a
+                    // differs is true when any byte differs, so the branch below runs only on a
                     // full match of "/Producer".
-                    var isFound = originalProducer.Where((t, k) => buffer[j + k] != t).Any();
+                    var differs = originalProducer.Where((t, k) => buffer[j + k] != t).Any();
 
-                    if (!isFound)
+                    if (!differs)
                     {
                         fs.Seek(metadataPosition + j, SeekOrigin.Begin);
                         var replacement = prevEncoding.GetBytes(replacedProducer.PadRight(Array.IndexOf(buffer, (byte) ')', j) + 1 - j));
@@ -607,9 +607,8 @@ namespace Braravik.Engine.Standard.Helpers
                     var maskStrArr = newRealTargetString.Split(' ');
                     var wordWidthToDraw = inWidth.Split(' ');
                     var wordPositionXToDraw = inPosX.Split(' ');
-                    var reversedWordPosXToDraw = inPosX.Split(' ');
                     var listOfWordPositions = new List<maskedImg>();
-                    foreach (var PosXInt in reversedWordPosXToDraw)
+                    foreach (var PosXInt in wordPositionXToDraw)
                     {
                         var temp = new maskedImg()
                         {
