@@ -19,16 +19,14 @@ public class Program
 			outputSettings.ImageQuality = Convert.ToBoolean(args[4]);
 			outputSettings.OutputFolder = Convert.ToBoolean(args[5]);
 			outputSettings.FileName = args[6];
-			OutputSettings outputSettings2 = outputSettings;
-			string base64EncodedData = args[7];
-			outputSettings2.ScannedImageLastPath = XDocument.Load(Base64Decode(base64EncodedData)).ToString();
-			outputSettings2.TransferToAllUserProfile();
-			outputSettings2.SaveSettingsToFile(EnvironmentSettings.DefaultFixedSettingsLocation);
+			outputSettings.ScannedImageLastPath = XDocument.Load(Base64Decode(args[7])).ToString();
+			outputSettings.TransferToAllUserProfile();
+			outputSettings.SaveSettingsToFile(EnvironmentSettings.DefaultFixedSettingsLocation);
 			Environment.Exit(0);
 		}
-		catch (Exception content)
+		catch (Exception exception)
 		{
-			Console.WriteLine(content);
+			Console.WriteLine(exception);
 			Environment.Exit(-1);
 		}
 	}
