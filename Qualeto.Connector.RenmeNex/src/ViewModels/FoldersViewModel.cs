@@ -20,7 +20,7 @@ namespace Qualeto.Connector.RenmeNex.ViewModels
         private readonly ObservableCollection<UserFolder> _folders = new ThreadSafeObservableCollection<UserFolder>();
         private readonly string _currentFolder;
         private readonly FolderService _folderService;
-        private CancellationTokenSource _canCancellationTokenSource;
+        private CancellationTokenSource _cancellationTokenSource;
         private UserFolder _selectedFolder;
         private FolderSource _folderSource;
 
@@ -45,7 +45,7 @@ namespace Qualeto.Connector.RenmeNex.ViewModels
         public void Cancel()
         {
             // This does nothing before the first load, because the source is still null.
-            _canCancellationTokenSource?.Cancel();
+            _cancellationTokenSource?.Cancel();
         }
 
         #region TreeView
@@ -69,8 +69,8 @@ namespace Qualeto.Connector.RenmeNex.ViewModels
                 // Each selection replaces the token source, so Cancel only reaches the most recent
                 // subfolder load. The returned task is not awaited, so the setter returns before
                 // the load ends.
-                _canCancellationTokenSource = new CancellationTokenSource();
-                GetSubFoldersExAsync(_selectedFolder, _canCancellationTokenSource.Token);
+                _cancellationTokenSource = new CancellationTokenSource();
+                GetSubFoldersExAsync(_selectedFolder, _cancellationTokenSource.Token);
             }
         }
 
@@ -105,7 +105,7 @@ namespace Qualeto.Connector.RenmeNex.ViewModels
         public async Task GetFoldersAsync()
         {
             //Prepare task cancellation
-            _canCancellationTokenSource = new CancellationTokenSource();
+            _cancellationTokenSource = new CancellationTokenSource();
 
             //Showing busy, execute task and catching exceptions
             await ExecuteDmsAction(async (token) =>
@@ -140,7 +140,7 @@ namespace Qualeto.Connector.RenmeNex.ViewModels
                     //Select current folder
                     await SelectCurrentFolder(_currentFolder, token);
                 }, Resources.LoadingFolders,
-                _canCancellationTokenSource.Token);
+                _cancellationTokenSource.Token);
         }
 
         /// <summary>
