@@ -474,8 +474,8 @@ namespace Qualeto.Connector.RenmeNex
                 SelectedAppliedDocumentType = foundType;
 
                 // Must run after SelectedRootDocumentType is set, because it reads that type's
-                // name. It completes synchronously despite its name.
-                GetPropertiesAsync(metadataService);
+                // name.
+                LoadPropertyDefinitions(metadataService);
                 LoadDocumentTypeFields(PropertyDefinitions);
 
                 return Fields;
@@ -497,14 +497,14 @@ namespace Qualeto.Connector.RenmeNex
         /// Replaces PropertyDefinitions with the root type's properties. If the server returns null
         /// or nothing, the collection is left empty.
         /// </summary>
-        public void GetPropertiesAsync(MetadataService _metadataService)
+        public void LoadPropertyDefinitions(MetadataService metadataService)
         {
             List<PropertyDefinition> properties = null;
 
             Task.Run(async () =>
             {
                 {
-                    properties = await _metadataService.GetProperties(SelectedRootDocumentType.RelationalObject.Name, _cancellationTokenSource.Token);
+                    properties = await metadataService.GetProperties(SelectedRootDocumentType.RelationalObject.Name, _cancellationTokenSource.Token);
                 }
             }).Wait();
 
