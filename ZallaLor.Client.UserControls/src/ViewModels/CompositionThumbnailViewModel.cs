@@ -309,7 +309,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
         }
 
         /// <summary>A black-and-white (1 bit) page.</summary>
-        public bool IsBitablass => (ModifiedBitmap ?? FullImageBitmap)?.PixelFormat == PixelFormat.Format1bppIndexed;
+        public bool IsBitonal => (ModifiedBitmap ?? FullImageBitmap)?.PixelFormat == PixelFormat.Format1bppIndexed;
 
         public int NumberOfPages => Document?.PageCount ?? 1;
 

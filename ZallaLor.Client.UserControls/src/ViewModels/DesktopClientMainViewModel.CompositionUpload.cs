@@ -355,10 +355,10 @@ namespace ZallaLor.Client.UserControls.ViewModels
                 return;
             }
 
-            // The result is true when no thumbnail has IsBitablass set, and also when there are no
+            // The result is true when no thumbnail has IsBitonal set, and also when there are no
             // thumbnails at all. So an empty composition always ends here, and the later checks
             // only ever see a non-empty list with at least one flagged thumbnail.
-            if (CompositionThumbnails.All(ctv => ctv.IsBitablass == false)) // jpeg
+            if (CompositionThumbnails.All(ctv => ctv.IsBitonal == false)) // jpeg
             {
                 int intUE_DOCSCANNER_DLG_OCR_WARNING = 946;
                 string UE_DOCSCANNER_DLG_OCR_WARNING = "Dokumenten im JPEG-Format können nicht importiert werden.\r\n\r\n"+
@@ -375,7 +375,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
             }
 
             // After the previous check this is always false, so this block does not run.
-            if (CompositionThumbnails.Any(ctv => ctv.IsBitablass) == false)
+            if (CompositionThumbnails.Any(ctv => ctv.IsBitonal) == false)
             {
                 DocumentQueue.Clear();
                 NotifyOfPropertyChange(() => InfoMessage);
@@ -404,7 +404,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                 return;
             }
 
-            if (CompositionThumbnails.All(ctv => ctv.IsBitablass == false)) // jpeg
+            if (CompositionThumbnails.All(ctv => ctv.IsBitonal == false)) // jpeg
             {
                 int intUE_DOCSCANNER_DLG_OCR_WARNING = 946;
                 string UE_DOCSCANNER_DLG_OCR_WARNING = "Dokumenten im JPEG-Format können nicht importiert werden.\r\n\r\nVoraussetzungen "+
