@@ -358,7 +358,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                         }
 
 
-                        GridViewModel.ActiveViewsSelectItems(ThumbnailScreensConportaion.ThumbnailScreens.Where(x => x.IsSelected).ToList());
+                        GridViewModel.ActiveViewsSelectItems(ThumbnailScreensGrid.ThumbnailScreens.Where(x => x.IsSelected).ToList());
                     }
                 }
 
