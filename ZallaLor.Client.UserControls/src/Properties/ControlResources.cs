@@ -20,7 +20,7 @@ namespace Pelreno.ZallaLor.Client.UserControls.Resources
     /// <summary>
     /// Tooltips of the question controls, read by name from Properties/Resources.resx.
     /// </summary>
-    public static class X
+    public static class Tooltips
     {
         public static string Tooltip_RegexDoesntMatch => Language.Get();
         public static string Tooltip_EntryInvalid => Language.Get();

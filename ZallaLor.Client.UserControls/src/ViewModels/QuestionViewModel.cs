@@ -527,10 +527,10 @@ namespace ZallaLor.Client.UserControls.ViewModels
             if (!RegexMatches)
             {
                 var result = !string.IsNullOrWhiteSpace(_jsonQuestion?.Regex)
-                    ? string.Format(Pelreno.ZallaLor.Client.UserControls.Resources.X.Tooltip_RegexDoesntMatch, _jsonQuestion.Regex)
+                    ? string.Format(Pelreno.ZallaLor.Client.UserControls.Resources.Tooltips.Tooltip_RegexDoesntMatch, _jsonQuestion.Regex)
                     : string.IsNullOrWhiteSpace(_connectorQuestion?.RegExp)
-                        ? Pelreno.ZallaLor.Client.UserControls.Resources.X.Tooltip_EntryInvalid
-                        : string.Format(Pelreno.ZallaLor.Client.UserControls.Resources.X.Tooltip_RegexDoesntMatch, _connectorQuestion.GetRegexErrorText());
+                        ? Pelreno.ZallaLor.Client.UserControls.Resources.Tooltips.Tooltip_EntryInvalid
+                        : string.Format(Pelreno.ZallaLor.Client.UserControls.Resources.Tooltips.Tooltip_RegexDoesntMatch, _connectorQuestion.GetRegexErrorText());
 
                 regexTooltip += result;
             }
@@ -541,9 +541,9 @@ namespace ZallaLor.Client.UserControls.ViewModels
                 {
                     regexTooltip,
                     NewLine(regexTooltip),
-                    Pelreno.ZallaLor.Client.UserControls.Resources.X.Tooltip_MinLengh,
+                    Pelreno.ZallaLor.Client.UserControls.Resources.Tooltips.Tooltip_MinLengh,
                     MinLength.ToString(),
-                    Pelreno.ZallaLor.Client.UserControls.Resources.X.Tooltip_Characters
+                    Pelreno.ZallaLor.Client.UserControls.Resources.Tooltips.Tooltip_Characters
                 };
 
                 regexTooltip = string.Concat(parts);
@@ -552,11 +552,11 @@ namespace ZallaLor.Client.UserControls.ViewModels
             // When the value matches, the pattern description is still appended as a hint.
             if (RegexMatches && !string.IsNullOrWhiteSpace(_jsonQuestion?.Regex))
             {
-                regexTooltip = string.Concat(regexTooltip, NewLine(regexTooltip), string.Format(Pelreno.ZallaLor.Client.UserControls.Resources.X.Tooltip_RegexDoesntMatch, _jsonQuestion.Regex));
+                regexTooltip = string.Concat(regexTooltip, NewLine(regexTooltip), string.Format(Pelreno.ZallaLor.Client.UserControls.Resources.Tooltips.Tooltip_RegexDoesntMatch, _jsonQuestion.Regex));
             }
             else if (RegexMatches && !string.IsNullOrWhiteSpace(_connectorQuestion?.RegExp))
             {
-                regexTooltip = string.Concat(regexTooltip, NewLine(regexTooltip), string.Format(Pelreno.ZallaLor.Client.UserControls.Resources.X.Tooltip_RegexDoesntMatch, _connectorQuestion.GetRegexErrorText()));
+                regexTooltip = string.Concat(regexTooltip, NewLine(regexTooltip), string.Format(Pelreno.ZallaLor.Client.UserControls.Resources.Tooltips.Tooltip_RegexDoesntMatch, _connectorQuestion.GetRegexErrorText()));
             }
 
             // Input-mask hints from both sources are added, each on its own line after any earlier
@@ -565,13 +565,13 @@ namespace ZallaLor.Client.UserControls.ViewModels
             if (!String.IsNullOrEmpty(value))
             {
                 regexTooltip = string.Concat(regexTooltip, NewLine(regexTooltip),
-                    Pelreno.ZallaLor.Client.UserControls.Resources.X.Tooltip_InputMask + _jsonQuestion.InputMask);
+                    Pelreno.ZallaLor.Client.UserControls.Resources.Tooltips.Tooltip_InputMask + _jsonQuestion.InputMask);
             }
             var value1 = _connectorQuestion?.InputMask;
             if (!String.IsNullOrEmpty(value1))
             {
                 regexTooltip = string.Concat(regexTooltip, NewLine(regexTooltip),
-                    Pelreno.ZallaLor.Client.UserControls.Resources.X.Tooltip_InputMask + _connectorQuestion.InputMask);
+                    Pelreno.ZallaLor.Client.UserControls.Resources.Tooltips.Tooltip_InputMask + _connectorQuestion.InputMask);
             }
 
             // An empty result becomes null so no empty tooltip is shown.
@@ -614,11 +614,11 @@ namespace ZallaLor.Client.UserControls.ViewModels
             }
         }
 
-        public string OcrTooltip => Pelreno.ZallaLor.Client.UserControls.Resources.X.Tooltip_OcrButton;
+        public string OcrTooltip => Pelreno.ZallaLor.Client.UserControls.Resources.Tooltips.Tooltip_OcrButton;
 
-        public string BarcodeTooltip => Pelreno.ZallaLor.Client.UserControls.Resources.X.Tooltip_BarcodeButton;
+        public string BarcodeTooltip => Pelreno.ZallaLor.Client.UserControls.Resources.Tooltips.Tooltip_BarcodeButton;
 
-        public string RequiredQuestionTooltip => Pelreno.ZallaLor.Client.UserControls.Resources.X.Tooltip_Required_Question;
+        public string RequiredQuestionTooltip => Pelreno.ZallaLor.Client.UserControls.Resources.Tooltips.Tooltip_Required_Question;
 
         private void IsBusyTimerElapsed(object c, EventArgs d)
         {
