@@ -105,14 +105,14 @@ namespace ZallaLor.Client.UserControls.Helpers
             var name = NamePair.CreateBaseName(filenameSuffixPattern);
             var filenames = new NamePair()
             {
-                Doc = fileExtensions.Doc != null ? Path.Combine(path, $"{name}{fileExtensions.Doc}") : (string)null,
+                Doc = fileExtensions.Doc != null ? Path.Combine(path, $"{name}{fileExtensions.Doc}") : null,
             };
             // orgFilenames holds the existing path only when that file is already there. With
             // Abort, the target Doc becomes null in that case.
-            var orgFilenames = new NamePair() { Doc = File.Exists(filenames.Doc) ? filenames.Doc : (string)null };
+            var orgFilenames = new NamePair() { Doc = File.Exists(filenames.Doc) ? filenames.Doc : null };
             if (fileExistsAction == FileExistsAction.Abort)
             {
-                filenames.Doc = orgFilenames.Doc == null ? filenames.Doc : (string)null;
+                filenames.Doc = orgFilenames.Doc == null ? filenames.Doc : null;
             }
             return (StreamPair.CreateDestinationFileStreamPair(filenames, fileExistsAction), orgFilenames);
         }
@@ -127,7 +127,7 @@ namespace ZallaLor.Client.UserControls.Helpers
                 {
                     var filenames = new NamePair()
                     {
-                        Doc = filenamePair.Doc != null ? Path.Combine(path, filenamePair.Doc) : (string)null,
+                        Doc = filenamePair.Doc != null ? Path.Combine(path, filenamePair.Doc) : null,
                     };
                     return StreamPair.CreateDestinationFileStreamPair(filenames, null);
                 }
@@ -182,7 +182,7 @@ namespace ZallaLor.Client.UserControls.Helpers
                 var baseName = NamePair.CreateBaseName(suffix);
                 var filenames = new NamePair()
                 {
-                    Doc = fileExtensions.Doc != null ? $"{baseName}{fileExtensions.Doc}" : (string)null,
+                    Doc = fileExtensions.Doc != null ? $"{baseName}{fileExtensions.Doc}" : null,
                 };
                 fileStreamPair = getAvailableFiles.Invoke(filenames);
                 filenameSuffixPattern = filenames.Doc;

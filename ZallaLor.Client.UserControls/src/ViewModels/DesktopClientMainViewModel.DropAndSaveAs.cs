@@ -164,7 +164,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
             else if (obj is DataObject dataObject && dataObject.ContainsFileDropList())
             {
                 //this converts file list to array list which is required to convert obj to an object enumerable
-                ArrayList al = new ArrayList((System.Collections.Specialized.StringCollection)dataObject.GetFileDropList());
+                ArrayList al = new ArrayList(dataObject.GetFileDropList());
 
                 // The file paths are handed over as a string array, so they are handled by the
                 // path branch below.

@@ -764,7 +764,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
             _webService.TemplateQuestions.Clear();
 
             QualetoTemplateBase SelectedQualetoTemplate = _qualetoTemplatesSettings.SelectedTemplate;
-            var lastSelectedTemplate = (int)OutputSettingsCache[0].LastTemplateSelected;
+            var lastSelectedTemplate = OutputSettingsCache[0].LastTemplateSelected;
             string SelectedTemplateName = "Default";
             if (SelectedQualetoTemplate != null)
             {
@@ -805,7 +805,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
             // Composition mode 0 is the only mode that merges answers from the loaded config
             // files.
-            if (((int)OutputSettingsCache[0].CompositionMode) == 0)
+            if (OutputSettingsCache[0].CompositionMode == 0)
             {
                 AddMetadataFromFiles(templateQuestions);
             }

@@ -64,14 +64,14 @@ namespace ZallaLor.Client.UserControls.ViewModels
                     switch (message.UploadOption)
                     {
                         case UploadOption.SelectedDocuments:
-                            if (!((IEnumerable<Document>)SelectedDocuments).Any())
+                            if (!SelectedDocuments.Any())
                             {
                                 Logger2.LogError(Application.Current.MainWindow, Resources.NoDocumentsSelected, Resources.ApplicationTitle, null);
                                 return;
                             }
                             break;
                         case UploadOption.AllDocuments:
-                            if (!((IEnumerable<Document>)Documents).Any())
+                            if (!Documents.Any())
                             {
                                 Logger2.LogError(Application.Current.MainWindow, Resources.NoDocuments, Resources.ApplicationTitle, null);
                                 return;
@@ -87,7 +87,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                         case UploadOption.AllAndComposedDocuments:
                             // For this option, an empty composition or an empty document list
                             // stops the upload. Both must have content.
-                            if (CompositionThumbnails == null || !CompositionThumbnails.Any() || !((IEnumerable<Document>)Documents).Any())
+                            if (CompositionThumbnails == null || !CompositionThumbnails.Any() || !Documents.Any())
                             {
                                 Logger2.LogError(Application.Current.MainWindow, Resources.NoDocumentsOrComposition, Resources.ApplicationTitle, null);
                                 return;
@@ -132,7 +132,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                         case UploadOption.SelectedDocuments:
                         {
                             IEnumerable<Document> documents = message.UploadOption == UploadOption.SelectedDocuments
-                                ? (IEnumerable<Document>)SelectedDocuments
+                                ? SelectedDocuments
                                 : Documents;
                             // The documents are marked InProgress before the branch, so both the
                             // background and the foreground path start with them in that state.
@@ -293,7 +293,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                         case UploadOption.AllAndComposedDocuments:
                         default:
                         {
-                            ((IEnumerable<Document>)Documents).Each(d => d.UploadState = ProgressState.InProgress);
+                            Documents.Each(d => d.UploadState = ProgressState.InProgress);
 
                             if (_qualetoTemplatesSettings.UploadInBackground)
                             {
@@ -350,7 +350,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                                     SaveLayout(GetLayoutPath());
                                 }
 
-                                _documentsUploadingCount = _documentsUploadingCount + ((IEnumerable<Document>)Documents).Count();
+                                _documentsUploadingCount = _documentsUploadingCount + Documents.Count();
                                 _compositionUploadingCount = _compositionUploadingCount + 1;
                                 _eventAggregator.PublishOnUIThread(new StatusBarUpdateEvent(5, Resources.UploadStatusTitle,
                                     string.Format(StringResources.GetString(38219), _documentsUploadingCount, Resources.Documents,
@@ -380,7 +380,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                             _uploadScreen.UploadFinished();
                             await _uploadScreen.WaitForCloseAsync();
                             RefreshAfterUpload();
-                            ((IEnumerable<Document>)Documents).Where(o => o.UploadState == ProgressState.InProgress)
+                            Documents.Where(o => o.UploadState == ProgressState.InProgress)
                                                               .Each(d => d.UploadState = ProgressState.Completed);
                             break;
                         }

@@ -242,7 +242,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
             // Set before the templates are added, so the setter's loop over QualetoTemplates
             // touches an empty list here.
             UploadInBackground = _qualetoTemplatesSettings.UploadInBackground;
-            BraravikEnginePerformance = (int)_qualetoTemplatesSettings.BraravikEnginePerformance;
+            BraravikEnginePerformance = _qualetoTemplatesSettings.BraravikEnginePerformance;
 
             foreach (var qualetoTemplate in _qualetoTemplatesSettings.QualetoTemplates)
             {

@@ -925,7 +925,7 @@ namespace ZallaLor.Client.UserControls.Views
                                 // The annotation font follows the zoom: unscaled row height times
                                 // the ribbon value. The resource is removed before it is added
                                 // because ResourceDictionary.Add throws on an existing key.
-                                userControl.FontSize = (double)AnnotationControl.RowHeightUnScaled * BitmapImage.GetRibbonScaleValue();
+                                userControl.FontSize = AnnotationControl.RowHeightUnScaled * BitmapImage.GetRibbonScaleValue();
                                 Application.Current.Resources.Remove("AnnotationFontSize");
                                 Application.Current.Resources.Add("AnnotationFontSize", userControl.FontSize);
                             }

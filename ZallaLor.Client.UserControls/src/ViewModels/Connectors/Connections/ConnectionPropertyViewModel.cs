@@ -329,13 +329,13 @@ namespace ZallaLor.Client.UserControls.ViewModels.Connectors.Connections
         /// Always false for non-OAuth2 definitions.
         /// </summary>
         public bool IsNoneGrantTypeVisible => 
-            _propertyDefinition is Qualeto.Types.Connections.IOAuth2PropertyDefinition oAuth2PropertyDefinition ? ((Qualeto.Types.Connections.AllowedGrantTypes)oAuth2PropertyDefinition.AllowedGrantTypes).HasFlag(Qualeto.Types.Connections.AllowedGrantTypes.None) : false;
+            _propertyDefinition is Qualeto.Types.Connections.IOAuth2PropertyDefinition oAuth2PropertyDefinition ? oAuth2PropertyDefinition.AllowedGrantTypes.HasFlag(Qualeto.Types.Connections.AllowedGrantTypes.None) : false;
 
         public bool IsAuthorizationCodeGrantTypeVisible =>
-            _propertyDefinition is Qualeto.Types.Connections.IOAuth2PropertyDefinition oAuth2PropertyDefinition ? ((Qualeto.Types.Connections.AllowedGrantTypes)oAuth2PropertyDefinition.AllowedGrantTypes).HasFlag(Qualeto.Types.Connections.AllowedGrantTypes.AuthorizationCode) : false;
+            _propertyDefinition is Qualeto.Types.Connections.IOAuth2PropertyDefinition oAuth2PropertyDefinition ? oAuth2PropertyDefinition.AllowedGrantTypes.HasFlag(Qualeto.Types.Connections.AllowedGrantTypes.AuthorizationCode) : false;
 
         public bool IsClientCredentialsGrantTypeVisible =>
-            _propertyDefinition is Qualeto.Types.Connections.IOAuth2PropertyDefinition oAuth2PropertyDefinition ? ((Qualeto.Types.Connections.AllowedGrantTypes)oAuth2PropertyDefinition.AllowedGrantTypes).HasFlag(Qualeto.Types.Connections.AllowedGrantTypes.ClientCredentials) : false;
+            _propertyDefinition is Qualeto.Types.Connections.IOAuth2PropertyDefinition oAuth2PropertyDefinition ? oAuth2PropertyDefinition.AllowedGrantTypes.HasFlag(Qualeto.Types.Connections.AllowedGrantTypes.ClientCredentials) : false;
 
         public string RedirectUri
         {
