@@ -111,21 +111,21 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
             #region upload
 
-            var _uploadScreen2 = IoC.Get<UploadDocumentsViewModel>();
+            var uploadScreen = IoC.Get<UploadDocumentsViewModel>();
             // The event and the upload screen each get their own list copy, so later changes to
             // one list do not show in the other.
             message.FileNames = fileNames.ToList();
-            _uploadScreen2.FileNames = fileNames.ToList();
-            NavigateToSource(_uploadScreen2);
+            uploadScreen.FileNames = fileNames.ToList();
+            NavigateToSource(uploadScreen);
 
             // The screen has to handle the event before the visibility and callback below, because
             // the callback receives the screen in its prepared state.
-            await _uploadScreen2.Handle(message);
+            await uploadScreen.Handle(message);
 
             // The authentication area is hidden only when the client is online and the partner has
             // remote integration with displayed signature fields. If any one of these is false, it
             // stays visible.
-            _uploadScreen2.AuthinticationVisibility =
+            uploadScreen.AuthinticationVisibility =
                 (AppSettings.IsOnline
                 && Settings.Partner.RemoteIntegration
                 && Settings.Partner.SignatureRadio
@@ -133,7 +133,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
                 ? Visibility.Collapsed
                 : Visibility.Visible;
 
-            await message.Callback.Invoke(_uploadScreen2);
+            await message.Callback.Invoke(uploadScreen);
 
             // The cast throws if message is null or ProcessInBackground is null, even though the
             // ?. operator is used here. The value is copied into the global Settings flag before
@@ -142,14 +142,14 @@ namespace ZallaLor.Client.UserControls.ViewModels
             // The upload starts right away only when background processing is off. When it is on,
             // this method does nothing more.
             if (Settings.ProcessInBackground == false)
-                await UploadCompositionInBackground(saveFormat, imageProcessing, message, CompositionThumbnails.ToList(), metadata, SelectedQualetoTemplate, fileNames.ToList(), _uploadScreen2);
+                await UploadCompositionInBackground(saveFormat, imageProcessing, message, CompositionThumbnails.ToList(), metadata, SelectedQualetoTemplate, fileNames.ToList(), uploadScreen);
             #endregion upload
         }
 
         /// <summary>
         /// Uploads the composition in background.
         /// </summary>
-        private async Task UploadCompositionInBackground(SaveFormat saveFormat, bool imageProcessing, SendToServerEvent message, List<CompositionThumbnailViewModel> CompositionThumbnails, JsonMetadataUploadRequest metadata, QualetoTemplateBase SelectedQualetoTemplate, IList<string> _fileNames, UploadDocumentsViewModel _uploadScreen2)
+        private async Task UploadCompositionInBackground(SaveFormat saveFormat, bool imageProcessing, SendToServerEvent message, List<CompositionThumbnailViewModel> CompositionThumbnails, JsonMetadataUploadRequest metadata, QualetoTemplateBase SelectedQualetoTemplate, IList<string> _fileNames, UploadDocumentsViewModel uploadScreen)
         {
             // The result is used only as a null check. When the user cancels, the upload is
             // stopped, but the names sent are still the ones given by the caller.
@@ -165,7 +165,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
             // This call is not awaited, so the method returns while the upload may still be
             // running. Its exceptions do not reach this method.
-            _uploadScreen2.UploadAsync(message, CompositionThumbnails, _fileNames.ToList(), metadata);
+            uploadScreen.UploadAsync(message, CompositionThumbnails, _fileNames.ToList(), metadata);
         }
 
         /// <summary>
@@ -287,30 +287,30 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
             #region upload
 
-            var _uploadScreen2 = IoC.Get<UploadDocumentsViewModel>();
+            var uploadScreen = IoC.Get<UploadDocumentsViewModel>();
             // The upload screen receives a copy of the documents list, so changes the caller makes
             // to its list afterwards do not reach the screen.
-            documents.ToList().ForEach(d => _uploadScreen2.AddDocument(d, metadata));
-            NavigateToSource(_uploadScreen2);
+            documents.ToList().ForEach(d => uploadScreen.AddDocument(d, metadata));
+            NavigateToSource(uploadScreen);
 
-            await _uploadScreen2.Handle(message);
+            await uploadScreen.Handle(message);
 
-            _uploadScreen2.AuthinticationVisibility = AppSettings.IsOnline && Settings.Partner.RemoteIntegration && Settings.Partner.SignatureRadio && Settings.Partner.SignatureFieldsDisplayed ? Visibility.Collapsed : Visibility.Visible;
+            uploadScreen.AuthinticationVisibility = AppSettings.IsOnline && Settings.Partner.RemoteIntegration && Settings.Partner.SignatureRadio && Settings.Partner.SignatureFieldsDisplayed ? Visibility.Collapsed : Visibility.Visible;
 
-            await message.Callback.Invoke(_uploadScreen2);
+            await message.Callback.Invoke(uploadScreen);
 
             // As in UploadComposition, a null message or a null ProcessInBackground throws on the
             // cast. The upload runs inline only when the flag is false.
             Settings.ProcessInBackground = (bool)(message?.ProcessInBackground);
             if (Settings.ProcessInBackground == false)
-                await UploadDocumentInBackground(documents, message, SelectedQualetoTemplate, metadata, _uploadScreen2);
+                await UploadDocumentInBackground(documents, message, SelectedQualetoTemplate, metadata, uploadScreen);
             #endregion upload
         }
 
         /// <summary>
         /// Uploads the document in background.
         /// </summary>
-        private async Task UploadDocumentInBackground(List<Document> documents, SendToServerEvent message, QualetoTemplateBase SelectedQualetoTemplate, JsonMetadataUploadRequest metadata, UploadDocumentsViewModel _uploadScreen2)
+        private async Task UploadDocumentInBackground(List<Document> documents, SendToServerEvent message, QualetoTemplateBase SelectedQualetoTemplate, JsonMetadataUploadRequest metadata, UploadDocumentsViewModel uploadScreen)
         {
             #region ExistingDocumentMetadataExists
 
@@ -326,7 +326,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
             #endregion ExistingDocumentMetadataExists
 
             // This call is not awaited, so the caller resumes while the upload is still running.
-            _uploadScreen2.UploadAsync(message, documents, fileNames, metadata);
+            uploadScreen.UploadAsync(message, documents, fileNames, metadata);
         }
 
         #region

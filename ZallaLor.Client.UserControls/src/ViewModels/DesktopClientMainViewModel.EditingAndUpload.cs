@@ -836,7 +836,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
         /// <param name="documents"></param>
         /// <param name="imgProcessing"></param>
         /// <returns></returns>
-        private async Task UploadAllOrSelectedInBackground(SendToServerEvent message, List<Document> documents, bool imgProcessing, QualetoTemplateBase SelectedQualetoTemplate, JsonMetadataUploadRequest metadata, UploadDocumentsViewModel _uploadScreen2)
+        private async Task UploadAllOrSelectedInBackground(SendToServerEvent message, List<Document> documents, bool imgProcessing, QualetoTemplateBase SelectedQualetoTemplate, JsonMetadataUploadRequest metadata, UploadDocumentsViewModel uploadScreen)
         {
             try
             {

@@ -34,7 +34,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 		{
 			EventAggregator uploadEventAggregator = new EventAggregator();
 			uploadEventAggregator.Subscribe(this);
-			UploadDocumentsViewModel _uploadScreen2 = new UploadDocumentsViewModel(uploadEventAggregator, _webService, token);
+			UploadDocumentsViewModel uploadScreen = new UploadDocumentsViewModel(uploadEventAggregator, _webService, token);
 
 			// Held across both sends so another upload cannot slip in between the composition part
 			// and the document part.
@@ -50,7 +50,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 					metadata,
 					SelectedQualetoTemplate,
 					fileNames,
-					_uploadScreen2);
+					uploadScreen);
 
 				await SendDocumentsToOutput(
 					message,
@@ -58,7 +58,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 					imgProcessing,
 					SelectedQualetoTemplate,
 					metadata,
-					_uploadScreen2);
+					uploadScreen);
 			}
 			finally
 			{
@@ -67,9 +67,9 @@ namespace ZallaLor.Client.UserControls.ViewModels
 				Semaphore.Release();
 			}
 
-			FinishUploadViewModel(_uploadScreen2);
+			FinishUploadViewModel(uploadScreen);
 
-			await RemoveDocuments(_uploadScreen2,
+			await RemoveDocuments(uploadScreen,
 				SelectedQualetoTemplate,
 				outputSettings,
 				CreateDocumentDiagnosticsFor(_documentManager),
@@ -87,7 +87,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 			bool imgProcessing,
 			QualetoTemplateBase SelectedQualetoTemplate,
 			JsonMetadataUploadRequest metadata,
-			UploadDocumentsViewModel _uploadScreen2)
+			UploadDocumentsViewModel uploadScreen)
 		{
 			SaveFormat SelectedFormat = ConvertOutputType(SelectedQualetoTemplate);
 
@@ -176,7 +176,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 			// Nothing is handed on when every document was skipped or the list was empty.
 			if (DocumentsToRemove.Count() > 0)
 			{
-				await RemoveUploadItem(DocumentsToRemove, message, SelectedQualetoTemplate, metadata, _uploadScreen2);
+				await RemoveUploadItem(DocumentsToRemove, message, SelectedQualetoTemplate, metadata, uploadScreen);
 			}
 		}
 

@@ -28,7 +28,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 		{
 			EventAggregator uploadEventAggregator = new EventAggregator();
 			uploadEventAggregator.Subscribe(this);
-			UploadDocumentsViewModel _uploadScreen2 = new UploadDocumentsViewModel(uploadEventAggregator, _webService, default(Guid));
+			UploadDocumentsViewModel uploadScreen = new UploadDocumentsViewModel(uploadEventAggregator, _webService, default(Guid));
 
 			// Only one caller may hold the semaphore at a time, so concurrent sends queue here
 			// rather than interleaving on the upload screen.
@@ -42,16 +42,16 @@ namespace ZallaLor.Client.UserControls.ViewModels
 					imgProcessing,
 					SelectedQualetoTemplate,
 					metadata,
-					_uploadScreen2);
+					uploadScreen);
 			}
 			finally
 			{
 				Semaphore.Release();
 			}
 
-			FinishUploadViewModel(_uploadScreen2);
+			FinishUploadViewModel(uploadScreen);
 
-			await RemoveDocuments(_uploadScreen2, SelectedQualetoTemplate, outputSettings, CreateDocumentDiagnosticsFor(_documentManager), documents, true);
+			await RemoveDocuments(uploadScreen, SelectedQualetoTemplate, outputSettings, CreateDocumentDiagnosticsFor(_documentManager), documents, true);
 		}
 	}
 }
