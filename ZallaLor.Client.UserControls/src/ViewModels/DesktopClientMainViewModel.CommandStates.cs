@@ -372,81 +372,81 @@ namespace ZallaLor.Client.UserControls.ViewModels
             set { _isShowCompositionImgProcessing = value; NotifyOfPropertyChange(() => IsShowCompositionImgProcessing); }
         }
 
-        // The public command properties only expose the matching ...2 or Save... members. A view
+        // The public command properties only expose the matching private fields. A view
         // binding sees whichever instance those members hold at the moment it reads the property.
         public ICommand CropCommand
         {
-            get { return CropCommand2; }
+            get { return _cropCommand; }
         }
 
         public ICommand KeyUpCommand
         {
-            get { return KeyUpCommand2; }
+            get { return _keyUpCommand; }
         }
 
         public ICommand RemoveDocumentsCommand
         {
-            get { return RemoveDocumentsCommand2; }
+            get { return _removeDocumentsCommand; }
         }
 
         public ICommand ClearDocumentsCommand
         {
-            get { return ClearDocumentsCommand2; }
+            get { return _clearDocumentsCommand; }
         }
 
         public ICommand DroppedCommand
         {
-            get { return DroppedCommand2; }
+            get { return _droppedCommand; }
         }
 
         public ICommand CompositionDroppedCommand
         {
-            get { return CompositionDroppedCommand2; }
+            get { return _compositionDroppedCommand; }
         }
 
         public ICommand UndoDeletePagesCommand
         {
-            get { return UndoDeletePagesCommand2; }
+            get { return _undoDeletePagesCommand; }
         }
 
         public ICommand DeletePagesCommand
         {
-            get { return DeletePagesCommand2; }
+            get { return _deletePagesCommand; }
         }
 
         public ICommand ClearCompositionCommand
         {
-            get { return ClearCompositionCommand2; }
+            get { return _clearCompositionCommand; }
         }
 
         public ICommand InsertSplitterPageCommand
         {
-            get { return InsertSplitterPageCommand2; }
+            get { return _insertSplitterPageCommand; }
         }
 
         public ICommand InsertBlankPageCommand
         {
-            get { return InsertBlankPageCommand2; }
+            get { return _insertBlankPageCommand; }
         }
 
         public ICommand LayoutSavingCommand
         {
-            get { return LayoutSavingCommand2; }
+            get { return _layoutSavingCommand; }
         }
 
         public ICommand RotateCwCommand 
         {
-            get { return RotateCwCommand2; }
+            get { return _rotateCwCommand; }
         }
 
         public ICommand RotateCcwCommand
         {
-            get { return RotateCcwCommand2; }
+            get { return _rotateCcwCommand; }
         }
 
         public ICommand FlipCommand
         {
-            get { return FlipCommand2; }
+            get { return _flipCommand; }
         }
 
         // The searchable-PDF command for documents is exposed under this name. Its composition
@@ -458,17 +458,17 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
         public ICommand SaveAsPdfCommand
         {
-            get { return SaveAsPdfCommand2; }
+            get { return _saveAsPdfCommand; }
         }
 
         public ICommand SaveAsDocxCommand
         {
-            get { return SaveAsDocxCommand2; }
+            get { return _saveAsDocxCommand; }
         }
 
         public ICommand SaveAsXlsxCommand
         {
-            get { return SaveAsXlsxCommand2; }
+            get { return _saveAsXlsxCommand; }
         }
 
         public ICommand SaveCompositionAsSearchablePdfCommand
@@ -493,37 +493,37 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
         public ICommand SelectionToolboxCommand
         {
-            get { return SelectionToolboxCommand2; }
+            get { return _selectionToolboxCommand; }
         }
 
         public ICommand MaskToolboxCommand
         {
-            get { return MaskToolboxCommand2; }
+            get { return _maskToolboxCommand; }
         }
 
         public ICommand HighlightToolboxCommand
         {
-            get { return HighlightToolboxCommand2; }
+            get { return _highlightToolboxCommand; }
         }
 
         public ICommand AnnotationToolboxCommand
         {
-            get { return AnnotationToolboxCommand2; }
+            get { return _annotationToolboxCommand; }
         }
 
         public ICommand StampToolboxCommand
         {
-            get { return StampToolboxCommand2; }
+            get { return _stampToolboxCommand; }
         }
 
         public ICommand SignatureToolboxCommand
         {
-            get { return SignatureToolboxCommand2; }
+            get { return _signatureToolboxCommand; }
         }
 
         public ICommand InitialsToolboxCommand
         {
-            get { return InitialsToolboxCommand2; }
+            get { return _initialsToolboxCommand; }
         }
 
         // The add/remove signature, initials and stamp buttons reuse the capture commands.
@@ -544,12 +544,12 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
         public ICommand ResetToolboxCommand
         {
-            get { return ResetToolboxCommand2; }
+            get { return _resetToolboxCommand; }
         }
 
         public ICommand OpenCompareViewCommand
         {
-            get { return OpenCompareViewCommand2; }
+            get { return _openCompareViewCommand; }
         }
 
         #region Multi Language Support

@@ -145,41 +145,41 @@ namespace ZallaLor.Client.UserControls.ViewModels
         private string _stampAddRemoveImage;
         private bool _isShowCompositionToolbox;
         private bool _isShowCompositionImgProcessing;
-        private readonly ICommand CropCommand2;
-        private readonly ICommand KeyUpCommand2;
-        private readonly ICommand RemoveDocumentsCommand2;
-        private readonly ICommand ClearDocumentsCommand2;
-        private readonly ICommand DroppedCommand2;
-        private readonly ICommand CompositionDroppedCommand2;
-        private readonly ICommand UndoDeletePagesCommand2;
-        private readonly ICommand DeletePagesCommand2;
-        private readonly ICommand ClearCompositionCommand2;
-        private readonly ICommand InsertSplitterPageCommand2;
-        private readonly ICommand InsertBlankPageCommand2;
-        private readonly ICommand LayoutSavingCommand2;
-        private readonly ICommand RotateCwCommand2;
-        private readonly ICommand RotateCcwCommand2;
-        private readonly ICommand FlipCommand2;
+        private readonly ICommand _cropCommand;
+        private readonly ICommand _keyUpCommand;
+        private readonly ICommand _removeDocumentsCommand;
+        private readonly ICommand _clearDocumentsCommand;
+        private readonly ICommand _droppedCommand;
+        private readonly ICommand _compositionDroppedCommand;
+        private readonly ICommand _undoDeletePagesCommand;
+        private readonly ICommand _deletePagesCommand;
+        private readonly ICommand _clearCompositionCommand;
+        private readonly ICommand _insertSplitterPageCommand;
+        private readonly ICommand _insertBlankPageCommand;
+        private readonly ICommand _layoutSavingCommand;
+        private readonly ICommand _rotateCwCommand;
+        private readonly ICommand _rotateCcwCommand;
+        private readonly ICommand _flipCommand;
         private readonly ICommand SaveSearchablePdfCommand;
-        private readonly ICommand SaveAsPdfCommand2;
-        private readonly ICommand SaveAsDocxCommand2;
-        private readonly ICommand SaveAsXlsxCommand2;
+        private readonly ICommand _saveAsPdfCommand;
+        private readonly ICommand _saveAsDocxCommand;
+        private readonly ICommand _saveAsXlsxCommand;
         private readonly ICommand SaveSearchablePdfCompositionCommand;
         private readonly ICommand SavePdfCompositionCommand;
         private readonly ICommand SaveDocxCompositionCommand;
         private readonly ICommand SaveXlsxCompositionCommand;
-        private readonly ICommand SelectionToolboxCommand2;
-        private readonly ICommand MaskToolboxCommand2;
-        private readonly ICommand HighlightToolboxCommand2;
-        private readonly ICommand AnnotationToolboxCommand2;
-        private readonly ICommand StampToolboxCommand2;
-        private readonly ICommand SignatureToolboxCommand2;
-        private readonly ICommand InitialsToolboxCommand2;
+        private readonly ICommand _selectionToolboxCommand;
+        private readonly ICommand _maskToolboxCommand;
+        private readonly ICommand _highlightToolboxCommand;
+        private readonly ICommand _annotationToolboxCommand;
+        private readonly ICommand _stampToolboxCommand;
+        private readonly ICommand _signatureToolboxCommand;
+        private readonly ICommand _initialsToolboxCommand;
         private readonly ICommand CaptureSignatureCommand;
         private readonly ICommand CaptureInitialsCommand;
         private readonly ICommand CaptureStampCommand;
-        private readonly ICommand ResetToolboxCommand2;
-        private readonly ICommand OpenCompareViewCommand2;
+        private readonly ICommand _resetToolboxCommand;
+        private readonly ICommand _openCompareViewCommand;
         public static SolidColorBrush ThemeColor => new BrushConverter().ConvertFromString(ColorLibrary.GetCurrentTheme()) as SolidColorBrush;
         /// <summary>
         /// Each read builds a new page-sized bitmap. The caller owns it, and repeated reads never
@@ -243,33 +243,33 @@ namespace ZallaLor.Client.UserControls.ViewModels
             _authenticationScreen = authenticationScreen;
             // The web service asks the login screen for a user and password when the server wants them.
             _webService?.GetLoginDetails += ((LoginViewModel)_authenticationScreen).GetLoginDetails;
-            CropCommand2 = new RelayCommand(Crop);
-            KeyUpCommand2 = new RelayCommand(DoKeyUp);
-            RemoveDocumentsCommand2 = new RelayCommand(RemoveDocumentsCommandExecute, o => DocumentsSelected);
+            _cropCommand = new RelayCommand(Crop);
+            _keyUpCommand = new RelayCommand(DoKeyUp);
+            _removeDocumentsCommand = new RelayCommand(RemoveDocumentsCommandExecute, o => DocumentsSelected);
 
-            ClearDocumentsCommand2 = new RelayCommand(ClearDocumentsCommandExecute, o => DocumentsAvailable);
+            _clearDocumentsCommand = new RelayCommand(ClearDocumentsCommandExecute, o => DocumentsAvailable);
 
-            DroppedCommand2 = new RelayCommand(DroppedCommandExecute);
+            _droppedCommand = new RelayCommand(DroppedCommandExecute);
 
-            CompositionDroppedCommand2 = new RelayCommand(CompositionDroppedCommandExecute);
+            _compositionDroppedCommand = new RelayCommand(CompositionDroppedCommandExecute);
 
-            UndoDeletePagesCommand2 = new RelayCommand(UndoDeletePagesCommandExecute, o => TrashAvailable);
+            _undoDeletePagesCommand = new RelayCommand(UndoDeletePagesCommandExecute, o => TrashAvailable);
 
-            DeletePagesCommand2 = new RelayCommand(DeletePagesCommandExecute, o => CompositionThumbnailsSelected);
+            _deletePagesCommand = new RelayCommand(DeletePagesCommandExecute, o => CompositionThumbnailsSelected);
 
-            ClearCompositionCommand2 = new RelayCommand(ClearCompositionExecute, o => CompositionAvailable);
+            _clearCompositionCommand = new RelayCommand(ClearCompositionExecute, o => CompositionAvailable);
 
-            InsertSplitterPageCommand2 = new RelayCommand(InsertSplitterPageCommandExecute, o => CompositionThumbnailsSelected);
+            _insertSplitterPageCommand = new RelayCommand(InsertSplitterPageCommandExecute, o => CompositionThumbnailsSelected);
 
-            InsertBlankPageCommand2 = new RelayCommand(InsertBlankPageCommandExecute, o => CompositionThumbnailsSelected);
+            _insertBlankPageCommand = new RelayCommand(InsertBlankPageCommandExecute, o => CompositionThumbnailsSelected);
 
-            RotateCwCommand2 = new RelayCommand(RotateCwCommandExecute, o => CompositionThumbnailsSelectedOrAllInComposition);
+            _rotateCwCommand = new RelayCommand(RotateCwCommandExecute, o => CompositionThumbnailsSelectedOrAllInComposition);
 
-            RotateCcwCommand2 = new RelayCommand(RotateCcwCommandExecute, o => CompositionThumbnailsSelectedOrAllInComposition);
+            _rotateCcwCommand = new RelayCommand(RotateCcwCommandExecute, o => CompositionThumbnailsSelectedOrAllInComposition);
 
-            FlipCommand2 = new RelayCommand(FlipCommandExecute, o => CompositionThumbnailsSelectedOrAllInComposition);
+            _flipCommand = new RelayCommand(FlipCommandExecute, o => CompositionThumbnailsSelectedOrAllInComposition);
 
-            LayoutSavingCommand2 = new RelayCommand(LayoutSavingCommandExecute);
+            _layoutSavingCommand = new RelayCommand(LayoutSavingCommandExecute);
 
             SaveSearchablePdfCompositionCommand = new RelayCommand(SaveSearchablePdfComposition);
 
@@ -279,29 +279,29 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
             SaveSearchablePdfCommand = new RelayCommand(SaveSearchablePdfCommandExecute);
 
-            SaveAsPdfCommand2 = new RelayCommand(SaveAsPdfCommandExecute);
+            _saveAsPdfCommand = new RelayCommand(SaveAsPdfCommandExecute);
 
-            SaveAsDocxCommand2 = new RelayCommand(SaveAsDocxCommandExecute);
-            SaveAsXlsxCommand2 = new RelayCommand(SaveAsXlsxCommandExecute);
+            _saveAsDocxCommand = new RelayCommand(SaveAsDocxCommandExecute);
+            _saveAsXlsxCommand = new RelayCommand(SaveAsXlsxCommandExecute);
 
-            SelectionToolboxCommand2 = new RelayCommand(SelectionToolbox);
+            _selectionToolboxCommand = new RelayCommand(SelectionToolbox);
 
-            MaskToolboxCommand2 = new RelayCommand(MaskToolbox);
+            _maskToolboxCommand = new RelayCommand(MaskToolbox);
 
-            HighlightToolboxCommand2 = new RelayCommand(HighlightToolbox);
-            AnnotationToolboxCommand2 = new RelayCommand(AnnotationToolbox);
-            StampToolboxCommand2 = new RelayCommand(StampToolbox);
-            SignatureToolboxCommand2 = new RelayCommand(SignatureToolbox);
-            InitialsToolboxCommand2 = new RelayCommand(InitialsToolbox);
+            _highlightToolboxCommand = new RelayCommand(HighlightToolbox);
+            _annotationToolboxCommand = new RelayCommand(AnnotationToolbox);
+            _stampToolboxCommand = new RelayCommand(StampToolbox);
+            _signatureToolboxCommand = new RelayCommand(SignatureToolbox);
+            _initialsToolboxCommand = new RelayCommand(InitialsToolbox);
 
             SignatureTimer.Init();
             CaptureSignatureCommand = new RelayCommand(CaptureSignature);
             CaptureInitialsCommand = new RelayCommand(CaptureInitials);
             CaptureStampCommand = new RelayCommand(CaptureStamp);
 
-            ResetToolboxCommand2 = new RelayCommand(ResetToolbox);
+            _resetToolboxCommand = new RelayCommand(ResetToolbox);
 
-            OpenCompareViewCommand2 = new RelayCommand(OpenCompareView);
+            _openCompareViewCommand = new RelayCommand(OpenCompareView);
             // Each collection is wired to its change handler here, so selection or document
             // changes made later in this constructor already update the panels.
             SelectedDocuments.CollectionChanged += SelectedDocumentsCollectionChanged;
