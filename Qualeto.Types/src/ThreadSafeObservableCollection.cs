@@ -105,7 +105,9 @@ public class ThreadSafeObservableCollection<T> : ObservableCollection<T>, IDispo
         {
             if (p.Target is DispatcherObject d && d.Dispatcher is { } dispatcher && !dispatcher.CheckAccess())
             {
-                dispatcher.Invoke(() => p(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset)), DispatcherPriority.Send);
+                // Queued, not waited for: the caller holds LockObject, which the handler's thread
+                // takes to read the collection.
+                dispatcher.InvokeAsync(() => p(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset)), DispatcherPriority.Send);
             }
             else
             {
