@@ -109,7 +109,7 @@ namespace ZallaLor.Client.UserControls.ViewModels.Connectors.Connections
     private void LoadDataSources()
     {
       DataSources.Clear();
-      int environmentHandle = 0;
+      IntPtr environmentHandle = IntPtr.Zero;
 
       // Allocate the ODBC environment and save handle.
       if (OdbcWrapper.SQLAllocEnv(ref environmentHandle) == -1)

@@ -1,3 +1,4 @@
+using System;
 using System.Runtime.InteropServices;
 using System.Text;
 
@@ -13,7 +14,7 @@ namespace ZallaLor.Client.UserControls.ViewModels.Connectors.Connections
         /// lengths come back in the ref arguments.
         /// </summary>
         [DllImport("odbc32.dll")]
-        public static extern int SQLDataSources(int envHandle, int direction,
+        public static extern int SQLDataSources(IntPtr envHandle, int direction,
                  StringBuilder serverName, int serverNameBufferLenIn, ref int serverNameBufferLenOut,
                  StringBuilder driver, int driverBufferLenIn, ref int driverBufferLenOut);
 
@@ -21,6 +22,6 @@ namespace ZallaLor.Client.UserControls.ViewModels.Connectors.Connections
         /// Returns the environment handle that SQLDataSources needs.
         /// </summary>
         [DllImport("odbc32.dll")]
-        public static extern int SQLAllocEnv(ref int envHandle);
+        public static extern int SQLAllocEnv(ref IntPtr envHandle);
     }
 }
