@@ -1,5 +1,6 @@
 using Caliburn.Micro;
 using Qualeto.Connector.RenmeNex.Api.Classes.Models.Repository_API;
+using Qualeto.Question.Models;
 using Xunit;
 using ZallaLor.Client.UserControls.Interfaces;
 using ZallaLor.Client.UserControls.ViewModels;
@@ -20,6 +21,15 @@ namespace ZallaLor.Client.UserControls.Tests
 
             title.Value = "Invoice";
             Assert.True(questions.CanSubmit());
+        }
+
+        [Fact]
+        public void ConnectorQuestionIsMadeWithASavedValueThatFailsItsPattern()
+        {
+            var code = ConnectorQuestionViewModel.GetInstance(new EventAggregator(),
+                new ConnectorQuestion { TagName = "Code", Title = "Code", RegExp = @"^\d+$", MetaDataValue = "abc" }, false, 0);
+
+            Assert.Equal("abc", code.Value);
         }
     }
 }

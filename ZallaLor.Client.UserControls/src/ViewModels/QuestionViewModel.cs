@@ -78,8 +78,15 @@ namespace ZallaLor.Client.UserControls.ViewModels
             Question = jsonQuestion.Question;
 
             // Assigning through the property runs validation and UpdateRequired during
-            // construction, before the flags are reset below.
-            Value = jsonQuestion?.Default;
+            // construction, before the flags are reset below. A saved answer that fails its
+            // pattern is kept: the setter's exception is for the view's binding, not for this.
+            try
+            {
+                Value = jsonQuestion?.Default;
+            }
+            catch (Exception)
+            {
+            }
 
             _isRequired = jsonQuestion.IsMandatory();
             _minLength = jsonQuestion.GetMinLength();
@@ -108,7 +115,13 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
             Question = connectorQuestion.Title;
 
-            Value = connectorQuestion.MetaDataValue;
+            try
+            {
+                Value = connectorQuestion.MetaDataValue;
+            }
+            catch (Exception)
+            {
+            }
 
             _isRequired = connectorQuestion.IsRequired.GetValueOrDefault();
             _minLength = connectorQuestion.MinLength.GetValueOrDefault();
