@@ -36,6 +36,15 @@ namespace Qualeto.CSCommon.Types.Tests
                 File.Delete(path);
             }
         }
+
+        [Fact]
+        public void DuplicateNodeIsReportedByName()
+        {
+            var root = new XElement("root", new XElement("a"), new XElement("a"));
+
+            Exception error = Assert.Throws<Exceptions.ValidationDuplicateException>(() => XElementBase.GetElement(root, "a"));
+            Assert.Contains("Duplicate node exists", error.Message);
+        }
     }
 
     public class ConvertersTests

@@ -65,7 +65,8 @@ namespace ZallaLorCommon.Tests
         {
             var root = new XElement("root", new XElement("a"), new XElement("b", new XElement("a")));
 
-            Assert.Throws<ValidationDuplicateException>(() => XElementBase.GetElement(root, "a"));
+            Exception error = Assert.Throws<ValidationDuplicateException>(() => XElementBase.GetElement(root, "a"));
+            Assert.Contains("Duplicate node \"a\"", error.Message);
         }
     }
 }

@@ -10,7 +10,9 @@ namespace Qualeto.CSCommon.Types.Exceptions
         /// <summary>
         /// Message
         /// </summary>
-        public new string Message { get; private set; }
+        public override string Message => _message ?? base.Message;
+
+        private string _message;
 
         /// <summary>
         /// Constructor
@@ -52,7 +54,7 @@ namespace Qualeto.CSCommon.Types.Exceptions
         /// <param name="message"></param>
         protected void SetMessage(string message)
         {
-            Message = message;
+            _message = message;
         }
     }
 }

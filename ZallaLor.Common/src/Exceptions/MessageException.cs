@@ -48,7 +48,9 @@ namespace ZallaLor.Common.Exceptions
         /// <value>
         /// The message that describes the current exception.
         /// </value>
-        public string Message { get; private set; }
+        public override string Message => this.message ?? base.Message;
+
+        private string message;
 
         /// <summary>
         /// Sets the message that describes the current exception.
@@ -56,7 +58,7 @@ namespace ZallaLor.Common.Exceptions
         /// <param name="message">The message.</param>
         protected void SetMessage(string message)
         {
-            this.Message = message;
+            this.message = message;
         }
     }
 }
