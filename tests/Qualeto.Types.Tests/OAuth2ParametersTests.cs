@@ -7,7 +7,7 @@ namespace Qualeto.Types.Tests
     public class OAuth2ParametersTests
     {
         [Fact]
-        public void AuthorizationCodeUrlCarriesClientRedirectScopeAndSuffix()
+        public void AuthorizationCodeUrlCarriesClientRedirectScopeStateAndSuffix()
         {
             var parameters = new OAuth2Parameters
             {
@@ -22,6 +22,7 @@ namespace Qualeto.Types.Tests
 
             Assert.Equal("https://login.example/authorize?response_type=code&client_id=client-1"
                          + "&redirect_uri=http%3A%2F%2Flocalhost%3A29159%2F&scope=files%20read&prompt=consent", url);
+            Assert.EndsWith("&scope=files%20read&state=a%2Bb%2F%3D", parameters.GetAuthorizationCodeUrl("a+b/="));
         }
     }
 

@@ -91,6 +91,11 @@ public class OAuth2Parameters
         {
             v += "&scope=" + Uri.EscapeDataString(Scope);
         }
+
+        if (!string.IsNullOrEmpty(state))
+        {
+            v += "&state=" + Uri.EscapeDataString(state);
+        }
         
         if (!string.IsNullOrEmpty(suffix))
         {

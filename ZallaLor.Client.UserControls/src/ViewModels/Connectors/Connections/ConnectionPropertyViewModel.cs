@@ -139,8 +139,8 @@ namespace ZallaLor.Client.UserControls.ViewModels.Connectors.Connections
             {
                 return null;
             }
-            // Parameters are joined into the query string as they are.
-            return oAuth2Parameters.AuthorizationEndpoint + "?response_type=code&client_id=" + oAuth2Parameters.ClientId + "&redirect_uri=" + oAuth2Parameters.RedirectUri + "&state=" + state;
+            // The redirect URI and the state are escaped for the query string.
+            return oAuth2Parameters.AuthorizationEndpoint + "?response_type=code&client_id=" + oAuth2Parameters.ClientId + "&redirect_uri=" + HttpUtility.UrlEncode(oAuth2Parameters.RedirectUri) + "&state=" + HttpUtility.UrlEncode(state);
 
         }
 
