@@ -230,10 +230,10 @@ namespace ZallaLor.Client.UserControls.ViewModels
                 else
                 {
                     // The conversation is started before the file list is shown to the upload
-                    // activity. ConfigureAwait(false) lets the code that follows continue off the
-                    // UI thread, which includes the folder dialog.
-                    await ConnectorProvider.GetInstance().UploadFilesActivity.StartConversationAsync().ConfigureAwait(false);
-                    await ConnectorProvider.GetInstance().UploadFilesActivity.ShowFilesAsync(documents.Select(d => d.Path).ToList(), metadata.TemplateQuestions, SelectedQualetoTemplate, templateFiles).ConfigureAwait(false);
+                    // activity. The code that follows, the folder dialog included, resumes on the
+                    // UI thread.
+                    await ConnectorProvider.GetInstance().UploadFilesActivity.StartConversationAsync();
+                    await ConnectorProvider.GetInstance().UploadFilesActivity.ShowFilesAsync(documents.Select(d => d.Path).ToList(), metadata.TemplateQuestions, SelectedQualetoTemplate, templateFiles);
 
                     using (WinForms.FolderBrowserDialog folderBrowserDialog = new WinForms.FolderBrowserDialog())
                     {
