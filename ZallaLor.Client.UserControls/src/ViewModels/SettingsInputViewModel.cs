@@ -236,24 +236,31 @@ namespace ZallaLor.Client.UserControls.ViewModels
 		private async Task LoadSources()
 		{
 			IsBusy = true;
-			await LoadTwianSources();
-			TwainSources.Clear();
-			if (_twainSourcesList != null)
+			try
 			{
-				foreach (var source in _twainSourcesList)
+				await LoadTwianSources();
+				TwainSources.Clear();
+				if (_twainSourcesList != null)
 				{
-					TwainSources.Add(source);
-				}
+					foreach (var source in _twainSourcesList)
+					{
+						TwainSources.Add(source);
+					}
 
-				// The source is matched by product name. If no source with that name is found, the
-				// selection becomes null and the setter ignores it.
-				if (_inputSettings.TwainSource != null)
-				{
-					SelectedSource = TwainSources.FirstOrDefault(x =>
-						x.SourceName == _inputSettings.TwainSource);
+					// The source is matched by product name. If no source with that name is found, the
+					// selection becomes null and the setter ignores it.
+					if (_inputSettings.TwainSource != null)
+					{
+						SelectedSource = TwainSources.FirstOrDefault(x =>
+							x.SourceName == _inputSettings.TwainSource);
+					}
 				}
 			}
-			IsBusy = false;
+			finally
+			{
+				// Also when the stored source fails to open, so the source list is not left disabled.
+				IsBusy = false;
+			}
 		}
 
 		private void DeleteFolder(object o)
