@@ -143,11 +143,11 @@ namespace ZallaLor.Ui.Common.Virtualization.Providers
                 }
 
                 // With several documents, each document is treated as one page, selected by
-                // pageNumber.
+                // pageNumber; its first page (index 0) is shown.
                 if (DocumentProcessor?.Documents.Count > 1)
                 {
                     var doc = DocumentProcessor.Documents[pageNumber - 1];
-                    return DocumentProcessor.GetOriginalPageImage(doc, 1, isSaveComposition ? 300 : 144);
+                    return DocumentProcessor.GetOriginalPageImage(doc, 0, isSaveComposition ? 300 : 144);
                 }
 
                 // Also reached when DocumentProcessor is null or holds no documents.
