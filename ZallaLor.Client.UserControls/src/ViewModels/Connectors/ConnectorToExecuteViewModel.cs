@@ -195,9 +195,8 @@ namespace ZallaLor.Client.UserControls.ViewModels.Connectors
 			}
 			set
 			{
-				// Setting false is ignored, so this property can enable a connector but never
-				// disable it.
-				if (!value)
+				// Setting the value it already has changes nothing.
+				if (value == IsEnabled)
 				{
 					return;
 				}
