@@ -157,13 +157,13 @@ internal sealed class ArrayType : TypeWrapper
         if (this._backingName != null)
             return this._backingName;
         var stringBuilder = new StringBuilder();
-        stringBuilder.Append("");
+        stringBuilder.Append("[");
         for (var index = 0; index < this._rank; ++index)
         {
             if (index < this._rank - 1)
                 stringBuilder.Append(",");
         }
-        stringBuilder.Append("");
+        stringBuilder.Append("]");
         this._backingName = stringBuilder.ToString();
         return this._backingName;
     }
