@@ -220,7 +220,7 @@ internal sealed class PointerType : TypeWrapper
     public override int ArgumentCount =>
         5;
 
-    public override bool IsByRef =>
+    public override bool IsPointer =>
         true;
 
     public PointerType(TypeSignature type) : base(type)
@@ -228,7 +228,7 @@ internal sealed class PointerType : TypeWrapper
     }
 
     public override string Name =>
-        base.Name + " const";
+        base.Name + "*";
 }
 
 internal sealed class ByRefType : TypeWrapper
@@ -240,11 +240,11 @@ internal sealed class ByRefType : TypeWrapper
     public override int ArgumentCount =>
         3;
 
-    public override bool IsPointer =>
+    public override bool IsByRef =>
         true;
 
     public override string Name =>
-        base.Name + "*";
+        base.Name + "&";
 }
 
 internal abstract class TypeWrapper : TypeSignature

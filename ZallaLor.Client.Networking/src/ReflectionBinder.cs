@@ -26,7 +26,7 @@ internal sealed class ReflectionBinder : Binder
 		for (int i = 0; i < fields.Length; i++)
 		{
 			FieldInfo field = fields[i];
-			if (field.GetType().Equals(value.GetType()))
+			if (field.FieldType.Equals(value.GetType()))
 			{
 				return field;
 			}
@@ -122,7 +122,7 @@ internal sealed class ReflectionBinder : Binder
 		for (int i = 0; i < properties.Length; i++)
 		{
 			PropertyInfo property = properties[i];
-			if (property.GetType().Equals(returnType) && ReflectionBinder.ParametersMatchTypes(property.GetIndexParameters(), indexes))
+			if (property.PropertyType.Equals(returnType) && ReflectionBinder.ParametersMatchTypes(property.GetIndexParameters(), indexes))
 			{
 				return property;
 			}
