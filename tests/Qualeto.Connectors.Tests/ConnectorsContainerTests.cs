@@ -96,6 +96,7 @@ namespace Qualeto.Connectors.Tests
                 _container.UploadExternal(new TestConnector(), "/scans/doc.pdf", new Dictionary<string, string>(), "Invoice", "A"));
             Assert.Equal("Connector error: Repository refused Invoice" + Environment.NewLine, ex.Message);
             Assert.Throws<ConnectorsContainerException>(() => _container.Upload(new TestConnector { Guid = "{unknown}" }, "/scans/doc.pdf"));
+            Assert.Throws<ConnectorsContainerException>(() => _container.Upload(new TestConnectors(new TestConnector { Guid = "{unknown}" }), "/scans/doc.pdf"));
             Assert.Throws<ConnectorsContainerException>(() => ConnectorsContainer.ConnectionServices.SetPrivateProperty(ConnectionId, "Server", "other"));
             Assert.Null(ConnectorsContainer.ConnectionServices.GetString("no-such-connection", "Server"));
         }

@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.ComponentModel.Composition;
 using System.Threading;
 using System.Threading.Tasks;
+using System.Xml.Linq;
 using Qualeto.Connector;
 using Qualeto.Connector.Connections;
 using Qualeto.Types;
@@ -89,5 +91,19 @@ namespace Qualeto.Connectors.Tests
         public string Name { get; set; } = "Recording";
         public string Settings { get; set; }
         public bool? Status { get; set; } = true;
+    }
+
+    public class TestConnectors : IConnectors
+    {
+        public TestConnectors(params IConnector[] connectors) => Connectors = Array.AsReadOnly(connectors);
+
+        public ReadOnlyCollection<IConnector> Connectors { get; }
+        public bool? StoreMetadata { get; set; }
+        public XElement RootElement { get; set; }
+        public IConnector AddConnector(IConnector connector) => throw new NotSupportedException();
+        public void MoveConnector(int fromPosition, int toPosition) => throw new NotSupportedException();
+        public bool RemoveConnector(IConnector connector) => throw new NotSupportedException();
+        public void RemoveAllConnectors() => throw new NotSupportedException();
+        public void SwapConnectors(int index1, int index2) => throw new NotSupportedException();
     }
 }

@@ -569,6 +569,7 @@ namespace Qualeto.Connectors
             }
             catch
             {
+                throw;
             }
         }
 
