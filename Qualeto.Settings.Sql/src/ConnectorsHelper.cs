@@ -71,10 +71,6 @@ namespace Qualeto.Settings.Sql
             var result = SqlConnectorConnection.Create(connection) as SqlConnectorConnection;
             if (result != null)
             {
-                result.Id = connection.Id;
-                result.ConnectorId = connection.ConnectorId;
-                result.Name = connection.Name;
-                result.MaxConnections = connection.MaxConnections;
                 result.Status = connection.Status;
             }
             return result;

@@ -19,13 +19,17 @@ namespace Qualeto.Settings.Tests
         {
             var source = Valid();
             source.WillRemove = true;
+            source.Id = "c-1";
+            source.ConnectorId = Guid.NewGuid();
+            source.Name = "Main";
+            source.MaxConnections = 3;
 
             var copy = ConnectorConnection.Create(typeof(Connection), source);
 
             Assert.IsType<Connection>(copy);
             Assert.NotSame(source, copy);
-            Assert.Equal(new object[] { source.ConnectionId, "Connected", "none", "Archive", true },
-                new object[] { copy.ConnectionId, copy.ConnectionState, copy.ErrorMessage, copy.Description, copy.WillRemove });
+            Assert.Equal(new object[] { source.ConnectionId, "Connected", "none", "Archive", true, "c-1", source.ConnectorId, "Main", 3 },
+                new object[] { copy.ConnectionId, copy.ConnectionState, copy.ErrorMessage, copy.Description, copy.WillRemove, copy.Id, copy.ConnectorId, copy.Name, copy.MaxConnections });
             Assert.Null(ConnectorConnection.Create(typeof(Connection), null));
             Assert.Null(ConnectorConnection.Create(typeof(string), source));
 

@@ -35,7 +35,11 @@ namespace Qualeto.Settings.Classes
                 return;
             }
 
+            destination.Id = source.Id;
             destination.ConnectionId = source.ConnectionId;
+            destination.ConnectorId = source.ConnectorId;
+            destination.Name = source.Name;
+            destination.MaxConnections = source.MaxConnections;
             destination.ConnectionState = source.ConnectionState;
             destination.ErrorMessage = source.ErrorMessage;
             destination.Description = source.Description;
