@@ -128,7 +128,7 @@ namespace Qualeto.CSCommon.Types
             }
             else if (typeof(T) == typeof(double))
             {
-                return (T?)((object)double.Parse(val));
+                return (T?)((object)double.Parse(val, Interfaces.Constants.DefaultCultureInfo));
             }
             else if (typeof(T) == typeof(TimeSpan))
             {
@@ -306,7 +306,7 @@ namespace Qualeto.CSCommon.Types
                 tmpValue = tmpValue.ToUniversalTime();
                 return (tmpValue.ToString(DateTimeFormatString));
             }
-            return Convert.ToString(value);
+            return Convert.ToString(value, Interfaces.Constants.DefaultCultureInfo);
         }
 
         #endregion
@@ -987,7 +987,7 @@ namespace Qualeto.CSCommon.Types
             }
             if (typeof(T) == typeof(double))
             {
-                return (T?)((object)double.Parse(value));
+                return (T?)((object)double.Parse(value, Interfaces.Constants.DefaultCultureInfo));
             }
             if (typeof(T) == typeof(StringStruct))
             {

@@ -16,9 +16,11 @@ namespace Qualeto.CSCommon.Types.Tests
             container.Set("port", 8443);
             container.Set<bool?>("enabled", true);
             container.Set("timeout", TimeSpan.FromSeconds(90));
+            container.Set("ratio", 1.5);
             XElementBase.SetAttribute(container.Root, "status", true);
 
             var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xml");
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
             try
             {
                 container.Root.Save(path);
@@ -28,11 +30,15 @@ namespace Qualeto.CSCommon.Types.Tests
                 Assert.Equal(8443, loaded.GetInt("port"));
                 Assert.True(loaded.GetBool("enabled"));
                 Assert.Equal(TimeSpan.FromSeconds(90), loaded.GetTimeSpan("timeout"));
+                Assert.Equal("1.5", loaded.Root.Element("ratio").Value);
+                System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+                Assert.Equal(1.5, loaded.GetDouble("ratio"));
                 Assert.True(XElementBase.GetBoolAttribute(loaded.Root, "status"));
                 Assert.Null(loaded.GetInt("missing"));
             }
             finally
             {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
                 File.Delete(path);
             }
         }
