@@ -60,6 +60,10 @@ namespace Qualeto.Connectors.Tests
             Assert.Same(document, Assert.Single(folder.Children));
             Assert.Equal(second, document.Content);
             Assert.Equal("INV-43", (string)document.Properties["dv:number"]);
+
+            files.UploadOrUpdateFile(_fixture.Scan("scan.pdf", second), "scan.pdf", destination, "Invoice-2", FileAction.Overwrite, CancellationToken.None,
+                null, "dv:invoice", fields).GetAwaiter().GetResult();
+            Assert.Equal(second, folder.Children.Single(c => c.Name == "Invoice-2.pdf").Content);
         }
 
         [Fact]

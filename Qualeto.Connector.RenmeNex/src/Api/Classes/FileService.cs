@@ -82,11 +82,11 @@ namespace Qualeto.Connector.RenmeNex.Api.Classes
             if (parentFolderId != string.Empty)
                 nodeId = await FindId(documentName, NodeType.Document, token, parentFolderId);
 
-            // A new document is created only when folders is supplied and no document of that name
-            // exists. In every other case the node nodeId refers to is updated, even when nodeId
-            // is empty.
-            if (folders != null && string.IsNullOrEmpty(nodeId))
-                return await UploadFile(filePath, destination, documentName, token, true, folders, contentType, fields);
+            // A new document is created when no document of that name exists: in the folders
+            // that folders names when it is supplied, else in the resolved folder. Otherwise the
+            // node nodeId refers to is updated.
+            if (string.IsNullOrEmpty(nodeId))
+                return await UploadFile(filePath, folders != null ? destination : parentFolderId, documentName, token, true, folders, contentType, fields);
 
             var updatedNode = await UpdateFile(filePath, nodeId, documentName, append, false, token, fields);
 
