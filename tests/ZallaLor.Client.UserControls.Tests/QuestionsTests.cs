@@ -21,6 +21,9 @@ namespace ZallaLor.Client.UserControls.Tests
 
             title.Value = "Invoice";
             Assert.True(questions.CanSubmit());
+
+            var noSettings = ConnectorQuestionViewModel.GetInstance(new EventAggregator(), new PropertyDefinition { Name = "Code", Title = "Code", IsMandatory = true }, false, 1, null);
+            Assert.False(new IQuestionScreen[] { noSettings }.CanSubmit());
         }
 
         [Fact]

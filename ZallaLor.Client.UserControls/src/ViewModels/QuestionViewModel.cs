@@ -148,6 +148,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
             _propertyDefinition = propertyDefinition ?? new PropertyDefinition();
             _tagName = propertyDefinition?.Name ?? "FILENAME";
             Question = FormatDvFieldTitle(propertyDefinition?.Title ?? "File Name");
+            _isRequired = propertyDefinition?.IsMandatory ?? false;
 
             if (settings != null)
             {
@@ -156,7 +157,6 @@ namespace ZallaLor.Client.UserControls.ViewModels
                     XElement xElement = XElement.Parse(settings);
                     if (propertyDefinition != null)
                     {
-                        _isRequired = propertyDefinition?.IsMandatory ?? false;
                         // Takes the first child of QuestionProperties whose text contains the
                         // PropertyId, then its DefaultValue child; any missing step yields an
                         // empty string.
