@@ -14,7 +14,7 @@ namespace ZallaLor.Client.Ui.Common
         /// Gets the old value of the property.
         /// </summary>
         /// <value>The old value of the changed property.</value>
-        protected virtual T OldValue
+        public virtual T OldValue
         {
             get { return _oldValue; }
         }
@@ -23,7 +23,7 @@ namespace ZallaLor.Client.Ui.Common
         /// Gets the new value of the property.
         /// </summary>
         /// <value>The new value of the changed property.</value>
-        protected virtual T NewValue
+        public virtual T NewValue
         {
             get { return _newValue; }
         }
