@@ -316,8 +316,8 @@ namespace ZallaLor.Client.UserControls.ViewModels
             HideDocumentPane = Visibility.Visible;
             Questions = questionsScreen;
             // The template named by the default constant is preferred. Otherwise the first
-            // template is used, and if QualetoTemplates is null the result stays null.
-            SelectedQualetoTemplate = QualetoTemplates?.Where(x => x.TemplateName.Equals(Common.Constants.DefaultTemplateName)).FirstOrDefault() ?? QualetoTemplates?.First();
+            // template is used, and if QualetoTemplates is null or empty the result stays null.
+            SelectedQualetoTemplate = QualetoTemplates?.Where(x => x.TemplateName.Equals(Common.Constants.DefaultTemplateName)).FirstOrDefault() ?? QualetoTemplates?.FirstOrDefault();
 
             // The timer is created on the constructing thread's dispatcher, so its tick handler
             // runs on that thread.
