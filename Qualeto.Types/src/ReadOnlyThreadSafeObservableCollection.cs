@@ -50,7 +50,12 @@ public sealed class ReadOnlyThreadSafeObservableCollection<T> : IList<T>, IList,
     /// <inheritdoc />
     public IEnumerator<T> GetEnumerator()
     {
-        return _threadSafeCollection.GetEnumerator();
+        // A copy taken under the collection's lock is enumerated, so another thread's change
+        // does not break the enumeration.
+        lock (_threadSafeCollection.LockObject)
+        {
+            return new List<T>(_threadSafeCollection).GetEnumerator();
+        }
     }
 
     IEnumerator IEnumerable.GetEnumerator()
