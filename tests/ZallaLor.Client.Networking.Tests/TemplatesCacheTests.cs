@@ -43,6 +43,11 @@ namespace ZallaLor.Client.Networking.Tests
                 Assert.Equal("Invoices", loaded.Template.Name);
                 Assert.Equal("Invoices", reloaded.Items.Single().Name);
                 Assert.Equal(loaded.Template.TemplateModificationDate, reloaded.Items.Single().TemplateModificationDate);
+
+                reloaded.Clear();
+                var cleared = NewCache(fixture, folder);
+                cleared.Load();
+                Assert.Empty(cleared.Items);
             }
         }
 

@@ -79,7 +79,7 @@ namespace ZallaLor.Client.Networking.Cache
             {
                 Items.Clear();
 
-                var files = _directory.GetFiles(_cacheDirectory, "*.bmp", SearchOption.TopDirectoryOnly);
+                var files = _directory.GetFiles(_cacheDirectory, "*.json", SearchOption.TopDirectoryOnly);
 
                 foreach (var file in files)
                 {
