@@ -51,6 +51,7 @@ namespace ZallaLor.Ui.Common.Tests
         {
             private readonly DocumentProcessor _processor = new DocumentProcessor();
             public int Reads;
+            public Action OnRead = () => { };
 
             public EnginePages(string file) => _processor.Open(file, string.Empty, false);
 
@@ -61,6 +62,7 @@ namespace ZallaLor.Ui.Common.Tests
             public Task<Bitmap> GetBitmapImageAsync(int pageNumber, bool isSaveComposition = false)
             {
                 Interlocked.Increment(ref Reads);
+                OnRead();
                 return Task.FromResult(_processor.GetOriginalPageImage(_processor.Documents[0], pageNumber - 1, 144));
             }
         }
@@ -94,6 +96,11 @@ namespace ZallaLor.Ui.Common.Tests
                 await Assert.ThrowsAnyAsync<OperationCanceledException>(() => provider.GetBitmapImageAsync(1));
                 Assert.Equal(0, pages.Reads);
             }
+
+            // Disposed while the page is read.
+            var disposed = new BitmapImageCacheProvider(pages, _cache, CancellationToken.None);
+            pages.OnRead = disposed.Dispose;
+            await Assert.ThrowsAnyAsync<OperationCanceledException>(() => disposed.GetBitmapImageAsync(1));
         }
 
         public void Dispose()

@@ -22,9 +22,12 @@ namespace ZallaLor.Ui.Common.Virtualization.Providers
         
         public async Task<Bitmap> GetBitmapImageAsync(int pageNumber, bool isSaveComposition = false)
         {            
+            // Taken before the work starts, so a Dispose while the page is read, which drops the
+            // source, ends the work with a cancellation.
+            var token = CancellationTokenSource.Token;
             var bitmap = await Task.Run(async () => 
             {
-                CancellationTokenSource.Token.ThrowIfCancellationRequested();
+                token.ThrowIfCancellationRequested();
 
                 string key = pageNumber.ToString();
                 // The key is only the page number, so an entry stored by another provider on the
@@ -41,7 +44,7 @@ namespace ZallaLor.Ui.Common.Virtualization.Providers
                 // still leaves its fetched bitmap in the cache.
                 Cache.Add(key, imageStream, CachePolicy.GetCachePolicy());
 
-                CancellationTokenSource.Token.ThrowIfCancellationRequested();
+                token.ThrowIfCancellationRequested();
                                 
                 return (Bitmap)imageStream;
             });

@@ -30,9 +30,12 @@ namespace ZallaLor.Ui.Common.Virtualization.Providers
         /// </summary>
         public async Task<ImageSource> GetImageSourceAsync(Configure configure, int pageNumber, int imageProcessingFeatures = 0)
         {
+            // Taken before the work starts, so a Dispose while the page is read, which drops the
+            // source, ends the work with a cancellation.
+            var token = CancellationTokenSource.Token;
             var imageSource = await Task.Run(async () => 
             {
-                CancellationTokenSource.Token.ThrowIfCancellationRequested();
+                token.ThrowIfCancellationRequested();
 
                 string key = pageNumber.ToString();                
                 
@@ -88,7 +91,7 @@ namespace ZallaLor.Ui.Common.Virtualization.Providers
                     Cache.Add(key, imageStream, CachePolicy.GetCachePolicy());
                 }
 
-                CancellationTokenSource.Token.ThrowIfCancellationRequested();
+                token.ThrowIfCancellationRequested();
 
                 if (imageStream is InteropBitmap imageStreamInteropBitmap)
                 {
@@ -104,7 +107,7 @@ namespace ZallaLor.Ui.Common.Virtualization.Providers
                 }
 
                 return imageSource1;
-            }, CancellationTokenSource.Token);
+            }, token);
 
             return imageSource;
         }
