@@ -92,8 +92,8 @@ namespace ZallaLor.Client.UserControls.ViewModels
 			SaveFormat SelectedFormat = ConvertOutputType(SelectedQualetoTemplate);
 
 			List<Document> DocumentsToRemove = new List<Document>();
-			// A failed save or an unlisted format returns at once, so no document in this call
-			// reaches RemoveUploadItem, not even those converted earlier.
+			// A document that fails to save is left out and the others go on; an unlisted format
+			// returns at once, so no document in this call reaches RemoveUploadItem.
 			foreach (Document doc in documents)
 			{
 				if (SelectedQualetoTemplate.IsPublic)
@@ -121,7 +121,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 							}
 							else
 							{
-								return;
+								break;
 							}
 							break;
 						case SaveFormat.Pdf:
@@ -132,7 +132,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 							}
 							else
 							{
-								return;
+								break;
 							}
 							break;
 						case SaveFormat.Docx:
@@ -143,7 +143,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 							}
 							else
 							{
-								return;
+								break;
 							}
 							break;
 						case SaveFormat.Xlsx:
@@ -154,7 +154,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 							}
 							else
 							{
-								return;
+								break;
 							}
 							break;
 						// These formats produce no file here, so the document is dropped from the
@@ -167,8 +167,8 @@ namespace ZallaLor.Client.UserControls.ViewModels
 						default:
 							return;
 					}
-					// Reached only after a break; the return paths above leave the processor
-					// undisposed.
+					// Reached only after a break; the unlisted-format return above leaves the
+					// processor undisposed.
 					processor?.Dispose();
 				}
 			}
@@ -216,7 +216,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 							}
 							else
 							{
-								return;
+								break;
 							}
 							break;
 						case SaveFormat.Pdf:
@@ -227,7 +227,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 							}
 							else
 							{
-								return;
+								break;
 							}
 							break;
 						case SaveFormat.Docx:
@@ -238,7 +238,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 							}
 							else
 							{
-								return;
+								break;
 							}
 							break;
 						case SaveFormat.Xlsx:
@@ -249,7 +249,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 							}
 							else
 							{
-								return;
+								break;
 							}
 							break;
 						case SaveFormat.SearchablePdfA:
@@ -264,8 +264,8 @@ namespace ZallaLor.Client.UserControls.ViewModels
 				}
 			}
 
-			// Published before the hand-off, and skipped entirely when a save fails or the format
-			// is unlisted, since those paths return first.
+			// Published before the hand-off, and skipped entirely when the format is unlisted,
+			// since that path returns first.
 			await _eventAggregator.PublishOnUIThreadAsync(new UploadFinishedEvent(null, isCompositionFailed: false));
 
 			if (DocumentsToRemove.Count() > 0)
