@@ -254,14 +254,17 @@ namespace Qualeto.Connector.RenmeNex
 
                     List<ClassEntry> types = await metadataService.GetRepositoryTypes(_cancellationTokenSource.Token, "dv").ConfigureAwait(false);
 
-                    string rootFolder = (await folderService.GetUserRootFolder(_cancellationTokenSource.Token)).NodeEntry.Name;
+                    // The folder source decides whether the path is rooted in the user's home
+                    // folder or in the shared folder.
+                    string rootFolder = folderSource == FolderSource.User ? (await folderService.GetUserRootFolder(_cancellationTokenSource.Token)).NodeEntry.Name
+                                                                          : (await folderService.GetUserSharedFolder(_cancellationTokenSource.Token)).NodeEntry.Name;
 
                     // With a root named "Root", "Scans\Inbox" and "\Scans\Inbox" both become
                     // "Root\Scans\Inbox". An empty destination becomes "Root\".
                     destinationFolder = destinationFolder.StartsWith(@"\") ? rootFolder + destinationFolder : rootFolder + @"\" + destinationFolder;
 
-                    // Users other than "admin" get the path prefixed with "User Homes\".
-                    if (credential.UserName != "admin") destinationFolder = "User Homes\\" + destinationFolder;
+                    // Users other than "admin" get a home folder path prefixed with "User Homes\".
+                    if (credential.UserName != "admin" && folderSource == FolderSource.User) destinationFolder = "User Homes\\" + destinationFolder;
 
                     // The type must exist on the server, matched case-insensitively under the
                     // current culture. The check runs after login but before any file is sent.

@@ -76,6 +76,10 @@ namespace Qualeto.Connectors.Tests
             connector.Upload(_fixture.Scan("scan-0001.pdf", new byte[] { 37, 80, 68, 70 }));
 
             Assert.Equal("scan-0001.pdf", Assert.Single(_fixture.Server.Find("User Homes", "alice", "Untitled").Children).Name);
+
+            connector.Settings = new RenmeNexConnectorSettings(null) { ConnectionId = "c-1", DestinationFolder = "Untitled", AppliedDocumentType = "dv:document", FolderSource = FolderSource.Shared }.GetSettingsXml();
+            connector.Upload(_fixture.Scan("scan-0002.pdf", new byte[] { 37, 80, 68, 70 }));
+            Assert.Equal("scan-0002.pdf", Assert.Single(_fixture.Server.Find("Shared", "Untitled").Children).Name);
         }
 
         /// <summary>The connection values Upload reads: the stand-in's address and ports, and alice's sign-in.</summary>
