@@ -42,6 +42,13 @@ namespace ZallaLor.Client.Settings.Tests
             persistence.Persist(loaded);
             Assert.Equal(new[] { "Fax", "Archive" }, Names(persistence.GetInstance().Connectors));
 
+            var second = loaded.Connectors.AddConnector(new XmlConnector { Name = "Archive", InstanceGuid = "Archive-2" });
+            loaded.Connectors.RemoveConnector(second);
+            loaded.Save();
+            persistence.Persist(loaded);
+            var instances = new[] { loaded.Connectors, persistence.GetInstance().Connectors }.Select(c => string.Join(",", c.Connectors.Select(x => x.InstanceGuid)));
+            Assert.Equal(new[] { "Fax-1,Archive-1", "Fax-1,Archive-1" }, instances);
+
             loaded.Connectors.RemoveAllConnectors();
             loaded.Save();
             persistence.Persist(loaded);

@@ -185,7 +185,7 @@ public class XmlConnectors : XmlContainerBase, IConnectors
             xmlConnector.RootElement.Remove();
         }
 
-        var conn = _connectors.FirstOrDefault(x => Equals(x.Name, connector!.Name)
+        var conn = _connectors.Contains(xmlConnector) ? xmlConnector : _connectors.FirstOrDefault(x => Equals(x.Name, connector!.Name)
                                                    && Equals(x.ConnectorVersion, connector!.ConnectorVersion)
                                                    && Equals(x.IsExceptionHandler, connector!.IsExceptionHandler));
 
