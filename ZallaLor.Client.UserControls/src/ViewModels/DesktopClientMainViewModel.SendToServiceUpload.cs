@@ -79,7 +79,8 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
 		/// <summary>
 		/// Public templates take each document as it is; otherwise every document is converted to
-		/// the template's format next to its original, and the new file is queued in its place.
+		/// the template's format next to its original (in the client's temporary folder when it is
+		/// in that format already), and the new file is queued in its place.
 		/// </summary>
 		private async Task SendDocumentsToOutput(
 			SendToServerEvent message,
@@ -111,8 +112,8 @@ namespace ZallaLor.Client.UserControls.ViewModels
 						case SaveFormat.SearchablePdf:
 							// The output shares the original's path with only the extension
 							// swapped, e.g. C:\scan\a.tif becomes C:\scan\a.pdf; a source that is
-							// already a .pdf therefore gets the same path.
-							string sPdfFileName = Path.ChangeExtension(doc.Path, ".pdf");
+							// already a .pdf gets the same name in the client's temporary folder.
+							string sPdfFileName = GetOutputFileName(doc.Path, ".pdf");
 							// The save runs on a pool thread so the UI thread stays responsive
 							// during conversion.
 							if (await Task.Run(() => processor.Save(sPdfFileName)))
@@ -125,7 +126,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 							}
 							break;
 						case SaveFormat.Pdf:
-							string pdfFileName = Path.ChangeExtension(doc.Path, ".pdf");
+							string pdfFileName = GetOutputFileName(doc.Path, ".pdf");
 							if (await Task.Run(() => processor.Save(pdfFileName)))
 							{
 								DocumentsToRemove.Add(new Document(pdfFileName));
@@ -136,7 +137,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 							}
 							break;
 						case SaveFormat.Docx:
-							string docxFileName = Path.ChangeExtension(doc.Path, ".docx");
+							string docxFileName = GetOutputFileName(doc.Path, ".docx");
 							if (await Task.Run(() => processor.Save(docxFileName)))
 							{
 								DocumentsToRemove.Add(new Document(docxFileName));
@@ -147,7 +148,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 							}
 							break;
 						case SaveFormat.Xlsx:
-							string xlsxFileName = Path.ChangeExtension(doc.Path, ".xlsx");
+							string xlsxFileName = GetOutputFileName(doc.Path, ".xlsx");
 							if (await Task.Run(() => processor.Save(xlsxFileName)))
 							{
 								DocumentsToRemove.Add(new Document(xlsxFileName));
@@ -181,6 +182,16 @@ namespace ZallaLor.Client.UserControls.ViewModels
 		}
 
 		/// <summary>
+		/// The converted file's path: the original's with the extension swapped, or the same name in
+		/// the client's temporary folder where that would be the original itself.
+		/// </summary>
+		private static string GetOutputFileName(string path, string extension)
+		{
+			string outputFileName = Path.ChangeExtension(path, extension);
+			return string.Equals(outputFileName, path, StringComparison.OrdinalIgnoreCase) ? GetTempFileName(path, extension) : outputFileName;
+		}
+
+		/// <summary>
 		/// Same conversion as SendDocumentsToOutput, but it adds a taskbar entry per converted
 		/// document and reads the template from fields rather than parameters.
 		/// </summary>
@@ -209,7 +220,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 					switch (SelectedFormat)
 					{
 						case SaveFormat.SearchablePdf:
-							string sPdfFileName = Path.ChangeExtension(doc.Path, ".pdf");
+							string sPdfFileName = GetOutputFileName(doc.Path, ".pdf");
 							if (await Task.Run(() => processor.Save(sPdfFileName)))
 							{
 								DocumentsToRemove.Add(new Document(sPdfFileName));
@@ -220,7 +231,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 							}
 							break;
 						case SaveFormat.Pdf:
-							string pdfFileName = Path.ChangeExtension(doc.Path, ".pdf");
+							string pdfFileName = GetOutputFileName(doc.Path, ".pdf");
 							if (await Task.Run(() => processor.Save(pdfFileName)))
 							{
 								DocumentsToRemove.Add(new Document(pdfFileName));
@@ -231,7 +242,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 							}
 							break;
 						case SaveFormat.Docx:
-							string docxFileName = Path.ChangeExtension(doc.Path, ".docx");
+							string docxFileName = GetOutputFileName(doc.Path, ".docx");
 							if (await Task.Run(() => processor.Save(docxFileName)))
 							{
 								DocumentsToRemove.Add(new Document(docxFileName));
@@ -242,7 +253,7 @@ namespace ZallaLor.Client.UserControls.ViewModels
 							}
 							break;
 						case SaveFormat.Xlsx:
-							string xlsxFileName = Path.ChangeExtension(doc.Path, ".xlsx");
+							string xlsxFileName = GetOutputFileName(doc.Path, ".xlsx");
 							if (await Task.Run(() => processor.Save(xlsxFileName)))
 							{
 								DocumentsToRemove.Add(new Document(xlsxFileName));
