@@ -153,9 +153,9 @@ namespace ZallaLor.Client.UserControls.Helpers
             folder1.ShowDialog();
             bool? nullable = folder1.DialogResult;
 
-            // Only an explicit OK keeps the chosen path. Cancel, closing the dialog, or a null
-            // result clears the default folder to an empty string.
-            CompositionDefaultFolder = nullable.GetValueOrDefault() == true & nullable.HasValue ? folder1.FileName : string.Empty;
+            // Only an explicit OK takes the chosen path. Cancel, closing the dialog, or a null
+            // result keeps the default folder as it was.
+            CompositionDefaultFolder = nullable.GetValueOrDefault() == true & nullable.HasValue ? folder1.FileName : CompositionDefaultFolder;
         }
 
         public string DefaultCompositionLocation { get { return Languages.DefaultCompositionLocation; } }
