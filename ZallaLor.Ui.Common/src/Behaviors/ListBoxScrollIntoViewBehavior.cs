@@ -17,6 +17,7 @@ namespace ZallaLor.Ui.Common.Behaviors
         protected override void OnDetaching()
         {
             base.OnDetaching();
+            TypeDescriptor.GetProperties(AssociatedObject)["ItemsSource"].RemoveValueChanged(AssociatedObject, ListBoxItemsSourceChanged);
             var notification = AssociatedObject.ItemsSource as INotifyCollectionChanged;
             if (notification != null)
             {
@@ -29,9 +30,18 @@ namespace ZallaLor.Ui.Common.Behaviors
             CaptureCollection();
         }
 
+        // The collection last captured, which leaves off when another items source takes its place.
+        private INotifyCollectionChanged _notification;
+
         private void CaptureCollection()
         {
+            if (_notification != null)
+            {
+                _notification.CollectionChanged -= CollectionOnCollectionChanged;
+            }
+
             var notification = AssociatedObject.ItemsSource as INotifyCollectionChanged;
+            _notification = notification;
             if (notification != null)
             {
                 notification.CollectionChanged += CollectionOnCollectionChanged;
