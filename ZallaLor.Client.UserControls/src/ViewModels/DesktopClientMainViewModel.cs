@@ -832,7 +832,8 @@ namespace ZallaLor.Client.UserControls.ViewModels
 
             if (_lastPreviewImageVm == null)
             {
-                stream = new MemoryStream(BlankPage.GetBytes());
+                using (var blankPage = BlankPage)
+                    stream = new MemoryStream(blankPage.GetBytes());
             }
             else
             {
@@ -871,9 +872,10 @@ namespace ZallaLor.Client.UserControls.ViewModels
             }
 
             // The previous preview bitmap is disposed before it is replaced. The viewer receives a
-            // clone, so it never holds newBitmap itself.
+            // clone, so it never holds newBitmap itself, which is disposed once cloned.
             _tempPreviewImage?.Dispose();
             _tempPreviewImage = newBitmap.Clone() as Bitmap;
+            newBitmap.Dispose();
 
             await _eventAggregator.PublishOnUIThreadAsync(new ImageToViewerMessage(_tempPreviewImage));
 
