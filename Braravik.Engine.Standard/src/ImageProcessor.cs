@@ -156,6 +156,10 @@ namespace Braravik.Engine.Standard
             AutoOrientation(out outImage, out angle);
 
             image = Helper.GetBitmapFromPtr(outImage.ImageArray, outImage.LWidth, outImage.LHeight, outImage.LBitCount);
+            // Other than an 8-bit bitmap, which reads the rotated buffer itself, the bitmap is a
+            // copy, so the buffer that AutoOrientation allocated is freed here.
+            if (outImage.LBitCount != 8)
+                Marshal.FreeHGlobal(outImage.ImageArray);
             return true;
         }
 
