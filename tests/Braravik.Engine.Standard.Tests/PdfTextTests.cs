@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 using Braravik.Engine.Standard.Helpers;
@@ -47,6 +49,18 @@ namespace Braravik.Engine.Standard.Tests
             // Nothing read from the page, so the caller OCRs it.
             Helper.ExtractingTextFromPdf(out var blank, true, 1, new Page(""), 0);
             Assert.Equal("", blank);
+        }
+
+        [Fact]
+        public void PageTextWithAnAmpersandAndAnAngleBracketReachesTheRedactionStep()
+        {
+            Helper.ExtractingTextFromPdf(out var xml, true, 1, new Page("a<b & cd"), 0);
+            Helper.ReassambleXmlResult(xml, 0, out var reassembled);
+
+            var pages = new SortedDictionary<int, string>();
+            using (var page = new Bitmap(100, 100, PixelFormat.Format24bppRgb))
+                Helper.RedactingImage(reassembled, "cd", Color.Black.ToArgb(), page.ConvertBitmapToBraravikImage(), 1, Path.GetTempPath() + Guid.NewGuid().ToString("N"), pages);
+            File.Delete(Assert.Single(pages).Value);
         }
     }
 }

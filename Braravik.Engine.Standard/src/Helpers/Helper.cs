@@ -862,7 +862,7 @@ namespace Braravik.Engine.Standard.Helpers
                                             extractedPosx.Append(Convert.ToInt32(minFirst) + " ");
                                             tops.Clear();
                                             tops2.Clear();
-                                            sb.Append(visitor.value.Char);
+                                            sb.Append(XmlText(visitor.value.Char));
                                             extractedFsize.Append(Convert.ToInt32(backcharFsize) + " ");
                                         }
 
@@ -876,7 +876,7 @@ namespace Braravik.Engine.Standard.Helpers
                                     }
                                     else if (visitor.ix == characters.Count() - 1)
                                     {
-                                        sb.Append(visitor.value.Char);
+                                        sb.Append(XmlText(visitor.value.Char));
                                         var minFirst = tops.First();
                                         var minLast = tops2.Last();
                                         var result = (minLast - minFirst);
@@ -893,7 +893,7 @@ namespace Braravik.Engine.Standard.Helpers
                                     }
                                     else
                                     {
-                                        sb.Append(visitor.value.Char);
+                                        sb.Append(XmlText(visitor.value.Char));
                                         var fsize = System.Convert.ToInt32(visitor.value.FontSize);
                                         fsizeList.Add(fsize);
                                     }
@@ -975,7 +975,7 @@ namespace Braravik.Engine.Standard.Helpers
                                             extractedPosx.Append(Convert.ToInt32(minFirst) + " ");
                                             tops.Clear();
                                             tops2.Clear();
-                                            sb.Append(visitor.value.Char);
+                                            sb.Append(XmlText(visitor.value.Char));
                                             extractedFsize.Append(Convert.ToInt32(backcharFsize) + " ");
                                         }
 
@@ -989,7 +989,7 @@ namespace Braravik.Engine.Standard.Helpers
                                     }
                                     else if (visitor.ix == characters.Count() - 1)
                                     {
-                                        sb.Append(visitor.value.Char);
+                                        sb.Append(XmlText(visitor.value.Char));
                                         var minFirst = tops.First();
                                         var minLast = tops2.Last();
                                         var result = (minLast - minFirst);
@@ -1006,7 +1006,7 @@ namespace Braravik.Engine.Standard.Helpers
                                     }
                                     else
                                     {
-                                        sb.Append(visitor.value.Char);
+                                        sb.Append(XmlText(visitor.value.Char));
                                         var fsize = System.Convert.ToInt32(visitor.value.FontSize);
                                         fsizeList.Add(fsize);
                                     }
@@ -1088,7 +1088,7 @@ namespace Braravik.Engine.Standard.Helpers
                                             extractedPosx.Append(Convert.ToInt32(width - minFirst) + " ");
                                             tops.Clear();
                                             tops2.Clear();
-                                            sb.Append(visitor.value.Char);
+                                            sb.Append(XmlText(visitor.value.Char));
                                             extractedFsize.Append(Convert.ToInt32(backcharFsize) + " ");
                                         }
 
@@ -1102,7 +1102,7 @@ namespace Braravik.Engine.Standard.Helpers
                                     }
                                     else if (visitor.ix == characters.Count() - 1)
                                     {
-                                        sb.Append(visitor.value.Char);
+                                        sb.Append(XmlText(visitor.value.Char));
                                         var minFirst = tops2.First();
                                         var minLast = tops.Last();
                                         var result = (minFirst - minLast);
@@ -1119,7 +1119,7 @@ namespace Braravik.Engine.Standard.Helpers
                                     }
                                     else
                                     {
-                                        sb.Append(visitor.value.Char);
+                                        sb.Append(XmlText(visitor.value.Char));
                                         var fsize = System.Convert.ToInt32(visitor.value.FontSize);
                                         fsizeList.Add(fsize);
                                     }
@@ -1209,7 +1209,7 @@ namespace Braravik.Engine.Standard.Helpers
 
                                             extractedPosx.Append(Convert.ToInt32(minFirst) + " ");
                                             tops.Clear();
-                                            sb.Append(visitor.value.Char);
+                                            sb.Append(XmlText(visitor.value.Char));
                                             extractedFsize.Append(Convert.ToInt32(backcharFsize) + " ");
                                         }
 
@@ -1222,7 +1222,7 @@ namespace Braravik.Engine.Standard.Helpers
                                     }
                                     else if (visitor.ix == characters.Count() - 1)
                                     {
-                                        sb.Append(visitor.value.Char);
+                                        sb.Append(XmlText(visitor.value.Char));
                                         var minFirst = tops.First();
                                         // For the final word, the right edge of the last character
                                         // closes the width instead of its Left edge.
@@ -1244,7 +1244,7 @@ namespace Braravik.Engine.Standard.Helpers
                                     }
                                     else
                                     {
-                                        sb.Append(visitor.value.Char);
+                                        sb.Append(XmlText(visitor.value.Char));
                                         var fsize = System.Convert.ToInt32(visitor.value.FontSize);
                                         fsizeList.Add(fsize);
                                     }
@@ -1313,6 +1313,12 @@ namespace Braravik.Engine.Standard.Helpers
             }
         }
 
+        /// <summary>
+        /// A page character as the OCR XML holds its text: '&', '<' and '>' as entities, as
+        /// AutoCorrect writes them, so the dline XML parses.
+        /// </summary>
+        private static string XmlText(char c) => c == '&' ? "&amp;" : c == '<' ? "&lt;" : c == '>' ? "&gt;" : c.ToString();
+
         private static void CloseTrailingLine(StringBuilder sb, StringBuilder extractedWidth, StringBuilder extractedFsize,
             StringBuilder extractedPosx, char lastChar, int posy, int dnlines)
         {
@@ -1349,8 +1355,9 @@ namespace Braravik.Engine.Standard.Helpers
                 // External entities and DTDs are not resolved.
                 doc.XmlResolver = null;
                 Utils utils = new Utils();
-                // Every '&' is escaped before parsing, so the input must hold raw ampersands. An
-                // existing entity such as "&lt;" becomes literal text.
+                // Every '&' is escaped before parsing, so an entity in the input, such as the
+                // "&lt;" that ExtractingTextFromPdf writes for '<', stays literal text, as the OCR
+                // XML holds it.
                 string correctXmlText = xml.Replace(@"&", @"&amp;");
                 doc.LoadXml(correctXmlText);
                 XmlNodeList _xnl = doc.DocumentElement?.ChildNodes;
